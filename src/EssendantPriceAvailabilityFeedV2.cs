@@ -1,0 +1,8 @@
+using SyteFen.BLL;
+
+namespace SyteFen
+{
+    internal class EssendantPriceAvailabilityFeedV2 : BaseFileTransferWorker
+    {
+    }
+}
