@@ -19,6 +19,7 @@ using SyteFen.Wynit;
 using SyteFen.Jet;
 using SyteFen.Walmart;
 using SyteFen.Rakutan;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen {
 

@@ -378,7 +378,7 @@ namespace SyteFen
             {
                 var xml = new XmlDataDocument();
                 xml.XmlResolver = null;
-                var fs = new FileStream(Path.GetDirectoryName(Application.ExecutablePath) + @"\Processor.config.xml", FileMode.Open, FileAccess.Read);
+                var fs = new FileStream(Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "Processor.config.xml"), FileMode.Open, FileAccess.Read);
                 xml.Load(fs);
                 serverLocation = xml.GetElementsByTagName("ServerLocation")[0].InnerText;
                 syteFenName = xml.GetElementsByTagName("Processor")[0].InnerText;
@@ -524,6 +524,8 @@ namespace SyteFen
                     tabProcessor.TabPages.Remove(tabSyteFen);
                     break;
             }
+
+            tabProcessor.SelectedTab.Show(); // Mono shows no page once the selected one is removed
         }
     }
 }

@@ -276,6 +276,12 @@ namespace SyteFen.BLL
 
         public abstract void ProcessFeedFile();
 
+        public override FileTranferResultEnum ProcessFile()
+        {
+            ProcessFeedFile();
+            return TaskStatus == TaskStatusEnum.Failed ? FileTranferResultEnum.Error : FileTranferResultEnum.Success;
+        }
+
         #endregion
     }
 }

@@ -11,6 +11,7 @@ using Ionic.Zlib;
 using Calvino.Workflow.DataModel.ExecutionTypes;
 using Calvino.EnterpriseLibrary;
 using WinSCP;
+using Session = WinSCP.Session;
 
 namespace SyteFen.BLL
 {
@@ -46,7 +47,6 @@ namespace SyteFen.BLL
 
 
         public string WriteFileToFtpServerError;
-        bool ZeroQtyExport = false;
 
         public abstract FileTranferResultEnum ProcessFile();
 

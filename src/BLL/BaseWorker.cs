@@ -13,6 +13,7 @@ using System.Diagnostics;
 using System.IO.Compression;
 using System.IO;
 using Ionic.Zip;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen.BLL
 {

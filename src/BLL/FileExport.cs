@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using Renci.SshNet;
 using Calvino.EnterpriseLibrary;
 using WinSCP;
+using Session = WinSCP.Session;
 using Ionic.Zip;
 
 namespace SyteFen.BLL

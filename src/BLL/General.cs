@@ -2,6 +2,7 @@ namespace SyteFen.BLL
 {
     static class General
     {
+        public const int ALWAYS_REPORT_STATUS = 0;
         public static string ProcessorName;
         public static string ServerLocation;
         public static int ProcessorUserId;

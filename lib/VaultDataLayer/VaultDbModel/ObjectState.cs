@@ -1,0 +1,9 @@
+namespace VaultDbModel
+{
+    public enum ObjectState
+    {
+        Unchanged,
+        Added,
+        Modified
+    }
+}

@@ -1,0 +1,171 @@
+// Stand-in for the WinSCP .NET assembly (it drives winscp.exe, which does not run here): the members the program
+// calls, for the SFTP protocol, handed on to SSH.NET.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Renci.SshNet;
+
+namespace WinSCP
+{
+    public enum Protocol
+    {
+        Sftp
+    }
+
+    public enum TransferResumeSupportState
+    {
+        Default,
+        Off
+    }
+
+    public class SessionOptions
+    {
+        public Protocol Protocol { get; set; }
+        public string HostName { get; set; }
+        public int PortNumber { get; set; }
+        public string UserName { get; set; }
+        public string Password { get; set; }
+        public bool GiveUpSecurityAndAcceptAnySshHostKey { get; set; }
+    }
+
+    public class TransferResumeSupport
+    {
+        public TransferResumeSupportState State { get; set; }
+    }
+
+    public class TransferOptions
+    {
+        public bool PreserveTimestamp { get; set; } = true;
+        public TransferResumeSupport ResumeSupport { get; } = new TransferResumeSupport();
+    }
+
+    public class RemoteFileInfo
+    {
+        public string Name { get; set; }
+        public DateTime LastWriteTime { get; set; }
+    }
+
+    public class RemoteDirectoryInfo
+    {
+        public List<RemoteFileInfo> Files { get; } = new List<RemoteFileInfo>();
+    }
+
+    public class TransferEventArgs
+    {
+        public string FileName { get; set; }
+        public Exception Error { get; set; }
+    }
+
+    public class TransferOperationResult
+    {
+        public List<TransferEventArgs> Transfers { get; } = new List<TransferEventArgs>();
+
+        public bool IsSuccess
+        {
+            get { return Transfers.All(t => t.Error == null); }
+        }
+
+        public void Check()
+        {
+            var failed = Transfers.FirstOrDefault(t => t.Error != null);
+            if (failed != null) throw new InvalidOperationException("Transfer of " + failed.FileName + " failed: " + failed.Error.Message, failed.Error);
+        }
+    }
+
+    public class Session : IDisposable
+    {
+        private SftpClient client;
+
+        public void Open(SessionOptions sessionOptions)
+        {
+            client = new SftpClient(sessionOptions.HostName, sessionOptions.PortNumber, sessionOptions.UserName, sessionOptions.Password);
+            client.Connect();
+        }
+
+        public RemoteDirectoryInfo ListDirectory(string path)
+        {
+            var directory = new RemoteDirectoryInfo();
+            directory.Files.AddRange(client.ListDirectory(path).Select(f => new RemoteFileInfo { Name = f.Name, LastWriteTime = f.LastWriteTime }));
+            return directory;
+        }
+
+        public RemoteFileInfo GetFileInfo(string path)
+        {
+            var file = client.Get(path);
+            return new RemoteFileInfo { Name = file.Name, LastWriteTime = file.LastWriteTime };
+        }
+
+        /// <summary>
+        /// Downloads one remote file; a local path ending in a separator (or naming a folder) receives it under its own name.
+        /// </summary>
+        public TransferOperationResult GetFiles(string remotePath, string localPath, bool remove, TransferOptions options)
+        {
+            var result = new TransferOperationResult();
+            var transfer = new TransferEventArgs { FileName = remotePath };
+            try
+            {
+                string target = IsFolder(localPath) ? Path.Combine(localPath, Path.GetFileName(remotePath)) : localPath;
+                using (var stream = File.Create(target))
+                {
+                    client.DownloadFile(remotePath, stream);
+                }
+                if (options == null || options.PreserveTimestamp)
+                {
+                    File.SetLastWriteTime(target, client.GetLastWriteTime(remotePath));
+                }
+                if (remove) client.DeleteFile(remotePath);
+            }
+            catch (Exception ex)
+            {
+                transfer.Error = ex;
+            }
+            result.Transfers.Add(transfer);
+            return result;
+        }
+
+        /// <summary>
+        /// Uploads one local file; a remote path ending in '/' receives it under its own name.
+        /// </summary>
+        public TransferOperationResult PutFiles(string localPath, string remotePath, bool remove, TransferOptions options)
+        {
+            var result = new TransferOperationResult();
+            var transfer = new TransferEventArgs { FileName = localPath };
+            try
+            {
+                string target = remotePath.EndsWith("/") ? remotePath + Path.GetFileName(localPath) : remotePath;
+                using (var stream = File.OpenRead(localPath))
+                {
+                    client.UploadFile(stream, target);
+                }
+                if (options == null || options.PreserveTimestamp)
+                {
+                    client.SetLastWriteTime(target, File.GetLastWriteTime(localPath));
+                }
+                if (remove) File.Delete(localPath);
+            }
+            catch (Exception ex)
+            {
+                transfer.Error = ex;
+            }
+            result.Transfers.Add(transfer);
+            return result;
+        }
+
+        public void Close()
+        {
+            if (client != null && client.IsConnected) client.Disconnect();
+        }
+
+        public void Dispose()
+        {
+            Close();
+            if (client != null) client.Dispose();
+        }
+
+        private static bool IsFolder(string path)
+        {
+            return path.EndsWith("/") || path.EndsWith("\\") || Directory.Exists(path);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+#!/bin/bash
+# Starts SyteFen on this machine: the services, the Vault schema and stubs/demo.sql, the HTTP stand-in on
+# 127.0.0.1:8089 (data in $SVC/standin), then the window, on the Xvfb display :99 when no DISPLAY is set.
+# PROCESSOR and SERVER_LOCATION, when set, replace those of Processor.config.xml beside the exe.
+set -euo pipefail
+cd "$(dirname "$0")/.."
+SVC=${SVC:-/tmp/sytefen-svc}
+bash stubs/services.sh
+mariadb -uroot vault < stubs/demo.sql
+dotnet build SyteFen.slnx -c Release -nologo -v q
+out=src/bin/Release/net48
+[ -z "${PROCESSOR:-}" ] || sed -i "s|<Processor>.*</Processor>|<Processor>$PROCESSOR</Processor>|" $out/Processor.config.xml
+[ -z "${SERVER_LOCATION:-}" ] || sed -i "s|<ServerLocation>.*</ServerLocation>|<ServerLocation>$SERVER_LOCATION</ServerLocation>|" $out/Processor.config.xml
+if ! (exec 3<>/dev/tcp/127.0.0.1/8089) 2>/dev/null; then
+  mkdir -p "$SVC/standin"
+  setsid mono stubs/StandIn/bin/Release/net48/StandIn.exe 8089 "$SVC/standin" >"$SVC/standin.log" 2>&1 </dev/null &
+fi
+export DISPLAY=${DISPLAY:-:99}
+exec mono --debug $out/SyteFen.exe
