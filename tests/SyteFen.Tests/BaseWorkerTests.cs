@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Linq;
 using MySql.Data.MySqlClient;
 using SyteFen.BLL;
+using VaultDataLayer.Models;
 using Xunit;
 
 namespace SyteFen.Tests
@@ -124,6 +126,11 @@ namespace SyteFen.Tests
             Assert.Equal("feed.csv", Column(taskId, "LastFileName"));
             Assert.Equal(7, Convert.ToInt32(Column(taskId, "ModifyUser")));
             Assert.Equal("Completed", db.Scalar("SELECT Result FROM TaskRun WHERE TaskId = @id", new MySqlParameter("@id", taskId)));
+            using (var repository = new AdminRepository())
+            {
+                // what LoadTasks gives the worker as its last run date at the next start
+                Assert.Equal(Column(taskId, "LastRunDate"), repository.GetIntegrationTasksFromView().Single(t => t.TaskId == taskId).LastRunFileDate);
+            }
             Assert.False(worker.TimeToRunAgain());
         }
 
