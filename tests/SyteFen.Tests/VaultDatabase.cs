@@ -9,7 +9,7 @@ using Xunit;
 namespace SyteFen.Tests
 {
     /// <summary>
-    /// The test database (vault_test): made from schema.sql once, emptied of tasks before each test that asks.
+    /// The test database (vault_test), made from schema.sql once; each test adds its own task rows.
     /// </summary>
     public class VaultDatabase
     {
@@ -30,17 +30,6 @@ namespace SyteFen.Tests
             }
         }
 
-        public void Execute(string sql, params MySqlParameter[] parameters)
-        {
-            using (var connection = new MySqlConnection(connectionString))
-            {
-                connection.Open();
-                var command = new MySqlCommand(sql, connection);
-                command.Parameters.AddRange(parameters);
-                command.ExecuteNonQuery();
-            }
-        }
-
         public object Scalar(string sql, params MySqlParameter[] parameters)
         {
             using (var connection = new MySqlConnection(connectionString))
@@ -54,9 +43,8 @@ namespace SyteFen.Tests
 
         public int AddTask(string name, bool active)
         {
-            Execute("INSERT INTO Task (Name, Description, Processor, ServerLocation, Frequency, Minutes, Active) VALUES (@name, @name, 'MarketplaceProcessor', 'Local', 'Interval', 60, @active)",
-                new MySqlParameter("@name", name), new MySqlParameter("@active", active));
-            return Convert.ToInt32(Scalar("SELECT MAX(TaskId) FROM Task"));
+            return Convert.ToInt32(Scalar("INSERT INTO Task (Name, Description, Processor, ServerLocation, Frequency, Minutes, Active) VALUES (@name, @name, 'MarketplaceProcessor', 'Local', 'Interval', 60, @active); SELECT LAST_INSERT_ID()",
+                new MySqlParameter("@name", name), new MySqlParameter("@active", active)));
         }
     }
 
