@@ -7,6 +7,7 @@ using SyteFen.BLL;
 using VaultDbModel;
 using Calvino.ProductLibrary;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {

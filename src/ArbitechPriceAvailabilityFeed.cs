@@ -7,6 +7,7 @@ using System.Text;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.EnterpriseLibrary.ReadWriteCsv;
 using Calvino.EnterpriseLibrary.SFtp;
 using Calvino.ProductLibrary;

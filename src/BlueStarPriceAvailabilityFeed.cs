@@ -4,6 +4,7 @@ namespace SyteFen
 
     using System;
     using Calvino.EnterpriseLibrary;
+    using Email = Calvino.EnterpriseLibrary.Email;
     using VaultDataLayer.Models;
     using SyteFen.BLL;
     using VaultDataLayer.Repositories;

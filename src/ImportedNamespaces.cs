@@ -11,9 +11,11 @@ namespace Calvino.DataLayer.Managers { }
 namespace Calvino.DataLayer.Web { }
 namespace Calvino.EmailLibrary { }
 namespace Calvino.EnterpriseLibrary.Enums { }
+namespace Calvino.EnterpriseLibrary.SFtp { }
 namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
-namespace Calvino.ProductLibrary { }
+namespace Calvino.Integration.Connector.Ftp { }
+namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.SearsApi { }
 namespace Calvino.UpdUpsLibrary { }
 namespace Calvino.Walmart { }

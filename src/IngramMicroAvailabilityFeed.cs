@@ -3,6 +3,7 @@ using System.Linq;
 using System.Text;
 using Calvino.Integration.Connector.Ftp;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using System.IO;
 using Ionic.Zip;
 using SyteFen.BLL;

@@ -12,3 +12,42 @@ INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequenc
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun);
+
+-- VendorProcessor: the vendor feeds, each fetching its file from /vendors/ on this machine's FTP server (start.sh puts
+-- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles. Their last run lies
+-- in the past, so that they run at the start.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate) VALUES
+  (101, 'AcdDistributionPriceAvailability', 'ACD Distribution Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'AcdDistribution', 1, 1, '2026-01-01'),
+  (102, 'ArbitechPriceAvailabilityFeed', 'Arbitech Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'Arbitech', 1, 2, '2026-01-01'),
+  (103, 'AsiPriceAvailabilityFeed', 'ASI Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'Asi', 1, 3, '2026-01-01'),
+  (104, 'BlueStarPriceAvailabilityFeed', 'BlueStar Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'BlueStar', 1, 13, '2026-01-01'),
+  (105, 'DAndHCategoryFeed', 'D&H Categories', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'DAndH', 1, 4, '2026-01-01'),
+  (106, 'DAndHPriceAvailabilityFeed', 'D&H Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'DAndH', 1, 4, '2026-01-01'),
+  (107, 'DouglasStewartPriceAvailability', 'Douglas Stewart Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'DouglasStewart', 1, 5, '2026-01-01'),
+  (108, 'EssendantPriceAvailabilityFeed', 'Essendant Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'Essendant', 1, 6, '2026-01-01'),
+  (109, 'IngramMicroCategoryFeed', 'Ingram Micro Categories', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'IngramMicro', 1, 7, '2026-01-01'),
+  (110, 'IngramMicroPriceFeed', 'Ingram Micro Prices', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'IngramMicro', 1, 7, '2026-01-01'),
+  (111, 'IngramMicroAvailabilityFeed', 'Ingram Micro Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'IngramMicro', 1, 7, '2026-01-01'),
+  (112, 'KeystonePriceAvailability', 'Keystone Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'Keystone', 1, 8, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
+  LogTaskRun = VALUES(LogTaskRun), EntityName = VALUES(EntityName), IsFtp = VALUES(IsFtp), VendorId = VALUES(VendorId),
+  LastRunDate = VALUES(LastRunDate), LastFileDate = NULL;
+
+CREATE TEMPORARY TABLE DemoParameter (TaskId INT, ParamName VARCHAR(100), ParamValue VARCHAR(1000));
+INSERT INTO DemoParameter
+SELECT t.TaskId, p.ParamName, REPLACE(REPLACE(p.ParamValue, '{task}', t.Name), '{file}', f.FileName)
+FROM Task t
+JOIN (SELECT 101 TaskId, 'price_availability.txt' FileName UNION ALL SELECT 102, 'arbitech.csv' UNION ALL
+      SELECT 103, 'price_availability.txt' UNION ALL SELECT 104, 'price_availability.txt' UNION ALL SELECT 105, 'category.txt' UNION ALL
+      SELECT 106, 'price_availability.txt' UNION ALL SELECT 107, 'price_availability.txt' UNION ALL SELECT 108, 'price_availability.txt' UNION ALL
+      SELECT 109, 'category.txt' UNION ALL SELECT 110, 'price_availability.txt' UNION ALL SELECT 111, 'availability.txt' UNION ALL
+      SELECT 112, 'price_availability.txt') f ON f.TaskId = t.TaskId
+JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL
+      SELECT 'FtpPassword', 'ftppass' UNION ALL SELECT 'FtpFilePath', '/vendors/' UNION ALL SELECT 'FtpFileName', '{file}' UNION ALL
+      SELECT 'LocalFileName', '{file}' UNION ALL SELECT 'LocalFilePath', '/tmp/sytefen-svc/vendorfiles/{task}/') p;
+
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);

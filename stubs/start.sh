@@ -1,12 +1,14 @@
 #!/bin/bash
-# Starts SyteFen on this machine: the services, the Vault schema and stubs/demo.sql, the HTTP stand-in on
-# 127.0.0.1:8089 (data in $SVC/standin), then the window, on the Xvfb display :99 when no DISPLAY is set.
+# Starts SyteFen on this machine: the services, the Vault schema and stubs/demo.sql, the vendor feeds' sample files on
+# the FTP server, the HTTP stand-in on 127.0.0.1:8089 (data in $SVC/standin), then the window, on the Xvfb display :99
+# when no DISPLAY is set.
 # PROCESSOR and SERVER_LOCATION, when set, replace those of Processor.config.xml beside the exe.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 SVC=${SVC:-/tmp/sytefen-svc}
 bash stubs/services.sh
 mariadb -uroot vault < stubs/demo.sql
+mkdir -p "$SVC/ftproot/vendors" && cp -n tests/SyteFen.Tests/VendorFiles/* "$SVC/ftproot/vendors/"
 dotnet build SyteFen.slnx -c Release -nologo -v q
 out=src/bin/Release/net48
 [ -z "${PROCESSOR:-}" ] || sed -i "s|<Processor>.*</Processor>|<Processor>$PROCESSOR</Processor>|" $out/Processor.config.xml

@@ -81,12 +81,90 @@ CREATE TABLE IF NOT EXISTS Email (
   CreateUser INT NOT NULL
 );
 
--- A vendor's stock of a product, as its last feed gave it.
+-- A vendor's product as its feeds give it: its stock as the last feed gave it; ProductId links it to the catalog once
+-- it is created.
 CREATE TABLE IF NOT EXISTS VendorProduct (
   VendorProductId INT AUTO_INCREMENT PRIMARY KEY,
   VendorId INT NOT NULL,
   VendorSku VARCHAR(100) NOT NULL,
+  MfgName VARCHAR(255) NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  Description VARCHAR(1000) NULL,
+  Upc VARCHAR(50) NULL,
+  CategoryCode VARCHAR(100) NULL,
+  Cost DECIMAL(12,2) NULL,
   QtyAvailable INT NOT NULL DEFAULT 0,
   InventoryDate DATETIME NULL,
+  ProductId INT NULL,
+  ModifyDate DATETIME NULL,
   UNIQUE (VendorId, VendorSku)
 );
+
+-- The vendors (distributors). The feeds find their vendor by Name; BlueStar's feed names its id, 13.
+CREATE TABLE IF NOT EXISTS Vendor (
+  VendorId INT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL UNIQUE
+);
+
+INSERT IGNORE INTO Vendor (VendorId, Name) VALUES
+  (1, 'AcdDistribution'), (2, 'Arbitech'), (3, 'Asi'), (4, 'DAndH'), (5, 'DouglasStewart'), (6, 'Essendant'),
+  (7, 'IngramMicro'), (8, 'Keystone'), (13, 'BlueStar');
+
+CREATE TABLE IF NOT EXISTS VendorProductCategory (
+  VendorProductCategoryId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorId INT NOT NULL,
+  Code VARCHAR(100) NOT NULL,
+  LevelOneDescription VARCHAR(255) NULL,
+  LevelTwoDescription VARCHAR(255) NULL,
+  LevelThreeDescription VARCHAR(255) NULL,
+  Export TINYINT(1) NOT NULL DEFAULT 1,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  UNIQUE (VendorId, Code)
+);
+
+-- The catalog: one product per manufacturer and part number.
+CREATE TABLE IF NOT EXISTS Product (
+  ProductId INT AUTO_INCREMENT PRIMARY KEY,
+  MfgName VARCHAR(50) NOT NULL,
+  MfgPartNo VARCHAR(50) NOT NULL,
+  Description VARCHAR(1000) NULL,
+  Upc VARCHAR(50) NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  UNIQUE (MfgName, MfgPartNo)
+);
+
+-- Staging tables: each vendor file is loaded into its table (header row skipped, columns in this order) and then
+-- applied to VendorProduct and VendorProductCategory.
+CREATE TABLE IF NOT EXISTS AcdToysPriceAvailabilityImport (
+  VendorSku VARCHAR(100), MfgName VARCHAR(255), MfgPartNo VARCHAR(255), Description VARCHAR(1000), Upc VARCHAR(50),
+  CategoryCode VARCHAR(100), Category VARCHAR(255), Cost DECIMAL(12,2), QtyAvailable INT);
+CREATE TABLE IF NOT EXISTS AsiProductAvailabilityImport LIKE AcdToysPriceAvailabilityImport;
+CREATE TABLE IF NOT EXISTS BlueStarPriceAvailabilityImport LIKE AcdToysPriceAvailabilityImport;
+CREATE TABLE IF NOT EXISTS DAndHPriceAvailabilityImport LIKE AcdToysPriceAvailabilityImport;
+CREATE TABLE IF NOT EXISTS DouglasStewartPriceAvailabilityImport LIKE AcdToysPriceAvailabilityImport;
+CREATE TABLE IF NOT EXISTS EssendantPriceAvailabilityImport LIKE AcdToysPriceAvailabilityImport;
+CREATE TABLE IF NOT EXISTS IngramMicroPriceImport LIKE AcdToysPriceAvailabilityImport;
+CREATE TABLE IF NOT EXISTS KeystonePriceAvailabilityImport LIKE AcdToysPriceAvailabilityImport;
+
+CREATE TABLE IF NOT EXISTS IngramMicroAvailabilityImport (VendorSku VARCHAR(100), QtyAvailable INT);
+
+CREATE TABLE IF NOT EXISTS DAndHProductCategoryImport (
+  Code VARCHAR(100), LevelOneDescription VARCHAR(255), LevelTwoDescription VARCHAR(255), LevelThreeDescription VARCHAR(255));
+CREATE TABLE IF NOT EXISTS IngramMicroProductCategoryImport LIKE DAndHProductCategoryImport;
+
+-- the bulk file that ArbitechPriceAvailabilityFeed writes
+CREATE TABLE IF NOT EXISTS ArbitechPriceAvailabilityImport (
+  MfgName VARCHAR(255), MfgPartNo VARCHAR(255), VendorPartNo VARCHAR(100), PartDesc VARCHAR(1000), ListPrice DECIMAL(12,2),
+  Liquidation VARCHAR(20), Map DECIMAL(12,2), Msrp DECIMAL(12,2), Upc VARCHAR(50), MarketingDesc TEXT, MasterCategory VARCHAR(255),
+  SubCategory VARCHAR(255), EndOfLife VARCHAR(20), PartWeight DECIMAL(12,4), ShipWeight DECIMAL(12,4), PartLength DECIMAL(12,4),
+  PartWidth DECIMAL(12,4), PartHeight DECIMAL(12,4), ShipVia VARCHAR(50), InventoryAmount INT, InventoryBackorder INT,
+  InventoryBackorderDate VARCHAR(30));
+
+-- Arbitech's bulk rows in the columns the other price and availability imports have
+CREATE OR REPLACE VIEW ArbitechPriceAvailability AS
+SELECT VendorPartNo AS VendorSku, MfgName, MfgPartNo, PartDesc AS Description, Upc,
+       CONCAT_WS('.', MasterCategory, SubCategory) AS CategoryCode, CONCAT_WS(' / ', MasterCategory, SubCategory) AS Category,
+       ListPrice AS Cost, InventoryAmount AS QtyAvailable
+FROM ArbitechPriceAvailabilityImport;

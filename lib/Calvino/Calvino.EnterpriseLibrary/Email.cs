@@ -16,20 +16,34 @@ namespace Calvino.EnterpriseLibrary
         /// </summary>
         public static void SendErrorEmail(Exception ex, string sourceApplication, string method, string message)
         {
+            SendError(sourceApplication + " - Error in " + method, message + Environment.NewLine + Environment.NewLine + ex, false);
+        }
+
+        /// <summary>
+        /// Mails a task's errors, as HTML, to the address of the appSetting "ErrorEmailTo"; never throws.
+        /// </summary>
+        public static void SendErrorEmail(string processorName, string taskName, string htmlBody)
+        {
+            SendError(processorName + " - Errors in " + taskName, htmlBody, true);
+        }
+
+        private static void SendError(string subject, string body, bool isHtml)
+        {
             try
             {
                 using (var mail = new MailMessage())
                 using (var smtp = new SmtpClient())
                 {
                     mail.To.Add(ConfigurationManager.AppSettings["ErrorEmailTo"]);
-                    mail.Subject = sourceApplication + " - Error in " + method;
-                    mail.Body = message + Environment.NewLine + Environment.NewLine + ex;
+                    mail.Subject = subject;
+                    mail.Body = body;
+                    mail.IsBodyHtml = isHtml;
                     smtp.Send(mail);
                 }
             }
             catch (Exception sendError)
             {
-                Trace.TraceError("Error email not sent: " + sendError.Message + ". Error: " + ex);
+                Trace.TraceError("Error email not sent: " + sendError.Message + ". " + subject + ": " + body);
             }
         }
     }

@@ -12,5 +12,13 @@ namespace Calvino.EnterpriseLibrary
             string value;
             return dictionary.TryGetValue(key, out value) ? value : null;
         }
+
+        /// <summary>
+        /// The value as it is stored: trimmed, and null when it is empty.
+        /// </summary>
+        public static string ToStringForDatabase(string value)
+        {
+            return string.IsNullOrWhiteSpace(value) ? null : value.Trim();
+        }
     }
 }

@@ -1,4 +1,6 @@
 using System.Collections;
+using System.Data.Entity.Core.Objects;
+using System.Data.Entity.Infrastructure;
 using System.Data.Entity;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -35,5 +37,17 @@ namespace VaultDbModel
         public DbSet<Email> Emails { get; set; }
         public DbSet<vIntegrationTask> vIntegrationTasks { get; set; }
         public DbSet<vIntegrationParameter> vIntegrationParameters { get; set; }
+        public DbSet<VendorProductCategory> VendorProductCategories { get; set; }
+
+        /// <summary>
+        /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
+        /// </summary>
+        public virtual ObjectResult<spGetBlueStarProductCategoryUpdates_Result> spGetBlueStarProductCategoryUpdates(int? vendorId)
+        {
+            return ((IObjectContextAdapter)this).ObjectContext.ExecuteStoreQuery<spGetBlueStarProductCategoryUpdates_Result>(
+                "SELECT DISTINCT i.CategoryCode, c.VendorProductCategoryId AS ProductCategoryId FROM BlueStarPriceAvailabilityImport i " +
+                "LEFT JOIN VendorProductCategory c ON c.VendorId = @vendorId AND c.Code = i.CategoryCode WHERE i.CategoryCode IS NOT NULL",
+                new MySqlParameter("@vendorId", vendorId));
+        }
     }
 }
