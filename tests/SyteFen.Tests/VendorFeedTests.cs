@@ -158,18 +158,27 @@ namespace SyteFen.Tests
         }
 
         [Fact]
-        public void IngramMicroFeedsLoadCategoriesProductsAndThenStock()
+        public void IngramMicroCategoryFeedLoadsCategories()
         {
             RunFeed("IngramMicroCategoryFeed", 7, "category.txt");
             Assert.Equal("Computers/Notebooks", Category(7, "100.10"));
+        }
 
+        [Fact]
+        public void IngramMicroPriceFeedLoadsProductsButNotTheirStock()
+        {
             RunFeed("IngramMicroPriceFeed", 7, "price_availability.txt");
             Assert.Equal("18.50 0 Toys.Games.Board Hasbro C1009", Product(7, "VS-1001"));
+        }
 
+        [Fact]
+        public void IngramMicroAvailabilityFeedUpdatesTheStockOfKnownProductsOnly()
+        {
+            db.Scalar("DELETE FROM VendorProduct WHERE VendorId = 7");
+            db.Scalar("INSERT INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, ProductId) VALUES (7, 'VS-1001', 'Hasbro', 'C1009', 1)");
             RunFeed("IngramMicroAvailabilityFeed", 7, "availability.txt", true);
-            Assert.Equal("18.50 7 Toys.Games.Board Hasbro C1009", Product(7, "VS-1001"));
-            // the stock file adds no product
-            Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM VendorProduct WHERE VendorSku = 'VS-9999'", 7));
+            Assert.Equal(7, Scalar("SELECT QtyAvailable FROM VendorProduct WHERE VendorId = @vendorId AND VendorSku = 'VS-1001'", 7));
+            Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM VendorProduct WHERE VendorId = @vendorId AND VendorSku = 'VS-9999'", 7));
         }
 
         [Fact]
