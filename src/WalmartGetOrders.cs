@@ -8,6 +8,7 @@ using VaultDbModel;
 using VaultDataLayer.Repositories;
 using Calvino.EnterpriseLibrary;
 using System.Text;
+using Order = Calvino.IntegrationLibrary.Walmart.PurchaseOrderV3.Order;
 
 namespace SyteFen
 {
@@ -99,12 +100,12 @@ namespace SyteFen
 
                     Calvino.EnterpriseLibrary.Email.SendEmail("alerts@orders.example", null, BLL.General.ProcessorEmailAddress, "Walmart Get Orders Error", sb.ToString(), false, null);
 
-                    if (TaskStatus == BLL.TaskStatusEnum.Any)
+                    if (TaskStatus == BLL.TaskStatusEnum.Unkown)
                         TaskStatus = BLL.TaskStatusEnum.CompletedWithErrors;
                 }
                 else
                 {
-                    if (TaskStatus == BLL.TaskStatusEnum.Any)
+                    if (TaskStatus == BLL.TaskStatusEnum.Unkown)
                         TaskStatus = BLL.TaskStatusEnum.Completed;
                 }
 

@@ -6,16 +6,17 @@ INSERT INTO `User` (UserId, UserName) VALUES
   (3, 'SyteFen@company.example')
 ON DUPLICATE KEY UPDATE UserName = VALUES(UserName);
 
-INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun) VALUES
-  (1, 'WalmartGetOrders', 'Walmart Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1),
-  (2, 'AmazonGetOrders', 'Amazon Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1)
+-- The marketplace tasks call the HTTP stand-in (start.sh gives it the files of tests/SyteFen.Tests/StandInFiles).
+-- A last run in the past makes a task run at the start.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (1, 'WalmartGetOrders', 'Walmart Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
+  (2, 'AmazonGetOrders', 'Amazon Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, NULL)
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
-  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun);
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
 
 -- VendorProcessor: the vendor feeds, each fetching its file from /vendors/ on this machine's FTP server (start.sh puts
--- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles. Their last run lies
--- in the past, so that they run at the start.
+-- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate) VALUES
   (101, 'AcdDistributionPriceAvailability', 'ACD Distribution Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'AcdDistribution', 1, 1, '2026-01-01'),
   (102, 'ArbitechPriceAvailabilityFeed', 'Arbitech Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'Arbitech', 1, 2, '2026-01-01'),

@@ -168,3 +168,41 @@ SELECT VendorPartNo AS VendorSku, MfgName, MfgPartNo, PartDesc AS Description, U
        CONCAT_WS('.', MasterCategory, SubCategory) AS CategoryCode, CONCAT_WS(' / ', MasterCategory, SubCategory) AS Category,
        ListPrice AS Cost, InventoryAmount AS QtyAvailable
 FROM ArbitechPriceAvailabilityImport;
+
+-- The company's own orders, one for each marketplace order.
+CREATE TABLE IF NOT EXISTS `Order` (
+  OrderId INT AUTO_INCREMENT PRIMARY KEY,
+  MarketplaceOrderId VARCHAR(100) NOT NULL,
+  OrderDate DATETIME NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+
+-- Walmart purchase orders as the Orders API gives them. Status: Created, Unshipped, Partially Shipped, Shipped or
+-- Cancelled, from the lines' statuses (Created, Acknowledged, Shipped, Cancelled).
+CREATE TABLE IF NOT EXISTS WalmartOrder (
+  WalmartOrderId INT AUTO_INCREMENT PRIMARY KEY,
+  PurchaseOrderId VARCHAR(50) NOT NULL UNIQUE,
+  CustomerOrderId VARCHAR(50) NULL,
+  OrderDate DATETIME NOT NULL,
+  Status VARCHAR(30) NOT NULL,
+  ShipMethod VARCHAR(30) NULL,
+  InternalOrderId INT NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS WalmartOrderLine (
+  WalmartOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  WalmartOrderId INT NOT NULL,
+  LineNumber INT NOT NULL,
+  MfgPartNo VARCHAR(100) NULL,
+  Status VARCHAR(30) NOT NULL,
+  QtyAmount INT NOT NULL,
+  QtyUnitOfMeasure VARCHAR(20) NULL,
+  ProductAmount DECIMAL(12,2) NOT NULL,
+  EstimatedEarnings DECIMAL(12,2) NOT NULL,
+  UNIQUE (WalmartOrderId, LineNumber),
+  FOREIGN KEY (WalmartOrderId) REFERENCES WalmartOrder (WalmartOrderId)
+);

@@ -60,7 +60,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("SearsGetOrders", typeof(SearsGetOrders));
             //pending _mapping.Add("SearsProductListingUpdates", typeof(SearsListingUpdates));
             //pending _mapping.Add("SearsTrackingUpdate", typeof(SearsTrackingUpdates));
-            //pending _mapping.Add("WalmartGetOrders", typeof(WalmartGetOrders));
+            _mapping.Add("WalmartGetOrders", typeof(WalmartGetOrders));
             //pending _mapping.Add("WalmartListingUpdates", typeof(WalmartListingUpdates));
             //pending _mapping.Add("WalmartFeedAndItemStatus", typeof(WalmartFeedAndItemStatus));
             //pending _mapping.Add("WalmartProcessReports", typeof(WalmartProcessReports));

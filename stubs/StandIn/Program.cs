@@ -1,7 +1,8 @@
 // Stand-in for every marketplace and vendor web API: one HTTP server on 127.0.0.1 that answers from files.
 // GET /walmart/v3/orders?limit=5 is answered with the body of <data>/GET/walmart/v3/orders?limit=5 if that file
-// exists, else of <data>/GET/walmart/v3/orders, else 404. Every request is recorded as a file under <data>/received/
-// (first line "METHOD path?query", then the body). Usage: mono StandIn.exe <port> <data folder>
+// exists, else of <data>/GET/walmart/v3/orders (of its file "index" when that is a folder), else 404. Every request
+// is recorded as a file under <data>/received/ (first line "METHOD path?query", then the body).
+// Usage: mono StandIn.exe <port> <data folder>
 using System;
 using System.IO;
 using System.Net;
@@ -52,6 +53,7 @@ namespace StandIn
                 string folder = Path.Combine(data, request.HttpMethod);
                 string file = Path.Combine(folder, path + Uri.UnescapeDataString(query));
                 if (!File.Exists(file)) file = Path.Combine(folder, path);
+                if (Directory.Exists(file)) file = Path.Combine(file, "index");
                 if (!Path.GetFullPath(file).StartsWith(folder + Path.DirectorySeparatorChar) || !File.Exists(file))
                 {
                     response.StatusCode = 404;

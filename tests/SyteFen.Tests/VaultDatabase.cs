@@ -3,6 +3,7 @@ using System.Configuration;
 using System.IO;
 using System.Runtime.CompilerServices;
 using MySql.Data.MySqlClient;
+using SyteFen.BLL;
 using VaultDbModel;
 using Xunit;
 
@@ -45,6 +46,29 @@ namespace SyteFen.Tests
         {
             return Convert.ToInt32(Scalar("INSERT INTO Task (Name, Description, Processor, ServerLocation, Frequency, Minutes, Active) VALUES (@name, @name, 'MarketplaceProcessor', 'Local', 'Interval', 60, @active); SELECT LAST_INSERT_ID()",
                 new MySqlParameter("@name", name), new MySqlParameter("@active", active)));
+        }
+
+        /// <summary>
+        /// The worker of a new task row of the name, made and filled as LoadTasks does it (Main_Load's UseNewProcess too).
+        /// </summary>
+        public BaseWorker CreateWorker(string taskName, int vendorId, bool isFtp, params string[] parameterNamesAndValues)
+        {
+            int taskId = AddTask(taskName, true);
+            Scalar("UPDATE Task SET VendorId = @vendorId, IsFtp = @isFtp WHERE TaskId = @taskId",
+                new MySqlParameter("@vendorId", vendorId), new MySqlParameter("@isFtp", isFtp), new MySqlParameter("@taskId", taskId));
+            General.UseNewProcess = true;
+            var worker = WorkerFactory.GetWorker(taskName);
+            worker.TaskId = taskId;
+            worker.TaskName = taskName;
+            worker.TaskActive = true;
+            worker.TaskFrequency = FrequencyTypeEnum.Interval;
+            worker.TaskMinutes = 60;
+            worker.TaskIsFtp = isFtp;
+            worker.TaskVendorId = vendorId;
+            for (int i = 0; i < parameterNamesAndValues.Length; i += 2)
+                worker.TaskParams.Add(parameterNamesAndValues[i], parameterNamesAndValues[i + 1]);
+            worker.Initialize();
+            return worker;
         }
     }
 

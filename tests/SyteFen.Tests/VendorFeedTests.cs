@@ -35,26 +35,8 @@ namespace SyteFen.Tests
 
             if (!knownVendor)
                 db.Scalar("DELETE FROM VendorProduct WHERE VendorId = @vendorId", new MySqlParameter("@vendorId", vendorId));
-            int taskId = db.AddTask(taskName, true);
-            db.Scalar("UPDATE Task SET VendorId = @vendorId, IsFtp = 1 WHERE TaskId = @taskId", new MySqlParameter("@vendorId", vendorId), new MySqlParameter("@taskId", taskId));
-
-            General.UseNewProcess = true;
-            var worker = WorkerFactory.GetWorker(taskName);
-            worker.TaskId = taskId;
-            worker.TaskName = taskName;
-            worker.TaskActive = true;
-            worker.TaskFrequency = FrequencyTypeEnum.Interval;
-            worker.TaskMinutes = 60;
-            worker.TaskIsFtp = true;
-            worker.TaskVendorId = vendorId;
-            worker.TaskParams.Add("FtpUrl", "127.0.0.1:2121");
-            worker.TaskParams.Add("FtpUserId", "ftpuser");
-            worker.TaskParams.Add("FtpPassword", "ftppass");
-            worker.TaskParams.Add("FtpFilePath", ftpFolder);
-            worker.TaskParams.Add("FtpFileName", sampleFile);
-            worker.TaskParams.Add("LocalFilePath", localFolder);
-            worker.TaskParams.Add("LocalFileName", sampleFile);
-            worker.Initialize();
+            var worker = db.CreateWorker(taskName, vendorId, true, "FtpUrl", "127.0.0.1:2121", "FtpUserId", "ftpuser", "FtpPassword", "ftppass",
+                "FtpFilePath", ftpFolder, "FtpFileName", sampleFile, "LocalFilePath", localFolder, "LocalFileName", sampleFile);
             worker.Process();
 
             Assert.Empty(worker.TaskErrors);

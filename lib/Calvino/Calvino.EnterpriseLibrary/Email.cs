@@ -27,6 +27,28 @@ namespace Calvino.EnterpriseLibrary
             SendError(processorName + " - Errors in " + taskName, htmlBody, true);
         }
 
+        /// <summary>
+        /// Mails the message; the addresses are separated by ';'. emailId names the queued Email row it sends, if any.
+        /// </summary>
+        public static void SendEmail(string to, string cc, string from, string subject, string body, bool isBodyHtml = true, int? emailId = null)
+        {
+            using (var mail = new MailMessage())
+            using (var smtp = new SmtpClient())
+            {
+                mail.From = new MailAddress(from);
+                foreach (string address in to.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                    mail.To.Add(address.Trim());
+                foreach (string address in (cc ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                    mail.CC.Add(address.Trim());
+                mail.Subject = subject;
+                mail.Body = body;
+                mail.IsBodyHtml = isBodyHtml;
+                if (emailId.HasValue)
+                    mail.Headers.Add("X-Email-Id", emailId.ToString());
+                smtp.Send(mail);
+            }
+        }
+
         private static void SendError(string subject, string body, bool isHtml)
         {
             try

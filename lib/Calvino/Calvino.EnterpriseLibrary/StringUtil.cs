@@ -16,7 +16,7 @@ namespace Calvino.EnterpriseLibrary
         /// <summary>
         /// The value as it is stored: trimmed, and null when it is empty.
         /// </summary>
-        public static string ToStringForDatabase(string value)
+        public static string ToStringForDatabase(this string value)
         {
             return string.IsNullOrWhiteSpace(value) ? null : value.Trim();
         }

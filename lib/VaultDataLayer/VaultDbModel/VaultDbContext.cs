@@ -38,6 +38,8 @@ namespace VaultDbModel
         public DbSet<vIntegrationTask> vIntegrationTasks { get; set; }
         public DbSet<vIntegrationParameter> vIntegrationParameters { get; set; }
         public DbSet<VendorProductCategory> VendorProductCategories { get; set; }
+        public DbSet<Order> Orders { get; set; }
+        public DbSet<WalmartOrder> WalmartOrders { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

@@ -1,0 +1,20 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace VaultDbModel
+{
+    /// <summary>
+    /// The company's own order, made for each marketplace order.
+    /// </summary>
+    [Table("Order")]
+    public class Order
+    {
+        [Key]
+        public int OrderId { get; set; }
+        public string MarketplaceOrderId { get; set; }
+        public DateTime OrderDate { get; set; }
+        public DateTime CreateDate { get; set; }
+        public int CreateUser { get; set; }
+    }
+}

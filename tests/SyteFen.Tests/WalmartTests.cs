@@ -1,0 +1,112 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using Calvino.IntegrationLibrary.Walmart.PurchaseOrderV3;
+using Calvino.OrderLibrary;
+using MySql.Data.MySqlClient;
+using SyteFen.BLL;
+using Xunit;
+
+namespace SyteFen.Tests
+{
+    [Collection("Vault")]
+    public class WalmartTests : IClassFixture<StandInServer>
+    {
+        // the purchase order of StandInFiles/GET/walmart/v3/orders
+        private const string PURCHASE_ORDER = "1796277083022";
+        private readonly VaultDatabase db;
+        private readonly StandInServer standIn;
+
+        public WalmartTests(VaultDatabase db, StandInServer standIn)
+        {
+            this.db = db;
+            this.standIn = standIn;
+
+            // the program's Walmart settings (Mono reads none from a test's config), pointed at the tests' stand-in
+            var program = ConfigurationManager.OpenExeConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SyteFen.exe"));
+            var settings = (ClientSettingsSection)program.GetSection("applicationSettings/SyteFen.Properties.Settings");
+            Properties.Settings.Default["WalmartPrivateKey"] = settings.Settings.Get("WalmartPrivateKey").Value.ValueXml.InnerText;
+            Properties.Settings.Default["WalmartApiUrl"] = "http://127.0.0.1:8091/walmart";
+        }
+
+        private void DeleteWalmartOrder(string purchaseOrderId)
+        {
+            db.Scalar("DELETE l FROM WalmartOrderLine l JOIN WalmartOrder o ON o.WalmartOrderId = l.WalmartOrderId WHERE o.PurchaseOrderId = @po; DELETE FROM WalmartOrder WHERE PurchaseOrderId = @po",
+                new MySqlParameter("@po", purchaseOrderId));
+        }
+
+        private string WalmartOrder(string purchaseOrderId)
+        {
+            return (string)db.Scalar(
+                "SELECT CONCAT_WS(' ', o.Status, o.ShipMethod, o.InternalOrderId IS NOT NULL, l.LineNumber, l.MfgPartNo, l.Status, l.QtyAmount, l.ProductAmount, l.EstimatedEarnings) " +
+                "FROM WalmartOrder o JOIN WalmartOrderLine l ON l.WalmartOrderId = o.WalmartOrderId WHERE o.PurchaseOrderId = @po", new MySqlParameter("@po", purchaseOrderId));
+        }
+
+        [Fact]
+        public void WalmartGetOrdersStoresNewOrdersAndAcknowledgesThem()
+        {
+            DeleteWalmartOrder(PURCHASE_ORDER);
+            var worker = db.CreateWorker("WalmartGetOrders", 0, false);
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.Equal("Created Standard 1 1 C1009 Created 2 24.99 21.99", WalmartOrder(PURCHASE_ORDER));
+            Assert.Equal(1L, db.Scalar("SELECT COUNT(*) FROM `Order` o JOIN WalmartOrder w ON w.InternalOrderId = o.OrderId WHERE w.PurchaseOrderId = @po", new MySqlParameter("@po", PURCHASE_ORDER)));
+            Assert.Single(standIn.Received("GET /walmart/v3/orders?status=Created&createdStartDate="));
+            Assert.NotEmpty(standIn.Received("POST /walmart/v3/orders/" + PURCHASE_ORDER + "/acknowledge"));
+        }
+
+        private static Order Order(string purchaseOrderId, params string[] lineStatuses)
+        {
+            return new Order
+            {
+                purchaseOrderId = purchaseOrderId,
+                orderLines = lineStatuses.Select((status, i) => new orderLineType
+                {
+                    lineNumber = (i + 1).ToString(),
+                    item = new itemType { sku = "SKU" + i },
+                    orderLineQuantity = new quantityType { amount = "1" },
+                    charges = new[] { new chargeType { chargeTypeName = "PRODUCT", chargeAmount = new moneyType { amount = 10m } } },
+                    orderLineStatuses = new[] { new orderLineStatusType { status = status } }
+                }).ToArray()
+            };
+        }
+
+        [Fact]
+        public void WalmartOrderStatusFollowsItsLines()
+        {
+            var service = new WalmartOrderService(1);
+            var expected = new Dictionary<string, string[]>
+            {
+                { "Unshipped", new[] { "Acknowledged", "Acknowledged" } },
+                { "Partially Shipped", new[] { "Shipped", "Acknowledged" } },
+                { "Shipped", new[] { "Shipped", "Cancelled" } },
+                { "Cancelled", new[] { "Cancelled", "Cancelled" } }
+            };
+            foreach (var statuses in expected)
+            {
+                DeleteWalmartOrder("STATUS-TEST");
+                List<string> errors;
+                service.ProcessWalmartOrderChanges(Order("STATUS-TEST", statuses.Value), 0.88, out errors);
+                Assert.Empty(errors);
+                Assert.Equal(statuses.Key, db.Scalar("SELECT Status FROM WalmartOrder WHERE PurchaseOrderId = 'STATUS-TEST'"));
+            }
+        }
+
+        [Fact]
+        public void WalmartOrderWithAnUnreadableLineIsNotSaved()
+        {
+            DeleteWalmartOrder("BAD-LINE");
+            var order = Order("BAD-LINE", "Created");
+            order.orderLines[0].orderLineQuantity.amount = "two";
+            List<string> errors;
+            new WalmartOrderService(1).ProcessWalmartOrderChanges(order, 0.88, out errors);
+            Assert.Single(errors);
+            Assert.Null(db.Scalar("SELECT WalmartOrderId FROM WalmartOrder WHERE PurchaseOrderId = 'BAD-LINE'"));
+        }
+    }
+}
