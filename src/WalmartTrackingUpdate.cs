@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Xml.XPath;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.IntegrationLibrary.Walmart;
 using Calvino.IntegrationLibrary.Walmart.ShipConfirmRequestV3;
 using Calvino.OrderLibrary;
@@ -98,9 +99,9 @@ namespace SyteFen
                     emailMessage.Append("</ul>");
                     Email.SendErrorEmail(BLL.General.ProcessorName, TaskName, emailMessage.ToString());
                     Email.SendEmail("tracking.alerts@mail.example", null, BLL.General.ProcessorEmailAddress, "Walmart Tracking Errors", emailMessage.ToString(), false, null);
-                    if (TaskStatus == BLL.TaskStatusEnum.Normal) TaskStatus = BLL.TaskStatusEnum.CompletedWithErrors;
+                    if (TaskStatus == BLL.TaskStatusEnum.Unkown) TaskStatus = BLL.TaskStatusEnum.CompletedWithErrors;
                 }
-                else if (TaskStatus == BLL.TaskStatusEnum.Normal) TaskStatus = BLL.TaskStatusEnum.Completed;
+                else if (TaskStatus == BLL.TaskStatusEnum.Unkown) TaskStatus = BLL.TaskStatusEnum.Completed;
 
                 // Only reset the date when successful so we can keep checking every time the processor runs
                 if (TaskStatus != BLL.TaskStatusEnum.Failed) TaskLastRunFileDate = CurrentTaskRunDate;

@@ -10,10 +10,23 @@ ON DUPLICATE KEY UPDATE UserName = VALUES(UserName);
 -- A last run in the past makes a task run at the start.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
   (1, 'WalmartGetOrders', 'Walmart Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
-  (2, 'AmazonGetOrders', 'Amazon Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, NULL)
+  (2, 'AmazonGetOrders', 'Amazon Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, NULL),
+  (3, 'WalmartTrackingUpdates', 'Walmart Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
+
+-- For WalmartTrackingUpdates: an acknowledged Walmart order whose vendor (ACD) shipped its line by UPS.
+INSERT IGNORE INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES (9001, '1796277083023', '2026-12-17', '2026-12-17', 1);
+INSERT IGNORE INTO WalmartOrder (WalmartOrderId, PurchaseOrderId, OrderDate, Status, ShipMethod, InternalOrderId, CreateDate, ModifyDate, ModifyUser)
+  VALUES (9001, '1796277083023', '2026-12-17', 'Unshipped', 'Standard', 9001, '2026-12-17', '2026-12-17', 1);
+INSERT IGNORE INTO WalmartOrderLine (WalmartOrderLineId, WalmartOrderId, LineNumber, MfgPartNo, Status, QtyAmount, QtyUnitOfMeasure, ProductAmount, EstimatedEarnings)
+  VALUES (9001, 9001, 1, '910-005565', 'Acknowledged', 1, 'EACH', 21.75, 19.14);
+INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId) VALUES (9001, 9001, 1);
+INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (9001, 9001, '1Z999AA10123456784', 'UPSG', '2026-12-18');
+INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (9001, 9001, '910 005565', 1);
+INSERT IGNORE INTO MarketplaceVendorCarrierXref (MarketplaceName, VendorId, VendorCarrierCode, VendorCarrierDescription, MarketplaceCarrierName)
+  VALUES ('Walmart', 1, 'UPSG', 'UPS Ground', 'ups');
 
 -- VendorProcessor: the vendor feeds, each fetching its file from /vendors/ on this machine's FTP server (start.sh puts
 -- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles.

@@ -206,3 +206,42 @@ CREATE TABLE IF NOT EXISTS WalmartOrderLine (
   UNIQUE (WalmartOrderId, LineNumber),
   FOREIGN KEY (WalmartOrderId) REFERENCES WalmartOrder (WalmartOrderId)
 );
+
+-- The vendors' orders for the company's orders, and the packages they shipped.
+CREATE TABLE IF NOT EXISTS VendorOrder (
+  VendorOrderId INT AUTO_INCREMENT PRIMARY KEY,
+  OrderId INT NOT NULL,
+  VendorId INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS VendorOrderPackage (
+  VendorOrderPackageId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorOrderId INT NOT NULL,
+  TrackingNo VARCHAR(100) NULL,
+  CarrierCode VARCHAR(50) NULL,
+  ShipDate DATETIME NULL,
+  FOREIGN KEY (VendorOrderId) REFERENCES VendorOrder (VendorOrderId)
+);
+
+CREATE TABLE IF NOT EXISTS VendorOrderPackageItem (
+  VendorOrderPackageItemId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorOrderPackageId INT NOT NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  QtyShipped INT NULL,
+  FOREIGN KEY (VendorOrderPackageId) REFERENCES VendorOrderPackage (VendorOrderPackageId)
+);
+
+-- The marketplace's carrier (airborne, fedex, ontrac, ups, usps, or other: the vendor's description) for each
+-- vendor carrier code.
+CREATE TABLE IF NOT EXISTS MarketplaceVendorCarrierXref (
+  MarketplaceName VARCHAR(50) NOT NULL,
+  VendorId INT NOT NULL,
+  VendorCarrierCode VARCHAR(50) NOT NULL,
+  VendorCarrierDescription VARCHAR(100) NULL,
+  MarketplaceCarrierName VARCHAR(50) NOT NULL,
+  PRIMARY KEY (MarketplaceName, VendorId, VendorCarrierCode)
+);
+
+CREATE OR REPLACE VIEW vMarketplaceVendorCarrierXref AS
+SELECT MarketplaceName, VendorId, VendorCarrierCode, VendorCarrierDescription, MarketplaceCarrierName
+FROM MarketplaceVendorCarrierXref;

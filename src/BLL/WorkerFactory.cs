@@ -64,7 +64,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("WalmartListingUpdates", typeof(WalmartListingUpdates));
             //pending _mapping.Add("WalmartFeedAndItemStatus", typeof(WalmartFeedAndItemStatus));
             //pending _mapping.Add("WalmartProcessReports", typeof(WalmartProcessReports));
-            //pending _mapping.Add("WalmartTrackingUpdates", typeof(WalmartTrackingUpdate));
+            _mapping.Add("WalmartTrackingUpdates", typeof(WalmartTrackingUpdate));
             //pending _mapping.Add("NeweggConsumerReportPickup", typeof(NewEggReportPickup));
             //pending _mapping.Add("NeweggBusinessReportPickup", typeof(NewEggReportPickup));
             //pending _mapping.Add("NeweggInventoryExportUpdates", typeof(NeweggInventoryExport));

@@ -60,6 +60,33 @@ namespace SyteFen.Tests
             Assert.NotEmpty(standIn.Received("POST /walmart/v3/orders/" + PURCHASE_ORDER + "/acknowledge"));
         }
 
+        [Fact]
+        public void WalmartTrackingUpdatesConfirmsTheShipmentOfFullyShippedLines()
+        {
+            // an acknowledged order whose vendor shipped its one line by UPS
+            DeleteWalmartOrder("1796277083023");
+            db.Scalar("DELETE i FROM VendorOrderPackageItem i JOIN VendorOrderPackage p ON p.VendorOrderPackageId = i.VendorOrderPackageId WHERE p.TrackingNo = '1Z999AA10123456784'; " +
+                      "DELETE FROM VendorOrderPackage WHERE TrackingNo = '1Z999AA10123456784'; " +
+                      "INSERT INTO `Order` (MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES ('1796277083023', NOW(), NOW(), 1); " +
+                      "INSERT INTO WalmartOrder (PurchaseOrderId, OrderDate, Status, ShipMethod, InternalOrderId, CreateDate, ModifyDate, ModifyUser) VALUES ('1796277083023', NOW(), 'Unshipped', 'Standard', (SELECT MAX(OrderId) FROM `Order`), NOW(), NOW(), 1); " +
+                      "INSERT INTO WalmartOrderLine (WalmartOrderId, LineNumber, MfgPartNo, Status, QtyAmount, QtyUnitOfMeasure, ProductAmount, EstimatedEarnings) VALUES (LAST_INSERT_ID(), 1, '910-005565', 'Acknowledged', 1, 'EACH', 21.75, 19.14); " +
+                      "INSERT INTO VendorOrder (OrderId, VendorId) VALUES ((SELECT MAX(OrderId) FROM `Order`), 1); " +
+                      "INSERT INTO VendorOrderPackage (VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (LAST_INSERT_ID(), '1Z999AA10123456784', 'UPSG', NOW()); " +
+                      "INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (LAST_INSERT_ID(), '910 005565', 1); " +
+                      "INSERT IGNORE INTO MarketplaceVendorCarrierXref VALUES ('Walmart', 1, 'UPSG', 'UPS Ground', 'ups')");
+            var worker = db.CreateWorker("WalmartTrackingUpdates", 0, false);
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            string shipment = Assert.Single(standIn.Received("POST /walmart/v3/orders/1796277083023/shipping"));
+            Assert.Contains("<lineNumber>1</lineNumber>", shipment);
+            Assert.Contains("<trackingNumber>1Z999AA10123456784</trackingNumber>", shipment);
+            Assert.Contains("<carrier>UPS</carrier>", shipment);
+            Assert.Contains("<methodCode>Standard</methodCode>", shipment);
+        }
+
         private static Order Order(string purchaseOrderId, params string[] lineStatuses)
         {
             return new Order

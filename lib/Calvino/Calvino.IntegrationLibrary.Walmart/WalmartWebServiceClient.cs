@@ -60,6 +60,15 @@ namespace Calvino.IntegrationLibrary.Walmart
             return SendOrder("POST", "/v3/orders/" + Uri.EscapeDataString(purchaseOrderId) + "/acknowledge", out error);
         }
 
+        /// <summary>
+        /// Sends the ship confirmation (orderShipment XML) of the purchase order's lines; error is set when Walmart refuses it.
+        /// </summary>
+        public void SubmitShipping(string purchaseOrderId, string orderShipmentXml, ref string error)
+        {
+            HttpStatusCode statusCode;
+            Send("POST", "/v3/orders/" + Uri.EscapeDataString(purchaseOrderId) + "/shipping", orderShipmentXml, out error, out statusCode);
+        }
+
         #endregion
 
         #region Private Methods

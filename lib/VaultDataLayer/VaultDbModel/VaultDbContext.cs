@@ -40,6 +40,9 @@ namespace VaultDbModel
         public DbSet<VendorProductCategory> VendorProductCategories { get; set; }
         public DbSet<Order> Orders { get; set; }
         public DbSet<WalmartOrder> WalmartOrders { get; set; }
+        public DbSet<VendorOrderPackage> VendorOrderPackages { get; set; }
+        public DbSet<VendorOrderPackageItem> VendorOrderPackageItems { get; set; }
+        public DbSet<vMarketplaceVendorCarrierXref> vMarketplaceVendorCarrierXrefs { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
