@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using SyteFen.BLL;
 using Calvino.IntegrationLibrary.Walmart;
 using System.Xml.XPath;
@@ -82,12 +83,12 @@ namespace SyteFen
                     }
                     body.Append("</ul>");
                     Email.SendEmail("ops.one@company.example", "ops.two@company.example", General.ProcessorEmailAddress, "Walmart Feed & Item Status Error", body.ToString(), false);
-                    if (TaskStatus == TaskStatusEnum.Succeeded)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Succeeded)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
                 }
 
@@ -2826,9 +2827,9 @@ namespace SyteFen
             foreach(int s in skusToCheck)
             {
                 string msg = null;
-                if(_WalmartWebServiceClient.HasPromoPrices(s.ToString(), ref msg))
+                if(_WalmartWebServiceClient.HasPromoPrices(s.ToString(), out msg))
                 {
-                    _WalmartWebServiceClient.RemoveItemPromoPrice(s.ToString(), ref msg);
+                    _WalmartWebServiceClient.RemoveItemPromoPrice(s.ToString(), out msg);
                     cnt++;
                 }
             }
@@ -3059,7 +3060,7 @@ namespace SyteFen
                             case "price":
                                 while (true)
                                 {
-                                    Boolean promoExists = _WalmartWebServiceClient.HasPromoPrices(retryPlsc.ProductListingId.ToString(), ref retryMessage);
+                                    Boolean promoExists = _WalmartWebServiceClient.HasPromoPrices(retryPlsc.ProductListingId.ToString(), out retryMessage);
                                     if(!string.IsNullOrEmpty(retryMessage))
                                     {
                                         if((retryMessage.ToLower() == "bad request" || retryMessage.ToLower() == "internal server error") && pass < 3)
@@ -3076,7 +3077,7 @@ namespace SyteFen
                                     }
                                     if(promoExists)
                                     {
-                                        _WalmartWebServiceClient.RemoveItemPromoPrice(retryPlsc.ProductListingId.ToString(), ref retryMessage);
+                                        _WalmartWebServiceClient.RemoveItemPromoPrice(retryPlsc.ProductListingId.ToString(), out retryMessage);
                                         if(string.IsNullOrEmpty(retryMessage))
                                         {
                                             break;
@@ -3093,7 +3094,7 @@ namespace SyteFen
                                             break;
                                         }
                                     }
-                                    _WalmartWebServiceClient.UpdateItemPrice(retryPlsc.ProductListingId.ToString(), retryPlsc.ListPrice, ref retryMessage);
+                                    _WalmartWebServiceClient.UpdateItemPrice(retryPlsc.ProductListingId.ToString(), retryPlsc.ListPrice, out retryMessage);
                                     if (string.IsNullOrEmpty(retryMessage))
                                     {
                                         retryFixed = true;
@@ -3119,7 +3120,7 @@ namespace SyteFen
                             case "inventory":
                                 while (true)
                                 {
-                                    _WalmartWebServiceClient.UpdateProductInventory(retryPlsc.ProductListingId.ToString(), retryPlsc.Quantity, ref retryMessage);
+                                    _WalmartWebServiceClient.UpdateProductInventory(retryPlsc.ProductListingId.ToString(), retryPlsc.Quantity, out retryMessage);
                                     if (string.IsNullOrEmpty(retryMessage))
                                     {
                                         retryFixed = true;

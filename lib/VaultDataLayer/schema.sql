@@ -245,3 +245,41 @@ CREATE TABLE IF NOT EXISTS MarketplaceVendorCarrierXref (
 CREATE OR REPLACE VIEW vMarketplaceVendorCarrierXref AS
 SELECT MarketplaceName, VendorId, VendorCarrierCode, VendorCarrierDescription, MarketplaceCarrierName
 FROM MarketplaceVendorCarrierXref;
+
+-- Product listings as each sales channel lists them.
+CREATE TABLE IF NOT EXISTS ProductListingSalesChannel (
+  ProductListingSalesChannelId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductListingId INT NOT NULL,
+  SalesChannelId INT NOT NULL,
+  ListPrice DECIMAL(12,2) NOT NULL,
+  Quantity INT NOT NULL,
+  UNIQUE (ProductListingId, SalesChannelId)
+);
+
+-- The feeds sent to Walmart (DocumentId: Walmart's feed id), and the items Walmart did not take.
+CREATE TABLE IF NOT EXISTS WalmartFeed (
+  WalmartFeedId INT AUTO_INCREMENT PRIMARY KEY,
+  FeedType VARCHAR(20) NOT NULL,
+  DocumentId VARCHAR(100) NULL,
+  Status VARCHAR(20) NOT NULL,
+  SubmissionDate DATETIME NOT NULL,
+  ItemsReceived INT NULL,
+  ItemsProcessing INT NULL,
+  ItemsFailed INT NULL,
+  ItemsSucceeded INT NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS WalmartFeedError (
+  WalmartFeedErrorId INT AUTO_INCREMENT PRIMARY KEY,
+  WalmartFeedId INT NOT NULL,
+  Sku VARCHAR(100) NULL,
+  ErrorType VARCHAR(100) NULL,
+  Code VARCHAR(100) NULL,
+  Field VARCHAR(100) NULL,
+  Description TEXT NULL,
+  CreateDate DATETIME NOT NULL,
+  FOREIGN KEY (WalmartFeedId) REFERENCES WalmartFeed (WalmartFeedId)
+);

@@ -62,7 +62,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("SearsTrackingUpdate", typeof(SearsTrackingUpdates));
             _mapping.Add("WalmartGetOrders", typeof(WalmartGetOrders));
             //pending _mapping.Add("WalmartListingUpdates", typeof(WalmartListingUpdates));
-            //pending _mapping.Add("WalmartFeedAndItemStatus", typeof(WalmartFeedAndItemStatus));
+            _mapping.Add("WalmartFeedAndItemStatus", typeof(WalmartFeedAndItemStatus));
             //pending _mapping.Add("WalmartProcessReports", typeof(WalmartProcessReports));
             _mapping.Add("WalmartTrackingUpdates", typeof(WalmartTrackingUpdate));
             //pending _mapping.Add("NeweggConsumerReportPickup", typeof(NewEggReportPickup));

@@ -87,6 +87,30 @@ namespace SyteFen.Tests
             Assert.Contains("<methodCode>Standard</methodCode>", shipment);
         }
 
+        [Fact]
+        public void WalmartFeedAndItemStatusRecordsTheFeedsResultAndRetriesFailedPrices()
+        {
+            // a price feed sent an hour ago, whose items 5001 (timed out) and 5002 (system error) failed
+            db.Scalar("DELETE e FROM WalmartFeedError e JOIN WalmartFeed f ON f.WalmartFeedId = e.WalmartFeedId WHERE f.DocumentId = @feedId; DELETE FROM WalmartFeed WHERE DocumentId = @feedId; " +
+                      "INSERT INTO WalmartFeed (FeedType, DocumentId, Status, SubmissionDate, CreateDate) VALUES ('Price', @feedId, 'SUBMITTED', NOW() - INTERVAL 1 HOUR, NOW() - INTERVAL 1 HOUR); " +
+                      "INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, ListPrice, Quantity) VALUES (5001, 1, 23.49, 4)",
+                new MySqlParameter("@feedId", FEED));
+            var worker = db.CreateWorker("WalmartFeedAndItemStatus", 0, false, "WalmartSalesChannelId", "1");
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.Equal("PROCESSED 3 1 2 0", db.Scalar("SELECT CONCAT_WS(' ', Status, ItemsReceived, ItemsSucceeded, ItemsFailed, ItemsProcessing) FROM WalmartFeed WHERE DocumentId = @feedId", new MySqlParameter("@feedId", FEED)));
+            Assert.Equal("5001 SYSTEM_ERROR - FIXED WITH RETRY ERR_EXT_SYS_0001|5002 INGESTION_ERROR SYSTEM_ERROR", db.Scalar(
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', e.Sku, e.ErrorType, e.Code) ORDER BY e.Sku SEPARATOR '|') FROM WalmartFeedError e JOIN WalmartFeed f ON f.WalmartFeedId = e.WalmartFeedId WHERE f.DocumentId = @feedId",
+                new MySqlParameter("@feedId", FEED)));
+            Assert.Contains("amount=\"23.49\"", Assert.Single(standIn.Received("PUT /walmart/v3/price")));
+        }
+
+        // the feed of StandInFiles/GET/walmart/v3/feeds
+        private const string FEED = "184A1C3F-FEED-4C1D-9D55-3E0B0F4B2C7A";
+
         private static Order Order(string purchaseOrderId, params string[] lineStatuses)
         {
             return new Order

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -71,7 +72,81 @@ namespace Calvino.IntegrationLibrary.Walmart
 
         #endregion
 
+        #region Feeds
+
+        public feedRecordResponse GetFeedStatus(string feedId, ref string error)
+        {
+            HttpStatusCode statusCode;
+            string response = Send("GET", "/v3/feeds?feedId=" + Uri.EscapeDataString(feedId), null, out error, out statusCode);
+            return error == null ? SerializationUtil.XmlDeserialize<feedRecordResponse>(response) : null;
+        }
+
+        public PartnerFeedResponse.PartnerFeedResponse GetFeedStatusWithDetails(string feedId, string limit, string offset, ref string error)
+        {
+            HttpStatusCode statusCode;
+            string response = Send("GET", "/v3/feeds/" + Uri.EscapeDataString(feedId) + "?includeDetails=true&limit=" + limit + "&offset=" + offset, null, out error, out statusCode);
+            return error == null ? SerializationUtil.XmlDeserialize<PartnerFeedResponse.PartnerFeedResponse>(response) : null;
+        }
+
+        #endregion
+
+        #region Items
+
+        /// <summary>
+        /// Whether the item has a promotional (reduced or clearance) price; Walmart answers 404 when it has none.
+        /// </summary>
+        public bool HasPromoPrices(string sku, out string responseBody)
+        {
+            HttpStatusCode statusCode;
+            string response = Send("GET", "/v3/promo/sku/" + Uri.EscapeDataString(sku), null, out responseBody, out statusCode);
+            if (statusCode == HttpStatusCode.NotFound)
+                responseBody = null;
+            return response != null && XDocument.Parse(response).Descendants().Any(e => e.Name.LocalName == "currentPriceType" && (e.Value == "REDUCED" || e.Value == "CLEARANCE"));
+        }
+
+        public void RemoveItemPromoPrice(string sku, out string responseBody)
+        {
+            SendPrice(sku, new XElement(WALMART + "pricing", new XElement(WALMART + "currentPriceType", "REDUCED"), new XElement(WALMART + "processMode", "DELETE")), true, out responseBody);
+        }
+
+        public void UpdateItemPrice(string sku, decimal price, out string responseBody)
+        {
+            SendPrice(sku, new XElement(WALMART + "pricing", new XElement(WALMART + "currentPrice", new XElement(WALMART + "value",
+                new XAttribute("currency", "USD"), new XAttribute("amount", price.ToString("0.00", CultureInfo.InvariantCulture)))),
+                new XElement(WALMART + "currentPriceType", "BASE")), false, out responseBody);
+        }
+
+        public void UpdateProductInventory(string sku, int quantity, out string responseBody)
+        {
+            var inventory = new XElement(WALMART + "inventory", new XElement(WALMART + "sku", sku),
+                new XElement(WALMART + "quantity", new XElement(WALMART + "unit", "EACH"), new XElement(WALMART + "amount", quantity)));
+            HttpStatusCode statusCode;
+            Send("PUT", "/v3/inventory?sku=" + Uri.EscapeDataString(sku), inventory.ToString(), out responseBody, out statusCode);
+        }
+
+        /// <summary>
+        /// Takes the item off Walmart; false with the message when Walmart refuses.
+        /// </summary>
+        public bool RetireItem(string sku, ref string message)
+        {
+            HttpStatusCode statusCode;
+            Send("DELETE", "/v3/items/" + Uri.EscapeDataString(sku), null, out message, out statusCode);
+            return message == null;
+        }
+
+        #endregion
+
         #region Private Methods
+
+        private static readonly XNamespace WALMART = "http://walmart.com/";
+
+        private void SendPrice(string sku, XElement pricing, bool promo, out string responseBody)
+        {
+            var price = new XElement(WALMART + "Price", new XElement(WALMART + "itemIdentifier", new XElement(WALMART + "sku", sku)),
+                new XElement(WALMART + "pricingList", pricing));
+            HttpStatusCode statusCode;
+            Send("PUT", "/v3/price" + (promo ? "?promo=true" : ""), price.ToString(), out responseBody, out statusCode);
+        }
 
         private Order SendOrder(string method, string path, out string error)
         {
@@ -82,7 +157,7 @@ namespace Calvino.IntegrationLibrary.Walmart
 
         /// <summary>
         /// Sends the signed request; the answer's body, or null with the error: the descriptions of Walmart's error
-        /// answer, else the HTTP status.
+        /// answer, else the HTTP status description ("Bad Request").
         /// </summary>
         private string Send(string method, string path, string xmlBody, out string error, out HttpStatusCode statusCode)
         {
@@ -122,7 +197,7 @@ namespace Calvino.IntegrationLibrary.Walmart
             {
                 statusCode = response.StatusCode;
                 string content = reader.ReadToEnd();
-                error = (int)statusCode < 300 ? null : ErrorDescription(content) ?? ((int)statusCode + " " + response.StatusDescription);
+                error = (int)statusCode < 300 ? null : ErrorDescription(content) ?? response.StatusDescription;
                 return error == null ? content : null;
             }
         }

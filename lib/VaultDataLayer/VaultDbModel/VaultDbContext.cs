@@ -43,6 +43,9 @@ namespace VaultDbModel
         public DbSet<VendorOrderPackage> VendorOrderPackages { get; set; }
         public DbSet<VendorOrderPackageItem> VendorOrderPackageItems { get; set; }
         public DbSet<vMarketplaceVendorCarrierXref> vMarketplaceVendorCarrierXrefs { get; set; }
+        public DbSet<WalmartFeed> WalmartFeeds { get; set; }
+        public DbSet<WalmartFeedError> WalmartFeedErrors { get; set; }
+        public DbSet<ProductListingSalesChannel> ProductListingSalesChannels { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
