@@ -247,6 +247,7 @@ namespace SyteFen
                                             break;
                                         }
                                     }
+                                    break;
                                 }
 
                                 if (!string.IsNullOrEmpty(responseBody))
@@ -276,6 +277,7 @@ namespace SyteFen
                                             break;
                                         }
                                     }
+                                    break;
                                 }
 
                                 if (!string.IsNullOrEmpty(responseBody))
@@ -316,7 +318,7 @@ namespace SyteFen
 
                     FileExport priceExportFile = new FileExport(TaskName, 
                                                                 CurrentTaskRunDate,
-                                                                @"F:\MarketplaceFiles\Walmart\Outbound\",
+                                                                StringUtil.GetDictionaryValueByKey(TaskParams, "ExportFilePath"),
                                                                 "Failures_" + CurrentTaskRunDate.ToString("yyyyMMdd") + "_" + CurrentTaskRunDate.ToString("HHmm"),
                                                                 ".csv");                   
                     priceExportFile.CreateFile(sb.ToString());
@@ -336,7 +338,7 @@ namespace SyteFen
 
                     FileExport inventoryExportFile = new FileExport(TaskName,
                                                                     CurrentTaskRunDate,
-                                                                    @"F:\MarketplaceFiles\Walmart\Outbound\",
+                                                                    StringUtil.GetDictionaryValueByKey(TaskParams, "ExportFilePath"),
                                                                     "InventoryFailures_" + CurrentTaskRunDate.ToString("yyyyMMdd") + "_" + CurrentTaskRunDate.ToString("HHmm"),
                                                                     ".csv");
                     inventoryExportFile.CreateFile(sb.ToString());
@@ -562,7 +564,7 @@ namespace SyteFen
 
                     if (CreateExportFile(bulkImportFile))
                     {
-                        string deliminator = "||";
+                        string deliminator = "|";
                         StringBuilder record = new StringBuilder();
 
                         using (CsvFileReader csvreader = new CsvFileReader(FileImportPathAndName))

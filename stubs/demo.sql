@@ -8,14 +8,15 @@ ON DUPLICATE KEY UPDATE UserName = VALUES(UserName);
 
 -- The marketplace tasks call the HTTP stand-in (start.sh gives it the files of tests/SyteFen.Tests/StandInFiles).
 -- A last run in the past makes a task run at the start.
-INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
-  (1, 'WalmartGetOrders', 'Walmart Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
-  (2, 'AmazonGetOrders', 'Amazon Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, NULL),
-  (3, 'WalmartTrackingUpdates', 'Walmart Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
-  (4, 'WalmartFeedAndItemStatus', 'Walmart Feed And Item Status', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01')
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate, LastFileDate) VALUES
+  (1, 'WalmartGetOrders', 'Walmart Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
+  (2, 'AmazonGetOrders', 'Amazon Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, NULL, NULL),
+  (3, 'WalmartTrackingUpdates', 'Walmart Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
+  (4, 'WalmartFeedAndItemStatus', 'Walmart Feed And Item Status', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
+  (5, 'WalmartProcessReports', 'Walmart Process Reports', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
-  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
 
 -- For WalmartTrackingUpdates: an acknowledged Walmart order whose vendor (ACD) shipped its line by UPS.
 INSERT IGNORE INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES (9001, '1796277083023', '2026-12-17', '2026-12-17', 1);
@@ -29,11 +30,13 @@ INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrder
 INSERT IGNORE INTO MarketplaceVendorCarrierXref (MarketplaceName, VendorId, VendorCarrierCode, VendorCarrierDescription, MarketplaceCarrierName)
   VALUES ('Walmart', 1, 'UPSG', 'UPS Ground', 'ups');
 
--- For WalmartFeedAndItemStatus (sales channel 1): a price feed sent now, and the listing of its item 5001.
+-- The Walmart sales channel. For WalmartFeedAndItemStatus: a price feed sent now, and the listing of its item 5001;
+-- for WalmartProcessReports, the listings 5001 and 5004 (StandInFiles/GET/walmart/v3/getReport is Walmart's report).
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (1, 'Walmart RenroTix', 1);
 INSERT INTO WalmartFeed (WalmartFeedId, FeedType, DocumentId, Status, SubmissionDate, CreateDate)
   VALUES (9001, 'Price', '184A1C3F-FEED-4C1D-9D55-3E0B0F4B2C7A', 'SUBMITTED', NOW(), NOW())
 ON DUPLICATE KEY UPDATE Status = VALUES(Status), SubmissionDate = VALUES(SubmissionDate), CreateDate = VALUES(CreateDate);
-INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, ListPrice, Quantity) VALUES (5001, 1, 23.49, 4);
+INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, ListPrice, Quantity) VALUES (5001, 1, 23.49, 4), (5004, 1, 10.00, 6);
 
 -- VendorProcessor: the vendor feeds, each fetching its file from /vendors/ on this machine's FTP server (start.sh puts
 -- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles.
@@ -68,7 +71,9 @@ JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'F
       SELECT 'FtpPassword', 'ftppass' UNION ALL SELECT 'FtpFilePath', '/vendors/' UNION ALL SELECT 'FtpFileName', '{file}' UNION ALL
       SELECT 'LocalFileName', '{file}' UNION ALL SELECT 'LocalFilePath', '/tmp/sytefen-svc/vendorfiles/{task}/') p;
 
-INSERT INTO DemoParameter VALUES (4, 'WalmartSalesChannelId', '1');
+INSERT INTO DemoParameter VALUES (4, 'WalmartSalesChannelId', '1'),
+  (5, 'LocalFileImportPath', '/tmp/sytefen-svc/walmart/reports/'), (5, 'LocalFileNameZip', 'WalmartItems.zip'),
+  (5, 'LocalFileName', 'ItemReport'), (5, 'ExportFilePath', '/tmp/sytefen-svc/walmart/outbound/');
 
 INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)

@@ -252,6 +252,8 @@ CREATE TABLE IF NOT EXISTS ProductListingSalesChannel (
   ProductListingId INT NOT NULL,
   SalesChannelId INT NOT NULL,
   ListPrice DECIMAL(12,2) NOT NULL,
+  Map DECIMAL(12,2) NULL,
+  Msrp DECIMAL(12,2) NULL,
   Quantity INT NOT NULL,
   UNIQUE (ProductListingId, SalesChannelId)
 );
@@ -282,4 +284,39 @@ CREATE TABLE IF NOT EXISTS WalmartFeedError (
   Description TEXT NULL,
   CreateDate DATETIME NOT NULL,
   FOREIGN KEY (WalmartFeedId) REFERENCES WalmartFeed (WalmartFeedId)
+);
+
+-- The storefronts the company sells through, and the reasons a listing is not listed.
+CREATE TABLE IF NOT EXISTS SalesChannel (
+  SalesChannelId INT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL UNIQUE,
+  MarketplaceId INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS ProductListingStatusReason (
+  ProductListingStatusReasonId INT AUTO_INCREMENT PRIMARY KEY,
+  Description VARCHAR(255) NOT NULL
+);
+
+-- Walmart's item report (its bulk file, in this column order), and the price and stock changes it shows Walmart lacks.
+CREATE TABLE IF NOT EXISTS WalmartItemReport (
+  PartnerId VARCHAR(50), Sku VARCHAR(100), ProductName VARCHAR(500), ProductCategory VARCHAR(255), Price DECIMAL(12,2),
+  Currency VARCHAR(10), PublishStatus VARCHAR(50), StatusChangeReason VARCHAR(500), LifecycleStatus VARCHAR(50), InventoryCount INT,
+  ShipMethods VARCHAR(255), WalmartProductId VARCHAR(50), ItemId VARCHAR(50), Gtin VARCHAR(50), Upc VARCHAR(50),
+  PrimaryImageUrl VARCHAR(1000), ShelfName VARCHAR(500), PrimaryCategoryPath VARCHAR(1000), OfferStartDate VARCHAR(30),
+  OfferEndDate VARCHAR(30), ItemCreationDate VARCHAR(30), ItemLastUpdated VARCHAR(30), ItemPageUrl VARCHAR(1000),
+  ReviewsCount VARCHAR(20), AverageRating VARCHAR(20), Searchable VARCHAR(10));
+
+CREATE TABLE IF NOT EXISTS WalmartItemReportUpdate (
+  WalmartItemReportUpdateId INT AUTO_INCREMENT PRIMARY KEY,
+  UpdateType VARCHAR(20) NOT NULL,
+  ProductListingId INT NOT NULL,
+  ListPrice DECIMAL(12,2) NOT NULL,
+  Map DECIMAL(12,2) NULL,
+  Msrp DECIMAL(12,2) NULL,
+  Quantity INT NOT NULL,
+  PublishStatus VARCHAR(50) NULL,
+  StatusChangeReason VARCHAR(500) NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
 );

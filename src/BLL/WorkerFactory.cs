@@ -63,7 +63,7 @@ namespace SyteFen.BLL
             _mapping.Add("WalmartGetOrders", typeof(WalmartGetOrders));
             //pending _mapping.Add("WalmartListingUpdates", typeof(WalmartListingUpdates));
             _mapping.Add("WalmartFeedAndItemStatus", typeof(WalmartFeedAndItemStatus));
-            //pending _mapping.Add("WalmartProcessReports", typeof(WalmartProcessReports));
+            _mapping.Add("WalmartProcessReports", typeof(WalmartProcessReports));
             _mapping.Add("WalmartTrackingUpdates", typeof(WalmartTrackingUpdate));
             //pending _mapping.Add("NeweggConsumerReportPickup", typeof(NewEggReportPickup));
             //pending _mapping.Add("NeweggBusinessReportPickup", typeof(NewEggReportPickup));

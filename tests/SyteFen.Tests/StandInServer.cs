@@ -21,7 +21,11 @@ namespace SyteFen.Tests
                 Directory.Delete(Data, true);
             string files = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StandInFiles");
             foreach (string file in Directory.GetFiles(files, "*", SearchOption.AllDirectories))
-                Answer(file.Substring(files.Length + 1), File.ReadAllText(file));
+            {
+                string answer = Path.Combine(Data, file.Substring(files.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(answer));
+                File.Copy(file, answer);
+            }
 
             process = Process.Start(new ProcessStartInfo("mono", "StandIn.exe 8091 " + Data) { WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false });
             for (int i = 0; i < 100; i++)
@@ -36,16 +40,6 @@ namespace SyteFen.Tests
                     Thread.Sleep(100);
                 }
             }
-        }
-
-        /// <summary>
-        /// Gives the content as the answer of the file under the data folder, e.g. "GET/walmart/v3/orders/index".
-        /// </summary>
-        public void Answer(string file, string content)
-        {
-            string path = Path.Combine(Data, file);
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, content);
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace SyteFen.Tests
         }
 
         /// <summary>
-        /// The worker of a new task row of the name, made and filled as LoadTasks does it (Main_Load's UseNewProcess too).
+        /// The worker of a new task row of the name, made and filled as LoadTasks does it (and Main_Load's settings).
         /// </summary>
         public BaseWorker CreateWorker(string taskName, int vendorId, bool isFtp, params string[] parameterNamesAndValues)
         {
@@ -57,6 +57,7 @@ namespace SyteFen.Tests
             Scalar("UPDATE Task SET VendorId = @vendorId, IsFtp = @isFtp WHERE TaskId = @taskId",
                 new MySqlParameter("@vendorId", vendorId), new MySqlParameter("@isFtp", isFtp), new MySqlParameter("@taskId", taskId));
             General.UseNewProcess = true;
+            General.ProcessorEmailAddress = "MarketplaceProcessor@company.example";
             var worker = WorkerFactory.GetWorker(taskName);
             worker.TaskId = taskId;
             worker.TaskName = taskName;

@@ -105,7 +105,64 @@ namespace SyteFen.Tests
             Assert.Equal("5001 SYSTEM_ERROR - FIXED WITH RETRY ERR_EXT_SYS_0001|5002 INGESTION_ERROR SYSTEM_ERROR", db.Scalar(
                 "SELECT GROUP_CONCAT(CONCAT_WS(' ', e.Sku, e.ErrorType, e.Code) ORDER BY e.Sku SEPARATOR '|') FROM WalmartFeedError e JOIN WalmartFeed f ON f.WalmartFeedId = e.WalmartFeedId WHERE f.DocumentId = @feedId",
                 new MySqlParameter("@feedId", FEED)));
-            Assert.Contains("amount=\"23.49\"", Assert.Single(standIn.Received("PUT /walmart/v3/price")));
+            Assert.Contains(standIn.Received("PUT /walmart/v3/price"), r => r.Contains("<sku>5001</sku>") && r.Contains("amount=\"23.49\""));
+        }
+
+        /// <summary>
+        /// Runs WalmartProcessReports on the item report of StandInFiles/GET/walmart/v3/getReport: on Walmart, listing
+        /// 5001 costs 25.99 (the listing: 23.49) and 5004 has no stock (the listing: 6).
+        /// </summary>
+        private BaseWorker RunItemReport(string outbound)
+        {
+            string reports = Path.Combine(Path.GetTempPath(), "sytefen-walmart-reports") + "/";
+            if (Directory.Exists(reports))
+                Directory.Delete(reports, true);
+            Directory.CreateDirectory(reports);
+            db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (1, 'Walmart RenroTix', 1); " +
+                      "INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, ListPrice, Quantity) VALUES (5001, 1, 23.49, 4), (5004, 1, 10.00, 6)");
+            var worker = db.CreateWorker("WalmartProcessReports", 0, false, "LocalFileImportPath", reports, "LocalFileNameZip", "WalmartItems.zip",
+                "LocalFileName", "ItemReport", "ExportFilePath", outbound);
+            worker.TaskLastRunFileDate = new DateTime(2026, 1, 1);
+            worker.Process();
+            Assert.Single(Directory.GetFiles(reports + "Archive/", "ItemReport_*.csv"));
+            return worker;
+        }
+
+        [Fact]
+        public void WalmartProcessReportsSendsThePriceAndStockChangesWalmartLacks()
+        {
+            var worker = RunItemReport("/nonexistent/");
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.Equal("price 5001 23.49 4|inventory 5004 10.00 6", db.Scalar(
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', UpdateType, ProductListingId, ListPrice, Quantity) ORDER BY WalmartItemReportUpdateId SEPARATOR '|') FROM WalmartItemReportUpdate"));
+            Assert.Contains(standIn.Received("PUT /walmart/v3/price"), r => r.Contains("<sku>5001</sku>") && r.Contains("amount=\"23.49\""));
+            Assert.Contains("<amount>6</amount>", Assert.Single(standIn.Received("PUT /walmart/v3/inventory?sku=5004")));
+        }
+
+        [Fact]
+        public void WalmartProcessReportsWritesTheStockUpdatesWalmartRefusedToTheOutboundFolder()
+        {
+            string outbound = Path.Combine(Path.GetTempPath(), "sytefen-walmart-outbound") + "/";
+            if (Directory.Exists(outbound))
+                Directory.Delete(outbound, true);
+            Directory.CreateDirectory(outbound);
+            string inventoryAnswer = Path.Combine(standIn.Data, "PUT/walmart/v3/inventory");
+            File.Move(inventoryAnswer, inventoryAnswer + ".off");
+            try
+            {
+                var worker = RunItemReport(outbound);
+
+                Assert.Contains(worker.TaskErrors, e => e.Contains("Error updating inventory for SKU 5004 to 6: Not Found"));
+                Assert.Equal(TaskStatusEnum.CompletedWithErrors, worker.TaskStatus);
+                string failures = File.ReadAllText(Assert.Single(Directory.GetFiles(outbound, "InventoryFailures_*.csv")));
+                Assert.Contains("5004,6,1,PUBLISHED,", failures);
+            }
+            finally
+            {
+                File.Move(inventoryAnswer + ".off", inventoryAnswer);
+            }
         }
 
         // the feed of StandInFiles/GET/walmart/v3/feeds

@@ -109,11 +109,19 @@ namespace Calvino.IntegrationLibrary.Walmart
             SendPrice(sku, new XElement(WALMART + "pricing", new XElement(WALMART + "currentPriceType", "REDUCED"), new XElement(WALMART + "processMode", "DELETE")), true, out responseBody);
         }
 
+        /// <summary>
+        /// Gives the item the promotional (reduced) price, against the higher of its MAP and MSRP.
+        /// </summary>
+        public void UpdateItemPromoPrice(string sku, decimal listPrice, decimal? map, decimal? msrp, out string responseBody)
+        {
+            decimal comparisonPrice = Math.Max(map ?? 0, msrp ?? 0);
+            SendPrice(sku, new XElement(WALMART + "pricing", Amount("currentPrice", listPrice), new XElement(WALMART + "currentPriceType", "REDUCED"),
+                Amount("comparisonPrice", comparisonPrice)), true, out responseBody);
+        }
+
         public void UpdateItemPrice(string sku, decimal price, out string responseBody)
         {
-            SendPrice(sku, new XElement(WALMART + "pricing", new XElement(WALMART + "currentPrice", new XElement(WALMART + "value",
-                new XAttribute("currency", "USD"), new XAttribute("amount", price.ToString("0.00", CultureInfo.InvariantCulture)))),
-                new XElement(WALMART + "currentPriceType", "BASE")), false, out responseBody);
+            SendPrice(sku, new XElement(WALMART + "pricing", Amount("currentPrice", price), new XElement(WALMART + "currentPriceType", "BASE")), false, out responseBody);
         }
 
         public void UpdateProductInventory(string sku, int quantity, out string responseBody)
@@ -134,11 +142,27 @@ namespace Calvino.IntegrationLibrary.Walmart
             return message == null;
         }
 
+        /// <summary>
+        /// Downloads the item report, a zip holding one CSV; false with the error in responseBody when Walmart refuses.
+        /// </summary>
+        public bool GetItemReport(out string responseBody, out byte[] reportZip)
+        {
+            HttpStatusCode statusCode;
+            reportZip = SendForBytes("GET", "/v3/getReport?type=item", null, out responseBody, out statusCode);
+            return reportZip != null;
+        }
+
         #endregion
 
         #region Private Methods
 
         private static readonly XNamespace WALMART = "http://walmart.com/";
+
+        private static XElement Amount(string name, decimal amount)
+        {
+            return new XElement(WALMART + name, new XElement(WALMART + "value", new XAttribute("currency", "USD"),
+                new XAttribute("amount", amount.ToString("0.00", CultureInfo.InvariantCulture))));
+        }
 
         private void SendPrice(string sku, XElement pricing, bool promo, out string responseBody)
         {
@@ -160,6 +184,12 @@ namespace Calvino.IntegrationLibrary.Walmart
         /// answer, else the HTTP status description ("Bad Request").
         /// </summary>
         private string Send(string method, string path, string xmlBody, out string error, out HttpStatusCode statusCode)
+        {
+            byte[] content = SendForBytes(method, path, xmlBody, out error, out statusCode);
+            return content == null ? null : Encoding.UTF8.GetString(content);
+        }
+
+        private byte[] SendForBytes(string method, string path, string xmlBody, out string error, out HttpStatusCode statusCode)
         {
             string url = apiHost + path;
             string timestamp = ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds).ToString();
@@ -193,12 +223,12 @@ namespace Calvino.IntegrationLibrary.Walmart
             }
 
             using (response)
-            using (var reader = new StreamReader(response.GetResponseStream()))
+            using (var content = new MemoryStream())
             {
+                response.GetResponseStream().CopyTo(content);
                 statusCode = response.StatusCode;
-                string content = reader.ReadToEnd();
-                error = (int)statusCode < 300 ? null : ErrorDescription(content) ?? response.StatusDescription;
-                return error == null ? content : null;
+                error = (int)statusCode < 300 ? null : ErrorDescription(Encoding.UTF8.GetString(content.ToArray())) ?? response.StatusDescription;
+                return error == null ? content.ToArray() : null;
             }
         }
 

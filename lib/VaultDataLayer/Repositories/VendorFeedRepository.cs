@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using MySql.Data.MySqlClient;
 using VaultDbModel;
@@ -302,33 +301,6 @@ namespace VaultDataLayer.Repositories
         #endregion
 
         #region Private Methods
-
-        /// <summary>
-        /// Replaces the staging table's rows with the file's: '|'-delimited, a header row first, the table's columns in
-        /// order; an empty value loads as NULL. Returns the number of rows loaded.
-        /// </summary>
-        private int BulkInsert(string table, string path)
-        {
-            var columns = Context.Database.SqlQuery<string>(
-                "SELECT COLUMN_NAME FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @table ORDER BY ORDINAL_POSITION",
-                new MySqlParameter("@table", table)).ToList();
-            string insert = "INSERT INTO " + table + " (" + string.Join(", ", columns) + ") VALUES (" +
-                            string.Join(", ", columns.Select((c, i) => "@p" + i)) + ")";
-            int count = 0;
-            using (var transaction = Context.Database.BeginTransaction())
-            {
-                Context.Database.ExecuteSqlCommand("DELETE FROM " + table);
-                foreach (string line in File.ReadLines(path).Skip(1).Where(l => l.Trim().Length > 0))
-                {
-                    string[] values = line.TrimEnd('\r').Split('|');
-                    Context.Database.ExecuteSqlCommand(insert, columns.Select((c, i) =>
-                        new MySqlParameter("@p" + i, i < values.Length && values[i].Trim().Length > 0 ? (object)values[i].Trim() : DBNull.Value)).ToArray<object>());
-                    count++;
-                }
-                transaction.Commit();
-            }
-            return count;
-        }
 
         private static string StagedCategories(string table)
         {

@@ -46,6 +46,8 @@ namespace VaultDbModel
         public DbSet<WalmartFeed> WalmartFeeds { get; set; }
         public DbSet<WalmartFeedError> WalmartFeedErrors { get; set; }
         public DbSet<ProductListingSalesChannel> ProductListingSalesChannels { get; set; }
+        public DbSet<SalesChannel> SalesChannels { get; set; }
+        public DbSet<ProductListingStatusReason> ProductListingStatusReasons { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

@@ -53,6 +53,8 @@ namespace VaultDbModel
         public int ProductListingId { get; set; }
         public int SalesChannelId { get; set; }
         public decimal ListPrice { get; set; }
+        public decimal? Map { get; set; }
+        public decimal? Msrp { get; set; }
         public int Quantity { get; set; }
     }
 }
