@@ -5,6 +5,7 @@ using System.Text;
 using System.IO;
 
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.OrderLibrary;
 using Calvino.ProductLibrary;
 using Calvino.ProductLibrary.Model;
@@ -55,7 +56,7 @@ namespace SyteFen
 		}
 
         public WalmartListingUpdates(int exportTaskId, string exportDescription, bool zeroQty)
-            : base(exportTaskId, exportDescription, zeroQty)
+            : base()
         {
 
         }
@@ -171,12 +172,12 @@ namespace SyteFen
                     Email.SendErrorEmail(SyteFen.BLL.General.ProcessorName, this.TaskName, taskErrors.ToString());
                     Email.SendEmail("ops.one@company.example; ops.two@company.example", null, BLL.General.ProcessorEmailAddress, "Walmart Listing Update Errors", taskErrors.ToString(), false, null);
 
-                    if (TaskStatus == BLL.TaskStatusEnum.NotSet)
+                    if (TaskStatus == BLL.TaskStatusEnum.Unkown)
                     {
                         TaskStatus = BLL.TaskStatusEnum.CompletedWithErrors;
                     }
                 }
-                else if (TaskStatus == BLL.TaskStatusEnum.NotSet)
+                else if (TaskStatus == BLL.TaskStatusEnum.Unkown)
                 {
                     TaskStatus = BLL.TaskStatusEnum.Completed;
                 }
@@ -258,7 +259,7 @@ namespace SyteFen
                     string message = null;
                     string documentId = null;
                     ReportStatus(Constants.TaskProcessingStatusCode.Info, "Attempting to validate inventory xml string");
-                    if (_WalmartXmlValidator.ValidateXML(xmlFeedData, walmartInventoryFeedObject.GetType().Name, out message, MaxXMLPriceAndInventoryFileSizePerFeed))
+                    if (_WalmartXmlValidator.ValidateXML(xmlFeedData, walmartInventoryFeedObject.GetType().Name, ref message, MaxXMLPriceAndInventoryFileSizePerFeed))
                     {
                         string savedLocalFileName = CreateXmlSavedFile(xmlFeedData, "WalmartInventoryFeed_" + x.ToString());
 
@@ -356,7 +357,7 @@ namespace SyteFen
                     string message = null;
                     string documentId = null;
                     ReportStatus(Constants.TaskProcessingStatusCode.Info, "Attempting to validate promo price xml string");
-                    if (_WalmartXmlValidator.ValidateXML(xmlFeedData, walmartPricingFeedObject.GetType().Name, out message, MaxXMLPriceAndInventoryFileSizePerFeed))
+                    if (_WalmartXmlValidator.ValidateXML(xmlFeedData, walmartPricingFeedObject.GetType().Name, ref message, MaxXMLPriceAndInventoryFileSizePerFeed))
                     {
                         string savedLocalFileName = CreateXmlSavedFile(xmlFeedData, "WalmartPromoPriceFeed_" + x.ToString());
 
@@ -457,7 +458,7 @@ namespace SyteFen
                     ReportStatus(Constants.TaskProcessingStatusCode.Info, "Attempting to validate price xml string");
                     try
                     {
-                        if (_WalmartXmlValidator.ValidateXML(xmlFeedData, walmartPricingFeedObject.GetType().Name, out message, MaxXMLPriceAndInventoryFileSizePerFeed))
+                        if (_WalmartXmlValidator.ValidateXML(xmlFeedData, walmartPricingFeedObject.GetType().Name, ref message, MaxXMLPriceAndInventoryFileSizePerFeed))
                         {
                             string savedLocalFileName = CreateXmlSavedFile(xmlFeedData, "WalmartPriceFeed_" + x.ToString());
 
@@ -561,7 +562,7 @@ namespace SyteFen
                     string message = null;
                     string documentId = null;
                     ReportStatus(Constants.TaskProcessingStatusCode.Info, "Attempting to validate product xml string");
-                    if (_WalmartXmlValidator.ValidateXML(xmlFeedData, walmartProductFeedObject.GetType().Name, out message, this.MaxXMLItemFileSizePerFeed))
+                    if (_WalmartXmlValidator.ValidateXML(xmlFeedData, walmartProductFeedObject.GetType().Name, ref message, this.MaxXMLItemFileSizePerFeed))
                     {
                         string savedLocalFileName = CreateXmlSavedFile(xmlFeedData, "WalmartProductFeed_" + x.ToString());
 
@@ -868,7 +869,7 @@ namespace SyteFen
             string feedError = null;
             string contentTestSingle = _WalmartWebService.GetSingleItem(itemId, out feedError);
             string feedError2 = null;
-            string contentTest = _WalmartWebService.HasPromoPrices(itemId, out feedError2);
+            bool contentTest = _WalmartWebService.HasPromoPrices(itemId, out feedError2);
 
             itemPriceType testPriceObject = new itemPriceType();
             testPriceObject.itemIdentifier = new itemIdentifierType();

@@ -13,7 +13,8 @@ INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequenc
   (2, 'AmazonGetOrders', 'Amazon Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, NULL, NULL),
   (3, 'WalmartTrackingUpdates', 'Walmart Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
   (4, 'WalmartFeedAndItemStatus', 'Walmart Feed And Item Status', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
-  (5, 'WalmartProcessReports', 'Walmart Process Reports', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01')
+  (5, 'WalmartProcessReports', 'Walmart Process Reports', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
+  (6, 'WalmartListingUpdates', 'Walmart Listing Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
@@ -37,6 +38,15 @@ INSERT INTO WalmartFeed (WalmartFeedId, FeedType, DocumentId, Status, Submission
   VALUES (9001, 'Price', '184A1C3F-FEED-4C1D-9D55-3E0B0F4B2C7A', 'SUBMITTED', NOW(), NOW())
 ON DUPLICATE KEY UPDATE Status = VALUES(Status), SubmissionDate = VALUES(SubmissionDate), CreateDate = VALUES(CreateDate);
 INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, ListPrice, Quantity) VALUES (5001, 1, 23.49, 4), (5004, 1, 10.00, 6);
+
+-- For WalmartListingUpdates: listing 6001, a mouse that a vendor has 5 of, on Walmart (item 246810) at 21.00 with no
+-- stock and no category yet; Walmart's category for its Etilize category.
+INSERT IGNORE INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES (6001, 'Logitech', 'M185', 'Wireless mouse M185', '097855066001', '2026-12-01', 1);
+INSERT IGNORE INTO VendorProduct (VendorId, VendorSku, QtyAvailable, ProductId) VALUES (2, 'LIST-6001', 5, 6001);
+REPLACE INTO ProductListing (ProductListingId, ProductId, EtilizeCategoryId, ListPrice, Map, ModifyDate) VALUES (6001, 6001, 77, 19.99, 24.99, '2026-12-01');
+REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SourceProductId, MarketplaceSku, ListPrice, Quantity, ProductModifyDate)
+  VALUES (6001, 1, 6001, '246810', 21.00, 0, '2026-11-01');
+INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) VALUES (1, 77, 'Computer Mice');
 
 -- VendorProcessor: the vendor feeds, each fetching its file from /vendors/ on this machine's FTP server (start.sh puts
 -- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles.
@@ -73,7 +83,9 @@ JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'F
 
 INSERT INTO DemoParameter VALUES (4, 'WalmartSalesChannelId', '1'),
   (5, 'LocalFileImportPath', '/tmp/sytefen-svc/walmart/reports/'), (5, 'LocalFileNameZip', 'WalmartItems.zip'),
-  (5, 'LocalFileName', 'ItemReport'), (5, 'ExportFilePath', '/tmp/sytefen-svc/walmart/outbound/');
+  (5, 'LocalFileName', 'ItemReport'), (5, 'ExportFilePath', '/tmp/sytefen-svc/walmart/outbound/'),
+  (6, 'WalmartSalesChannelId', '1'), (6, 'MaxFeedsPerHour', '4'), (6, 'ExportFilePath', '/tmp/sytefen-svc/walmart/listings/'),
+  (6, 'ExportFileExtension', '.xml');
 
 INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)

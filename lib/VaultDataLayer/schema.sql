@@ -246,16 +246,58 @@ CREATE OR REPLACE VIEW vMarketplaceVendorCarrierXref AS
 SELECT MarketplaceName, VendorId, VendorCarrierCode, VendorCarrierDescription, MarketplaceCarrierName
 FROM MarketplaceVendorCarrierXref;
 
--- Product listings as each sales channel lists them.
+-- The products the company lists on its sales channels, at its prices (ProductId: the catalog's product), and each
+-- listing as a sales channel lists it: its price, stock and state there, and when each last changed.
+CREATE TABLE IF NOT EXISTS ProductListing (
+  ProductListingId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductId INT NOT NULL,
+  ProductParentId INT NULL,
+  EtilizeProductId INT NULL,
+  EtilizeCategoryId INT NULL,
+  ListPrice DECIMAL(12,2) NOT NULL,
+  Map DECIMAL(12,2) NULL,
+  Msrp DECIMAL(12,2) NULL,
+  ModifyDate DATETIME NOT NULL
+);
+
 CREATE TABLE IF NOT EXISTS ProductListingSalesChannel (
   ProductListingSalesChannelId INT AUTO_INCREMENT PRIMARY KEY,
   ProductListingId INT NOT NULL,
   SalesChannelId INT NOT NULL,
+  SourceProductId INT NULL,
+  MarketplaceSku VARCHAR(100) NULL,
+  MarketplaceClassificationCode VARCHAR(255) NULL,
+  MarketplaceProductClassificationId INT NULL,
   ListPrice DECIMAL(12,2) NOT NULL,
   Map DECIMAL(12,2) NULL,
   Msrp DECIMAL(12,2) NULL,
   Quantity INT NOT NULL,
+  Active TINYINT(1) NOT NULL DEFAULT 1,
+  ProductListingStatusReasonId INT NULL,
+  ListPriceModifyDate DATETIME NULL,
+  QuantityModifyDate DATETIME NULL,
+  ProductModifyDate DATETIME NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL,
   UNIQUE (ProductListingId, SalesChannelId)
+);
+
+-- The marketplaces' categories for the Etilize categories of the products.
+CREATE TABLE IF NOT EXISTS MarketplaceProductClassification (
+  MarketplaceProductClassificationId INT AUTO_INCREMENT PRIMARY KEY,
+  MarketplaceId INT NOT NULL,
+  EtilizeCategoryId INT NOT NULL,
+  ClassificationCode VARCHAR(255) NOT NULL,
+  UNIQUE (MarketplaceId, EtilizeCategoryId)
+);
+
+-- Listing errors a sales channel reported back.
+CREATE TABLE IF NOT EXISTS ProductListingSalesChannelFeedError (
+  ProductListingSalesChannelFeedErrorId INT AUTO_INCREMENT PRIMARY KEY,
+  SalesChannelId INT NOT NULL,
+  ProductListingId INT NOT NULL,
+  ErrorMessage TEXT NULL,
+  CreateDate DATETIME NOT NULL
 );
 
 -- The feeds sent to Walmart (DocumentId: Walmart's feed id), and the items Walmart did not take.
@@ -263,6 +305,7 @@ CREATE TABLE IF NOT EXISTS WalmartFeed (
   WalmartFeedId INT AUTO_INCREMENT PRIMARY KEY,
   FeedType VARCHAR(20) NOT NULL,
   DocumentId VARCHAR(100) NULL,
+  LocalFileName VARCHAR(255) NULL,
   Status VARCHAR(20) NOT NULL,
   SubmissionDate DATETIME NOT NULL,
   ItemsReceived INT NULL,
@@ -320,3 +363,6 @@ CREATE TABLE IF NOT EXISTS WalmartItemReportUpdate (
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL
 );
+
+INSERT IGNORE INTO ProductListingStatusReason (ProductListingStatusReasonId, Description) VALUES
+  (1, 'Marketplace Match Not Found'), (2, 'Undefined Marketplace Classification'), (3, 'Unable to populate Listing details');

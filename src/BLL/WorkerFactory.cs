@@ -61,7 +61,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("SearsProductListingUpdates", typeof(SearsListingUpdates));
             //pending _mapping.Add("SearsTrackingUpdate", typeof(SearsTrackingUpdates));
             _mapping.Add("WalmartGetOrders", typeof(WalmartGetOrders));
-            //pending _mapping.Add("WalmartListingUpdates", typeof(WalmartListingUpdates));
+            _mapping.Add("WalmartListingUpdates", typeof(WalmartListingUpdates));
             _mapping.Add("WalmartFeedAndItemStatus", typeof(WalmartFeedAndItemStatus));
             _mapping.Add("WalmartProcessReports", typeof(WalmartProcessReports));
             _mapping.Add("WalmartTrackingUpdates", typeof(WalmartTrackingUpdate));

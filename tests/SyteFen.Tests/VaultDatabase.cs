@@ -49,7 +49,8 @@ namespace SyteFen.Tests
         }
 
         /// <summary>
-        /// The worker of a new task row of the name, made and filled as LoadTasks does it (and Main_Load's settings).
+        /// The worker of a new task row of the name and its parameters, made and filled as LoadTasks does it (and Main_Load's
+        /// settings).
         /// </summary>
         public BaseWorker CreateWorker(string taskName, int vendorId, bool isFtp, params string[] parameterNamesAndValues)
         {
@@ -67,7 +68,11 @@ namespace SyteFen.Tests
             worker.TaskIsFtp = isFtp;
             worker.TaskVendorId = vendorId;
             for (int i = 0; i < parameterNamesAndValues.Length; i += 2)
+            {
+                Scalar("INSERT IGNORE INTO Parameter (ParamName) VALUES (@name); INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT @taskId, ParameterId, @value FROM Parameter WHERE ParamName = @name",
+                    new MySqlParameter("@name", parameterNamesAndValues[i]), new MySqlParameter("@value", parameterNamesAndValues[i + 1]), new MySqlParameter("@taskId", taskId));
                 worker.TaskParams.Add(parameterNamesAndValues[i], parameterNamesAndValues[i + 1]);
+            }
             worker.Initialize();
             return worker;
         }

@@ -165,6 +165,38 @@ namespace SyteFen.Tests
             }
         }
 
+        [Fact]
+        public void WalmartListingUpdatesSendsThePriceStockAndItemFeedsOfChangedListings()
+        {
+            // listing 6001 (a mouse with stock 5 at a vendor) is on Walmart as item 246810 at 21.00 with no stock and no category
+            string exports = Path.Combine(Path.GetTempPath(), "sytefen-walmart-listings") + "/";
+            if (Directory.Exists(exports))
+                Directory.Delete(exports, true);
+            Directory.CreateDirectory(exports);
+            db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (1, 'Walmart RenroTix', 1); " +
+                      "INSERT IGNORE INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES (6001, 'Logitech', 'M185', 'Wireless mouse M185', '097855066001', NOW(), 1); " +
+                      "DELETE FROM VendorProduct WHERE VendorSku = 'LIST-6001'; INSERT INTO VendorProduct (VendorId, VendorSku, QtyAvailable, ProductId) VALUES (2, 'LIST-6001', 5, 6001); " +
+                      "REPLACE INTO ProductListing (ProductListingId, ProductId, EtilizeCategoryId, ListPrice, Map, ModifyDate) VALUES (6001, 6001, 77, 19.99, 24.99, NOW()); " +
+                      "REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SourceProductId, MarketplaceSku, ListPrice, Quantity, ProductModifyDate) VALUES (6001, 1, 6001, '246810', 21.00, 0, NOW() - INTERVAL 1 DAY); " +
+                      "INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) VALUES (1, 77, 'Computer Mice')");
+            var worker = db.CreateWorker("WalmartListingUpdates", 0, false, "WalmartSalesChannelId", "1", "MaxFeedsPerHour", "4", "ExportFilePath", exports, "ExportFileExtension", ".xml");
+            worker.TaskLastRunFileDate = DateTime.Now.AddHours(-1);
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.Equal("19.99 5 Computer Mice", db.Scalar("SELECT CONCAT_WS(' ', ListPrice, Quantity, MarketplaceClassificationCode) FROM ProductListingSalesChannel WHERE ProductListingId = 6001 AND SalesChannelId = 1"));
+            Assert.Contains("<value amount=\"19.99\">19.99</value>", Assert.Single(standIn.Received("POST /walmart/v3/feeds?feedType=price")));
+            string promo = Assert.Single(standIn.Received("POST /walmart/v3/feeds?feedType=promo"));
+            Assert.Contains("<currentPriceType>REDUCED</currentPriceType>", promo);
+            Assert.Contains("<value amount=\"24.99\">24.99</value>", promo);
+            Assert.Contains("<amount>5</amount>", Assert.Single(standIn.Received("POST /walmart/v3/feeds?feedType=inventory")));
+            Assert.Contains("<category>Computer Mice</category>", Assert.Single(standIn.Received("POST /walmart/v3/feeds?feedType=item")));
+            Assert.Equal(4, Directory.GetFiles(exports, "Walmart*.xml").Length);
+            Assert.Equal(4L, db.Scalar("SELECT COUNT(*) FROM WalmartFeed WHERE Status = 'Submitted' AND SubmissionDate >= NOW() - INTERVAL 1 MINUTE"));
+        }
+
         // the feed of StandInFiles/GET/walmart/v3/feeds
         private const string FEED = "184A1C3F-FEED-4C1D-9D55-3E0B0F4B2C7A";
 

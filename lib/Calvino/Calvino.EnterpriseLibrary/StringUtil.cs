@@ -14,6 +14,15 @@ namespace Calvino.EnterpriseLibrary
         }
 
         /// <summary>
+        /// The value as a bool ("true" or "false", any case), or the default when it is neither.
+        /// </summary>
+        public static bool ToBoolean(this string value, bool defaultValue)
+        {
+            bool result;
+            return bool.TryParse(value, out result) ? result : defaultValue;
+        }
+
+        /// <summary>
         /// The value as it is stored: trimmed, and null when it is empty.
         /// </summary>
         public static string ToStringForDatabase(this string value)

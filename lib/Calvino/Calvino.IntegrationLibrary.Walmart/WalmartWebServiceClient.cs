@@ -88,9 +88,39 @@ namespace Calvino.IntegrationLibrary.Walmart
             return error == null ? SerializationUtil.XmlDeserialize<PartnerFeedResponse.PartnerFeedResponse>(response) : null;
         }
 
+        /// <summary>
+        /// Sends the feed (flag: kept for the callers, who pass false); Walmart's feed id, or null with the error.
+        /// content is Walmart's answer.
+        /// </summary>
+        public string SendPricingFeed(string xml, out string error, out string content, bool flag)
+        {
+            return SendFeed("price", xml, out error, out content);
+        }
+
+        public string SendPromoFeed(string xml, out string error, out string content, bool flag)
+        {
+            return SendFeed("promo", xml, out error, out content);
+        }
+
+        public string SendInventoryFeed(string xml, out string error, out string content, bool flag)
+        {
+            return SendFeed("inventory", xml, out error, out content);
+        }
+
+        public string SendMPItemFeed(string xml, out string error, out string content, bool flag)
+        {
+            return SendFeed("item", xml, out error, out content);
+        }
+
         #endregion
 
         #region Items
+
+        public string GetSingleItem(string sku, out string error)
+        {
+            HttpStatusCode statusCode;
+            return Send("GET", "/v3/items/" + Uri.EscapeDataString(sku), null, out error, out statusCode);
+        }
 
         /// <summary>
         /// Whether the item has a promotional (reduced or clearance) price; Walmart answers 404 when it has none.
@@ -157,6 +187,13 @@ namespace Calvino.IntegrationLibrary.Walmart
         #region Private Methods
 
         private static readonly XNamespace WALMART = "http://walmart.com/";
+
+        private string SendFeed(string feedType, string xml, out string error, out string content)
+        {
+            HttpStatusCode statusCode;
+            content = Send("POST", "/v3/feeds?feedType=" + feedType, xml, out error, out statusCode);
+            return content == null ? null : XDocument.Parse(content).Descendants().Where(e => e.Name.LocalName == "feedId").Select(e => e.Value).FirstOrDefault();
+        }
 
         private static XElement Amount(string name, decimal amount)
         {

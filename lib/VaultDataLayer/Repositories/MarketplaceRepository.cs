@@ -26,8 +26,9 @@ namespace VaultDataLayer.Repositories
         }
 
         /// <summary>
-        /// Matches the report's SKUs (product listing ids) to the Walmart listings and notes, in WalmartItemReportUpdate,
-        /// each listing whose price or stock on Walmart differs from the listing's.
+        /// Matches the report's SKUs (product listing ids) to the Walmart listings, gives them Walmart's item id as their
+        /// marketplace SKU, and notes, in WalmartItemReportUpdate, each listing whose price or stock on Walmart differs
+        /// from the listing's.
         /// </summary>
         public void PerformWalmartItemReportProcessing(int userId)
         {
@@ -36,6 +37,9 @@ namespace VaultDataLayer.Repositories
             const string COLUMNS = "INSERT INTO WalmartItemReportUpdate (UpdateType, ProductListingId, ListPrice, Map, Msrp, Quantity, PublishStatus, StatusChangeReason, CreateDate, CreateUser) ";
             const string VALUES = ", p.ProductListingId, p.ListPrice, p.Map, p.Msrp, p.Quantity, r.PublishStatus, r.StatusChangeReason, NOW(), @userId";
             Context.Database.ExecuteSqlCommand("DELETE FROM WalmartItemReportUpdate; " +
+                "UPDATE ProductListingSalesChannel p JOIN SalesChannel c ON c.SalesChannelId = p.SalesChannelId AND c.Name = @salesChannel " +
+                "JOIN WalmartItemReport r ON r.Sku = CAST(p.ProductListingId AS CHAR) SET p.MarketplaceSku = r.ItemId, p.ModifyDate = NOW(), p.ModifyUser = @userId " +
+                "WHERE NOT (p.MarketplaceSku <=> r.ItemId); " +
                 COLUMNS + "SELECT 'price'" + VALUES + MATCHED + "NOT (r.Price <=> p.ListPrice); " +
                 COLUMNS + "SELECT 'inventory'" + VALUES + MATCHED + "NOT (r.InventoryCount <=> p.Quantity)",
                 new MySqlParameter("@salesChannel", WALMART_SALES_CHANNEL), new MySqlParameter("@userId", userId));

@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Data.Entity;
 using System.Linq;
+using MySql.Data.MySqlClient;
 using VaultDbModel;
 
 namespace VaultDataLayer.Repositories
@@ -8,6 +12,32 @@ namespace VaultDataLayer.Repositories
         public ProductListingSalesChannel FindByProductListingIdAndSalesChannelId(int productListingId, int salesChannelId)
         {
             return Context.ProductListingSalesChannels.FirstOrDefault(p => p.ProductListingId == productListingId && p.SalesChannelId == salesChannelId);
+        }
+
+        public void UpdateStatus(int productListingSalesChannelId, bool active, int? productListingStatusReasonId, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE ProductListingSalesChannel SET Active = @active, ProductListingStatusReasonId = @reasonId, ModifyDate = NOW(), ModifyUser = @userId WHERE ProductListingSalesChannelId = @id",
+                new MySqlParameter("@active", active), new MySqlParameter("@reasonId", (object)productListingStatusReasonId ?? DBNull.Value),
+                new MySqlParameter("@userId", userId), new MySqlParameter("@id", productListingSalesChannelId));
+        }
+
+        /// <summary>
+        /// The sales channel's listings that have no marketplace category yet, with their sales channel and product listing.
+        /// </summary>
+        public IEnumerable<ProductListingSalesChannel> FindUndefinedMarketplaceClassificationListingsBySalesChannelId(int salesChannelId)
+        {
+            return Context.ProductListingSalesChannels.Include(c => c.SalesChannel).Include(c => c.ProductListing)
+                .Where(c => c.SalesChannelId == salesChannelId && c.MarketplaceClassificationCode == null).ToList();
+        }
+
+        public void UpdateMarketplaceClassification(int productListingId, int salesChannelId, string classificationCode, int marketplaceProductClassificationId, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE ProductListingSalesChannel SET MarketplaceClassificationCode = @code, MarketplaceProductClassificationId = @classificationId, ProductModifyDate = NOW(), ModifyDate = NOW(), ModifyUser = @userId " +
+                "WHERE ProductListingId = @productListingId AND SalesChannelId = @salesChannelId",
+                new MySqlParameter("@code", classificationCode), new MySqlParameter("@classificationId", marketplaceProductClassificationId), new MySqlParameter("@userId", userId),
+                new MySqlParameter("@productListingId", productListingId), new MySqlParameter("@salesChannelId", salesChannelId));
         }
     }
 }

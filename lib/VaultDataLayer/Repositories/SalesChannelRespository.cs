@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using MySql.Data.MySqlClient;
 using VaultDbModel;
 
 namespace VaultDataLayer.Repositories
@@ -8,6 +11,43 @@ namespace VaultDataLayer.Repositories
         public SalesChannel FindByName(string name)
         {
             return Context.SalesChannels.FirstOrDefault(c => c.Name == name);
+        }
+
+        /// <summary>
+        /// Brings the sales channel's Walmart listings up to date with the product listings: a listing gets its row,
+        /// its price, MAP and MSRP, and its stock, the vendors' stock of its product (none with zeroQtyExport); each
+        /// change is dated with the run, as is a product listing changed since its row last was.
+        /// </summary>
+        public void CreateWalmartInventoryListings(int taskId, int salesChannelId, bool zeroQtyExport, DateTime runDate, int userId)
+        {
+            const string LISTINGS = "UPDATE ProductListingSalesChannel c JOIN ProductListing pl ON pl.ProductListingId = c.ProductListingId ";
+            const string CHANNEL = " WHERE c.SalesChannelId = @salesChannelId";
+            Context.Database.ExecuteSqlCommand(
+                "INSERT INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SourceProductId, ListPrice, Map, Msrp, Quantity, Active, ListPriceModifyDate, QuantityModifyDate, ProductModifyDate, ModifyDate, ModifyUser) " +
+                "SELECT pl.ProductListingId, @salesChannelId, pl.ProductId, pl.ListPrice, pl.Map, pl.Msrp, 0, 1, @runDate, @runDate, @runDate, @runDate, @userId FROM ProductListing pl " +
+                "WHERE NOT EXISTS (SELECT 1 FROM ProductListingSalesChannel c WHERE c.ProductListingId = pl.ProductListingId AND c.SalesChannelId = @salesChannelId); " +
+                LISTINGS + "SET c.ListPrice = pl.ListPrice, c.Map = pl.Map, c.Msrp = pl.Msrp, c.ListPriceModifyDate = @runDate, c.ModifyDate = @runDate, c.ModifyUser = @userId" + CHANNEL +
+                " AND NOT (c.ListPrice <=> pl.ListPrice AND c.Map <=> pl.Map AND c.Msrp <=> pl.Msrp); " +
+                LISTINGS + "JOIN (SELECT l.ProductListingId, IF(@zeroQtyExport, 0, COALESCE(SUM(vp.QtyAvailable), 0)) AS Quantity FROM ProductListing l " +
+                "LEFT JOIN VendorProduct vp ON vp.ProductId = l.ProductId GROUP BY l.ProductListingId) s ON s.ProductListingId = c.ProductListingId " +
+                "SET c.Quantity = s.Quantity, c.QuantityModifyDate = @runDate, c.ModifyDate = @runDate, c.ModifyUser = @userId" + CHANNEL + " AND c.Quantity <> s.Quantity; " +
+                LISTINGS + "SET c.ProductModifyDate = @runDate" + CHANNEL + " AND pl.ModifyDate > c.ProductModifyDate",
+                new MySqlParameter("@salesChannelId", salesChannelId), new MySqlParameter("@zeroQtyExport", zeroQtyExport),
+                new MySqlParameter("@runDate", runDate), new MySqlParameter("@userId", userId));
+        }
+
+        /// <summary>
+        /// The listings of the task's Walmart sales channel (its parameter WalmartSalesChannelId), with their products.
+        /// </summary>
+        public IEnumerable<spGetWalmartProductListings_Result> GetWalmartProductListings(int taskId, DateTime runDate)
+        {
+            return Context.Database.SqlQuery<spGetWalmartProductListings_Result>(
+                "SELECT c.ProductListingId, c.ProductListingSalesChannelId, c.MarketplaceSku, c.ListPrice, c.Map, c.Msrp, c.Quantity, c.ListPriceModifyDate, " +
+                "c.QuantityModifyDate, c.ProductModifyDate, c.Active, c.ProductListingStatusReasonId, p.Description AS ProductName, p.MfgName AS Brand, p.MfgPartNo, p.Upc, " +
+                "c.MarketplaceClassificationCode AS ClassificationCode FROM ProductListingSalesChannel c " +
+                "JOIN vIntegrationParameter t ON t.TaskId = @taskId AND t.ParamName = 'WalmartSalesChannelId' AND t.ParamValue = CAST(c.SalesChannelId AS CHAR) " +
+                "JOIN ProductListing pl ON pl.ProductListingId = c.ProductListingId LEFT JOIN Product p ON p.ProductId = pl.ProductId",
+                new MySqlParameter("@taskId", taskId)).ToList();
         }
     }
 }

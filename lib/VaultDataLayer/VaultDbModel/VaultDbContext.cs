@@ -48,6 +48,7 @@ namespace VaultDbModel
         public DbSet<ProductListingSalesChannel> ProductListingSalesChannels { get; set; }
         public DbSet<SalesChannel> SalesChannels { get; set; }
         public DbSet<ProductListingStatusReason> ProductListingStatusReasons { get; set; }
+        public DbSet<MarketplaceProductClassification> MarketplaceProductClassifications { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

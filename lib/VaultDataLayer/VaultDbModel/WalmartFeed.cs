@@ -14,6 +14,7 @@ namespace VaultDbModel
         public int WalmartFeedId { get; set; }
         public string FeedType { get; set; }
         public string DocumentId { get; set; }
+        public string LocalFileName { get; set; }
         public string Status { get; set; }
         public DateTime SubmissionDate { get; set; }
         public int? ItemsReceived { get; set; }
@@ -43,7 +44,7 @@ namespace VaultDbModel
     }
 
     /// <summary>
-    /// A product listing as a sales channel lists it: its price and quantity there.
+    /// A product listing as a sales channel lists it: its price, stock and state there, and when each last changed.
     /// </summary>
     [Table("ProductListingSalesChannel")]
     public class ProductListingSalesChannel
@@ -52,9 +53,64 @@ namespace VaultDbModel
         public int ProductListingSalesChannelId { get; set; }
         public int ProductListingId { get; set; }
         public int SalesChannelId { get; set; }
+        public int? SourceProductId { get; set; }
+        public string MarketplaceClassificationCode { get; set; }
         public decimal ListPrice { get; set; }
         public decimal? Map { get; set; }
         public decimal? Msrp { get; set; }
         public int Quantity { get; set; }
+
+        public virtual SalesChannel SalesChannel { get; set; }
+        public virtual ProductListing ProductListing { get; set; }
+    }
+
+    /// <summary>
+    /// A product the company lists on its sales channels, at its price.
+    /// </summary>
+    [Table("ProductListing")]
+    public class ProductListing
+    {
+        [Key]
+        public int ProductListingId { get; set; }
+        public int? ProductParentId { get; set; }
+        public int? EtilizeProductId { get; set; }
+        public int? EtilizeCategoryId { get; set; }
+    }
+
+    /// <summary>
+    /// A marketplace's category, for the Etilize category of a product.
+    /// </summary>
+    [Table("MarketplaceProductClassification")]
+    public class MarketplaceProductClassification
+    {
+        [Key]
+        public int MarketplaceProductClassificationId { get; set; }
+        public int MarketplaceId { get; set; }
+        public int EtilizeCategoryId { get; set; }
+        public string ClassificationCode { get; set; }
+    }
+
+    /// <summary>
+    /// A listing of the Walmart task's sales channel (SalesChannelRespository.GetWalmartProductListings).
+    /// </summary>
+    public class spGetWalmartProductListings_Result
+    {
+        public int ProductListingId { get; set; }
+        public int ProductListingSalesChannelId { get; set; }
+        public string MarketplaceSku { get; set; }
+        public decimal ListPrice { get; set; }
+        public decimal? Map { get; set; }
+        public decimal? Msrp { get; set; }
+        public int Quantity { get; set; }
+        public DateTime? ListPriceModifyDate { get; set; }
+        public DateTime? QuantityModifyDate { get; set; }
+        public DateTime? ProductModifyDate { get; set; }
+        public bool Active { get; set; }
+        public int? ProductListingStatusReasonId { get; set; }
+        public string ProductName { get; set; }
+        public string Brand { get; set; }
+        public string MfgPartNo { get; set; }
+        public string Upc { get; set; }
+        public string ClassificationCode { get; set; }
     }
 }
