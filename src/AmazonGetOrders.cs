@@ -284,7 +284,7 @@ namespace SyteFen
                     nextToken = nextResponse.ListOrdersByNextTokenResult.NextToken;
                 }
             }
-            catch (AmazonMarketplaceWebService.MarketplaceWebServiceException ex)
+            catch (MarketplaceWebServiceOrdersException ex)
             {
                 AddError("An AmazonMarketplaceWebServiceException error occurred Fetching Orders: " + ex.ErrorCode + " - " + ex.Message);
                 // Setting Failed makes DoWork keep startTime, so the whole window is fetched again
@@ -438,7 +438,7 @@ namespace SyteFen
                     nextToken = nextResponse.ListOrderItemsByNextTokenResult.NextToken;
                 }
             }
-            catch (AmazonMarketplaceWebService.MarketplaceWebServiceException ex)
+            catch (MarketplaceWebServiceOrdersException ex)
             {
                 AddError("AmazonMarketplaceWebService Error Fetching Order Items for Amazon Order Id " + amazonOrderId + ": " + ex.Message);
             }

@@ -10,7 +10,7 @@ ON DUPLICATE KEY UPDATE UserName = VALUES(UserName);
 -- A last run in the past makes a task run at the start.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate, LastFileDate) VALUES
   (1, 'WalmartGetOrders', 'Walmart Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
-  (2, 'AmazonGetOrders', 'Amazon Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, NULL, NULL),
+  (2, 'AmazonGetOrders', 'Amazon Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
   (3, 'WalmartTrackingUpdates', 'Walmart Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
   (4, 'WalmartFeedAndItemStatus', 'Walmart Feed And Item Status', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
   (5, 'WalmartProcessReports', 'Walmart Process Reports', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
@@ -85,7 +85,9 @@ INSERT INTO DemoParameter VALUES (4, 'WalmartSalesChannelId', '1'),
   (5, 'LocalFileImportPath', '/tmp/sytefen-svc/walmart/reports/'), (5, 'LocalFileNameZip', 'WalmartItems.zip'),
   (5, 'LocalFileName', 'ItemReport'), (5, 'ExportFilePath', '/tmp/sytefen-svc/walmart/outbound/'),
   (6, 'WalmartSalesChannelId', '1'), (6, 'MaxFeedsPerHour', '4'), (6, 'ExportFilePath', '/tmp/sytefen-svc/walmart/listings/'),
-  (6, 'ExportFileExtension', '.xml');
+  (6, 'ExportFileExtension', '.xml'),
+  (2, 'AccessKeyId', 'AKIAIOSFODNN7EXAMPLE'), (2, 'SecretAccessKey', 'demo-secret-key'), (2, 'ServiceUrl', 'http://127.0.0.1:8089/amazon'),
+  (2, 'MarketplaceId', 'ATVPDKIKX0DER'), (2, 'MerchantId', 'A2SELLER'), (2, 'SalesChannelId', '2'), (2, 'SalesChannelIdFBA', '3');
 
 INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)

@@ -366,3 +366,34 @@ CREATE TABLE IF NOT EXISTS WalmartItemReportUpdate (
 
 INSERT IGNORE INTO ProductListingStatusReason (ProductListingStatusReasonId, Description) VALUES
   (1, 'Marketplace Match Not Found'), (2, 'Undefined Marketplace Classification'), (3, 'Unable to populate Listing details');
+
+-- Amazon orders and their items as the MWS Orders API last gave them.
+CREATE TABLE IF NOT EXISTS AmazonOrderNew (
+  AmazonOrderNewId INT AUTO_INCREMENT PRIMARY KEY,
+  AmazonOrderId VARCHAR(50) NOT NULL UNIQUE,
+  PurchaseDate DATETIME NOT NULL,
+  LastUpdateDate DATETIME NOT NULL,
+  OrderStatus VARCHAR(30) NOT NULL,
+  FulfillmentChannel VARCHAR(10) NULL,
+  ShipServiceLevel VARCHAR(100) NULL,
+  OrderTotal DECIMAL(12,2) NULL,
+  BuyerName VARCHAR(255) NULL,
+  MarketplaceId VARCHAR(30) NULL,
+  InternalOrderId INT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS AmazonOrderLineNew (
+  AmazonOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  AmazonOrderNewId INT NOT NULL,
+  OrderItemId VARCHAR(50) NOT NULL,
+  SellerSku VARCHAR(100) NULL,
+  Asin VARCHAR(20) NULL,
+  Title VARCHAR(500) NULL,
+  QuantityOrdered INT NOT NULL,
+  QuantityShipped INT NOT NULL,
+  ItemPrice DECIMAL(12,2) NULL,
+  UNIQUE (AmazonOrderNewId, OrderItemId),
+  FOREIGN KEY (AmazonOrderNewId) REFERENCES AmazonOrderNew (AmazonOrderNewId)
+);

@@ -19,7 +19,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("3dCartListingProductUpdates", typeof(Cart3DListingUpdates));
             //pending _mapping.Add("SignifydPerformCaseUpdates", typeof(Cart3DSignifydUpdates));
             //pending _mapping.Add("3dCartTrackingUpdates", typeof(Cart3DTrackingUpdates));
-            //pending _mapping.Add("AmazonGetOrders", typeof(AmazonGetOrders));
+            _mapping.Add("AmazonGetOrders", typeof(AmazonGetOrders));
             //pending _mapping.Add("AmazonExportCmax", typeof(CmaxExport));
             //pending _mapping.Add("AmazonExportMain", typeof(AmazonInventoryExport));
             //pending _mapping.Add("AmazonExportQtyUpdates", typeof(AmazonInventoryExport));

@@ -40,6 +40,7 @@ namespace VaultDbModel
         public DbSet<VendorProductCategory> VendorProductCategories { get; set; }
         public DbSet<Order> Orders { get; set; }
         public DbSet<WalmartOrder> WalmartOrders { get; set; }
+        public DbSet<AmazonOrderNew> AmazonOrders { get; set; }
         public DbSet<VendorOrderPackage> VendorOrderPackages { get; set; }
         public DbSet<VendorOrderPackageItem> VendorOrderPackageItems { get; set; }
         public DbSet<vMarketplaceVendorCarrierXref> vMarketplaceVendorCarrierXrefs { get; set; }
