@@ -85,7 +85,7 @@ namespace SyteFen
         /// </summary>
         private bool _webServiceSetup = false;
         private MwsConfig config;
-        private MarketplaceWebService.MarketplaceWebService service;
+        private MarketplaceWebService service;
         /// <summary>
         /// Holds the time feeds were last polled. It is null until the first poll, so the first
         /// pass after start always polls. It is kept in memory only.
@@ -185,12 +185,12 @@ namespace SyteFen
 
                     // A status already set, for example by the catch above, is kept. The status is
                     // only filled in when it is still undefined.
-                    if (TaskStatus == TaskStatusEnum.Undefined)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
-                else if (TaskStatus == TaskStatusEnum.Undefined)
+                else if (TaskStatus == TaskStatusEnum.Unkown)
                 {
                     TaskStatus = TaskStatusEnum.Completed;
                 }

@@ -44,7 +44,6 @@ namespace CalvinoFirstData { }
 namespace CalvinoIntegrationManager { }
 namespace CalvinoTransactionIntegration { }
 namespace CalvinoTransactionIntegration.PayPal { }
-namespace MarketplaceWebService { }
 namespace SyteFen.Amazon { }
 namespace SyteFen.DAL { }
 namespace SyteFen.Ebay { }

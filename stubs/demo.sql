@@ -14,7 +14,8 @@ INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequenc
   (3, 'WalmartTrackingUpdates', 'Walmart Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
   (4, 'WalmartFeedAndItemStatus', 'Walmart Feed And Item Status', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
   (5, 'WalmartProcessReports', 'Walmart Process Reports', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
-  (6, 'WalmartListingUpdates', 'Walmart Listing Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01')
+  (6, 'WalmartListingUpdates', 'Walmart Listing Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
+  (7, 'AmazonReportPickup', 'Amazon Report Pickup', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01', NULL)
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
@@ -47,6 +48,14 @@ REPLACE INTO ProductListing (ProductListingId, ProductId, EtilizeCategoryId, Lis
 REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SourceProductId, MarketplaceSku, ListPrice, Quantity, ProductModifyDate)
   VALUES (6001, 1, 6001, '246810', 21.00, 0, '2026-11-01');
 INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) VALUES (1, 77, 'Computer Mice');
+
+-- For AmazonReportPickup: an all-listings report requested before (done at Amazon now), an unshipped-orders report
+-- due every hour, and a tracking feed submitted earlier.
+REPLACE INTO MarketplaceReportRequest (MarketplaceReportRequestId, MarketplaceId, ReportType, BaseFileName, Frequency, IntervalMinutes, RequestStatus, RequestId, RequestDate) VALUES
+  (1, 1, '_GET_MERCHANT_LISTINGS_ALL_DATA_', 'ALL_LISTINGS.TXT', 'INTERVAL', 60, 'RequestInProcess', '2291326450', '2026-12-01'),
+  (2, 1, '_GET_FLAT_FILE_ACTIONABLE_ORDER_DATA_', 'UNSHIPPED_ORDERS.TXT', 'INTERVAL', 60, 'NoRequestPending', NULL, '2026-12-01');
+REPLACE INTO AmazonFeed (AmazonFeedId, FeedId, FeedType, FeedProcessingStatus, CreateDate, ModifyUser)
+  VALUES (1, '50012018345', '_POST_FLAT_FILE_FULFILLMENT_DATA_', '_SUBMITTED_', '2026-12-18', 1);
 
 -- VendorProcessor: the vendor feeds, each fetching its file from /vendors/ on this machine's FTP server (start.sh puts
 -- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles.
@@ -87,7 +96,9 @@ INSERT INTO DemoParameter VALUES (4, 'WalmartSalesChannelId', '1'),
   (6, 'WalmartSalesChannelId', '1'), (6, 'MaxFeedsPerHour', '4'), (6, 'ExportFilePath', '/tmp/sytefen-svc/walmart/listings/'),
   (6, 'ExportFileExtension', '.xml'),
   (2, 'AccessKeyId', 'AKIAIOSFODNN7EXAMPLE'), (2, 'SecretAccessKey', 'demo-secret-key'), (2, 'ServiceUrl', 'http://127.0.0.1:8089/amazon'),
-  (2, 'MarketplaceId', 'ATVPDKIKX0DER'), (2, 'MerchantId', 'A2SELLER'), (2, 'SalesChannelId', '2'), (2, 'SalesChannelIdFBA', '3');
+  (2, 'MarketplaceId', 'ATVPDKIKX0DER'), (2, 'MerchantId', 'A2SELLER'), (2, 'SalesChannelId', '2'), (2, 'SalesChannelIdFBA', '3'),
+  (7, 'AccessKeyId', 'AKIAIOSFODNN7EXAMPLE'), (7, 'SecretAccessKey', 'demo-secret-key'), (7, 'ServiceUrl', 'http://127.0.0.1:8089/amazon'),
+  (7, 'MarketplaceId', 'ATVPDKIKX0DER'), (7, 'MerchantId', 'A2SELLER'), (7, 'ReportFilePath', '/tmp/sytefen-svc/amazon/reports/');
 
 INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)

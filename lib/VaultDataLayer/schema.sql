@@ -397,3 +397,40 @@ CREATE TABLE IF NOT EXISTS AmazonOrderLineNew (
   UNIQUE (AmazonOrderNewId, OrderItemId),
   FOREIGN KEY (AmazonOrderNewId) REFERENCES AmazonOrderNew (AmazonOrderNewId)
 );
+
+-- The marketplace reports fetched on a schedule, with their pending requests, and the feeds submitted to Amazon.
+CREATE TABLE IF NOT EXISTS MarketplaceReportRequest (
+  MarketplaceReportRequestId INT AUTO_INCREMENT PRIMARY KEY,
+  MarketplaceId INT NOT NULL,
+  Active TINYINT(1) NOT NULL DEFAULT 1,
+  ReportType VARCHAR(100) NOT NULL,
+  BaseFileName VARCHAR(255) NOT NULL,
+  Frequency VARCHAR(20) NOT NULL,
+  DailyRunMinutes INT NOT NULL DEFAULT 0,
+  DailyRunWindow INT NOT NULL DEFAULT 0,
+  IntervalMinutes INT NOT NULL DEFAULT 0,
+  RequestStatus VARCHAR(30) NULL,
+  RequestId VARCHAR(50) NULL,
+  RequestDate DATETIME NULL,
+  ReportId VARCHAR(50) NULL,
+  ReceiveDate DATETIME NULL,
+  LastMarketplaceStatus VARCHAR(30) NULL,
+  LastMarketplaceStatusCheckDate DATETIME NULL,
+  ElapsedProcessMinutes INT NOT NULL DEFAULT 0,
+  RequestCount INT NOT NULL DEFAULT 0,
+  MaxProcessMinutes INT NOT NULL DEFAULT 0,
+  MinProcessMinutes INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE IF NOT EXISTS AmazonFeed (
+  AmazonFeedId INT AUTO_INCREMENT PRIMARY KEY,
+  FeedId VARCHAR(50) NULL,
+  FeedType VARCHAR(100) NOT NULL,
+  FeedProcessingStatus VARCHAR(30) NOT NULL,
+  LocalFileName VARCHAR(255) NULL,
+  SubmittedDate DATETIME NULL,
+  ProcessedDate DATETIME NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NOT NULL
+);

@@ -28,7 +28,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("AmazonListingDataManagement", typeof(AmazonProcessProducts));
             //pending _mapping.Add("AmazonReferralFeeUpdates", typeof(AmazonProcessReports));
             //pending _mapping.Add("AmazonUnshippedOrdersReport", typeof(AmazonProcessReports));
-            //pending _mapping.Add("AmazonReportPickup", typeof(AmazonReportPickup));
+            _mapping.Add("AmazonReportPickup", typeof(AmazonReportPickup));
             //pending _mapping.Add("AmazonRenroTixAppEagle", typeof(AppEagleExport));
             //pending _mapping.Add("ChannelAdvisorGetOrders", typeof(ChannelAdvisorGetOrders));
             //pending _mapping.Add("ChannelAdvisorListingAllUpdates", typeof(ChannelAdvisorListingUpdates));

@@ -1,7 +1,8 @@
 // Stand-in for every marketplace and vendor web API: one HTTP server on 127.0.0.1 that answers from files.
 // GET /walmart/v3/orders?limit=5 is answered with the body of <data>/GET/walmart/v3/orders?limit=5 if that file
-// exists, else of <data>/GET/walmart/v3/orders (of its file "index" when that is a folder), else 404; a form post
-// with an Action field is answered first from <path>/<Action> (<data>/POST/Orders/2013-09-01/ListOrders). Every request
+// exists, else of <data>/GET/walmart/v3/orders (of its file "index" when that is a folder), else 404; a request with
+// an Action field (in its query or form post) is answered first from <path>/<Action> (<data>/POST/Orders/2013-09-01/
+// ListOrders). Every request
 // is recorded as a file under <data>/received/ (first line "METHOD path?query", then the body).
 // Usage: mono StandIn.exe <port> <data folder>
 using System;
@@ -53,7 +54,8 @@ namespace StandIn
 
                 string folder = Path.Combine(data, request.HttpMethod);
                 string file = Path.Combine(folder, path + Uri.UnescapeDataString(query));
-                string action = (request.ContentType ?? "").StartsWith("application/x-www-form-urlencoded") ? System.Web.HttpUtility.ParseQueryString(body)["Action"] : null;
+                string action = System.Web.HttpUtility.ParseQueryString(query)["Action"] ??
+                                ((request.ContentType ?? "").StartsWith("application/x-www-form-urlencoded") ? System.Web.HttpUtility.ParseQueryString(body)["Action"] : null);
                 if (!File.Exists(file) && action != null) file = Path.Combine(folder, path, action);
                 if (!File.Exists(file)) file = Path.Combine(folder, path);
                 if (Directory.Exists(file)) file = Path.Combine(file, "index");

@@ -28,11 +28,11 @@ namespace AmazonMws
         }
 
         /// <summary>
-        /// Calls the action; the answer's body, or an exception made by
-        /// newException(message, code) from MWS's error answer.
+        /// Calls the action; the answer's body, or an exception made by newException(message, code) from MWS's error
+        /// answer. With content (a feed), the fields go in the query string and the content, with its MD5, is the body.
         /// </summary>
         public byte[] Call(string serviceUrl, string path, string version, string action, IDictionary<string, string> fields,
-            Func<string, string, Exception> newException)
+            Func<string, string, Exception> newException, byte[] content = null, string contentMd5 = null)
         {
             var parameters = new SortedDictionary<string, string>(fields.Where(f => f.Value != null).ToDictionary(f => f.Key, f => f.Value), StringComparer.Ordinal)
             {
@@ -51,11 +51,13 @@ namespace AmazonMws
                 query += "&Signature=" + Encode(Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes(toSign))));
             }
 
-            var request = (HttpWebRequest)WebRequest.Create(uri);
+            var request = (HttpWebRequest)WebRequest.Create(content == null ? uri : new Uri(uri + "?" + query));
             request.Method = "POST";
             request.UserAgent = userAgent;
-            request.ContentType = "application/x-www-form-urlencoded; charset=utf-8";
-            byte[] body = Encoding.UTF8.GetBytes(query);
+            request.ContentType = content == null ? "application/x-www-form-urlencoded; charset=utf-8" : "application/octet-stream";
+            if (contentMd5 != null)
+                request.Headers.Add("Content-MD5", contentMd5);
+            byte[] body = content ?? Encoding.UTF8.GetBytes(query);
             using (Stream stream = request.GetRequestStream())
                 stream.Write(body, 0, body.Length);
 
@@ -69,16 +71,16 @@ namespace AmazonMws
                 response = (HttpWebResponse)ex.Response;
             }
             using (response)
-            using (var content = new MemoryStream())
+            using (var answer = new MemoryStream())
             {
-                response.GetResponseStream().CopyTo(content);
+                response.GetResponseStream().CopyTo(answer);
                 if ((int)response.StatusCode < 300)
-                    return content.ToArray();
+                    return answer.ToArray();
 
                 string code = null, message = (int)response.StatusCode + " " + response.StatusDescription;
                 try
                 {
-                    var error = XDocument.Parse(Encoding.UTF8.GetString(content.ToArray())).Descendants().First(e => e.Name.LocalName == "Error");
+                    var error = XDocument.Parse(Encoding.UTF8.GetString(answer.ToArray())).Descendants().First(e => e.Name.LocalName == "Error");
                     code = error.Elements().Where(e => e.Name.LocalName == "Code").Select(e => e.Value).FirstOrDefault();
                     message = error.Elements().Where(e => e.Name.LocalName == "Message").Select(e => e.Value).FirstOrDefault() ?? message;
                 }

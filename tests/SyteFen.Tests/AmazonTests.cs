@@ -1,3 +1,4 @@
+using System.IO;
 using MySql.Data.MySqlClient;
 using SyteFen.BLL;
 using Xunit;
@@ -46,6 +47,34 @@ namespace SyteFen.Tests
             // Amazon gives the same order again, unchanged: its items are not fetched again
             RunGetOrders();
             Assert.Single(standIn.Received("POST /amazon/Orders/2013-09-01"), r => r.Contains("Action=ListOrderItems&"));
+        }
+
+        [Fact]
+        public void AmazonReportPickupRequestsDueReportsSavesDoneOnesAndFollowsFeeds()
+        {
+            // an all-listings report requested before (now done at Amazon), an unshipped-orders report due every hour,
+            // and a tracking feed submitted earlier
+            string reports = Path.Combine(Path.GetTempPath(), "sytefen-amazon-reports") + "/";
+            if (Directory.Exists(reports))
+                Directory.Delete(reports, true);
+            Directory.CreateDirectory(reports);
+            db.Scalar("DELETE FROM MarketplaceReportRequest; DELETE FROM AmazonFeed; " +
+                      "INSERT INTO MarketplaceReportRequest (MarketplaceId, ReportType, BaseFileName, Frequency, IntervalMinutes, RequestStatus, RequestId, RequestDate) VALUES " +
+                      "(1, '_GET_MERCHANT_LISTINGS_ALL_DATA_', 'ALL_LISTINGS.TXT', 'INTERVAL', 60, 'RequestInProcess', '2291326450', NOW() - INTERVAL 30 MINUTE), " +
+                      "(1, '_GET_FLAT_FILE_ACTIONABLE_ORDER_DATA_', 'UNSHIPPED_ORDERS.TXT', 'INTERVAL', 60, 'NoRequestPending', NULL, NOW() - INTERVAL 2 HOUR); " +
+                      "INSERT INTO AmazonFeed (FeedId, FeedType, FeedProcessingStatus, CreateDate, ModifyUser) VALUES ('50012018345', '_POST_FLAT_FILE_FULFILLMENT_DATA_', '_SUBMITTED_', NOW(), 1)");
+            var worker = db.CreateWorker("AmazonReportPickup", 0, false, "AccessKeyId", "AKIAIOSFODNN7EXAMPLE", "SecretAccessKey", "wJalrXUtnFEMI/K7MDENG",
+                "ServiceUrl", "http://127.0.0.1:8091/amazon", "MarketplaceId", "ATVPDKIKX0DER", "MerchantId", "A2SELLER", "ReportFilePath", reports);
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.Contains("CALVINO6001", File.ReadAllText(reports + "ALL_LISTINGS.TXT"));
+            Assert.Equal("NoRequestPending  3538561173 _DONE_ 1|RequestInProcess 2291326454   0", db.Scalar(
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', RequestStatus, RequestId, IFNULL(ReportId, ''), IFNULL(LastMarketplaceStatus, ''), RequestCount) ORDER BY MarketplaceReportRequestId SEPARATOR '|') FROM MarketplaceReportRequest"));
+            Assert.Equal("_DONE_", db.Scalar("SELECT FeedProcessingStatus FROM AmazonFeed WHERE FeedId = '50012018345'"));
+            Assert.Contains("ReportType=_GET_FLAT_FILE_ACTIONABLE_ORDER_DATA_", Assert.Single(standIn.Received("POST /amazon/"), r => r.Contains("Action=RequestReport&")));
         }
     }
 }

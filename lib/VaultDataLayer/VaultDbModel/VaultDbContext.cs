@@ -41,6 +41,8 @@ namespace VaultDbModel
         public DbSet<Order> Orders { get; set; }
         public DbSet<WalmartOrder> WalmartOrders { get; set; }
         public DbSet<AmazonOrderNew> AmazonOrders { get; set; }
+        public DbSet<MarketplaceReportRequest> MarketplaceReportRequests { get; set; }
+        public DbSet<AmazonFeed> AmazonFeeds { get; set; }
         public DbSet<VendorOrderPackage> VendorOrderPackages { get; set; }
         public DbSet<VendorOrderPackageItem> VendorOrderPackageItems { get; set; }
         public DbSet<vMarketplaceVendorCarrierXref> vMarketplaceVendorCarrierXrefs { get; set; }
