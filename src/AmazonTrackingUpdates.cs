@@ -18,6 +18,7 @@ using System.IO;
 using RestSharp;
 using SyteFen.EnterpriseLibrary;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.EnterpriseLibrary.AppException;
 using Calvino.IntegrationLibrary;
 using Calvino.IntegrationLibrary.Json;
@@ -196,11 +197,11 @@ namespace SyteFen
                     Email.SendErrorEmail(General.ProcessorName, TaskName, body.ToString());
                     // An explicit Failed or Cancelled status is kept; only a still-unset status
                     // becomes CompletedWithErrors, or Completed below when there were no errors.
-                    if (TaskStatus == TaskStatusEnum.NoStatus) { TaskStatus = TaskStatusEnum.CompletedWithErrors; }
+                    if (TaskStatus == TaskStatusEnum.Unkown) { TaskStatus = TaskStatusEnum.CompletedWithErrors; }
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.NoStatus) { TaskStatus = TaskStatusEnum.Completed; }
+                    if (TaskStatus == TaskStatusEnum.Unkown) { TaskStatus = TaskStatusEnum.Completed; }
                 }
 
                 // The file date moves only on a run that did not fail, while TaskLastRunDate below
@@ -324,6 +325,11 @@ namespace SyteFen
                     // is null; CreateDirectory then throws on null, the catch records the error,
                     // and service is left unset.
                     reportFilePath = TaskParams.Where(p => p.Key.Equals("ExportFilePath")).FirstOrDefault().Value;
+                    accessKeyId = StringUtil.GetDictionaryValueByKey(TaskParams, "AccessKeyId");
+                    secretAccessKey = StringUtil.GetDictionaryValueByKey(TaskParams, "SecretAccessKey");
+                    amazonServicesUrl = StringUtil.GetDictionaryValueByKey(TaskParams, "ServiceUrl");
+                    marketplaceId = StringUtil.GetDictionaryValueByKey(TaskParams, "MarketplaceId");
+                    merchantId = StringUtil.GetDictionaryValueByKey(TaskParams, "MerchantId");
 
                     if (!Directory.Exists(reportFilePath))
                     {

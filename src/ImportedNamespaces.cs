@@ -10,11 +10,14 @@ namespace Calvino.DataLayer.DataAccess.EntityFramework.Exceptions { }
 namespace Calvino.DataLayer.Managers { }
 namespace Calvino.DataLayer.Web { }
 namespace Calvino.EmailLibrary { }
+namespace Calvino.EnterpriseLibrary.AppException { }
 namespace Calvino.EnterpriseLibrary.Enums { }
 namespace Calvino.EnterpriseLibrary.SFtp { }
 namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
+namespace Calvino.IntegrationLibrary.Json { }
+namespace Calvino.IntegrationLibrary.Xml { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
 namespace Calvino.SearsApi { }
@@ -47,6 +50,7 @@ namespace CalvinoTransactionIntegration.PayPal { }
 namespace SyteFen.Amazon { }
 namespace SyteFen.DAL { }
 namespace SyteFen.Ebay { }
+namespace SyteFen.EnterpriseLibrary { }
 namespace SyteFen.Essendant { }
 namespace SyteFen.Jet { }
 namespace SyteFen.MarketplaceProcessor.Jet { }

@@ -15,7 +15,9 @@ INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequenc
   (4, 'WalmartFeedAndItemStatus', 'Walmart Feed And Item Status', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL),
   (5, 'WalmartProcessReports', 'Walmart Process Reports', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
   (6, 'WalmartListingUpdates', 'Walmart Listing Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
-  (7, 'AmazonReportPickup', 'Amazon Report Pickup', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01', NULL)
+  (7, 'AmazonReportPickup', 'Amazon Report Pickup', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01', NULL),
+  (8, 'AmazonTrackingExportRenroTix', 'Amazon Tracking Export RenroTix', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL),
+  (9, 'AmazonRenewedTrackingExport', 'Amazon Renewed Tracking Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL)
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
@@ -32,9 +34,9 @@ INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrder
 INSERT IGNORE INTO MarketplaceVendorCarrierXref (MarketplaceName, VendorId, VendorCarrierCode, VendorCarrierDescription, MarketplaceCarrierName)
   VALUES ('Walmart', 1, 'UPSG', 'UPS Ground', 'ups');
 
--- The Walmart sales channel. For WalmartFeedAndItemStatus: a price feed sent now, and the listing of its item 5001;
+-- The Walmart and Amazon sales channels (marketplaces 3 and 1). For WalmartFeedAndItemStatus: a price feed sent now, and the listing of its item 5001;
 -- for WalmartProcessReports, the listings 5001 and 5004 (StandInFiles/GET/walmart/v3/getReport is Walmart's report).
-INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (1, 'Walmart RenroTix', 1);
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (1, 'Walmart RenroTix', 3), (2, 'Amazon RenroTix', 1);
 INSERT INTO WalmartFeed (WalmartFeedId, FeedType, DocumentId, Status, SubmissionDate, CreateDate)
   VALUES (9001, 'Price', '184A1C3F-FEED-4C1D-9D55-3E0B0F4B2C7A', 'SUBMITTED', NOW(), NOW())
 ON DUPLICATE KEY UPDATE Status = VALUES(Status), SubmissionDate = VALUES(SubmissionDate), CreateDate = VALUES(CreateDate);
@@ -47,7 +49,7 @@ INSERT IGNORE INTO VendorProduct (VendorId, VendorSku, QtyAvailable, ProductId) 
 REPLACE INTO ProductListing (ProductListingId, ProductId, EtilizeCategoryId, ListPrice, Map, ModifyDate) VALUES (6001, 6001, 77, 19.99, 24.99, '2026-12-01');
 REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SourceProductId, MarketplaceSku, ListPrice, Quantity, ProductModifyDate)
   VALUES (6001, 1, 6001, '246810', 21.00, 0, '2026-11-01');
-INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) VALUES (1, 77, 'Computer Mice');
+INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) VALUES (3, 77, 'Computer Mice');
 
 -- For AmazonReportPickup: an all-listings report requested before (done at Amazon now), an unshipped-orders report
 -- due every hour, and a tracking feed submitted earlier.
@@ -56,6 +58,16 @@ REPLACE INTO MarketplaceReportRequest (MarketplaceReportRequestId, MarketplaceId
   (2, 1, '_GET_FLAT_FILE_ACTIONABLE_ORDER_DATA_', 'UNSHIPPED_ORDERS.TXT', 'INTERVAL', 60, 'NoRequestPending', NULL, '2026-12-01');
 REPLACE INTO AmazonFeed (AmazonFeedId, FeedId, FeedType, FeedProcessingStatus, CreateDate, ModifyUser)
   VALUES (1, '50012018345', '_POST_FLAT_FILE_FULFILLMENT_DATA_', '_SUBMITTED_', '2026-12-18', 1);
+
+-- For the Amazon tracking exports: an unshipped Amazon order whose vendor shipped its item M185 by UPS.
+INSERT IGNORE INTO MarketplaceCarrierXref (MarketplaceId, VendorCarrierCode, MarketplaceCarrierCode, MarketplaceCarrierName, MarketplaceShipMethod) VALUES (1, 'UPSG', 'UPS', 'UPS', 'Ground');
+INSERT IGNORE INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES (9003, '114-0000000-0000001', '2026-12-17', '2026-12-17', 1);
+INSERT IGNORE INTO AmazonOrderNew (AmazonOrderNewId, AmazonOrderId, PurchaseDate, LastUpdateDate, OrderStatus, InternalOrderId, ModifyDate, ModifyUser)
+  VALUES (9003, '114-0000000-0000001', '2026-12-17', '2026-12-17', 'Unshipped', 9003, '2026-12-17', 1);
+INSERT IGNORE INTO AmazonOrderLineNew (AmazonOrderLineId, AmazonOrderNewId, OrderItemId, SellerSku, QuantityOrdered, QuantityShipped) VALUES (9003, 9003, '11111111111111', 'M185', 1, 0);
+INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId) VALUES (9003, 9003, 1);
+INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (9003, 9003, '1Z999AA10000000001', 'UPSG', '2026-12-18');
+INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (9003, 9003, 'M185', 1);
 
 -- VendorProcessor: the vendor feeds, each fetching its file from /vendors/ on this machine's FTP server (start.sh puts
 -- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles.
@@ -99,6 +111,12 @@ INSERT INTO DemoParameter VALUES (4, 'WalmartSalesChannelId', '1'),
   (2, 'MarketplaceId', 'ATVPDKIKX0DER'), (2, 'MerchantId', 'A2SELLER'), (2, 'SalesChannelId', '2'), (2, 'SalesChannelIdFBA', '3'),
   (7, 'AccessKeyId', 'AKIAIOSFODNN7EXAMPLE'), (7, 'SecretAccessKey', 'demo-secret-key'), (7, 'ServiceUrl', 'http://127.0.0.1:8089/amazon'),
   (7, 'MarketplaceId', 'ATVPDKIKX0DER'), (7, 'MerchantId', 'A2SELLER'), (7, 'ReportFilePath', '/tmp/sytefen-svc/amazon/reports/');
+INSERT INTO DemoParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
+JOIN (SELECT 'AccessKeyId' ParamName, 'AKIAIOSFODNN7EXAMPLE' ParamValue UNION ALL SELECT 'SecretAccessKey', 'demo-secret-key' UNION ALL
+      SELECT 'ServiceUrl', 'http://127.0.0.1:8089/amazon' UNION ALL SELECT 'MarketplaceId', 'ATVPDKIKX0DER' UNION ALL SELECT 'MerchantId', 'A2SELLER' UNION ALL
+      SELECT 'SalesChannelId', '2' UNION ALL SELECT 'ExportFilePath', '/tmp/sytefen-svc/amazon/{task}/' UNION ALL SELECT 'ExportFileName', 'AmazonTracking' UNION ALL
+      SELECT 'ExportNotification', 'amazon.team@company.example') p
+WHERE t.TaskId IN (8, 9);
 
 INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)

@@ -434,3 +434,13 @@ CREATE TABLE IF NOT EXISTS AmazonFeed (
   ModifyDate DATETIME NULL,
   ModifyUser INT NOT NULL
 );
+
+-- A marketplace's carrier code, name and ship method for each vendor carrier code (Amazon's tracking feed).
+CREATE TABLE IF NOT EXISTS MarketplaceCarrierXref (
+  MarketplaceId INT NOT NULL,
+  VendorCarrierCode VARCHAR(50) NOT NULL,
+  MarketplaceCarrierCode VARCHAR(50) NOT NULL,
+  MarketplaceCarrierName VARCHAR(100) NULL,
+  MarketplaceShipMethod VARCHAR(100) NULL,
+  PRIMARY KEY (MarketplaceId, VendorCarrierCode)
+);

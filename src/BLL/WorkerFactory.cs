@@ -141,8 +141,8 @@ namespace SyteFen.BLL
             //pending _mapping.Add("BlitzDataUpdates", typeof(BlitzDataUpdates));
             //pending _mapping.Add("EcommOrderProfitabilityTests", typeof(EcommProfitabilityTests));
             //pending _mapping.Add("ProcessZendeskTickets", typeof(ProcessZendeskTickets));
-            //pending _mapping.Add("AmazonTrackingExportRenroTix", typeof(AmazonTrackingUpdates));
-            //pending _mapping.Add("AmazonRenewedTrackingExport", typeof(AmazonTrackingUpdates));
+            _mapping.Add("AmazonTrackingExportRenroTix", typeof(AmazonTrackingUpdates));
+            _mapping.Add("AmazonRenewedTrackingExport", typeof(AmazonTrackingUpdates));
             //pending _mapping.Add("CalvinoLeadScore", typeof(SalesforceIntegration));
         }
 

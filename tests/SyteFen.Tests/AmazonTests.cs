@@ -49,6 +49,58 @@ namespace SyteFen.Tests
             Assert.Single(standIn.Received("POST /amazon/Orders/2013-09-01"), r => r.Contains("Action=ListOrderItems&"));
         }
 
+        /// <summary>
+        /// Runs the tracking export on an Amazon order whose vendor shipped its item M185 by UPS.
+        /// </summary>
+        private BaseWorker RunTrackingExport(string taskName, string exports)
+        {
+            if (Directory.Exists(exports))
+                Directory.Delete(exports, true);
+            db.Scalar("DELETE l FROM AmazonOrderLineNew l JOIN AmazonOrderNew o ON o.AmazonOrderNewId = l.AmazonOrderNewId WHERE o.AmazonOrderId = '114-0000000-0000001'; " +
+                      "DELETE FROM AmazonOrderNew WHERE AmazonOrderId = '114-0000000-0000001'; " +
+                      "DELETE i FROM VendorOrderPackageItem i JOIN VendorOrderPackage p ON p.VendorOrderPackageId = i.VendorOrderPackageId WHERE p.TrackingNo = '1Z999AA10000000001'; " +
+                      "DELETE FROM VendorOrderPackage WHERE TrackingNo = '1Z999AA10000000001'; DELETE FROM AmazonFeed; " +
+                      "INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (2, 'Amazon RenroTix', 1); " +
+                      "INSERT IGNORE INTO MarketplaceCarrierXref VALUES (1, 'UPSG', 'UPS', 'UPS', 'Ground'); " +
+                      "INSERT INTO `Order` (MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES ('114-0000000-0000001', NOW(), NOW(), 1); " +
+                      "INSERT INTO AmazonOrderNew (AmazonOrderId, PurchaseDate, LastUpdateDate, OrderStatus, InternalOrderId, ModifyDate, ModifyUser) VALUES ('114-0000000-0000001', NOW(), NOW(), 'Unshipped', (SELECT MAX(OrderId) FROM `Order`), NOW(), 1); " +
+                      "INSERT INTO AmazonOrderLineNew (AmazonOrderNewId, OrderItemId, SellerSku, QuantityOrdered, QuantityShipped) VALUES (LAST_INSERT_ID(), '11111111111111', 'M185', 1, 0); " +
+                      "INSERT INTO VendorOrder (OrderId, VendorId) VALUES ((SELECT MAX(OrderId) FROM `Order`), 1); " +
+                      "INSERT INTO VendorOrderPackage (VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (LAST_INSERT_ID(), '1Z999AA10000000001', 'UPSG', '2026-12-18'); " +
+                      "INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (LAST_INSERT_ID(), 'm185', 1)");
+            var worker = db.CreateWorker(taskName, 0, false, "AccessKeyId", "AKIAIOSFODNN7EXAMPLE", "SecretAccessKey", "wJalrXUtnFEMI/K7MDENG",
+                "ServiceUrl", "http://127.0.0.1:8091/amazon", "MarketplaceId", "ATVPDKIKX0DER", "MerchantId", "A2SELLER", "SalesChannelId", "2",
+                "ExportFilePath", exports, "ExportFileName", "AmazonTracking", "ExportNotification", "amazon.team@company.example");
+            worker.Process();
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            string row = File.ReadAllLines(Assert.Single(Directory.GetFiles(exports, "AmazonTracking_*.txt")))[1];
+            Assert.Equal("114-0000000-0000001\t11111111111111\t1\t2026-12-18\tUPS\tUPS\t1Z999AA10000000001\t", row);
+            return worker;
+        }
+
+        [Fact]
+        public void AmazonTrackingExportRenroTixSubmitsTheTrackingFileAsAFeed()
+        {
+            RunTrackingExport("AmazonTrackingExportRenroTix", Path.Combine(Path.GetTempPath(), "sytefen-amazon-tracking") + "/");
+
+            string feed = Assert.Single(standIn.Received("POST /amazon/?"), r => r.Contains("Action=SubmitFeed"));
+            Assert.Contains("FeedType=_POST_FLAT_FILE_FULFILLMENT_DATA_", feed);
+            Assert.Contains("1Z999AA10000000001", feed);
+            Assert.Equal("_SUBMITTED_", db.Scalar("SELECT FeedProcessingStatus FROM AmazonFeed WHERE FeedId = '50012018346'"));
+        }
+
+        [Fact]
+        public void AmazonRenewedTrackingExportLeavesTheFileForAManualLoad()
+        {
+            var worker = RunTrackingExport("AmazonRenewedTrackingExport", Path.Combine(Path.GetTempPath(), "sytefen-amazon-renewed") + "/");
+
+            Assert.Equal(0L, db.Scalar("SELECT COUNT(*) FROM AmazonFeed"));
+            Assert.Contains("FAILED to send to Marketplace.  Please load file manually", (string)db.Scalar(
+                "SELECT Body FROM Email WHERE EmailType = 'MarketplaceFeedSubmitError' AND EmailTo = 'amazon.team@company.example' AND Body LIKE @file ORDER BY EmailId DESC LIMIT 1",
+                new MySqlParameter("@file", "%" + worker.LastFileName + "%")));
+        }
+
         [Fact]
         public void AmazonReportPickupRequestsDueReportsSavesDoneOnesAndFollowsFeeds()
         {

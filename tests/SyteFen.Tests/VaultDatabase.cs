@@ -59,6 +59,7 @@ namespace SyteFen.Tests
                 new MySqlParameter("@vendorId", vendorId), new MySqlParameter("@isFtp", isFtp), new MySqlParameter("@taskId", taskId));
             General.UseNewProcess = true;
             General.ProcessorEmailAddress = "MarketplaceProcessor@company.example";
+            General.SmtpHost = "127.0.0.1";
             var worker = WorkerFactory.GetWorker(taskName);
             worker.TaskId = taskId;
             worker.TaskName = taskName;

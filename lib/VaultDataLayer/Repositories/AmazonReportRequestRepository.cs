@@ -16,6 +16,15 @@ namespace VaultDataLayer.Repositories
         }
 
         /// <summary>
+        /// Records a feed submitted to Amazon, for AmazonReportPickup to follow.
+        /// </summary>
+        public void LogAmazonFeed(string feedType, string localFileName, DateTime submittedDate, string feedSubmissionId, string feedProcessingStatus, int userId)
+        {
+            Save(new AmazonFeed { FeedType = feedType, LocalFileName = localFileName, SubmittedDate = submittedDate, FeedId = feedSubmissionId, FeedProcessingStatus = feedProcessingStatus, CreateDate = DateTime.Now, ModifyUser = userId },
+                ObjectState.Added);
+        }
+
+        /// <summary>
         /// Records Amazon's status of the feed; errorMessage says so when no feed has the submission id.
         /// </summary>
         public void UpdateAmazonFeed(string feedType, string feedSubmissionId, string feedProcessingStatus, DateTime? submittedDate, DateTime? processedDate, int userId, ref string errorMessage)

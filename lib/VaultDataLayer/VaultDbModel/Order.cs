@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -16,5 +17,7 @@ namespace VaultDbModel
         public DateTime OrderDate { get; set; }
         public DateTime CreateDate { get; set; }
         public int CreateUser { get; set; }
+
+        public virtual ICollection<VendorOrder> VendorOrders { get; set; }
     }
 }

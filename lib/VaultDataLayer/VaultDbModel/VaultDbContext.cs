@@ -43,6 +43,7 @@ namespace VaultDbModel
         public DbSet<AmazonOrderNew> AmazonOrders { get; set; }
         public DbSet<MarketplaceReportRequest> MarketplaceReportRequests { get; set; }
         public DbSet<AmazonFeed> AmazonFeeds { get; set; }
+        public DbSet<MarketplaceCarrierXref> MarketplaceCarrierXrefs { get; set; }
         public DbSet<VendorOrderPackage> VendorOrderPackages { get; set; }
         public DbSet<VendorOrderPackageItem> VendorOrderPackageItems { get; set; }
         public DbSet<vMarketplaceVendorCarrierXref> vMarketplaceVendorCarrierXrefs { get; set; }

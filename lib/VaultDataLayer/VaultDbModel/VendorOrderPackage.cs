@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -14,6 +15,8 @@ namespace VaultDbModel
         public int VendorOrderId { get; set; }
         public int OrderId { get; set; }
         public int VendorId { get; set; }
+
+        public virtual ICollection<VendorOrderPackage> VendorOrderPackages { get; set; }
     }
 
     /// <summary>
@@ -30,6 +33,7 @@ namespace VaultDbModel
         public DateTime? ShipDate { get; set; }
 
         public virtual VendorOrder VendorOrder { get; set; }
+        public virtual ICollection<VendorOrderPackageItem> VendorOrderPackageItems { get; set; }
     }
 
     [Table("VendorOrderPackageItem")]

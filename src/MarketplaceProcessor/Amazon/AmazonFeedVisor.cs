@@ -31,7 +31,7 @@ namespace SyteFen.MarketplaceProcessor.Amazon
 				// Determine if the task had errors
 				if (!TaskErrors.Any()) {
 					// If we didn't Fail, set task status to Completed
-					if (TaskStatus == TaskStatusEnum.NotStarted) {
+					if (TaskStatus == TaskStatusEnum.Unkown) {
 						TaskStatus  = TaskStatusEnum.Completed;
 					}
 				}
