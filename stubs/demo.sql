@@ -17,7 +17,10 @@ INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequenc
   (6, 'WalmartListingUpdates', 'Walmart Listing Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
   (7, 'AmazonReportPickup', 'Amazon Report Pickup', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01', NULL),
   (8, 'AmazonTrackingExportRenroTix', 'Amazon Tracking Export RenroTix', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL),
-  (9, 'AmazonRenewedTrackingExport', 'Amazon Renewed Tracking Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL)
+  (9, 'AmazonRenewedTrackingExport', 'Amazon Renewed Tracking Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL),
+  (10, 'AmazonExportMain', 'Amazon Export Main', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL),
+  (11, 'AmazonExportQtyUpdates', 'Amazon Export Qty Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL),
+  (12, 'AmazonRenewedInventoryExport', 'Amazon Renewed Inventory Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL)
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
@@ -68,6 +71,8 @@ INSERT IGNORE INTO AmazonOrderLineNew (AmazonOrderLineId, AmazonOrderNewId, Orde
 INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId) VALUES (9003, 9003, 1);
 INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (9003, 9003, '1Z999AA10000000001', 'UPSG', '2026-12-18');
 INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (9003, 9003, 'M185', 1);
+-- For the Amazon inventory exports: a listing of the Amazon sales channel.
+INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, MarketplaceSku, ListPrice, Quantity) VALUES (7001, 2, 'CALVINO7001', 12.50, 3);
 
 -- VendorProcessor: the vendor feeds, each fetching its file from /vendors/ on this machine's FTP server (start.sh puts
 -- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles.
@@ -114,9 +119,9 @@ INSERT INTO DemoParameter VALUES (4, 'WalmartSalesChannelId', '1'),
 INSERT INTO DemoParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
 JOIN (SELECT 'AccessKeyId' ParamName, 'AKIAIOSFODNN7EXAMPLE' ParamValue UNION ALL SELECT 'SecretAccessKey', 'demo-secret-key' UNION ALL
       SELECT 'ServiceUrl', 'http://127.0.0.1:8089/amazon' UNION ALL SELECT 'MarketplaceId', 'ATVPDKIKX0DER' UNION ALL SELECT 'MerchantId', 'A2SELLER' UNION ALL
-      SELECT 'SalesChannelId', '2' UNION ALL SELECT 'ExportFilePath', '/tmp/sytefen-svc/amazon/{task}/' UNION ALL SELECT 'ExportFileName', 'AmazonTracking' UNION ALL
+      SELECT 'SalesChannelId', '2' UNION ALL SELECT 'ExportFilePath', '/tmp/sytefen-svc/amazon/{task}/' UNION ALL SELECT 'ExportFileName', '{task}' UNION ALL
       SELECT 'ExportNotification', 'amazon.team@company.example') p
-WHERE t.TaskId IN (8, 9);
+WHERE t.TaskId IN (8, 9, 10, 11, 12);
 
 INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)

@@ -127,6 +127,7 @@ namespace SyteFen.BLL
         public FileExport(string taskName, DateTime exportDate, bool zeroQtyExport, Dictionary<string, string> taskParameters, string exportFileExtension)
         {
             ExportDate = exportDate;
+            ZeroQtyExport = zeroQtyExport;
 
             ExportFileName = StringUtil.GetDictionaryValueByKey(taskParameters, PARAM_EXPORT_FILE_NAME_PREFIX);
             ExportFilePath = StringUtil.GetDictionaryValueByKey(taskParameters, PARAM_EXPORT_FILE_PATH);

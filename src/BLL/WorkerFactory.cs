@@ -21,9 +21,9 @@ namespace SyteFen.BLL
             //pending _mapping.Add("3dCartTrackingUpdates", typeof(Cart3DTrackingUpdates));
             _mapping.Add("AmazonGetOrders", typeof(AmazonGetOrders));
             //pending _mapping.Add("AmazonExportCmax", typeof(CmaxExport));
-            //pending _mapping.Add("AmazonExportMain", typeof(AmazonInventoryExport));
-            //pending _mapping.Add("AmazonExportQtyUpdates", typeof(AmazonInventoryExport));
-            //pending _mapping.Add("AmazonRenewedInventoryExport", typeof(AmazonInventoryExport));
+            _mapping.Add("AmazonExportMain", typeof(AmazonInventoryExport));
+            _mapping.Add("AmazonExportQtyUpdates", typeof(AmazonInventoryExport));
+            _mapping.Add("AmazonRenewedInventoryExport", typeof(AmazonInventoryExport));
             //pending _mapping.Add("AmazonActiveListingUpdates", typeof(AmazonProcessReports));
             //pending _mapping.Add("AmazonListingDataManagement", typeof(AmazonProcessProducts));
             //pending _mapping.Add("AmazonReferralFeeUpdates", typeof(AmazonProcessReports));

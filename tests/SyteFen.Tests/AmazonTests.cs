@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using MySql.Data.MySqlClient;
 using SyteFen.BLL;
 using Xunit;
@@ -99,6 +100,61 @@ namespace SyteFen.Tests
             Assert.Contains("FAILED to send to Marketplace.  Please load file manually", (string)db.Scalar(
                 "SELECT Body FROM Email WHERE EmailType = 'MarketplaceFeedSubmitError' AND EmailTo = 'amazon.team@company.example' AND Body LIKE @file ORDER BY EmailId DESC LIMIT 1",
                 new MySqlParameter("@file", "%" + worker.LastFileName + "%")));
+        }
+
+        /// <summary>
+        /// Runs the inventory export of the Amazon sales channel's listing CALVINO7001 (12.50, 3 in stock); returns the
+        /// file's lines.
+        /// </summary>
+        private string[] RunInventoryExport(string taskName, bool feedInProcess, params string[] parameters)
+        {
+            string exports = Path.Combine(Path.GetTempPath(), "sytefen-amazon-inventory") + "/";
+            if (Directory.Exists(exports))
+                Directory.Delete(exports, true);
+            db.Scalar("DELETE FROM AmazonFeed; INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (2, 'Amazon RenroTix', 1); " +
+                      "REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, MarketplaceSku, ListPrice, Quantity) VALUES (7001, 2, 'CALVINO7001', 12.50, 3)");
+            if (feedInProcess)
+                db.Scalar("INSERT INTO AmazonFeed (FeedId, FeedType, FeedProcessingStatus, CreateDate, ModifyUser) VALUES ('50012018300', '_POST_FLAT_FILE_PRICEANDQUANTITYONLY_UPDATE_DATA_', '_IN_PROGRESS_', NOW(), 1)");
+            var worker = db.CreateWorker(taskName, 0, false, new[] { "AccessKeyId", "AKIAIOSFODNN7EXAMPLE", "SecretAccessKey", "wJalrXUtnFEMI/K7MDENG",
+                "ServiceUrl", "http://127.0.0.1:8091/amazon", "MarketplaceId", "ATVPDKIKX0DER", "MerchantId", "A2SELLER", "SalesChannelId", "2",
+                "ExportFilePath", exports, "ExportFileName", "AmazonInventory", "ExportNotification", "amazon.team@company.example" }.Concat(parameters).ToArray());
+            worker.ScheduledExport = parameters.Length > 0;
+            worker.Process();
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            return File.ReadAllLines(exports + worker.LastFileName);
+        }
+
+        [Fact]
+        public void AmazonExportMainSubmitsTheInventoryLoaderFile()
+        {
+            string[] lines = RunInventoryExport("AmazonExportMain", false);
+
+            Assert.StartsWith("sku\tproduct-id\tproduct-id-type\tprice", lines[0]);
+            Assert.StartsWith("CALVINO7001\t\t\t12.50\t\t\t11\t3\ta\t", lines.Single(l => l.StartsWith("CALVINO7001")));
+            Assert.Equal(lines[0].Split('\t').Length, lines[1].Split('\t').Length);
+            Assert.Contains(standIn.Received("POST /amazon/?"), r => r.Contains("FeedType=_POST_FLAT_FILE_INVLOADER_DATA_") && r.Contains("CALVINO7001"));
+            Assert.Equal(1L, db.Scalar("SELECT COUNT(*) FROM AmazonFeed WHERE FeedType = '_POST_FLAT_FILE_INVLOADER_DATA_' AND FeedId = '50012018346'"));
+        }
+
+        [Fact]
+        public void AmazonExportQtyUpdatesWaitsForTheFeedStillInProcess()
+        {
+            string[] lines = RunInventoryExport("AmazonExportQtyUpdates", true);
+
+            Assert.Equal(new[] { "sku\tquantity", "CALVINO7001\t3" }, lines.Where(l => l.StartsWith("sku") || l.StartsWith("CALVINO7001")));
+            Assert.Equal(1L, db.Scalar("SELECT COUNT(*) FROM AmazonFeed"));
+            Assert.Contains("a previous file is still in process", (string)db.Scalar(
+                "SELECT Body FROM Email WHERE EmailType = 'MarketplaceFeedSubmitError' AND Subject LIKE '%AmazonExportQtyUpdates%' ORDER BY EmailId DESC LIMIT 1"));
+        }
+
+        [Fact]
+        public void AmazonRenewedInventoryExportSendsNoStockInAZeroQuantityExport()
+        {
+            string[] lines = RunInventoryExport("AmazonRenewedInventoryExport", false, "ZeroQtyExport", "true");
+
+            Assert.Equal("CALVINO7001\t12.50\t\t\t0\t\t\tDEFAULT", lines.Single(l => l.StartsWith("CALVINO7001")));
+            Assert.Contains(standIn.Received("POST /amazon/?"), r => r.Contains("FeedType=_POST_FLAT_FILE_PRICEANDQUANTITYONLY_UPDATE_DATA_") && r.Contains("CALVINO7001\t12.50"));
         }
 
         [Fact]

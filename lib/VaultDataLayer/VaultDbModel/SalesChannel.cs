@@ -40,4 +40,14 @@ namespace VaultDbModel
         public string PublishStatus { get; set; }
         public string StatusChangeReason { get; set; }
     }
+
+    /// <summary>
+    /// A listing of an Amazon sales channel as its inventory file gives it (SalesChannelRespository.GetAmazonInventoryExportData).
+    /// </summary>
+    public class spGetAmazonInventoryExportData_Result
+    {
+        public string Sku { get; set; }
+        public decimal ListPrice { get; set; }
+        public int Quantity { get; set; }
+    }
 }
