@@ -48,7 +48,7 @@ INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId,
 -- For WalmartListingUpdates: listing 6001, a mouse that a vendor has 5 of, on Walmart (item 246810) at 21.00 with no
 -- stock and no category yet; Walmart's category for its Etilize category.
 INSERT IGNORE INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES (6001, 'Logitech', 'M185', 'Wireless mouse M185', '097855066001', '2026-12-01', 1);
-INSERT IGNORE INTO VendorProduct (VendorId, VendorSku, QtyAvailable, ProductId) VALUES (2, 'LIST-6001', 5, 6001);
+INSERT IGNORE INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, ProductId) VALUES (2, 'LIST-6001', 'Logitech', 'M185', 5, 6001);
 REPLACE INTO ProductListing (ProductListingId, ProductId, EtilizeCategoryId, ListPrice, Map, ModifyDate) VALUES (6001, 6001, 77, 19.99, 24.99, '2026-12-01');
 REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SourceProductId, MarketplaceSku, ListPrice, Quantity, ProductModifyDate)
   VALUES (6001, 1, 6001, '246810', 21.00, 0, '2026-11-01');

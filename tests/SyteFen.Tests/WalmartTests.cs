@@ -175,7 +175,7 @@ namespace SyteFen.Tests
             Directory.CreateDirectory(exports);
             db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (1, 'Walmart RenroTix', 3); " +
                       "INSERT IGNORE INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES (6001, 'Logitech', 'M185', 'Wireless mouse M185', '097855066001', NOW(), 1); " +
-                      "DELETE FROM VendorProduct WHERE VendorSku = 'LIST-6001'; INSERT INTO VendorProduct (VendorId, VendorSku, QtyAvailable, ProductId) VALUES (2, 'LIST-6001', 5, 6001); " +
+                      "DELETE FROM VendorProduct WHERE VendorSku = 'LIST-6001'; INSERT INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, ProductId) VALUES (2, 'LIST-6001', 'Logitech', 'M185', 5, 6001); " +
                       "REPLACE INTO ProductListing (ProductListingId, ProductId, EtilizeCategoryId, ListPrice, Map, ModifyDate) VALUES (6001, 6001, 77, 19.99, 24.99, NOW()); " +
                       "REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SourceProductId, MarketplaceSku, ListPrice, Quantity, ProductModifyDate) VALUES (6001, 1, 6001, '246810', 21.00, 0, NOW() - INTERVAL 1 DAY); " +
                       "INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) VALUES (3, 77, 'Computer Mice')");
