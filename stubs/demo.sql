@@ -72,7 +72,7 @@ INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId) VALUES (9003, 
 INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (9003, 9003, '1Z999AA10000000001', 'UPSG', '2026-12-18');
 INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (9003, 9003, 'M185', 1);
 -- For the Amazon inventory exports: a listing of the Amazon sales channel.
-INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, MarketplaceSku, ListPrice, Quantity) VALUES (7001, 2, 'CALVINO7001', 12.50, 3);
+INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (7001, 2, 'CALVINO7001', 12.50, 3);
 
 -- VendorProcessor: the vendor feeds, each fetching its file from /vendors/ on this machine's FTP server (start.sh puts
 -- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles.

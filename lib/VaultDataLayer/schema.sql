@@ -265,6 +265,7 @@ CREATE TABLE IF NOT EXISTS ProductListingSalesChannel (
   ProductListingId INT NOT NULL,
   SalesChannelId INT NOT NULL,
   SourceProductId INT NULL,
+  SellerSku VARCHAR(100) NULL,
   MarketplaceSku VARCHAR(100) NULL,
   MarketplaceClassificationCode VARCHAR(255) NULL,
   MarketplaceProductClassificationId INT NULL,

@@ -112,7 +112,7 @@ namespace SyteFen.Tests
             if (Directory.Exists(exports))
                 Directory.Delete(exports, true);
             db.Scalar("DELETE FROM AmazonFeed; INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (2, 'Amazon RenroTix', 1); " +
-                      "REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, MarketplaceSku, ListPrice, Quantity) VALUES (7001, 2, 'CALVINO7001', 12.50, 3)");
+                      "REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (7001, 2, 'CALVINO7001', 12.50, 3)");
             if (feedInProcess)
                 db.Scalar("INSERT INTO AmazonFeed (FeedId, FeedType, FeedProcessingStatus, CreateDate, ModifyUser) VALUES ('50012018300', '_POST_FLAT_FILE_PRICEANDQUANTITYONLY_UPDATE_DATA_', '_IN_PROGRESS_', NOW(), 1)");
             var worker = db.CreateWorker(taskName, 0, false, new[] { "AccessKeyId", "AKIAIOSFODNN7EXAMPLE", "SecretAccessKey", "wJalrXUtnFEMI/K7MDENG",

@@ -37,14 +37,14 @@ namespace VaultDataLayer.Repositories
         }
 
         /// <summary>
-        /// The active listings of the sales channel that the marketplace knows (by their marketplace SKU), with their
-        /// price and quantity (0 with zeroQtyExport).
+        /// The active listings of the sales channel that have their seller SKU, with their price and quantity (0 with
+        /// zeroQtyExport).
         /// </summary>
         public List<spGetAmazonInventoryExportData_Result> GetAmazonInventoryExportData(int salesChannelId, bool zeroQtyExport)
         {
             return Context.Database.SqlQuery<spGetAmazonInventoryExportData_Result>(
-                "SELECT MarketplaceSku AS Sku, ListPrice, IF(@zeroQtyExport, 0, Quantity) AS Quantity FROM ProductListingSalesChannel " +
-                "WHERE SalesChannelId = @salesChannelId AND Active AND MarketplaceSku IS NOT NULL ORDER BY MarketplaceSku",
+                "SELECT SellerSku AS Sku, ListPrice, IF(@zeroQtyExport, 0, Quantity) AS Quantity FROM ProductListingSalesChannel " +
+                "WHERE SalesChannelId = @salesChannelId AND Active AND SellerSku IS NOT NULL ORDER BY SellerSku",
                 new MySqlParameter("@salesChannelId", salesChannelId), new MySqlParameter("@zeroQtyExport", zeroQtyExport)).ToList();
         }
 
