@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using VaultDataLayer.Repositories;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.OrderLibrary;
 using SyteFen.BLL;
 using VaultDbModel;

@@ -20,7 +20,10 @@ INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequenc
   (9, 'AmazonRenewedTrackingExport', 'Amazon Renewed Tracking Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL),
   (10, 'AmazonExportMain', 'Amazon Export Main', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL),
   (11, 'AmazonExportQtyUpdates', 'Amazon Export Qty Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL),
-  (12, 'AmazonRenewedInventoryExport', 'Amazon Renewed Inventory Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL)
+  (12, 'AmazonRenewedInventoryExport', 'Amazon Renewed Inventory Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL),
+  (13, 'AmazonActiveListingUpdates', 'Amazon Active Listing Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
+  (14, 'AmazonReferralFeeUpdates', 'Amazon Referral Fee Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
+  (15, 'AmazonUnshippedOrdersReport', 'Amazon Unshipped Orders Report', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
@@ -71,8 +74,12 @@ INSERT IGNORE INTO AmazonOrderLineNew (AmazonOrderLineId, AmazonOrderNewId, Orde
 INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId) VALUES (9003, 9003, 1);
 INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (9003, 9003, '1Z999AA10000000001', 'UPSG', '2026-12-18');
 INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (9003, 9003, 'M185', 1);
--- For the Amazon inventory exports: a listing of the Amazon sales channel.
-INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (7001, 2, 'CALVINO7001', 12.50, 3);
+-- For the Amazon inventory exports: a listing of the Amazon sales channel. For AmazonActiveListingUpdates: two listings
+-- matched by default to Amazon, whose ASINs are not known yet (the reports are tests/SyteFen.Tests/AmazonReports).
+INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES
+  (7001, 2, 'CALVINO7001', 12.50, 3), (6101, 2, 'CALVINO6001', 19.99, 5), (6104, 2, 'CALVINO5004', 10.00, 6);
+INSERT IGNORE INTO MarketplaceProductListingXref (MarketplaceProductListingXrefId, MarketplaceId, ProductListingSalesChannelId, MarketplaceProductListingStatusId, SourceId, CreateDate)
+SELECT ProductListingId, 1, ProductListingSalesChannelId, 1, 2, '2026-12-18' FROM ProductListingSalesChannel WHERE SalesChannelId = 2 AND ProductListingId IN (6101, 6104);
 
 -- VendorProcessor: the vendor feeds, each fetching its file from /vendors/ on this machine's FTP server (start.sh puts
 -- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles.
@@ -122,6 +129,9 @@ JOIN (SELECT 'AccessKeyId' ParamName, 'AKIAIOSFODNN7EXAMPLE' ParamValue UNION AL
       SELECT 'SalesChannelId', '2' UNION ALL SELECT 'ExportFilePath', '/tmp/sytefen-svc/amazon/{task}/' UNION ALL SELECT 'ExportFileName', '{task}' UNION ALL
       SELECT 'ExportNotification', 'amazon.team@company.example') p
 WHERE t.TaskId IN (8, 9, 10, 11, 12);
+INSERT INTO DemoParameter VALUES (13, 'LocalFileName', 'ALL_LISTINGS.TXT'), (14, 'LocalFileName', 'REFERRAL_FEES.TXT'),
+  (15, 'LocalFileName', 'UNSHIPPED_ORDERS.TXT'), (13, 'LocalFileImportPath', '/tmp/sytefen-svc/amazon/process/'),
+  (14, 'LocalFileImportPath', '/tmp/sytefen-svc/amazon/process/'), (15, 'LocalFileImportPath', '/tmp/sytefen-svc/amazon/process/');
 
 INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)

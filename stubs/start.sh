@@ -1,6 +1,6 @@
 #!/bin/bash
 # Starts SyteFen on this machine: the services, the Vault schema and stubs/demo.sql, the vendor feeds' sample files on
-# the FTP server, the HTTP stand-in on 127.0.0.1:8089 (data in $SVC/standin, given the files of
+# the FTP server, Amazon's sample reports, the HTTP stand-in on 127.0.0.1:8089 (data in $SVC/standin, given the files of
 # tests/SyteFen.Tests/StandInFiles), then the window, on the Xvfb display :99 when no DISPLAY is set.
 # PROCESSOR and SERVER_LOCATION, when set, replace those of Processor.config.xml beside the exe.
 set -euo pipefail
@@ -10,7 +10,8 @@ bash stubs/services.sh
 mariadb -uroot vault < stubs/demo.sql
 mkdir -p "$SVC/ftproot/vendors" && cp -n tests/SyteFen.Tests/VendorFiles/* "$SVC/ftproot/vendors/"
 mkdir -p "$SVC/standin" && cp -rn tests/SyteFen.Tests/StandInFiles/. "$SVC/standin/"
-mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports"
+mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process"
+cp -n tests/SyteFen.Tests/AmazonReports/* "$SVC/amazon/process/"
 dotnet build SyteFen.slnx -c Release -nologo -v q
 out=src/bin/Release/net48
 cp src/Processor.config.xml $out/

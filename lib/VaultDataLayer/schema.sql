@@ -267,6 +267,7 @@ CREATE TABLE IF NOT EXISTS ProductListingSalesChannel (
   SourceProductId INT NULL,
   SellerSku VARCHAR(100) NULL,
   MarketplaceSku VARCHAR(100) NULL,
+  ReferralFee DECIMAL(12,2) NULL,
   MarketplaceClassificationCode VARCHAR(255) NULL,
   MarketplaceProductClassificationId INT NULL,
   ListPrice DECIMAL(12,2) NOT NULL,
@@ -445,3 +446,72 @@ CREATE TABLE IF NOT EXISTS MarketplaceCarrierXref (
   MarketplaceShipMethod VARCHAR(100) NULL,
   PRIMARY KEY (MarketplaceId, VendorCarrierCode)
 );
+
+-- The marketplaces, and each listing's match on its marketplace (Amazon: the ASIN and listing id) with how sure it is.
+CREATE TABLE IF NOT EXISTS Marketplace (
+  MarketplaceId INT PRIMARY KEY,
+  Name VARCHAR(50) NOT NULL UNIQUE
+);
+INSERT IGNORE INTO Marketplace (MarketplaceId, Name) VALUES (1, 'Amazon'), (3, 'Walmart');
+
+CREATE TABLE IF NOT EXISTS MarketplaceProductListingStatus (
+  MarketplaceProductListingStatusId INT PRIMARY KEY,
+  StatusName VARCHAR(30) NOT NULL,
+  Active TINYINT(1) NOT NULL DEFAULT 1
+);
+INSERT IGNORE INTO MarketplaceProductListingStatus (MarketplaceProductListingStatusId, StatusName) VALUES
+  (1, 'NEW'), (2, 'VERIFIED'), (3, 'UNVERIFIED'), (4, 'ERROR'), (5, 'REJECTED'), (6, 'REVIEW'), (7, 'DELETED');
+
+CREATE TABLE IF NOT EXISTS OverrideReason (
+  OverrideReasonId INT PRIMARY KEY,
+  OverrideIssue VARCHAR(100) NOT NULL
+);
+INSERT IGNORE INTO OverrideReason (OverrideReasonId, OverrideIssue) VALUES (1, 'Unable to find Marketplace Sku'), (2, 'Incomplete Listing');
+
+CREATE TABLE IF NOT EXISTS MarketplaceProductListingSource (
+  SourceId INT PRIMARY KEY,
+  SourceDescription VARCHAR(100) NOT NULL
+);
+INSERT IGNORE INTO MarketplaceProductListingSource (SourceId, SourceDescription) VALUES
+  (1, 'User Entered'), (2, 'Marketplace Default Matching'), (3, 'Warehouse'), (4, 'Marketplace Search');
+
+CREATE TABLE IF NOT EXISTS MarketplaceProductListingXref (
+  MarketplaceProductListingXrefId INT AUTO_INCREMENT PRIMARY KEY,
+  MarketplaceId INT NOT NULL,
+  ProductListingSalesChannelId INT NOT NULL,
+  MarketplaceSku VARCHAR(100) NULL,
+  MarketplaceListingId VARCHAR(100) NULL,
+  MarketplaceProductListingStatusId INT NOT NULL,
+  OverrideReasonId INT NULL,
+  ExcludeReason VARCHAR(255) NULL,
+  SourceId INT NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+CREATE OR REPLACE VIEW vMarketplaceProductListingXref AS
+SELECT x.MarketplaceProductListingXrefId, l.ProductParentId, x.MarketplaceId, x.MarketplaceSku, x.MarketplaceListingId, s.StatusName,
+       src.SourceDescription, x.CreateDate
+FROM MarketplaceProductListingXref x
+JOIN MarketplaceProductListingStatus s ON s.MarketplaceProductListingStatusId = x.MarketplaceProductListingStatusId
+JOIN MarketplaceProductListingSource src ON src.SourceId = x.SourceId
+LEFT JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.ProductListingSalesChannelId
+LEFT JOIN ProductListing l ON l.ProductListingId = c.ProductListingId;
+
+CREATE OR REPLACE VIEW vProductListing AS
+SELECT c.ProductListingSalesChannelId, c.SalesChannelId, c.SourceProductId, x.MarketplaceProductListingXrefId, x.MarketplaceSku,
+       src.SourceDescription AS MarketplaceProductListingSource, s.StatusName AS MarketplaceProductListingStatus
+FROM ProductListingSalesChannel c
+LEFT JOIN MarketplaceProductListingXref x ON x.ProductListingSalesChannelId = c.ProductListingSalesChannelId
+LEFT JOIN MarketplaceProductListingStatus s ON s.MarketplaceProductListingStatusId = x.MarketplaceProductListingStatusId
+LEFT JOIN MarketplaceProductListingSource src ON src.SourceId = x.SourceId;
+
+-- Amazon's reports as AmazonReportPickup saves them (tab-delimited, header row first, these columns in order).
+CREATE TABLE IF NOT EXISTS AmazonAllListingsReport (
+  ItemName VARCHAR(500), ListingId VARCHAR(50), SellerSku VARCHAR(100), Price DECIMAL(12,2), Quantity INT, ItemCondition VARCHAR(10),
+  Asin VARCHAR(20), Status VARCHAR(20));
+CREATE TABLE IF NOT EXISTS AmazonReferralFeeReport (
+  SellerSku VARCHAR(100), Asin VARCHAR(20), Price DECIMAL(12,2), EstimatedReferralFeePerUnit DECIMAL(12,2));
+CREATE TABLE IF NOT EXISTS AmazonUnshippedOrdersReport (
+  AmazonOrderId VARCHAR(50), OrderItemId VARCHAR(50), Sku VARCHAR(100), QuantityPurchased INT, QuantityShipped INT, QuantityToShip INT);

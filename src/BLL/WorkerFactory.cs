@@ -24,10 +24,10 @@ namespace SyteFen.BLL
             _mapping.Add("AmazonExportMain", typeof(AmazonInventoryExport));
             _mapping.Add("AmazonExportQtyUpdates", typeof(AmazonInventoryExport));
             _mapping.Add("AmazonRenewedInventoryExport", typeof(AmazonInventoryExport));
-            //pending _mapping.Add("AmazonActiveListingUpdates", typeof(AmazonProcessReports));
+            _mapping.Add("AmazonActiveListingUpdates", typeof(AmazonProcessReports));
             //pending _mapping.Add("AmazonListingDataManagement", typeof(AmazonProcessProducts));
-            //pending _mapping.Add("AmazonReferralFeeUpdates", typeof(AmazonProcessReports));
-            //pending _mapping.Add("AmazonUnshippedOrdersReport", typeof(AmazonProcessReports));
+            _mapping.Add("AmazonReferralFeeUpdates", typeof(AmazonProcessReports));
+            _mapping.Add("AmazonUnshippedOrdersReport", typeof(AmazonProcessReports));
             _mapping.Add("AmazonReportPickup", typeof(AmazonReportPickup));
             //pending _mapping.Add("AmazonRenroTixAppEagle", typeof(AppEagleExport));
             //pending _mapping.Add("ChannelAdvisorGetOrders", typeof(ChannelAdvisorGetOrders));

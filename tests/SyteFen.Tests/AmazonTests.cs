@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using MySql.Data.MySqlClient;
@@ -155,6 +156,75 @@ namespace SyteFen.Tests
 
             Assert.Equal("CALVINO7001\t12.50\t\t\t0\t\t\tDEFAULT", lines.Single(l => l.StartsWith("CALVINO7001")));
             Assert.Contains(standIn.Received("POST /amazon/?"), r => r.Contains("FeedType=_POST_FLAT_FILE_PRICEANDQUANTITYONLY_UPDATE_DATA_") && r.Contains("CALVINO7001\t12.50"));
+        }
+
+        /// <summary>
+        /// Runs the task on its report of AmazonReports, a file newer than the task's last file date.
+        /// </summary>
+        private BaseWorker RunProcessReports(string taskName, string report)
+        {
+            string reports = Path.Combine(Path.GetTempPath(), "sytefen-amazon-process-reports") + "/";
+            if (Directory.Exists(reports))
+                Directory.Delete(reports, true);
+            Directory.CreateDirectory(reports);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "AmazonReports", report), reports + report);
+            File.SetLastWriteTime(reports + report, DateTime.Now);
+            var worker = db.CreateWorker(taskName, 0, false, "LocalFileImportPath", reports, "LocalFileName", report);
+            worker.TaskLastRunFileDate = new DateTime(2026, 1, 1);
+            worker.Process();
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.Single(Directory.GetFiles(reports + "Archive/"));
+            return worker;
+        }
+
+        private void AddAmazonListing(int productListingId, string sellerSku)
+        {
+            db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (2, 'Amazon RenroTix', 1); " +
+                      "DELETE x FROM MarketplaceProductListingXref x JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.ProductListingSalesChannelId WHERE c.SellerSku = @sku; " +
+                      "REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (@id, 2, @sku, 19.99, 5); " +
+                      "INSERT INTO MarketplaceProductListingXref (MarketplaceId, ProductListingSalesChannelId, MarketplaceProductListingStatusId, SourceId, CreateDate) " +
+                      "SELECT 1, ProductListingSalesChannelId, 1, 2, NOW() FROM ProductListingSalesChannel WHERE ProductListingId = @id AND SalesChannelId = 2",
+                new MySqlParameter("@id", productListingId), new MySqlParameter("@sku", sellerSku));
+        }
+
+        private string Match(string sellerSku)
+        {
+            return (string)db.Scalar("SELECT CONCAT_WS(' ', v.StatusName, v.MarketplaceSku, v.MarketplaceListingId, o.OverrideIssue) FROM vMarketplaceProductListingXref v " +
+                "JOIN MarketplaceProductListingXref x ON x.MarketplaceProductListingXrefId = v.MarketplaceProductListingXrefId LEFT JOIN OverrideReason o ON o.OverrideReasonId = x.OverrideReasonId " +
+                "JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.ProductListingSalesChannelId WHERE c.SellerSku = @sku", new MySqlParameter("@sku", sellerSku));
+        }
+
+        [Fact]
+        public void AmazonActiveListingUpdatesTakesTheAsinsOfNewMatchesAndFlagsIncompleteListings()
+        {
+            AddAmazonListing(6101, "CALVINO6001");
+            AddAmazonListing(6104, "CALVINO5004");
+
+            RunProcessReports("AmazonActiveListingUpdates", "ALL_LISTINGS.TXT");
+
+            Assert.Equal("UNVERIFIED B004VF3TNK 1218ZK0Q6L1", Match("CALVINO6001"));
+            Assert.Equal("ERROR 1218ZK0Q6L4 Incomplete Listing", Match("CALVINO5004"));
+        }
+
+        [Fact]
+        public void AmazonReferralFeeUpdatesStoresTheFeeOfEachListing()
+        {
+            AddAmazonListing(6101, "CALVINO6001");
+
+            RunProcessReports("AmazonReferralFeeUpdates", "REFERRAL_FEES.TXT");
+
+            Assert.Equal(3.00m, db.Scalar("SELECT ReferralFee FROM ProductListingSalesChannel WHERE SellerSku = 'CALVINO6001'"));
+        }
+
+        [Fact]
+        public void AmazonUnshippedOrdersReportTakesTheQuantitiesShipped()
+        {
+            RunGetOrders();
+
+            RunProcessReports("AmazonUnshippedOrdersReport", "UNSHIPPED_ORDERS.TXT");
+
+            Assert.Equal(1, db.Scalar("SELECT QuantityShipped FROM AmazonOrderLineNew WHERE OrderItemId = '68828574383266'"));
         }
 
         [Fact]

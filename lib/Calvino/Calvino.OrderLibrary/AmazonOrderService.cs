@@ -94,6 +94,33 @@ namespace Calvino.OrderLibrary
             }
         }
 
+        /// <summary>
+        /// Gives the stored Amazon order that has none its internal order (its lines stay with the Amazon order).
+        /// </summary>
+        public void CreateNewAmazonOrder(spGetNewAmazonRenewedOrders_Result order, List<spGetNewAmazonRenewedOrderLines_Result> orderLines, out List<string> errors)
+        {
+            errors = new List<string>();
+            if (orderLines == null || orderLines.Count == 0)
+            {
+                errors.Add("Amazon order " + order.AmazonOrderId + " has no items.");
+                return;
+            }
+            using (var context = new VaultDbContext())
+            {
+                AmazonOrderNew amazonOrder = context.AmazonOrders.FirstOrDefault(o => o.AmazonOrderId == order.AmazonOrderId && o.InternalOrderId == null);
+                if (amazonOrder == null)
+                {
+                    errors.Add("Amazon order " + order.AmazonOrderId + " is not stored without an internal order.");
+                    return;
+                }
+                var internalOrder = new VaultDbModel.Order { MarketplaceOrderId = order.AmazonOrderId, OrderDate = order.PurchaseDate, CreateDate = DateTime.Now, CreateUser = userId };
+                context.Orders.Add(internalOrder);
+                context.SaveChanges();
+                amazonOrder.InternalOrderId = internalOrder.OrderId;
+                context.SaveChanges();
+            }
+        }
+
         private static decimal? Amount(Money money)
         {
             decimal amount;

@@ -7,6 +7,11 @@ namespace VaultDataLayer.Repositories
 {
     public class MarketplaceRepository : RepositoryBase
     {
+        public IQueryable<Marketplace> All
+        {
+            get { return Context.Marketplaces; }
+        }
+
         public List<vMarketplaceVendorCarrierXref> FindvMarketplaceVendorCarrierXrefs(string marketplaceName, int vendorId, string vendorCarrierCode)
         {
             return Context.vMarketplaceVendorCarrierXrefs.Where(x => x.MarketplaceName == marketplaceName && x.VendorId == vendorId && x.VendorCarrierCode == vendorCarrierCode).ToList();

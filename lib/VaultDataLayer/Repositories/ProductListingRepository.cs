@@ -9,5 +9,10 @@ namespace VaultDataLayer.Repositories
         {
             get { return Context.ProductListingStatusReasons; }
         }
+
+        public IQueryable<vProductListing> AllvProductListingsForSalesChannelId(int salesChannelId)
+        {
+            return Context.vProductListings.Where(l => l.SalesChannelId == salesChannelId);
+        }
     }
 }

@@ -21,10 +21,10 @@ namespace VaultDataLayer.Repositories
         }
 
         /// <summary>
-        /// Replaces the staging table's rows with the file's: '|'-delimited, a header row first, the table's columns in
-        /// order; an empty value loads as NULL. Returns the number of rows loaded.
+        /// Replaces the staging table's rows with the file's: '|'-delimited (or by the delimiter given), a header row
+        /// first, the table's columns in order; an empty value loads as NULL. Returns the number of rows loaded.
         /// </summary>
-        protected int BulkInsert(string table, string path)
+        protected int BulkInsert(string table, string path, char delimiter = '|')
         {
             var columns = Context.Database.SqlQuery<string>(
                 "SELECT COLUMN_NAME FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @table ORDER BY ORDINAL_POSITION",
@@ -37,7 +37,7 @@ namespace VaultDataLayer.Repositories
                 Context.Database.ExecuteSqlCommand("DELETE FROM " + table);
                 foreach (string line in File.ReadLines(path).Skip(1).Where(l => l.Trim().Length > 0))
                 {
-                    string[] values = line.TrimEnd('\r').Split('|');
+                    string[] values = line.TrimEnd('\r').Split(delimiter);
                     Context.Database.ExecuteSqlCommand(insert, columns.Select((c, i) =>
                         new MySqlParameter("@p" + i, i < values.Length && values[i].Trim().Length > 0 ? (object)values[i].Trim() : DBNull.Value)).ToArray<object>());
                     count++;

@@ -37,6 +37,21 @@ namespace VaultDataLayer.Repositories
         }
 
         /// <summary>
+        /// The Amazon orders that have no internal order yet.
+        /// </summary>
+        public List<spGetNewAmazonRenewedOrders_Result> GetNewAmazonRenewedOrders()
+        {
+            return Context.Database.SqlQuery<spGetNewAmazonRenewedOrders_Result>("SELECT AmazonOrderId, PurchaseDate FROM AmazonOrderNew WHERE InternalOrderId IS NULL").ToList();
+        }
+
+        public List<spGetNewAmazonRenewedOrderLines_Result> GetNewAmazonRenewedOrderLines(string amazonOrderId)
+        {
+            return Context.Database.SqlQuery<spGetNewAmazonRenewedOrderLines_Result>(
+                "SELECT l.OrderItemId, l.SellerSku, l.QuantityOrdered FROM AmazonOrderLineNew l JOIN AmazonOrderNew o ON o.AmazonOrderNewId = l.AmazonOrderNewId WHERE o.AmazonOrderId = @id",
+                new MySqlParameter("@id", amazonOrderId)).ToList();
+        }
+
+        /// <summary>
         /// The active listings of the sales channel that have their seller SKU, with their price and quantity (0 with
         /// zeroQtyExport).
         /// </summary>

@@ -44,6 +44,12 @@ namespace VaultDbModel
         public DbSet<MarketplaceReportRequest> MarketplaceReportRequests { get; set; }
         public DbSet<AmazonFeed> AmazonFeeds { get; set; }
         public DbSet<MarketplaceCarrierXref> MarketplaceCarrierXrefs { get; set; }
+        public DbSet<Marketplace> Marketplaces { get; set; }
+        public DbSet<MarketplaceProductListingXref> MarketplaceProductListingXrefs { get; set; }
+        public DbSet<MarketplaceProductListingStatus> MarketplaceProductListingStatuses { get; set; }
+        public DbSet<OverrideReason> OverrideReasons { get; set; }
+        public DbSet<vMarketplaceProductListingXref> vMarketplaceProductListingXrefs { get; set; }
+        public DbSet<vProductListing> vProductListings { get; set; }
         public DbSet<VendorOrderPackage> VendorOrderPackages { get; set; }
         public DbSet<VendorOrderPackageItem> VendorOrderPackageItems { get; set; }
         public DbSet<vMarketplaceVendorCarrierXref> vMarketplaceVendorCarrierXrefs { get; set; }
