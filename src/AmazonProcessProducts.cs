@@ -9,6 +9,7 @@ using System.Security.Cryptography;
 using MarketplaceWebServiceProducts;
 using MarketplaceWebServiceProducts.Model;
 using Calvino.IntegrationLibrary.AmazonMarketplace;
+using Product = MarketplaceWebServiceProducts.Model.Product;
 
 namespace SyteFen
 {

@@ -23,7 +23,8 @@ INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequenc
   (12, 'AmazonRenewedInventoryExport', 'Amazon Renewed Inventory Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL),
   (13, 'AmazonActiveListingUpdates', 'Amazon Active Listing Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
   (14, 'AmazonReferralFeeUpdates', 'Amazon Referral Fee Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
-  (15, 'AmazonUnshippedOrdersReport', 'Amazon Unshipped Orders Report', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01')
+  (15, 'AmazonUnshippedOrdersReport', 'Amazon Unshipped Orders Report', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
+  (16, 'AmazonListingDataManagement', 'Amazon Listing Data Management', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL)
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
@@ -80,6 +81,13 @@ INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId,
   (7001, 2, 'CALVINO7001', 12.50, 3), (6101, 2, 'CALVINO6001', 19.99, 5), (6104, 2, 'CALVINO5004', 10.00, 6);
 INSERT IGNORE INTO MarketplaceProductListingXref (MarketplaceProductListingXrefId, MarketplaceId, ProductListingSalesChannelId, MarketplaceProductListingStatusId, SourceId, CreateDate)
 SELECT ProductListingId, 1, ProductListingSalesChannelId, 1, 2, '2026-12-18' FROM ProductListingSalesChannel WHERE SalesChannelId = 2 AND ProductListingId IN (6101, 6104);
+-- For AmazonListingDataManagement: listing 6201 of the Logitech mouse (UPC 097855000022), its Amazon match in error.
+INSERT IGNORE INTO Product (MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES ('Logitech', '910-005565', 'Wireless mouse', '097855000022', '2026-12-18', 1);
+INSERT IGNORE INTO ProductListing (ProductListingId, ProductId, ProductParentId, ModifyDate)
+SELECT 6201, ProductId, 62, '2026-12-18' FROM Product WHERE MfgName = 'Logitech' AND MfgPartNo = '910-005565';
+INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (6201, 2, 'CALVINO6201', 21.99, 1);
+INSERT IGNORE INTO MarketplaceProductListingXref (MarketplaceProductListingXrefId, MarketplaceId, ProductListingSalesChannelId, MarketplaceProductListingStatusId, OverrideReasonId, SourceId, CreateDate)
+SELECT 6201, 1, ProductListingSalesChannelId, 4, 1, 2, '2026-12-18' FROM ProductListingSalesChannel WHERE ProductListingId = 6201;
 
 -- VendorProcessor: the vendor feeds, each fetching its file from /vendors/ on this machine's FTP server (start.sh puts
 -- the sample files of tests/SyteFen.Tests/VendorFiles there) into its own folder under /tmp/sytefen-svc/vendorfiles.

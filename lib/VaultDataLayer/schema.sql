@@ -250,15 +250,28 @@ FROM MarketplaceVendorCarrierXref;
 -- listing as a sales channel lists it: its price, stock and state there, and when each last changed.
 CREATE TABLE IF NOT EXISTS ProductListing (
   ProductListingId INT AUTO_INCREMENT PRIMARY KEY,
-  ProductId INT NOT NULL,
+  ProductId INT NULL,
   ProductParentId INT NULL,
   EtilizeProductId INT NULL,
   EtilizeCategoryId INT NULL,
-  ListPrice DECIMAL(12,2) NOT NULL,
+  ProductListingStatusId INT NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  ListPrice DECIMAL(12,2) NOT NULL DEFAULT 0,
   Map DECIMAL(12,2) NULL,
   Msrp DECIMAL(12,2) NULL,
-  ModifyDate DATETIME NOT NULL
+  StatusModifyDate DATETIME NULL,
+  CreateDate DATETIME NULL,
+  CreateUser INT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NULL
 );
+
+CREATE TABLE IF NOT EXISTS ProductListingStatus (
+  ProductListingStatusId INT PRIMARY KEY,
+  Description VARCHAR(50) NOT NULL,
+  Active TINYINT(1) NOT NULL DEFAULT 1
+);
+INSERT IGNORE INTO ProductListingStatus (ProductListingStatusId, Description) VALUES (1, 'NEW'), (2, 'ACTIVE');
 
 CREATE TABLE IF NOT EXISTS ProductListingSalesChannel (
   ProductListingSalesChannelId INT AUTO_INCREMENT PRIMARY KEY,
@@ -275,10 +288,16 @@ CREATE TABLE IF NOT EXISTS ProductListingSalesChannel (
   Msrp DECIMAL(12,2) NULL,
   Quantity INT NOT NULL,
   Active TINYINT(1) NOT NULL DEFAULT 1,
+  ManualListing TINYINT(1) NOT NULL DEFAULT 0,
+  AllowBackOrders TINYINT(1) NOT NULL DEFAULT 0,
+  ProductListingStatusId INT NULL,
+  StatusModifyDate DATETIME NULL,
   ProductListingStatusReasonId INT NULL,
   ListPriceModifyDate DATETIME NULL,
   QuantityModifyDate DATETIME NULL,
   ProductModifyDate DATETIME NULL,
+  CreateDate DATETIME NULL,
+  CreateUser INT NULL,
   ModifyDate DATETIME NULL,
   ModifyUser INT NULL,
   UNIQUE (ProductListingId, SalesChannelId)
@@ -335,7 +354,8 @@ CREATE TABLE IF NOT EXISTS WalmartFeedError (
 CREATE TABLE IF NOT EXISTS SalesChannel (
   SalesChannelId INT PRIMARY KEY,
   Name VARCHAR(100) NOT NULL UNIQUE,
-  MarketplaceId INT NULL
+  MarketplaceId INT NULL,
+  Active TINYINT(1) NOT NULL DEFAULT 1
 );
 
 CREATE TABLE IF NOT EXISTS ProductListingStatusReason (
@@ -460,7 +480,7 @@ CREATE TABLE IF NOT EXISTS MarketplaceProductListingStatus (
   Active TINYINT(1) NOT NULL DEFAULT 1
 );
 INSERT IGNORE INTO MarketplaceProductListingStatus (MarketplaceProductListingStatusId, StatusName) VALUES
-  (1, 'NEW'), (2, 'VERIFIED'), (3, 'UNVERIFIED'), (4, 'ERROR'), (5, 'REJECTED'), (6, 'REVIEW'), (7, 'DELETED');
+  (1, 'NEW'), (2, 'UNVERIFIED'), (3, 'VERIFIED'), (4, 'ERROR'), (5, 'REJECTED'), (6, 'REVIEW'), (7, 'DELETED');
 
 CREATE TABLE IF NOT EXISTS OverrideReason (
   OverrideReasonId INT PRIMARY KEY,
@@ -500,9 +520,10 @@ LEFT JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.Pro
 LEFT JOIN ProductListing l ON l.ProductListingId = c.ProductListingId;
 
 CREATE OR REPLACE VIEW vProductListing AS
-SELECT c.ProductListingSalesChannelId, c.SalesChannelId, c.SourceProductId, x.MarketplaceProductListingXrefId, x.MarketplaceSku,
+SELECT c.ProductListingSalesChannelId, l.ProductParentId, c.SalesChannelId, c.SourceProductId, x.MarketplaceProductListingXrefId, x.MarketplaceSku,
        src.SourceDescription AS MarketplaceProductListingSource, s.StatusName AS MarketplaceProductListingStatus
 FROM ProductListingSalesChannel c
+JOIN ProductListing l ON l.ProductListingId = c.ProductListingId
 LEFT JOIN MarketplaceProductListingXref x ON x.ProductListingSalesChannelId = c.ProductListingSalesChannelId
 LEFT JOIN MarketplaceProductListingStatus s ON s.MarketplaceProductListingStatusId = x.MarketplaceProductListingStatusId
 LEFT JOIN MarketplaceProductListingSource src ON src.SourceId = x.SourceId;
@@ -515,3 +536,41 @@ CREATE TABLE IF NOT EXISTS AmazonReferralFeeReport (
   SellerSku VARCHAR(100), Asin VARCHAR(20), Price DECIMAL(12,2), EstimatedReferralFeePerUnit DECIMAL(12,2));
 CREATE TABLE IF NOT EXISTS AmazonUnshippedOrdersReport (
   AmazonOrderId VARCHAR(50), OrderItemId VARCHAR(50), Sku VARCHAR(100), QuantityPurchased INT, QuantityShipped INT, QuantityToShip INT);
+
+-- The manufacturer names a marketplace's brands stand for, the product searches on a marketplace, and the attributes
+-- (such as Brand) the matched marketplace listings are to have.
+CREATE TABLE IF NOT EXISTS MarketplaceMfgNameReference (
+  MarketplaceId INT NOT NULL,
+  Brand VARCHAR(255) NOT NULL,
+  MfgName VARCHAR(255) NOT NULL,
+  PRIMARY KEY (MarketplaceId, Brand, MfgName)
+);
+
+CREATE TABLE IF NOT EXISTS MarketplaceProductListingSearch (
+  MarketplaceProductListingSearchId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductParentId INT NOT NULL,
+  SourceId INT NOT NULL,
+  SearchDate DATETIME NOT NULL,
+  Status VARCHAR(50) NULL,
+  ResponseError TEXT NULL,
+  NumberOfProducts INT NOT NULL,
+  NumberOfBundles INT NOT NULL,
+  NumberMatched INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS MarketplaceAttribute (
+  MarketplaceId INT NOT NULL,
+  AttributeName VARCHAR(100) NOT NULL,
+  PRIMARY KEY (MarketplaceId, AttributeName)
+);
+INSERT IGNORE INTO MarketplaceAttribute (MarketplaceId, AttributeName) VALUES (1, 'Brand');
+
+CREATE TABLE IF NOT EXISTS MarketplaceListingAttribute (
+  MarketplaceId INT NOT NULL,
+  MarketplaceSku VARCHAR(100) NOT NULL,
+  AttributeName VARCHAR(100) NOT NULL,
+  AttributeValue VARCHAR(500) NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL,
+  PRIMARY KEY (MarketplaceId, MarketplaceSku, AttributeName)
+);

@@ -25,7 +25,7 @@ namespace SyteFen.BLL
             _mapping.Add("AmazonExportQtyUpdates", typeof(AmazonInventoryExport));
             _mapping.Add("AmazonRenewedInventoryExport", typeof(AmazonInventoryExport));
             _mapping.Add("AmazonActiveListingUpdates", typeof(AmazonProcessReports));
-            //pending _mapping.Add("AmazonListingDataManagement", typeof(AmazonProcessProducts));
+            _mapping.Add("AmazonListingDataManagement", typeof(AmazonProcessProducts));
             _mapping.Add("AmazonReferralFeeUpdates", typeof(AmazonProcessReports));
             _mapping.Add("AmazonUnshippedOrdersReport", typeof(AmazonProcessReports));
             _mapping.Add("AmazonReportPickup", typeof(AmazonReportPickup));

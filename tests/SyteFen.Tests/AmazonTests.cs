@@ -228,6 +228,34 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void AmazonListingDataManagementVerifiesTheMatchAmazonFindsByUpcAndTakesBrands()
+        {
+            // listing 6201 of the Logitech mouse (UPC 097855000022), its Amazon match in error; the match 6101 knows its ASIN
+            // but not its brand
+            db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (2, 'Amazon RenroTix', 1); " +
+                      "INSERT IGNORE INTO Product (MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES ('Logitech', '910-005565', 'Wireless mouse', '097855000022', NOW(), 1); " +
+                      "REPLACE INTO ProductListing (ProductListingId, ProductId, ProductParentId, ModifyDate) SELECT 6201, ProductId, 62, NOW() FROM Product WHERE MfgName = 'Logitech' AND MfgPartNo = '910-005565'; " +
+                      "DELETE x FROM MarketplaceProductListingXref x JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.ProductListingSalesChannelId WHERE c.ProductListingId = 6201; " +
+                      "REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (6201, 2, 'CALVINO6201', 21.99, 1); " +
+                      "INSERT INTO MarketplaceProductListingXref (MarketplaceId, ProductListingSalesChannelId, MarketplaceProductListingStatusId, OverrideReasonId, SourceId, CreateDate) " +
+                      "SELECT 1, ProductListingSalesChannelId, 4, 1, 2, NOW() FROM ProductListingSalesChannel WHERE ProductListingId = 6201; " +
+                      "DELETE FROM MarketplaceListingAttribute WHERE MarketplaceSku = 'B004VF3TNK'");
+            AddAmazonListing(6101, "CALVINO6001");
+            db.Scalar("UPDATE MarketplaceProductListingXref x JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.ProductListingSalesChannelId " +
+                      "SET x.MarketplaceSku = 'B004VF3TNK' WHERE c.SellerSku = 'CALVINO6001'");
+            var worker = db.CreateWorker("AmazonListingDataManagement", 0, false);
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal("VERIFIED B004VF3TNK", Match("CALVINO6201"));
+            Assert.Equal("Marketplace Search", db.Scalar("SELECT v.SourceDescription FROM vMarketplaceProductListingXref v JOIN MarketplaceProductListingXref x ON x.MarketplaceProductListingXrefId = v.MarketplaceProductListingXrefId " +
+                "JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.ProductListingSalesChannelId WHERE c.SellerSku = 'CALVINO6201'"));
+            Assert.Equal("Logitech", db.Scalar("SELECT AttributeValue FROM MarketplaceListingAttribute WHERE MarketplaceId = 1 AND MarketplaceSku = 'B004VF3TNK' AND AttributeName = 'Brand'"));
+            Assert.Contains(standIn.Received("POST /amazon/Products/2011-10-01"), r => r.Contains("IdType=UPC") && r.Contains("IdList.Id.1=097855000022"));
+        }
+
+        [Fact]
         public void AmazonReportPickupRequestsDueReportsSavesDoneOnesAndFollowsFeeds()
         {
             // an all-listings report requested before (now done at Amazon), an unshipped-orders report due every hour,

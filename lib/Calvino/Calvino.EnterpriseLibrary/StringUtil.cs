@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Calvino.EnterpriseLibrary
 {
@@ -20,6 +21,14 @@ namespace Calvino.EnterpriseLibrary
         {
             bool result;
             return bool.TryParse(value, out result) ? result : defaultValue;
+        }
+
+        /// <summary>
+        /// The value's letters and digits only.
+        /// </summary>
+        public static string ToStringAlphaNumericOnly(this string value)
+        {
+            return new string(value.Where(char.IsLetterOrDigit).ToArray());
         }
 
         /// <summary>

@@ -55,6 +55,29 @@ namespace VaultDataLayer.Repositories
         }
 
         /// <summary>
+        /// Adds the listing's match on the marketplace; false, with the error, when it fails.
+        /// </summary>
+        public bool InsertMarketplaceProductListingXref(int marketplaceId, string marketplaceSku, string marketplaceListingId, int sourceId, int productListingSalesChannelId,
+            int statusId, int userId, out string error)
+        {
+            try
+            {
+                Context.Database.ExecuteSqlCommand(
+                    "INSERT INTO MarketplaceProductListingXref (MarketplaceId, ProductListingSalesChannelId, MarketplaceSku, MarketplaceListingId, MarketplaceProductListingStatusId, SourceId, CreateDate, ModifyUser) " +
+                    "VALUES (@marketplaceId, @plscId, @sku, @listingId, @statusId, @sourceId, NOW(), @userId)",
+                    new MySqlParameter("@marketplaceId", marketplaceId), new MySqlParameter("@plscId", productListingSalesChannelId), new MySqlParameter("@sku", marketplaceSku),
+                    new MySqlParameter("@listingId", (object)marketplaceListingId ?? DBNull.Value), new MySqlParameter("@statusId", statusId),
+                    new MySqlParameter("@sourceId", sourceId), new MySqlParameter("@userId", userId));
+                error = null;
+            }
+            catch (Exception ex)
+            {
+                error = ex.GetBaseException().Message;
+            }
+            return error == null;
+        }
+
+        /// <summary>
         /// The Amazon SKUs that several listings are matched to, with each listing's stock and product.
         /// </summary>
         public List<spGetAmazonDuplicateListings_Result> GetAmazonDuplicateListings()

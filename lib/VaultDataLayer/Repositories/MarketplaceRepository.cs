@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using MySql.Data.MySqlClient;
@@ -11,6 +12,71 @@ namespace VaultDataLayer.Repositories
         {
             get { return Context.Marketplaces; }
         }
+
+        public Marketplace FindById(int marketplaceId)
+        {
+            return Context.Marketplaces.FirstOrDefault(m => m.MarketplaceId == marketplaceId);
+        }
+
+        #region Amazon listing matches
+
+        /// <summary>
+        /// The Amazon matches still in error or unverified, with their catalog product's UPC, part number (letters and
+        /// digits only too), manufacturer and cheapest vendor, to look up on Amazon by UPC.
+        /// </summary>
+        public List<spGetMarketplaceListingsForSearch_Result> GetMarketplaceListingsForSkuSearch()
+        {
+            return Context.Database.SqlQuery<spGetMarketplaceListingsForSearch_Result>(
+                "SELECT x.MarketplaceId, m.Name AS MarketplaceName, s.StatusName, x.MarketplaceProductListingXrefId, l.ProductParentId, p.Upc AS ProductUpc, " +
+                "p.Upc AS ProductIdentifierValue, p.MfgPartNo, REGEXP_REPLACE(p.MfgPartNo, '[^A-Za-z0-9]', '') AS MfgPartNoStripped, p.MfgName AS ProductMfgName, " +
+                "(SELECT v.Name FROM VendorProduct vp JOIN Vendor v ON v.VendorId = vp.VendorId WHERE vp.ProductId = p.ProductId ORDER BY vp.Cost, v.Name LIMIT 1) AS SourceProductVendor, " +
+                "'EACH' AS UnitOfMeasure FROM MarketplaceProductListingXref x JOIN Marketplace m ON m.MarketplaceId = x.MarketplaceId " +
+                "JOIN MarketplaceProductListingStatus s ON s.MarketplaceProductListingStatusId = x.MarketplaceProductListingStatusId " +
+                "JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.ProductListingSalesChannelId JOIN ProductListing l ON l.ProductListingId = c.ProductListingId " +
+                "JOIN Product p ON p.ProductId = l.ProductId WHERE m.Name = 'Amazon' AND s.StatusName IN ('ERROR', 'UNVERIFIED')").ToList();
+        }
+
+        public IQueryable<fnGetMarketplaceMfgNameReferences_Result> GetMarketplaceMfgNameReferences(int marketplaceId, string brand)
+        {
+            return Context.MarketplaceMfgNameReferences.Where(r => r.MarketplaceId == marketplaceId && r.Brand == brand);
+        }
+
+        public void LogMarketplaceProductListingSearch(int productParentId, int sourceId, DateTime searchDate, string status, string responseError,
+            int numberOfProducts, int numberOfBundles, int numberMatched)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "INSERT INTO MarketplaceProductListingSearch (ProductParentId, SourceId, SearchDate, Status, ResponseError, NumberOfProducts, NumberOfBundles, NumberMatched) " +
+                "VALUES (@productParentId, @sourceId, @searchDate, @status, @responseError, @numberOfProducts, @numberOfBundles, @numberMatched)",
+                new MySqlParameter("@productParentId", productParentId), new MySqlParameter("@sourceId", sourceId), new MySqlParameter("@searchDate", searchDate),
+                new MySqlParameter("@status", (object)status ?? DBNull.Value), new MySqlParameter("@responseError", (object)responseError ?? DBNull.Value),
+                new MySqlParameter("@numberOfProducts", numberOfProducts), new MySqlParameter("@numberOfBundles", numberOfBundles), new MySqlParameter("@numberMatched", numberMatched));
+        }
+
+        /// <summary>
+        /// The matched marketplace SKUs that lack a value of one of their marketplace's attributes.
+        /// </summary>
+        public List<spGetMarketplaceListingsNeedingAttributes_Result> GetMarketplaceListingsNeedingAttributes()
+        {
+            return Context.Database.SqlQuery<spGetMarketplaceListingsNeedingAttributes_Result>(
+                "SELECT DISTINCT x.MarketplaceId, m.Name AS MarketplaceName, a.AttributeName, x.MarketplaceSku FROM MarketplaceProductListingXref x " +
+                "JOIN Marketplace m ON m.MarketplaceId = x.MarketplaceId JOIN MarketplaceAttribute a ON a.MarketplaceId = x.MarketplaceId " +
+                "LEFT JOIN MarketplaceListingAttribute v ON v.MarketplaceId = x.MarketplaceId AND v.MarketplaceSku = x.MarketplaceSku AND v.AttributeName = a.AttributeName " +
+                "WHERE x.MarketplaceSku IS NOT NULL AND v.AttributeValue IS NULL").ToList();
+        }
+
+        /// <summary>
+        /// Gives the marketplace SKU the attribute's value (the unit, when one is given, follows the value).
+        /// </summary>
+        public void UpdateMarketplaceListingAttribute(int marketplaceId, string marketplaceSku, string attributeName, string attributeValue, string unitOfMeasure, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "INSERT INTO MarketplaceListingAttribute (MarketplaceId, MarketplaceSku, AttributeName, AttributeValue, ModifyDate, ModifyUser) VALUES (@marketplaceId, @sku, @name, @value, NOW(), @userId) " +
+                "ON DUPLICATE KEY UPDATE AttributeValue = VALUES(AttributeValue), ModifyDate = VALUES(ModifyDate), ModifyUser = VALUES(ModifyUser)",
+                new MySqlParameter("@marketplaceId", marketplaceId), new MySqlParameter("@sku", marketplaceSku), new MySqlParameter("@name", attributeName),
+                new MySqlParameter("@value", string.IsNullOrEmpty(unitOfMeasure) ? attributeValue : attributeValue + " " + unitOfMeasure), new MySqlParameter("@userId", userId));
+        }
+
+        #endregion
 
         public List<vMarketplaceVendorCarrierXref> FindvMarketplaceVendorCarrierXrefs(string marketplaceName, int vendorId, string vendorCarrierCode)
         {

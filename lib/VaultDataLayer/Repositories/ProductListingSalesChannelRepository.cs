@@ -14,6 +14,15 @@ namespace VaultDataLayer.Repositories
             return Context.ProductListingSalesChannels.FirstOrDefault(p => p.ProductListingId == productListingId && p.SalesChannelId == salesChannelId);
         }
 
+        /// <summary>
+        /// Saves the listing as its ObjectState says; returns its id.
+        /// </summary>
+        public int? InsertOrUpdate(ProductListingSalesChannel productListingSalesChannel)
+        {
+            Save(productListingSalesChannel, productListingSalesChannel.ObjectState);
+            return productListingSalesChannel.ProductListingSalesChannelId;
+        }
+
         public void UpdateStatus(int productListingSalesChannelId, bool active, int? productListingStatusReasonId, int userId)
         {
             Context.Database.ExecuteSqlCommand(

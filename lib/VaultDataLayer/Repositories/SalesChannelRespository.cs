@@ -8,30 +8,32 @@ namespace VaultDataLayer.Repositories
 {
     public class SalesChannelRespository : RepositoryBase
     {
+        public IQueryable<SalesChannel> All
+        {
+            get { return Context.SalesChannels; }
+        }
+
         public SalesChannel FindByName(string name)
         {
             return Context.SalesChannels.FirstOrDefault(c => c.Name == name);
         }
 
         /// <summary>
-        /// Brings the sales channel's Walmart listings up to date with the product listings: a listing gets its row,
-        /// its price, MAP and MSRP, and its stock, the vendors' stock of its product (none with zeroQtyExport); each
-        /// change is dated with the run, as is a product listing changed since its row last was.
+        /// Brings the sales channel's Walmart listings up to date with their product listings: their price, MAP and MSRP,
+        /// and their stock, the vendors' stock of the product (none with zeroQtyExport); each change is dated with the
+        /// run, as is a product listing changed since its row last was.
         /// </summary>
         public void CreateWalmartInventoryListings(int taskId, int salesChannelId, bool zeroQtyExport, DateTime runDate, int userId)
         {
             const string LISTINGS = "UPDATE ProductListingSalesChannel c JOIN ProductListing pl ON pl.ProductListingId = c.ProductListingId ";
             const string CHANNEL = " WHERE c.SalesChannelId = @salesChannelId";
             Context.Database.ExecuteSqlCommand(
-                "INSERT INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SourceProductId, ListPrice, Map, Msrp, Quantity, Active, ListPriceModifyDate, QuantityModifyDate, ProductModifyDate, ModifyDate, ModifyUser) " +
-                "SELECT pl.ProductListingId, @salesChannelId, pl.ProductId, pl.ListPrice, pl.Map, pl.Msrp, 0, 1, @runDate, @runDate, @runDate, @runDate, @userId FROM ProductListing pl " +
-                "WHERE NOT EXISTS (SELECT 1 FROM ProductListingSalesChannel c WHERE c.ProductListingId = pl.ProductListingId AND c.SalesChannelId = @salesChannelId); " +
                 LISTINGS + "SET c.ListPrice = pl.ListPrice, c.Map = pl.Map, c.Msrp = pl.Msrp, c.ListPriceModifyDate = @runDate, c.ModifyDate = @runDate, c.ModifyUser = @userId" + CHANNEL +
                 " AND NOT (c.ListPrice <=> pl.ListPrice AND c.Map <=> pl.Map AND c.Msrp <=> pl.Msrp); " +
                 LISTINGS + "JOIN (SELECT l.ProductListingId, IF(@zeroQtyExport, 0, COALESCE(SUM(vp.QtyAvailable), 0)) AS Quantity FROM ProductListing l " +
                 "LEFT JOIN VendorProduct vp ON vp.ProductId = l.ProductId GROUP BY l.ProductListingId) s ON s.ProductListingId = c.ProductListingId " +
                 "SET c.Quantity = s.Quantity, c.QuantityModifyDate = @runDate, c.ModifyDate = @runDate, c.ModifyUser = @userId" + CHANNEL + " AND c.Quantity <> s.Quantity; " +
-                LISTINGS + "SET c.ProductModifyDate = @runDate" + CHANNEL + " AND pl.ModifyDate > c.ProductModifyDate",
+                LISTINGS + "SET c.ProductModifyDate = @runDate" + CHANNEL + " AND (c.ProductModifyDate IS NULL OR pl.ModifyDate > c.ProductModifyDate)",
                 new MySqlParameter("@salesChannelId", salesChannelId), new MySqlParameter("@zeroQtyExport", zeroQtyExport),
                 new MySqlParameter("@runDate", runDate), new MySqlParameter("@userId", userId));
         }

@@ -65,6 +65,7 @@ namespace VaultDbModel
     {
         [Key]
         public int ProductListingSalesChannelId { get; set; }
+        public int? ProductParentId { get; set; }
         public int? SalesChannelId { get; set; }
         public int? SourceProductId { get; set; }
         public int? MarketplaceProductListingXrefId { get; set; }
@@ -117,5 +118,52 @@ namespace VaultDbModel
         public string OrderItemId { get; set; }
         public string SellerSku { get; set; }
         public int QuantityOrdered { get; set; }
+    }
+}
+
+namespace VaultDbModel
+{
+    /// <summary>
+    /// A listing to look up on its marketplace by its UPC (MarketplaceRepository.GetMarketplaceListingsForSkuSearch).
+    /// </summary>
+    public class spGetMarketplaceListingsForSearch_Result
+    {
+        public int MarketplaceId { get; set; }
+        public string MarketplaceName { get; set; }
+        public string StatusName { get; set; }
+        public int MarketplaceProductListingXrefId { get; set; }
+        public int? ProductParentId { get; set; }
+        public string ProductUpc { get; set; }
+        public string ProductIdentifierValue { get; set; }
+        public string MfgPartNo { get; set; }
+        public string MfgPartNoStripped { get; set; }
+        public string ProductMfgName { get; set; }
+        public string SourceProductVendor { get; set; }
+        public string UnitOfMeasure { get; set; }
+    }
+
+    /// <summary>
+    /// A marketplace listing lacking an attribute (MarketplaceRepository.GetMarketplaceListingsNeedingAttributes).
+    /// </summary>
+    public class spGetMarketplaceListingsNeedingAttributes_Result
+    {
+        public int MarketplaceId { get; set; }
+        public string MarketplaceName { get; set; }
+        public string AttributeName { get; set; }
+        public string MarketplaceSku { get; set; }
+    }
+
+    /// <summary>
+    /// A manufacturer name a marketplace brand stands for (MarketplaceRepository.GetMarketplaceMfgNameReferences).
+    /// </summary>
+    [Table("MarketplaceMfgNameReference")]
+    public class fnGetMarketplaceMfgNameReferences_Result
+    {
+        [Key, Column(Order = 0)]
+        public int MarketplaceId { get; set; }
+        [Key, Column(Order = 1)]
+        public string Brand { get; set; }
+        [Key, Column(Order = 2)]
+        public string MfgName { get; set; }
     }
 }

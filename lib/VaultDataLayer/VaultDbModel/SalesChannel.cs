@@ -13,6 +13,7 @@ namespace VaultDbModel
         public int SalesChannelId { get; set; }
         public string Name { get; set; }
         public int? MarketplaceId { get; set; }
+        public bool Active { get; set; }
     }
 
     /// <summary>

@@ -50,6 +50,9 @@ namespace VaultDbModel
         public DbSet<OverrideReason> OverrideReasons { get; set; }
         public DbSet<vMarketplaceProductListingXref> vMarketplaceProductListingXrefs { get; set; }
         public DbSet<vProductListing> vProductListings { get; set; }
+        public DbSet<ProductListing> ProductListings { get; set; }
+        public DbSet<ProductListingStatus> ProductListingStatuses { get; set; }
+        public DbSet<fnGetMarketplaceMfgNameReferences_Result> MarketplaceMfgNameReferences { get; set; }
         public DbSet<VendorOrderPackage> VendorOrderPackages { get; set; }
         public DbSet<VendorOrderPackageItem> VendorOrderPackageItems { get; set; }
         public DbSet<vMarketplaceVendorCarrierXref> vMarketplaceVendorCarrierXrefs { get; set; }

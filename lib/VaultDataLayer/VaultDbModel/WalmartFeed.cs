@@ -54,11 +54,24 @@ namespace VaultDbModel
         public int ProductListingId { get; set; }
         public int SalesChannelId { get; set; }
         public int? SourceProductId { get; set; }
+        public string SellerSku { get; set; }
         public string MarketplaceClassificationCode { get; set; }
         public decimal ListPrice { get; set; }
         public decimal? Map { get; set; }
         public decimal? Msrp { get; set; }
         public int Quantity { get; set; }
+        public bool Active { get; set; }
+        public bool ManualListing { get; set; }
+        public bool AllowBackOrders { get; set; }
+        public int? ProductListingStatusId { get; set; }
+        public DateTime? StatusModifyDate { get; set; }
+        public DateTime? CreateDate { get; set; }
+        public int? CreateUser { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        public int? ModifyUser { get; set; }
+
+        [NotMapped]
+        public ObjectState ObjectState { get; set; }
 
         public virtual SalesChannel SalesChannel { get; set; }
         public virtual ProductListing ProductListing { get; set; }
@@ -75,6 +88,25 @@ namespace VaultDbModel
         public int? ProductParentId { get; set; }
         public int? EtilizeProductId { get; set; }
         public int? EtilizeCategoryId { get; set; }
+        public int? ProductListingStatusId { get; set; }
+        public string MfgPartNo { get; set; }
+        public DateTime? StatusModifyDate { get; set; }
+        public DateTime? CreateDate { get; set; }
+        public int? CreateUser { get; set; }
+        public DateTime ModifyDate { get; set; }
+        public int? ModifyUser { get; set; }
+
+        [NotMapped]
+        public ObjectState ObjectState { get; set; }
+    }
+
+    [Table("ProductListingStatus")]
+    public class ProductListingStatus
+    {
+        [Key]
+        public int ProductListingStatusId { get; set; }
+        public string Description { get; set; }
+        public bool Active { get; set; }
     }
 
     /// <summary>
