@@ -53,7 +53,10 @@ namespace SyteFen.Tests
 
         public void Dispose()
         {
-            process.Kill();
+            // the next test class's stand-in takes the port once this one has gone
+            if (!process.HasExited)
+                process.Kill();
+            process.WaitForExit();
         }
     }
 }
