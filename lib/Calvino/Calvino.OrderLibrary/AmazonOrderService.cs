@@ -41,10 +41,7 @@ namespace Calvino.OrderLibrary
 
                 if (amazonOrder == null)
                 {
-                    var internalOrder = new VaultDbModel.Order { MarketplaceOrderId = order.AmazonOrderId, OrderDate = order.PurchaseDate, CreateDate = DateTime.Now, CreateUser = userId };
-                    context.Orders.Add(internalOrder);
-                    context.SaveChanges();
-                    amazonOrder = new AmazonOrderNew { AmazonOrderId = order.AmazonOrderId, InternalOrderId = internalOrder.OrderId };
+                    amazonOrder = new AmazonOrderNew { AmazonOrderId = order.AmazonOrderId, InternalOrderId = InternalOrders.Add(context, order.AmazonOrderId, order.PurchaseDate, userId) };
                     context.AmazonOrders.Add(amazonOrder);
                 }
                 amazonOrder.PurchaseDate = order.PurchaseDate;
@@ -113,10 +110,7 @@ namespace Calvino.OrderLibrary
                     errors.Add("Amazon order " + order.AmazonOrderId + " is not stored without an internal order.");
                     return;
                 }
-                var internalOrder = new VaultDbModel.Order { MarketplaceOrderId = order.AmazonOrderId, OrderDate = order.PurchaseDate, CreateDate = DateTime.Now, CreateUser = userId };
-                context.Orders.Add(internalOrder);
-                context.SaveChanges();
-                amazonOrder.InternalOrderId = internalOrder.OrderId;
+                amazonOrder.InternalOrderId = InternalOrders.Add(context, order.AmazonOrderId, order.PurchaseDate, userId);
                 context.SaveChanges();
             }
         }

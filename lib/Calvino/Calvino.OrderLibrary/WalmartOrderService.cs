@@ -77,10 +77,7 @@ namespace Calvino.OrderLibrary
                 walmartOrder.Status = OrderStatus(walmartOrder.WalmartOrderLines.Select(l => l.Status.ToLower()).ToList());
                 if (walmartOrder.InternalOrderId == null)
                 {
-                    var internalOrder = new VaultDbModel.Order { MarketplaceOrderId = order.purchaseOrderId, OrderDate = order.orderDate, CreateDate = now, CreateUser = userId };
-                    context.Orders.Add(internalOrder);
-                    context.SaveChanges();
-                    walmartOrder.InternalOrderId = internalOrder.OrderId;
+                    walmartOrder.InternalOrderId = InternalOrders.Add(context, order.purchaseOrderId, order.orderDate, userId);
                 }
                 context.SaveChanges();
             }

@@ -25,6 +25,8 @@ namespace VaultDataLayer.Repositories
         private const string KEYSTONE = "Keystone";
 
         private const string VENDOR_ID = "(SELECT VendorId FROM Vendor WHERE Name = @vendor)";
+        // the vendor products not in the catalog yet, as spGetNewVendorProducts_Result gives them
+        private const string NEW_PRODUCTS = "SELECT vp.VendorProductId, vp.VendorSku, vp.MfgName, vp.MfgPartNo, vp.Description, vp.Upc FROM VendorProduct vp ";
         private static readonly string[] PRODUCT_COLUMNS = { "MfgName", "MfgPartNo", "Description", "Upc", "CategoryCode" };
         private static readonly string[] ALL_COLUMNS = PRODUCT_COLUMNS.Concat(new[] { "Cost", "QtyAvailable" }).ToArray();
 
@@ -201,9 +203,8 @@ namespace VaultDataLayer.Repositories
         /// </summary>
         public int PerformEssendantPostImportCleanup(DateTime runDate)
         {
-            return Context.Database.ExecuteSqlCommand(
-                "UPDATE VendorProduct SET QtyAvailable = 0 WHERE VendorId = " + VENDOR_ID + " AND QtyAvailable <> 0 AND (InventoryDate IS NULL OR InventoryDate < CAST(@runDate AS DATETIME))",
-                Parameters(ESSENDANT, runDate));
+            int vendorId = Context.Database.SqlQuery<int>("SELECT VendorId FROM Vendor WHERE Name = @vendor", new MySqlParameter("@vendor", ESSENDANT)).Single();
+            return ClearPreviosVendorInventory(vendorId, runDate).Value;
         }
 
         public List<spGetNewEssendantProducts_Result> GetNewEssendantProducts
@@ -284,7 +285,7 @@ namespace VaultDataLayer.Repositories
         public List<spGetNewVendorProducts_Result> GetNewVendorProducts(int taskId)
         {
             return Context.Database.SqlQuery<spGetNewVendorProducts_Result>(
-                "SELECT vp.VendorProductId, vp.VendorSku, vp.MfgName, vp.MfgPartNo, vp.Description, vp.Upc FROM VendorProduct vp JOIN Task t ON t.VendorId = vp.VendorId WHERE t.TaskId = @taskId AND vp.ProductId IS NULL",
+                NEW_PRODUCTS + "JOIN Task t ON t.VendorId = vp.VendorId WHERE t.TaskId = @taskId AND vp.ProductId IS NULL",
                 new MySqlParameter("@taskId", taskId)).ToList();
         }
 
@@ -345,7 +346,7 @@ namespace VaultDataLayer.Repositories
         private List<T> GetNewProducts<T>(string vendor)
         {
             return Context.Database.SqlQuery<T>(
-                "SELECT vp.VendorProductId, vp.VendorSku, vp.MfgName, vp.MfgPartNo, vp.Description, vp.Upc FROM VendorProduct vp JOIN Vendor v ON v.VendorId = vp.VendorId WHERE v.Name = @vendor AND vp.ProductId IS NULL",
+                NEW_PRODUCTS + "JOIN Vendor v ON v.VendorId = vp.VendorId WHERE v.Name = @vendor AND vp.ProductId IS NULL",
                 new MySqlParameter("@vendor", vendor)).ToList();
         }
 
