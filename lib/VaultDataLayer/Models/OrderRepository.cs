@@ -6,7 +6,11 @@ using VaultDbModel;
 
 namespace VaultDataLayer.Models
 {
-    public class OrderRepository : RepositoryBase
+    /// <summary>
+    /// The order repository of the files that import VaultDataLayer.Models: the one of VaultDataLayer.Repositories, with
+    /// the members the code calls under this name.
+    /// </summary>
+    public class OrderRepository : VaultDataLayer.Repositories.OrderRepository
     {
         /// <summary>
         /// The items of the packages the vendors shipped for the order, with their package and vendor order.

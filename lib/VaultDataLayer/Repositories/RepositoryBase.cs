@@ -16,7 +16,7 @@ namespace VaultDataLayer.Repositories
         /// </summary>
         protected void Save<T>(T entity, ObjectState state) where T : class
         {
-            Context.Entry(entity).State = state == ObjectState.Added ? EntityState.Added : EntityState.Modified;
+            Context.Entry(entity).State = state == ObjectState.Added || state == ObjectState.InsertNew ? EntityState.Added : EntityState.Modified;
             Context.SaveChanges();
         }
 

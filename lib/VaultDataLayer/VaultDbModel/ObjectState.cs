@@ -4,6 +4,7 @@ namespace VaultDbModel
     {
         Unchanged,
         Added,
-        Modified
+        Modified,
+        InsertNew
     }
 }

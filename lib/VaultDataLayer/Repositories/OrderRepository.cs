@@ -1,0 +1,11 @@
+using VaultDbModel;
+
+namespace VaultDataLayer.Repositories
+{
+    /// <summary>
+    /// The company's orders, their lines and vendor orders.
+    /// </summary>
+    public class OrderRepository : RepositoryBase
+    {
+    }
+}
