@@ -19,6 +19,7 @@ using RestSharp;
 using SyteFen.EnterpriseLibrary;
 using Calvino.EnterpriseLibrary;
 using Email = Calvino.EnterpriseLibrary.Email;
+using General = SyteFen.BLL.General;
 using Calvino.EnterpriseLibrary.AppException;
 using Calvino.IntegrationLibrary;
 using Calvino.IntegrationLibrary.Json;

@@ -11,6 +11,8 @@ using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Calvino.OrderLibrary;
 using General = SyteFen.BLL.General;
+using Email = Calvino.EnterpriseLibrary.Email;
+using OrderRepository = VaultDataLayer.Repositories.OrderRepository;
 
 namespace SyteFen
 {

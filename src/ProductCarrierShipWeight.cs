@@ -12,6 +12,7 @@ using VaultDataLayer.Repositories;
 using VaultDbModel;
 using VaultDataLayer.Models;
 using General = SyteFen.BLL.General;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {

@@ -7,6 +7,7 @@ using VaultDbModel;
 using SyteFen.BLL;
 using Calvino.EnterpriseLibrary;
 using Calvino.IntegrationLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {
@@ -126,7 +127,7 @@ namespace SyteFen
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Ready)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
                 }
 

@@ -7,6 +7,7 @@ using VaultDataLayer.Models;
 using SyteFen.BLL;
 using Calvino.EnterpriseLibrary;
 using Calvino.IntegrationLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {
@@ -119,7 +120,7 @@ namespace SyteFen
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Ready)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
                 }
 

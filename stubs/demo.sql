@@ -35,7 +35,7 @@ INSERT IGNORE INTO WalmartOrder (WalmartOrderId, PurchaseOrderId, OrderDate, Sta
   VALUES (9001, '1796277083023', '2026-12-17', 'Unshipped', 'Standard', 9001, '2026-12-17', '2026-12-17', 1);
 INSERT IGNORE INTO WalmartOrderLine (WalmartOrderLineId, WalmartOrderId, LineNumber, MfgPartNo, Status, QtyAmount, QtyUnitOfMeasure, ProductAmount, EstimatedEarnings)
   VALUES (9001, 9001, 1, '910-005565', 'Acknowledged', 1, 'EACH', 21.75, 19.14);
-INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId) VALUES (9001, 9001, 1);
+INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId, Status) VALUES (9001, 9001, 1, 'Shipped');
 INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (9001, 9001, '1Z999AA10123456784', 'UPSG', '2026-12-18');
 INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (9001, 9001, '910 005565', 1);
 INSERT IGNORE INTO MarketplaceVendorCarrierXref (MarketplaceName, VendorId, VendorCarrierCode, VendorCarrierDescription, MarketplaceCarrierName)
@@ -72,7 +72,7 @@ INSERT IGNORE INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, 
 INSERT IGNORE INTO AmazonOrderNew (AmazonOrderNewId, AmazonOrderId, PurchaseDate, LastUpdateDate, OrderStatus, InternalOrderId, ModifyDate, ModifyUser)
   VALUES (9003, '114-0000000-0000001', '2026-12-17', '2026-12-17', 'Unshipped', 9003, '2026-12-17', 1);
 INSERT IGNORE INTO AmazonOrderLineNew (AmazonOrderLineId, AmazonOrderNewId, OrderItemId, SellerSku, QuantityOrdered, QuantityShipped) VALUES (9003, 9003, '11111111111111', 'M185', 1, 0);
-INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId) VALUES (9003, 9003, 1);
+INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId, Status) VALUES (9003, 9003, 1, 'Shipped');
 INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (9003, 9003, '1Z999AA10000000001', 'UPSG', '2026-12-18');
 INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (9003, 9003, 'M185', 1);
 -- For the Amazon inventory exports: a listing of the Amazon sales channel. For AmazonActiveListingUpdates: two listings
@@ -145,3 +145,42 @@ INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoPara
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
 SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+
+-- AutomaticOrderProcessing, VendorOrderSubmissionRetry, VendorOrdersStatusUpdate, VendorOrderTrackingUpdate,
+-- ProductCarrierShipWeightUpdate: the processor 'SyteFen'; the company's integration service is the stand-in's
+-- /integration. The retry and status tasks last ran just now: they run 30 minutes after the start, or when forced.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (204, 'AutomaticOrderProcessing', 'Automatic Order Processing', 'SyteFen', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
+  (205, 'VendorOrderSubmissionRetry', 'Vendor Order Submission Retry', 'SyteFen', 'Local', 'Interval', 30, 1, 1, NOW()),
+  (206, 'VendorOrdersStatusUpdate', 'Vendor Orders Status Update', 'SyteFen', 'Local', 'Interval', 30, 1, 1, NOW()),
+  (207, 'VendorOrderTrackingUpdate', 'Vendor Order Tracking Update', 'SyteFen', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
+  (208, 'ProductCarrierShipWeightUpdate', 'Product Carrier Ship Weight Update', 'SyteFen', 'Local', 'Interval', 60, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('OrderProcessorUserId');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 204, ParameterId, '3' FROM Parameter WHERE ParamName = 'OrderProcessorUserId'
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+-- two new Walmart orders for the two purchasers on today's schedule; purchase order PO-3001 awaiting submission to
+-- D&H; PO-3002, submitted, whose D&H order has shipped; a D&H order DH-777 without purchase order; product C1009
+-- shipped alone in a package whose weight UPS knows
+INSERT INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (1, 'Walmart RenroTix', 3) ON DUPLICATE KEY UPDATE Name = VALUES(Name);
+INSERT INTO `Order` (OrderId, MarketplaceOrderId, MarketplaceOrderSource, SalesChannelId, Status, AssignedUserId, OrderDate, CreateDate, CreateUser) VALUES
+  (3001, 'AUTO-1', 'RenroTix', 1, 'New', NULL, '2026-12-18 08:00', NOW(), 1), (3002, 'AUTO-2', 'RenroTix', 1, 'New', NULL, '2026-12-18 09:00', NOW(), 1),
+  (3003, 'PO-3001', NULL, NULL, 'Processing', NULL, '2026-12-17', NOW(), 1), (3004, 'PO-3002', NULL, NULL, 'Processing', NULL, '2026-12-14', NOW(), 1),
+  (3005, 'DH-777', NULL, NULL, 'Processing', NULL, '2026-12-14', NOW(), 1)
+ON DUPLICATE KEY UPDATE Status = VALUES(Status), AssignedUserId = NULL;
+DELETE FROM MarketplaceResourceSchedule WHERE MarketplaceId = 3 AND ScheduleDate = CURDATE();
+INSERT INTO MarketplaceResourceSchedule (MarketplaceId, AssignedUserId, ScheduleDate) VALUES (3, 11, CURDATE()), (3, 12, CURDATE());
+DELETE i FROM VendorOrderPackageItem i JOIN VendorOrderPackage k ON k.VendorOrderPackageId = i.VendorOrderPackageId JOIN VendorOrder o ON o.VendorOrderId = k.VendorOrderId WHERE o.OrderId BETWEEN 3003 AND 3006;
+DELETE k FROM VendorOrderPackage k JOIN VendorOrder o ON o.VendorOrderId = k.VendorOrderId WHERE o.OrderId BETWEEN 3003 AND 3006;
+DELETE FROM VendorOrder WHERE OrderId BETWEEN 3003 AND 3006;
+INSERT INTO VendorPurchaseOrder (VendorPurchaseOrderId, OrderId, VendorId, PurchaseOrderNo, OrderStatusId, CreateDate) VALUES
+  (3001, 3003, 4, 'PO-3001', 1, NOW()), (3002, 3004, 4, 'PO-3002', 2, NOW())
+ON DUPLICATE KEY UPDATE OrderStatusId = VALUES(OrderStatusId);
+INSERT INTO VendorOrder (OrderId, VendorId, VendorPurchaseOrderId, VendorOrderNo, Status) VALUES
+  (3004, 4, 3002, NULL, 'Submitted'), (3005, 4, NULL, 'DH-777', 'Submitted'), (3006, 4, NULL, 'DH-778', 'Shipped');
+INSERT INTO VendorOrderPackage (VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (LAST_INSERT_ID() + 2, '1Z999AA10000003002', 'UPSG', '2026-12-15');
+INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (LAST_INSERT_ID(), 'C1009', 1);
+INSERT IGNORE INTO Product (MfgName, MfgPartNo, Description, CreateDate, CreateUser) VALUES ('Hasbro', 'C1009', 'Board game', NOW(), 1);
+UPDATE Product SET CarrierShipWeight = NULL, CarrierLength = NULL, CarrierWidth = NULL, CarrierHeight = NULL, CarrierDimensionalWeight = NULL WHERE MfgPartNo = 'C1009';

@@ -101,9 +101,13 @@ CREATE TABLE IF NOT EXISTS VendorProduct (
 );
 
 -- The vendors (distributors). The feeds find their vendor by Name; BlueStar's feed names its id, 13.
+-- A vendor whose system is down daily between UnavailableFrom and UnavailableTo takes no orders then.
 CREATE TABLE IF NOT EXISTS Vendor (
   VendorId INT PRIMARY KEY,
-  Name VARCHAR(100) NOT NULL UNIQUE
+  Name VARCHAR(100) NOT NULL UNIQUE,
+  Active TINYINT(1) NOT NULL DEFAULT 1,
+  UnavailableFrom TIME NULL,
+  UnavailableTo TIME NULL
 );
 
 INSERT IGNORE INTO Vendor (VendorId, Name) VALUES
@@ -130,8 +134,15 @@ CREATE TABLE IF NOT EXISTS Product (
   MfgPartNo VARCHAR(50) NOT NULL,
   Description VARCHAR(1000) NULL,
   Upc VARCHAR(50) NULL,
+  CarrierShipWeight DECIMAL(8,2) NULL,            -- pounds, as the carrier weighed a package holding one unit
+  CarrierLength DECIMAL(8,2) NULL,                -- inches, that package's
+  CarrierWidth DECIMAL(8,2) NULL,
+  CarrierHeight DECIMAL(8,2) NULL,
+  CarrierDimensionalWeight DECIMAL(8,2) NULL,
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL,
   UNIQUE (MfgName, MfgPartNo)
 );
 
@@ -173,9 +184,15 @@ FROM ArbitechPriceAvailabilityImport;
 CREATE TABLE IF NOT EXISTS `Order` (
   OrderId INT AUTO_INCREMENT PRIMARY KEY,
   MarketplaceOrderId VARCHAR(100) NOT NULL,
+  MarketplaceOrderSource VARCHAR(50) NULL,
+  SalesChannelId INT NULL,
+  Status VARCHAR(50) NOT NULL DEFAULT 'New',      -- New, then Processing once automatic order processing took it
+  AssignedUserId INT NULL,                        -- the purchaser
   OrderDate DATETIME NOT NULL,
   CreateDate DATETIME NOT NULL,
-  CreateUser INT NOT NULL
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
 );
 
 -- Walmart purchase orders as the Orders API gives them. Status: Created, Unshipped, Partially Shipped, Shipped or
@@ -211,7 +228,11 @@ CREATE TABLE IF NOT EXISTS WalmartOrderLine (
 CREATE TABLE IF NOT EXISTS VendorOrder (
   VendorOrderId INT AUTO_INCREMENT PRIMARY KEY,
   OrderId INT NOT NULL,
-  VendorId INT NOT NULL
+  VendorId INT NOT NULL,
+  VendorPurchaseOrderId INT NULL,
+  VendorOrderNo VARCHAR(50) NULL,
+  Status VARCHAR(50) NULL,                        -- the vendor's: Submitted, Processing, Shipped, Cancelled
+  ModifyDate DATETIME NULL
 );
 
 CREATE TABLE IF NOT EXISTS VendorOrderPackage (
@@ -573,4 +594,53 @@ CREATE TABLE IF NOT EXISTS MarketplaceListingAttribute (
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL,
   PRIMARY KEY (MarketplaceId, MarketplaceSku, AttributeName)
+);
+
+-- Vendor orders: AutomaticOrderProcessing, VendorOrderSubmissionRetry, VendorOrdersStatusUpdate,
+-- VendorOrderTrackingUpdate (the company's integration service sends them to the vendors), ProductCarrierShipWeightUpdate.
+CREATE TABLE IF NOT EXISTS OrderStatus (
+  OrderStatusId INT PRIMARY KEY,
+  Description VARCHAR(50) NOT NULL UNIQUE
+);
+INSERT IGNORE INTO OrderStatus (OrderStatusId, Description) VALUES
+  (1, 'Awaiting Vendor Submission'), (2, 'Submitted to Vendor'), (3, 'Shipped'), (4, 'Cancelled');
+
+-- The company's purchase order to a vendor for its order
+CREATE TABLE IF NOT EXISTS VendorPurchaseOrder (
+  VendorPurchaseOrderId INT AUTO_INCREMENT PRIMARY KEY,
+  OrderId INT NOT NULL,
+  VendorId INT NOT NULL,
+  PurchaseOrderNo VARCHAR(50) NOT NULL,
+  OrderStatusId INT NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS OrderNote (
+  OrderNoteId INT AUTO_INCREMENT PRIMARY KEY,
+  OrderId INT NOT NULL,
+  NoteType VARCHAR(50) NOT NULL,
+  NoteText VARCHAR(2000) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+
+-- The purchasers working on a marketplace's orders on a day
+CREATE TABLE IF NOT EXISTS MarketplaceResourceSchedule (
+  MarketplaceId INT NOT NULL,
+  AssignedUserId INT NOT NULL,
+  ScheduleDate DATE NOT NULL,
+  ResourceActive INT NOT NULL DEFAULT 1,
+  PRIMARY KEY (MarketplaceId, AssignedUserId, ScheduleDate)
+);
+
+-- The company's own web store (BuyCALVINO): a customer may have a purchaser of their own
+CREATE TABLE IF NOT EXISTS Cart3DCustomer (
+  CustomerId INT PRIMARY KEY,
+  AssignedUserId INT NULL
+);
+CREATE TABLE IF NOT EXISTS Cart3DOrder (
+  Cart3DOrderId INT PRIMARY KEY,
+  CustomerId INT NOT NULL
 );

@@ -130,11 +130,12 @@ namespace SyteFen.BLL
             //pending _mapping.Add("EssendantOrderSubmit", typeof(EssendantOrderSubmit));
             //pending _mapping.Add("EssendantOrderUpdates", typeof(EssendantOrderUpdates));
             //pending _mapping.Add("FinaleProductFeed", typeof(FinaleProductFeed));
-            //pending _mapping.Add("ProductCarrierShipWeightUpdate", typeof(ProductCarrierShipWeight));
-            //pending _mapping.Add("VendorOrderTrackingUpdate", typeof(VendorOrderTrackingUpdate));
-            //pending _mapping.Add("VendorOrdersStatusUpdate", typeof(VendorOrdersStatusUpdate));
+            _mapping.Add("ProductCarrierShipWeightUpdate", typeof(ProductCarrierShipWeight));
+            _mapping.Add("VendorOrderTrackingUpdate", typeof(VendorOrderTrackingUpdate));
+            _mapping.Add("VendorOrdersStatusUpdate", typeof(VendorOrdersStatusUpdate));
+            _mapping.Add("VendorOrderSubmissionRetry", typeof(VendorOrderSubmissionRetry));
             //pending _mapping.Add("FileUploadProcessing", typeof(FileUploadProcessor));
-            //pending _mapping.Add("AutomaticOrderProcessing", typeof(AutomaticOrderProcessor));
+            _mapping.Add("AutomaticOrderProcessing", typeof(AutomaticOrderProcessor));
             //pending _mapping.Add("CalvinoProductProcessor", typeof(ProductProcessor));
             //pending _mapping.Add("CALVINOEmailProcessor", typeof(CALVINOEmailProcessor));
             //pending _mapping.Add("AutomatedReturnsProcessor", typeof(ReturnsProcessor));

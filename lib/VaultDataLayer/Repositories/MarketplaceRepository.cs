@@ -18,6 +18,37 @@ namespace VaultDataLayer.Repositories
             return Context.Marketplaces.FirstOrDefault(m => m.MarketplaceId == marketplaceId);
         }
 
+        #region Automatic order processing
+
+        /// <summary>
+        /// The purchasers scheduled on the day's marketplace orders.
+        /// </summary>
+        public IEnumerable<spGetMarketplaceResourceScheduleByDate_Result> GetMarketplaceResourceScheduleByDate(DateTime date)
+        {
+            return Context.Database.SqlQuery<spGetMarketplaceResourceScheduleByDate_Result>(
+                "SELECT MarketplaceId, AssignedUserId, ResourceActive FROM MarketplaceResourceSchedule WHERE ScheduleDate = DATE(@date) ORDER BY MarketplaceId, AssignedUserId",
+                new MySqlParameter("@date", date)).ToList();
+        }
+
+        /// <summary>
+        /// Makes the user the purchaser of the marketplace's order (its id, or source|id); 1 when the order was found.
+        /// </summary>
+        public int AssignUserToMarketplaceOrder(int marketplaceId, string marketplaceOrderId, int? userId, int processorUserId)
+        {
+            return Context.Database.ExecuteSqlCommand(
+                "UPDATE `Order` o JOIN SalesChannel c ON c.SalesChannelId = o.SalesChannelId SET o.AssignedUserId = @userId, o.ModifyDate = NOW(), o.ModifyUser = @processorUserId " +
+                "WHERE c.MarketplaceId = @marketplaceId AND (o.MarketplaceOrderId = @orderId OR CONCAT(o.MarketplaceOrderSource, '|', o.MarketplaceOrderId) = @orderId)",
+                new MySqlParameter("@userId", (object)userId ?? DBNull.Value), new MySqlParameter("@processorUserId", processorUserId),
+                new MySqlParameter("@marketplaceId", marketplaceId), new MySqlParameter("@orderId", marketplaceOrderId)) > 0 ? 1 : 0;
+        }
+
+        public Cart3DCustomer GetCart3DCustomer(int customerId)
+        {
+            return Context.Cart3DCustomers.FirstOrDefault(c => c.CustomerId == customerId);
+        }
+
+        #endregion
+
         #region Amazon listing matches
 
         /// <summary>

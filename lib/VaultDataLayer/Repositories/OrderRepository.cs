@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MySql.Data.MySqlClient;
 using VaultDbModel;
 
 namespace VaultDataLayer.Repositories
@@ -7,5 +11,82 @@ namespace VaultDataLayer.Repositories
     /// </summary>
     public class OrderRepository : RepositoryBase
     {
+        #region Automatic order processing
+
+        /// <summary>
+        /// The new orders of the active sales channels, with their marketplace.
+        /// </summary>
+        public List<spGetOrdersForAutomatedProcessing_Result> GetOrdersForAutomatedProcessing()
+        {
+            return Context.Database.SqlQuery<spGetOrdersForAutomatedProcessing_Result>(
+                "SELECT m.MarketplaceId, m.Name AS MarketplaceName, c.SalesChannelId, c.Name AS SalesChannelName, o.MarketplaceOrderId, o.MarketplaceOrderSource " +
+                "FROM `Order` o JOIN SalesChannel c ON c.SalesChannelId = o.SalesChannelId JOIN Marketplace m ON m.MarketplaceId = c.MarketplaceId " +
+                "WHERE o.Status = @status AND c.Active = 1 ORDER BY o.OrderDate, o.OrderId", new MySqlParameter("@status", "New")).ToList();
+        }
+
+        /// <summary>
+        /// Moves the sales channel's new order into processing; false when there is none.
+        /// </summary>
+        public bool UpdateOrderStatus(int salesChannelId, string marketplaceOrderId, string status, int userId)
+        {
+            return Context.Database.ExecuteSqlCommand(
+                "UPDATE `Order` SET Status = @status, ModifyDate = NOW(), ModifyUser = @userId WHERE SalesChannelId = @salesChannelId AND MarketplaceOrderId = @orderId AND Status = 'New'",
+                new MySqlParameter("@status", status), new MySqlParameter("@userId", userId), new MySqlParameter("@salesChannelId", salesChannelId),
+                new MySqlParameter("@orderId", marketplaceOrderId)) > 0;
+        }
+
+        #endregion
+
+        #region Vendor orders
+
+        private const string VENDOR_ORDERS =
+            "SELECT o.VendorOrderId, o.VendorPurchaseOrderId, p.PurchaseOrderNo, o.VendorOrderNo, o.VendorId, v.Name AS VendorName, o.OrderId AS InternalOrderId " +
+            "FROM VendorOrder o JOIN Vendor v ON v.VendorId = o.VendorId LEFT JOIN VendorPurchaseOrder p ON p.VendorPurchaseOrderId = o.VendorPurchaseOrderId ";
+
+        /// <summary>
+        /// The vendor orders not yet shipped or cancelled.
+        /// </summary>
+        public List<spGetVendorOrdersForStatusUpdate_Result> GetVendorOrdersForStatusUpdates()
+        {
+            return Context.Database.SqlQuery<spGetVendorOrdersForStatusUpdate_Result>(VENDOR_ORDERS +
+                "WHERE IFNULL(o.Status, '') NOT IN ('Shipped', 'Cancelled') ORDER BY o.VendorOrderId").ToList();
+        }
+
+        /// <summary>
+        /// The vendor orders, not cancelled, that have no package with a tracking number yet.
+        /// </summary>
+        public List<spGetVendorOrdersForTrackingUpdate_Result> GetVendorOrdersForTrackingUpdates()
+        {
+            return Context.Database.SqlQuery<spGetVendorOrdersForTrackingUpdate_Result>(VENDOR_ORDERS +
+                "WHERE IFNULL(o.Status, '') <> 'Cancelled' AND NOT EXISTS (SELECT 1 FROM VendorOrderPackage k WHERE k.VendorOrderId = o.VendorOrderId) " +
+                "ORDER BY o.VendorOrderId").ToList();
+        }
+
+        /// <summary>
+        /// The vendor order of the purchase order, or else the one of the vendor, order and vendor order number.
+        /// </summary>
+        public VendorOrder FindVendorOrder(int? vendorPurchaseOrderId, int vendorId, int internalOrderId, string vendorOrderNo)
+        {
+            return vendorPurchaseOrderId.HasValue
+                ? Context.VendorOrders.FirstOrDefault(o => o.VendorPurchaseOrderId == vendorPurchaseOrderId)
+                : Context.VendorOrders.FirstOrDefault(o => o.VendorId == vendorId && o.OrderId == internalOrderId && o.VendorOrderNo == vendorOrderNo);
+        }
+
+        /// <summary>
+        /// Saves the vendor order's status and number as its vendor gives them, and the packages with tracking numbers it
+        /// doesn't have yet.
+        /// </summary>
+        public void UpdateVendorOrder(VendorOrder vendorOrder, IEnumerable<VendorOrderPackage> packages)
+        {
+            foreach (var package in packages.Where(p => !Context.VendorOrderPackages.Any(k => k.VendorOrderId == vendorOrder.VendorOrderId && k.TrackingNo == p.TrackingNo)))
+            {
+                package.VendorOrderId = vendorOrder.VendorOrderId;
+                Context.VendorOrderPackages.Add(package);
+            }
+            vendorOrder.ModifyDate = DateTime.Now;
+            Context.SaveChanges();
+        }
+
+        #endregion
     }
 }

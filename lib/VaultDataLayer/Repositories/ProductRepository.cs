@@ -1,4 +1,7 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using MySql.Data.MySqlClient;
 using VaultDbModel;
 
 namespace VaultDataLayer.Repositories
@@ -14,5 +17,49 @@ namespace VaultDataLayer.Repositories
         {
             Save(vendorProductCategory, vendorProductCategory.ObjectState);
         }
+
+        #region Carrier ship weight
+
+        /// <summary>
+        /// The products without a carrier weight that a vendor shipped, before the date, as the only unit in a package with
+        /// a tracking number: that package's tracking number and carrier, one per product.
+        /// </summary>
+        public List<spGetProductsNeedingCarrierShipWeight_Result> GetProductsneedingCarrierShipWeight(DateTime shippedBefore)
+        {
+            return Context.Database.SqlQuery<spGetProductsNeedingCarrierShipWeight_Result>(
+                "SELECT p.ProductId, MIN(k.TrackingNo) AS TrackingNo, MIN(k.CarrierCode) AS CarrierCode FROM Product p " +
+                "JOIN VendorOrderPackageItem i ON i.MfgPartNo = p.MfgPartNo AND i.QtyShipped = 1 JOIN VendorOrderPackage k ON k.VendorOrderPackageId = i.VendorOrderPackageId " +
+                "WHERE p.CarrierShipWeight IS NULL AND k.TrackingNo IS NOT NULL AND k.ShipDate < @date " +
+                "AND (SELECT COUNT(*) FROM VendorOrderPackageItem o WHERE o.VendorOrderPackageId = k.VendorOrderPackageId) = 1 GROUP BY p.ProductId",
+                new MySqlParameter("@date", shippedBefore)).ToList();
+        }
+
+        /// <summary>
+        /// The products with the carrier's package dimensions and no dimensional weight.
+        /// </summary>
+        public List<spGetProductsNeedingCarrierDimensionalWeight_Result> GetProductsNeedingCarrierDimensionalWeight()
+        {
+            return Context.Database.SqlQuery<spGetProductsNeedingCarrierDimensionalWeight_Result>(
+                "SELECT ProductId, CarrierLength, CarrierWidth, CarrierHeight FROM Product WHERE CarrierDimensionalWeight IS NULL " +
+                "AND CarrierLength IS NOT NULL AND CarrierWidth IS NOT NULL AND CarrierHeight IS NOT NULL").ToList();
+        }
+
+        public void UpdateProductCarrierShipWeight(int productId, decimal weight, decimal? length, decimal? width, decimal? height, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE Product SET CarrierShipWeight = @weight, CarrierLength = @length, CarrierWidth = @width, CarrierHeight = @height, ModifyDate = NOW(), ModifyUser = @userId " +
+                "WHERE ProductId = @productId", new MySqlParameter("@weight", weight), new MySqlParameter("@length", (object)length ?? DBNull.Value),
+                new MySqlParameter("@width", (object)width ?? DBNull.Value), new MySqlParameter("@height", (object)height ?? DBNull.Value),
+                new MySqlParameter("@userId", userId), new MySqlParameter("@productId", productId));
+        }
+
+        public void UpdateProductCarrierDimensionalWeight(int productId, decimal dimensionalWeight, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE Product SET CarrierDimensionalWeight = @weight, ModifyDate = NOW(), ModifyUser = @userId WHERE ProductId = @productId",
+                new MySqlParameter("@weight", dimensionalWeight), new MySqlParameter("@userId", userId), new MySqlParameter("@productId", productId));
+        }
+
+        #endregion
     }
 }

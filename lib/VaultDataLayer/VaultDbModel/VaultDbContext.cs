@@ -62,6 +62,10 @@ namespace VaultDbModel
         public DbSet<SalesChannel> SalesChannels { get; set; }
         public DbSet<ProductListingStatusReason> ProductListingStatusReasons { get; set; }
         public DbSet<MarketplaceProductClassification> MarketplaceProductClassifications { get; set; }
+        public DbSet<VendorOrder> VendorOrders { get; set; }
+        public DbSet<VendorPurchaseOrder> VendorPurchaseOrders { get; set; }
+        public DbSet<Cart3DOrder> Cart3DOrders { get; set; }
+        public DbSet<Cart3DCustomer> Cart3DCustomers { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

@@ -15,6 +15,10 @@ namespace VaultDbModel
         public int VendorOrderId { get; set; }
         public int OrderId { get; set; }
         public int VendorId { get; set; }
+        public int? VendorPurchaseOrderId { get; set; }
+        public string VendorOrderNo { get; set; }
+        public string Status { get; set; }
+        public DateTime? ModifyDate { get; set; }
 
         public virtual ICollection<VendorOrderPackage> VendorOrderPackages { get; set; }
     }

@@ -1,0 +1,23 @@
+using System;
+using System.Linq;
+using MySql.Data.MySqlClient;
+
+namespace VaultDataLayer.Repositories
+{
+    public class VendorRepository : RepositoryBase
+    {
+        /// <summary>
+        /// Whether the vendor is active and its system is up at the time (outside its daily down time); else why not.
+        /// </summary>
+        public bool VendorIsAvailable(int vendorId, DateTime at, out string errorResponse)
+        {
+            errorResponse = Context.Database.SqlQuery<string>(
+                "SELECT CASE WHEN Active = 0 THEN 'The vendor is not active.' " +
+                "WHEN UnavailableFrom <= UnavailableTo AND TIME(@at) >= UnavailableFrom AND TIME(@at) < UnavailableTo " +
+                "OR UnavailableFrom > UnavailableTo AND (TIME(@at) >= UnavailableFrom OR TIME(@at) < UnavailableTo) " +
+                "THEN CONCAT('The vendor''s system is down from ', UnavailableFrom, ' to ', UnavailableTo, '.') ELSE '' END FROM Vendor WHERE VendorId = @vendorId",
+                new MySqlParameter("@at", at), new MySqlParameter("@vendorId", vendorId)).FirstOrDefault() ?? "The vendor is unknown.";
+            return errorResponse == "";
+        }
+    }
+}

@@ -1,0 +1,108 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace VaultDbModel
+{
+    /// <summary>
+    /// The company's purchase order to a vendor for its order.
+    /// </summary>
+    [Table("VendorPurchaseOrder")]
+    public class VendorPurchaseOrder
+    {
+        [Key]
+        public int VendorPurchaseOrderId { get; set; }
+        public int OrderId { get; set; }
+        public int VendorId { get; set; }
+        public string PurchaseOrderNo { get; set; }
+        public int OrderStatusId { get; set; }
+        public DateTime CreateDate { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        public int? ModifyUser { get; set; }
+
+        public virtual OrderStatus OrderStatus { get; set; }
+    }
+
+    [Table("OrderStatus")]
+    public class OrderStatus
+    {
+        [Key]
+        public int OrderStatusId { get; set; }
+        public string Description { get; set; }
+    }
+
+    [Table("Cart3DOrder")]
+    public class Cart3DOrder
+    {
+        [Key]
+        public int Cart3DOrderId { get; set; }
+        public int CustomerId { get; set; }
+    }
+
+    [Table("Cart3DCustomer")]
+    public class Cart3DCustomer
+    {
+        [Key]
+        public int CustomerId { get; set; }
+        public int? AssignedUserId { get; set; }
+    }
+
+    public class spGetVendorPurchaseOrdersAwaitingSubmission_Result
+    {
+        public int VendorPurchaseOrderId { get; set; }
+        public string PurchaseOrderNo { get; set; }
+        public int VendorId { get; set; }
+        public string VendorName { get; set; }
+        public string VendorDisplayName { get; set; }
+    }
+
+    public class spGetOrdersForAutomatedProcessing_Result
+    {
+        public int? MarketplaceId { get; set; }
+        public string MarketplaceName { get; set; }
+        public int? SalesChannelId { get; set; }
+        public string SalesChannelName { get; set; }
+        public string MarketplaceOrderId { get; set; }
+        public string MarketplaceOrderSource { get; set; }
+    }
+
+    public class spGetMarketplaceResourceScheduleByDate_Result
+    {
+        public int MarketplaceId { get; set; }
+        public int AssignedUserId { get; set; }
+        public int? ResourceActive { get; set; }
+    }
+
+    /// <summary>
+    /// A vendor order to ask its vendor about (spGetVendorOrdersForStatusUpdate and spGetVendorOrdersForTrackingUpdate).
+    /// </summary>
+    public class spGetVendorOrdersForStatusUpdate_Result
+    {
+        public int? VendorOrderId { get; set; }
+        public int? VendorPurchaseOrderId { get; set; }
+        public string PurchaseOrderNo { get; set; }
+        public string VendorOrderNo { get; set; }
+        public int VendorId { get; set; }
+        public string VendorName { get; set; }
+        public int InternalOrderId { get; set; }
+    }
+
+    public class spGetVendorOrdersForTrackingUpdate_Result : spGetVendorOrdersForStatusUpdate_Result
+    {
+    }
+
+    public class spGetProductsNeedingCarrierShipWeight_Result
+    {
+        public int ProductId { get; set; }
+        public string TrackingNo { get; set; }
+        public string CarrierCode { get; set; }
+    }
+
+    public class spGetProductsNeedingCarrierDimensionalWeight_Result
+    {
+        public int ProductId { get; set; }
+        public decimal CarrierLength { get; set; }
+        public decimal CarrierWidth { get; set; }
+        public decimal CarrierHeight { get; set; }
+    }
+}
