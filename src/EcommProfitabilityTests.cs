@@ -6,6 +6,7 @@ using SyteFen.BLL;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using System.Text;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {

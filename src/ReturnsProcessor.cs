@@ -73,12 +73,12 @@ namespace SyteFen
                     msg.Append("</ul>");
                     Calvino.EnterpriseLibrary.Email.SendErrorEmail(General.ProcessorName, TaskName, msg.ToString());
                     Calvino.EnterpriseLibrary.Email.SendEmail("returns.alerts@company.example", null, General.ProcessorName, "Returns Processor Errors", msg.ToString(), false);
-                    if (TaskStatus == TaskStatusEnum.None)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
-                else if (TaskStatus == TaskStatusEnum.None)
+                else if (TaskStatus == TaskStatusEnum.Unkown)
                 {
                     TaskStatus = TaskStatusEnum.Completed;
                 }

@@ -145,3 +145,55 @@ INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoPara
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
 SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+
+-- AutomatedReturnsProcessor, EcommOrderProfitabilityTests
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (202, 'AutomatedReturnsProcessor', 'Automated Returns Processor', 'SyteFen', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
+  (203, 'EcommOrderProfitabilityTests', 'Ecomm Order Profitability Tests', 'SyteFen', 'Local', 'Interval', 30, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
+
+-- The demo orders start again without adjustments or test results.
+DELETE i, m FROM OrderAdjustmentItem i JOIN OrderAdjustment a ON a.OrderAdjustmentId = i.OrderAdjustmentId
+  LEFT JOIN OrderAdjustmentAmount m ON m.OrderAdjustmentAmountId = i.MarketplaceAdjustmentAmountId WHERE a.OrderId IN (20201, 20202);
+DELETE s FROM OrderAdjustmentShipment s JOIN OrderAdjustment a ON a.OrderAdjustmentId = s.OrderAdjustmentId WHERE a.OrderId IN (20201, 20202);
+DELETE FROM OrderAdjustment WHERE OrderId IN (20201, 20202);
+DELETE FROM OrderTestRunResult WHERE OrderId IN (20301, 20302, 20303);
+DELETE FROM OrderLine WHERE OrderId IN (20201, 20202, 20301, 20302, 20303);
+
+-- For AutomatedReturnsProcessor: the mouse CALVINO20201 (product parent 20201) sold on Amazon (order 113-2020100-0000001,
+-- 2 at 19.99 each) and on Newegg (order 202020202); a return notification ticket of each order.
+INSERT IGNORE INTO Marketplace (MarketplaceId, Name) VALUES (201, 'Newegg');
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (201, 'Newegg RenroTix', 201);
+REPLACE INTO ProductListing (ProductListingId, ProductParentId, ModifyDate) VALUES (20201, 20201, '2026-12-01');
+DELETE FROM ProductListingSalesChannel WHERE ProductListingId = 20201;
+INSERT INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (20201, 2, 'CALVINO20201', 19.99, 5), (20201, 201, 'CALVINO20201', 19.99, 5);
+REPLACE INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES
+  (20201, '113-2020100-0000001', '2026-12-10', '2026-12-10', 1), (20202, '202020202', '2026-12-11', '2026-12-11', 1);
+INSERT INTO OrderLine (OrderLineId, OrderId, ProductParentId, Quantity, UnitPrice) VALUES (20201, 20201, 20201, 2, 19.99), (20202, 20202, 20201, 2, 19.99);
+DELETE FROM AmazonOrderLineNew WHERE AmazonOrderNewId = 20201;
+REPLACE INTO AmazonOrderNew (AmazonOrderNewId, AmazonOrderId, PurchaseDate, LastUpdateDate, OrderStatus, InternalOrderId, ModifyDate, ModifyUser)
+  VALUES (20201, '113-2020100-0000001', '2026-12-10', '2026-12-12', 'Shipped', 20201, '2026-12-12', 1);
+INSERT INTO AmazonOrderLineNew (AmazonOrderLineId, AmazonOrderNewId, OrderItemId, SellerSku, Title, QuantityOrdered, QuantityShipped, UnitPrice, UnitTax, ShippingPrice, ShippingTax)
+  VALUES (20201, 20201, '20201000000001', 'CALVINO20201', 'Logitech M185 Wireless Mouse', 2, 2, 19.99, 1.20, 4.99, 0.30);
+REPLACE INTO NeweggOrderLine (NeweggOrderLineId, NeweggOrderId, SellerPartNo) VALUES (20202, '202020202', 'CALVINO20201');
+REPLACE INTO Ticket (TicketId, Subject, Description, SalesChannelId, MarketplaceOrderId, InternalOrderId, ZendeskCreateDate) VALUES
+  (20201, 'Return authorization notification (Order: 113-2020100-0000001)',
+   'Dear RenroTix,\n\nWe have authorized a return request for the following item(s):\n\nOrder ID: 113-2020100-0000001\nItem: Logitech M185 Wireless Mouse\nQuantity: 1\nReturn reason: No longer needed\nCustomer comments: Ordered one too many\nRequest received: December 15, 2026\n\nReturn Shipping Carrier: UPS\nTracking ID: 1Z999AA10202010001\n\nhttps://sellercentral.amazon.com/gp/returns/list?searchType=rma&keywordSearch=DemoRma20201&preSelectedRange=exactDates\n',
+   2, '113-2020100-0000001', 20201, '2026-12-15 14:00:00'),
+  (20202, 'Newegg Return Request 202020202',
+   'Dear Seller,\n\nRMA Number: 20202020\nOrder Number: 202020202\nCustomer Comment: Box arrived crushed\n\nReturn Item List\nSeller SKU #\nItem Title\nProduct Refund per Qty\nShipping Refund\nReturn Qty\nCALVINO20201\nLogitech M185 Wireless Mouse\n19.99\n2.50\n2\n\nYou can login to Seller Portal to see the return.\n',
+   201, '202020202', 20202, '2026-12-16 09:30:00');
+
+-- For EcommOrderProfitabilityTests: order 20301 sold at a loss (cost 120.00 of 100.00); order 20302 at a 5% margin, whose
+-- low-margin result an earlier run closed; order 20303, 40 days old and now profitable, with a loss result still open.
+REPLACE INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES
+  (20301, 'DEMO-20301', NOW() - INTERVAL 1 DAY, NOW(), 1), (20302, 'DEMO-20302', NOW() - INTERVAL 1 DAY, NOW(), 1),
+  (20303, 'DEMO-20303', NOW() - INTERVAL 40 DAY, NOW(), 1);
+INSERT INTO OrderLine (OrderLineId, OrderId, ProductParentId, Quantity, UnitPrice, UnitCost) VALUES
+  (20301, 20301, 20201, 1, 100.00, 120.00), (20302, 20302, 20201, 1, 100.00, 95.00), (20303, 20303, 20201, 1, 100.00, 50.00);
+INSERT IGNORE INTO ReportRun (ReportRunId, ReportId, RunDate) VALUES (20300, 1, '2026-01-01');
+INSERT INTO OrderTestRunResult (OrderTestRunResultId, ReportRunId, OrderTestId, ResultStatusId, OrderId, ResultDescription, CreateDate) VALUES
+  (20302, 20300, 2, 3, 20302, 'Order margin below 10%: revenue 100.00, cost 95.00, margin 5.0%', '2026-01-01'),
+  (20303, 20300, 1, 1, 20303, 'Order cost exceeds revenue: revenue 100.00, cost 120.00, margin -20.0%', '2026-01-01');

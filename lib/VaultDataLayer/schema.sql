@@ -574,3 +574,158 @@ CREATE TABLE IF NOT EXISTS MarketplaceListingAttribute (
   ModifyUser INT NOT NULL,
   PRIMARY KEY (MarketplaceId, MarketplaceSku, AttributeName)
 );
+
+-- ReturnsProcessor, EcommProfitabilityTests
+-- The lines of the company's orders: the catalog product sold, at what price and cost.
+CREATE TABLE IF NOT EXISTS OrderLine (
+  OrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  OrderId INT NOT NULL,
+  ProductParentId INT NULL,
+  Quantity INT NOT NULL,
+  UnitPrice DECIMAL(12,2) NOT NULL,
+  UnitCost DECIMAL(12,2) NULL
+);
+
+-- The support tickets (Zendesk; ZendeskCreateDate in UTC), with the sales channel and orders they are about.
+CREATE TABLE IF NOT EXISTS Ticket (
+  TicketId INT AUTO_INCREMENT PRIMARY KEY,
+  Subject VARCHAR(500) NOT NULL,
+  Description TEXT NOT NULL,
+  SalesChannelId INT NULL,
+  MarketplaceOrderId VARCHAR(100) NULL,
+  InternalOrderId INT NULL,
+  ZendeskCreateDate DATETIME NOT NULL
+);
+
+-- Amazon's per-unit amounts of an order item; Newegg's order items.
+ALTER TABLE AmazonOrderLineNew ADD COLUMN IF NOT EXISTS UnitPrice DECIMAL(12,2) NULL, ADD COLUMN IF NOT EXISTS UnitTax DECIMAL(12,2) NULL,
+  ADD COLUMN IF NOT EXISTS ShippingPrice DECIMAL(12,2) NULL, ADD COLUMN IF NOT EXISTS ShippingTax DECIMAL(12,2) NULL;
+CREATE TABLE IF NOT EXISTS NeweggOrderLine (
+  NeweggOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  NeweggOrderId VARCHAR(50) NOT NULL,
+  SellerPartNo VARCHAR(100) NULL
+);
+
+-- Order adjustments (returns): the marketplace's reference (RMA number), the return shipments, the items returned
+-- with the amounts the marketplace adjusts, and the marketplaces' reasons.
+CREATE TABLE IF NOT EXISTS OrderAdjustmentType (
+  OrderAdjustmentTypeId INT PRIMARY KEY,
+  Description VARCHAR(50) NOT NULL UNIQUE
+);
+INSERT IGNORE INTO OrderAdjustmentType (OrderAdjustmentTypeId, Description) VALUES (1, 'Return');
+
+CREATE TABLE IF NOT EXISTS OrderAdjustmentReason (
+  OrderAdjustmentReasonId INT PRIMARY KEY,
+  MarketplaceId INT NOT NULL,
+  OrderAdjustmentTypeId INT NOT NULL,
+  MarketplaceReason VARCHAR(255) NOT NULL
+);
+INSERT IGNORE INTO OrderAdjustmentReason (OrderAdjustmentReasonId, MarketplaceId, OrderAdjustmentTypeId, MarketplaceReason) VALUES
+  (1, 1, 1, 'Item defective or doesn''t work'), (2, 1, 1, 'No longer needed'), (3, 1, 1, 'Bought by mistake'), (4, 1, 1, 'Wrong item was sent');
+
+CREATE TABLE IF NOT EXISTS OrderAdjustment (
+  OrderAdjustmentId INT AUTO_INCREMENT PRIMARY KEY,
+  MarketplaceId INT NOT NULL,
+  MarketplaceOrderId VARCHAR(100) NULL,
+  MarketplaceReferenceId VARCHAR(100) NULL,
+  OrderId INT NOT NULL,
+  OrderAdjustmentTypeId INT NOT NULL,
+  Source VARCHAR(50) NOT NULL,
+  RequestedDate DATETIME NOT NULL,
+  Status VARCHAR(30) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL,
+  FOREIGN KEY (OrderAdjustmentTypeId) REFERENCES OrderAdjustmentType (OrderAdjustmentTypeId)
+);
+
+CREATE TABLE IF NOT EXISTS OrderAdjustmentShipment (
+  OrderAdjustmentShipmentId INT AUTO_INCREMENT PRIMARY KEY,
+  OrderAdjustmentId INT NOT NULL,
+  ShippingCarrier VARCHAR(100) NULL,
+  TrackingNo VARCHAR(100) NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL,
+  FOREIGN KEY (OrderAdjustmentId) REFERENCES OrderAdjustment (OrderAdjustmentId)
+);
+
+CREATE TABLE IF NOT EXISTS OrderAdjustmentAmount (
+  OrderAdjustmentAmountId INT AUTO_INCREMENT PRIMARY KEY,
+  ItemAmount DOUBLE NOT NULL,
+  ShippingAmount DOUBLE NOT NULL,
+  ItemTaxAmount DOUBLE NOT NULL,
+  ShippingTaxAmount DOUBLE NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS OrderAdjustmentItem (
+  OrderAdjustmentItemId INT AUTO_INCREMENT PRIMARY KEY,
+  OrderAdjustmentId INT NOT NULL,
+  OrderAdjustmentTypeId INT NOT NULL,
+  MarketplaceLineId VARCHAR(50) NULL,
+  OrderLineId INT NULL,
+  ReturnQty INT NULL,
+  MarketplaceReason VARCHAR(1000) NULL,
+  OrderAdjustmentReasonId INT NULL,
+  MarketplaceAdjustmentAmountId INT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL,
+  FOREIGN KEY (OrderAdjustmentId) REFERENCES OrderAdjustment (OrderAdjustmentId),
+  FOREIGN KEY (MarketplaceAdjustmentAmountId) REFERENCES OrderAdjustmentAmount (OrderAdjustmentAmountId)
+);
+
+-- The report runs, the order tests of a report (report 1: the ecommerce order profitability tests; an order fails a
+-- test when its margin is below MinMarginPercent of its revenue), and the failures found, with their status.
+CREATE TABLE IF NOT EXISTS ReportRun (
+  ReportRunId INT AUTO_INCREMENT PRIMARY KEY,
+  ReportId INT NOT NULL,
+  RunDate DATETIME NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS OrderTest (
+  OrderTestId INT PRIMARY KEY,
+  ReportId INT NOT NULL,
+  Name VARCHAR(100) NOT NULL,
+  MinMarginPercent DECIMAL(5,2) NOT NULL,
+  AssignedUserId INT NULL,
+  Active TINYINT(1) NOT NULL DEFAULT 1
+);
+INSERT IGNORE INTO OrderTest (OrderTestId, ReportId, Name, MinMarginPercent) VALUES
+  (1, 1, 'Order cost exceeds revenue', 0), (2, 1, 'Order margin below 10%', 10);
+
+CREATE TABLE IF NOT EXISTS ResultStatus (
+  ResultStatusId INT PRIMARY KEY,
+  StatusName VARCHAR(30) NOT NULL
+);
+INSERT IGNORE INTO ResultStatus (ResultStatusId, StatusName) VALUES (1, 'Open'), (2, 'Pending'), (3, 'Closed - Resolved'), (5, 'Reopened');
+
+CREATE TABLE IF NOT EXISTS OrderTestRunResult (
+  OrderTestRunResultId INT AUTO_INCREMENT PRIMARY KEY,
+  ReportRunId INT NOT NULL,
+  OrderTestId INT NOT NULL,
+  ResultStatusId INT NOT NULL,
+  OrderId INT NOT NULL,
+  VendorPurchaseOrderId INT NULL,
+  VendorOrderId INT NULL,
+  ResultDescription VARCHAR(1000) NOT NULL,
+  AssignedUserId INT NULL,
+  Notes TEXT NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL,
+  FOREIGN KEY (ReportRunId) REFERENCES ReportRun (ReportRunId),
+  FOREIGN KEY (OrderTestId) REFERENCES OrderTest (OrderTestId),
+  FOREIGN KEY (ResultStatusId) REFERENCES ResultStatus (ResultStatusId)
+);
+
+CREATE OR REPLACE VIEW vOrderTestResult AS
+SELECT r.OrderTestRunResultId, r.ReportRunId, r.OrderId, r.OrderTestId, r.ResultDescription, s.StatusName, r.AssignedUserId
+FROM OrderTestRunResult r JOIN ResultStatus s ON s.ResultStatusId = r.ResultStatusId;

@@ -137,9 +137,9 @@ namespace SyteFen.BLL
             //pending _mapping.Add("AutomaticOrderProcessing", typeof(AutomaticOrderProcessor));
             //pending _mapping.Add("CalvinoProductProcessor", typeof(ProductProcessor));
             //pending _mapping.Add("CALVINOEmailProcessor", typeof(CALVINOEmailProcessor));
-            //pending _mapping.Add("AutomatedReturnsProcessor", typeof(ReturnsProcessor));
+            _mapping.Add("AutomatedReturnsProcessor", typeof(ReturnsProcessor));
             //pending _mapping.Add("BlitzDataUpdates", typeof(BlitzDataUpdates));
-            //pending _mapping.Add("EcommOrderProfitabilityTests", typeof(EcommProfitabilityTests));
+            _mapping.Add("EcommOrderProfitabilityTests", typeof(EcommProfitabilityTests));
             //pending _mapping.Add("ProcessZendeskTickets", typeof(ProcessZendeskTickets));
             _mapping.Add("AmazonTrackingExportRenroTix", typeof(AmazonTrackingUpdates));
             _mapping.Add("AmazonRenewedTrackingExport", typeof(AmazonTrackingUpdates));

@@ -29,13 +29,15 @@ namespace Calvino.EnterpriseLibrary
 
         /// <summary>
         /// Mails the message; the addresses are separated by ';'. emailId names the queued Email row it sends, if any.
+        /// A from that is no address (a processor's name) leaves the sender of the application's config.
         /// </summary>
         public static void SendEmail(string to, string cc, string from, string subject, string body, bool isBodyHtml = true, int? emailId = null)
         {
             using (var mail = new MailMessage())
             using (var smtp = new SmtpClient())
             {
-                mail.From = new MailAddress(from);
+                if (from.Contains("@"))
+                    mail.From = new MailAddress(from);
                 foreach (string address in to.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                     mail.To.Add(address.Trim());
                 foreach (string address in (cc ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))

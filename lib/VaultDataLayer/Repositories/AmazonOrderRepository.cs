@@ -30,5 +30,15 @@ namespace VaultDataLayer.Repositories
                 "GROUP BY o.AmazonOrderId, l.OrderItemId, l.QuantityOrdered, p.VendorOrderPackageId, p.ShipDate, x.MarketplaceCarrierCode, x.MarketplaceCarrierName, p.TrackingNo",
                 new MySqlParameter("@salesChannelId", (object)salesChannelId ?? DBNull.Value)).ToList();
         }
+
+        public IEnumerable<AmazonOrderLineNew> AllLinesForOrder(string amazonOrderId)
+        {
+            return Context.AmazonOrders.Where(o => o.AmazonOrderId == amazonOrderId).SelectMany(o => o.AmazonOrderLines).ToList();
+        }
+
+        public AmazonOrderLineNew FindAmazonOrderLineByIdNew(int amazonOrderLineId)
+        {
+            return Context.Set<AmazonOrderLineNew>().Find(amazonOrderLineId);
+        }
     }
 }

@@ -123,5 +123,19 @@ namespace VaultDataLayer.Repositories
         }
 
         #endregion
+
+        /// <summary>
+        /// The marketplaces' return notification tickets (subject with "Return") of an internal order that have no order
+        /// adjustment of their order whose RMA number the ticket's text holds, oldest first; the Zendesk date (UTC) in local time.
+        /// </summary>
+        public List<spGetMarketplaceUnprocessedAutomatedReturns_Result> GetMarketplaceUnprocessedAutomatedReturns()
+        {
+            return Context.Database.SqlQuery<spGetMarketplaceUnprocessedAutomatedReturns_Result>(
+                "SELECT t.TicketId, t.Description AS TicketDescription, c.Name AS SalesChannelName, c.MarketplaceId, c.SalesChannelId, t.MarketplaceOrderId, " +
+                "t.InternalOrderId AS VaultInternalOrderId, CONVERT_TZ(t.ZendeskCreateDate, '+00:00', 'SYSTEM') AS ZendeskCreateDateLocalTime " +
+                "FROM Ticket t JOIN SalesChannel c ON c.SalesChannelId = t.SalesChannelId WHERE t.Subject LIKE '%Return%' AND t.InternalOrderId IS NOT NULL " +
+                "AND NOT EXISTS (SELECT 1 FROM OrderAdjustment a WHERE a.OrderId = t.InternalOrderId AND a.MarketplaceReferenceId <> '' " +
+                "AND INSTR(t.Description, TRIM(a.MarketplaceReferenceId)) > 0) ORDER BY t.TicketId").ToList();
+        }
     }
 }

@@ -48,5 +48,16 @@ namespace VaultDataLayer.Repositories
                 new MySqlParameter("@code", classificationCode), new MySqlParameter("@classificationId", marketplaceProductClassificationId), new MySqlParameter("@userId", userId),
                 new MySqlParameter("@productListingId", productListingId), new MySqlParameter("@salesChannelId", salesChannelId));
         }
+
+        /// <summary>
+        /// The listing the sales channel lists under the seller SKU, if any.
+        /// </summary>
+        public vProductListing FindvProductListingBySalesChannelAndSellerSku(int salesChannelId, string sellerSku)
+        {
+            return Context.Database.SqlQuery<vProductListing>(
+                "SELECT v.* FROM vProductListing v JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = v.ProductListingSalesChannelId " +
+                "WHERE c.SalesChannelId = @salesChannelId AND c.SellerSku = @sellerSku LIMIT 1",
+                new MySqlParameter("@salesChannelId", salesChannelId), new MySqlParameter("@sellerSku", sellerSku)).FirstOrDefault();
+        }
     }
 }

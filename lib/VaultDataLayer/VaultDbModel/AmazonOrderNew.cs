@@ -44,8 +44,12 @@ namespace VaultDbModel
         public string SellerSku { get; set; }
         public string Asin { get; set; }
         public string Title { get; set; }
-        public int QuantityOrdered { get; set; }
+        public int? QuantityOrdered { get; set; }
         public int QuantityShipped { get; set; }
         public decimal? ItemPrice { get; set; }
+        public decimal? UnitPrice { get; set; }
+        public decimal? UnitTax { get; set; }
+        public decimal? ShippingPrice { get; set; }
+        public decimal? ShippingTax { get; set; }
     }
 }

@@ -20,4 +20,16 @@ namespace VaultDbModel
 
         public virtual ICollection<VendorOrder> VendorOrders { get; set; }
     }
+
+    /// <summary>
+    /// A line of the company's order: the catalog product (ProductParentId) sold.
+    /// </summary>
+    [Table("OrderLine")]
+    public class OrderLine
+    {
+        [Key]
+        public int OrderLineId { get; set; }
+        public int OrderId { get; set; }
+        public int? ProductParentId { get; set; }
+    }
 }

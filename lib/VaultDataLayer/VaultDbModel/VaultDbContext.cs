@@ -62,6 +62,12 @@ namespace VaultDbModel
         public DbSet<SalesChannel> SalesChannels { get; set; }
         public DbSet<ProductListingStatusReason> ProductListingStatusReasons { get; set; }
         public DbSet<MarketplaceProductClassification> MarketplaceProductClassifications { get; set; }
+        public DbSet<OrderLine> OrderLines { get; set; }
+        public DbSet<OrderAdjustment> OrderAdjustments { get; set; }
+        public DbSet<OrderAdjustmentReason> OrderAdjustmentReasons { get; set; }
+        public DbSet<OrderAdjustmentType> OrderAdjustmentTypes { get; set; }
+        public DbSet<NeweggOrderLine> NeweggOrderLines { get; set; }
+        public DbSet<vOrderTestResult> vOrderTestResults { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
