@@ -38,8 +38,8 @@ namespace SyteFen.Tests
 
             RunGetOrders();
 
-            Assert.Equal("Unshipped 37.98 1 68828574383266 CALVINO6001 2 37.98", db.Scalar(
-                "SELECT CONCAT_WS(' ', o.OrderStatus, o.OrderTotal, o.InternalOrderId IS NOT NULL, l.OrderItemId, l.SellerSku, l.QuantityOrdered, l.ItemPrice) " +
+            Assert.Equal("Unshipped 37.98 1 68828574383266 CALVINO6001 2 37.98 18.99 1.14 2.49 0.15", db.Scalar(
+                "SELECT CONCAT_WS(' ', o.OrderStatus, o.OrderTotal, o.InternalOrderId IS NOT NULL, l.OrderItemId, l.SellerSku, l.QuantityOrdered, l.ItemPrice, l.UnitPrice, l.UnitTax, l.ShippingPrice, l.ShippingTax) " +
                 "FROM AmazonOrderNew o JOIN AmazonOrderLineNew l ON l.AmazonOrderNewId = o.AmazonOrderNewId WHERE o.AmazonOrderId = @id", new MySqlParameter("@id", AMAZON_ORDER)));
             string listOrders = Assert.Single(standIn.Received("POST /amazon/Orders/2013-09-01"), r => r.Contains("Action=ListOrders&"));
             Assert.Contains("SellerId=A2SELLER", listOrders);

@@ -86,6 +86,12 @@ namespace Calvino.OrderLibrary
                 line.QuantityOrdered = (int)item.QuantityOrdered;
                 line.QuantityShipped = (int)item.QuantityShipped;
                 line.ItemPrice = Amount(item.ItemPrice);
+                // Amazon gives the line's amounts; returns are priced per unit
+                decimal quantity = item.QuantityOrdered > 0 ? item.QuantityOrdered : 1;
+                line.UnitPrice = Amount(item.ItemPrice) / quantity;
+                line.UnitTax = Amount(item.ItemTax) / quantity;
+                line.ShippingPrice = Amount(item.ShippingPrice) / quantity;
+                line.ShippingTax = Amount(item.ShippingTax) / quantity;
                 context.SaveChanges();
                 return line.AmazonOrderLineId;
             }

@@ -88,5 +88,22 @@ namespace VaultDataLayer.Repositories
         }
 
         #endregion
+
+        #region Order lines
+
+        /// <summary>
+        /// The order's line of the catalog product, if any.
+        /// </summary>
+        public OrderLine FindOrderLineByProductParentId(int orderId, int productParentId)
+        {
+            return Context.OrderLines.FirstOrDefault(l => l.OrderId == orderId && l.ProductParentId == productParentId);
+        }
+
+        public IEnumerable<OrderLine> AllOrderLinesForOrder(int orderId)
+        {
+            return Context.OrderLines.Where(l => l.OrderId == orderId).ToList();
+        }
+
+        #endregion
     }
 }

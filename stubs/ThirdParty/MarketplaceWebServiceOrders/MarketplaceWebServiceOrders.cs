@@ -207,6 +207,9 @@ namespace MarketplaceWebServiceOrders.Model
         public decimal QuantityOrdered { get; set; }
         public decimal QuantityShipped { get; set; }
         public Money ItemPrice { get; set; }
+        public Money ItemTax { get; set; }
+        public Money ShippingPrice { get; set; }
+        public Money ShippingTax { get; set; }
     }
 
     [XmlType(Namespace = Xmlns.ORDERS)]
