@@ -1867,7 +1867,7 @@ namespace SyteFen
                         #endregion Find int order id
 
                         #region Find CNET order id
-                        FindCnetOrderId(invoice, ref cnetPurchaseOrderId, ref cnetDocumentId, ref errorOccured);
+                        FindCnetOrderId(invoice, ref cnetDocumentId, ref cnetPurchaseOrderId, ref errorOccured);
                         #endregion Find CNET order id
 
                         if (internalOrderId != null && cnetPurchaseOrderId == null)
@@ -2012,7 +2012,7 @@ namespace SyteFen
                         #endregion Find int order id
 
                         #region Find CNET order id
-                        FindCnetOrderId(invoice, ref cnetPurchaseOrderId, ref cnetDocumentId, ref errorOccured);
+                        FindCnetOrderId(invoice, ref cnetDocumentId, ref cnetPurchaseOrderId, ref errorOccured);
                         #endregion Find CNET order id
 
                         if (internalOrderId != null && cnetPurchaseOrderId == null)

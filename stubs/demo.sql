@@ -184,3 +184,58 @@ INSERT INTO VendorOrderPackage (VendorOrderId, TrackingNo, CarrierCode, ShipDate
 INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (LAST_INSERT_ID(), 'C1009', 1);
 INSERT IGNORE INTO Product (MfgName, MfgPartNo, Description, CreateDate, CreateUser) VALUES ('Hasbro', 'C1009', 'Board game', NOW(), 1);
 UPDATE Product SET CarrierShipWeight = NULL, CarrierLength = NULL, CarrierWidth = NULL, CarrierHeight = NULL, CarrierDimensionalWeight = NULL WHERE MfgPartNo = 'C1009';
+
+-- FileUploadProcessing: the processor 'SyteFen' processes the pending uploads of Fran (user 201): D&H's invoices, a
+-- UPS invoice, an Amazon settlement, DLL credit approvals and a Walmart payment report. Loading this again makes them
+-- pending again and takes away what their last processing made.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (201, 'FileUploadProcessing', 'File Upload Processing', 'SyteFen', 'Local', 'Interval', 30, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
+INSERT INTO `User` (UserId, UserName, FirstName) VALUES (201, 'fran.clerk@company.example', 'Fran') ON DUPLICATE KEY UPDATE FirstName = VALUES(FirstName);
+DELETE FROM FileUploadError WHERE FileUploadId BETWEEN 20101 AND 20105;
+DELETE FROM FileUploadVendorInvoice WHERE FileUploadId = 20101;
+DELETE FROM FileUploadUPSInvoice WHERE FileUploadId = 20102;
+DELETE FROM FileUploadAmazonSettlement WHERE FileUploadId = 20103;
+DELETE FROM FileUploadCreditApprovalDll WHERE FileUploadId = 20104;
+DELETE FROM FileUploadWalmartPayment WHERE FileUploadId = 20105;
+DELETE FROM FileUpload WHERE FileUploadId BETWEEN 20101 AND 20105;
+DELETE FROM VendorInvoiceStatement WHERE InvoiceNo = 'DEMO-INV-1';
+DELETE FROM CarrierInvoiceReconciliation WHERE TrackingNo LIKE '1ZDEMO%';
+DELETE FROM UPSInvoiceMaster WHERE TrackingNo LIKE '1ZDEMO%';
+DELETE FROM AmazonSettlementTransactionNew WHERE SettlementId = 'DEMO-S1';
+DELETE a FROM CreditLineApprovalAudit a JOIN CreditLineApproval c ON c.CreditLineApprovalId = a.CreditLineApprovalId WHERE c.PoNumber IN ('PO-3001', 'DEMO-DLL-2');
+DELETE FROM CreditLineApproval WHERE PoNumber IN ('PO-3001', 'DEMO-DLL-2');
+UPDATE WalmartOrder SET PaymentAmount = NULL, PaymentDate = NULL WHERE PurchaseOrderId = '1796277083023';
+INSERT INTO FileUpload (FileUploadId, FileUploadTypeId, FileName, UploadDate, Status, TotalRecords, CreateDate, CreateUser, ModifyDate, ModifyUser)
+SELECT f.Id, t.FileUploadTypeId, f.FileName, f.UploadDate, 'Pending', f.Records, f.UploadDate, 201, f.UploadDate, 201
+FROM FileUploadType t JOIN (SELECT 20101 Id, 'VendorInvoice' TypeCode, 'dandh_invoices.csv' FileName, '2026-12-18 08:00' UploadDate, 2 Records UNION ALL
+  SELECT 20102, 'UPSInvoice', 'ups_invoice_1218.csv', '2026-12-18 08:01', 3 UNION ALL SELECT 20103, 'SettlementAz', 'settlement_1218.txt', '2026-12-18 08:02', 5 UNION ALL
+  SELECT 20104, 'CreditApprovalDLL', 'dll_approvals.csv', '2026-12-18 08:03', 2 UNION ALL SELECT 20105, 'WalmartPaymentReport', 'walmart_payments.csv', '2026-12-18 08:04', 3) f
+ON f.TypeCode = t.TypeCode;
+-- D&H's invoice for purchase order PO-3002, and a row of an unknown vendor
+INSERT INTO FileUploadVendorInvoice (FileUploadId, VendorName, InvoiceNo, ReferencePoNo, InvoiceDate, DueDate, InvoiceAmount, InvoiceType) VALUES
+  (20101, 'DAndH', 'DEMO-INV-1', 'PO-3002', '2026-12-16', NULL, 84.50, NULL), (20101, 'Nobody Inc', 'DEMO-INV-2', 'PO-3002', '2026-12-16', NULL, 5.00, NULL);
+-- UPS charges of a package of D&H order DEMO-VO-1 (order 20101, shipped to Austin TX) and of a CNET purchase order's package
+INSERT INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES (20101, 'DEMO-20101', '2026-12-09', NOW(), 1)
+ON DUPLICATE KEY UPDATE ShippingCost = NULL;
+DELETE FROM OrderAddress WHERE OrderId = 20101;
+INSERT INTO OrderAddress (OrderId, ShipTo, City, State) VALUES (20101, 1, 'Austin', 'TX');
+INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorOrderNo, Status) VALUES (20101, 20101, 4, 'DEMO-VO-1', 'Shipped');
+INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (20101, 20101, '1ZDEMO0000000001', 'UPSG', '2026-12-10');
+INSERT IGNORE INTO CnetPurchaseOrder (CnetPurchaseOrderId, CnetDocumentId, PurchaseOrderNo, TrackingNo) VALUES (20101, 20201, 'CN-20101', '1ZDEMO0000000002');
+INSERT INTO FileUploadUPSInvoice (FileUploadId, InvoiceNo, TrackingNo, ShipmentDate, RecipientCity, RecipientState, NetAmount) VALUES
+  (20102, 'UPS-DEMO-1', '1ZDEMO0000000001', '20261210', 'AUSTIN', 'TX', 10.00), (20102, 'UPS-DEMO-1', '1ZDEMO0000000001', '20261210', 'AUSTIN', 'TX', 2.50),
+  (20102, 'UPS-DEMO-1', '1ZDEMO0000000002', '20261211', 'RENO', 'NV', 7.00);
+-- Amazon's settlement of the mouse of order 114-0000000-0000001
+INSERT INTO FileUploadAmazonSettlement (FileUploadId, SettlementId, OrderId, TransactionType, Sku, QuantityPurchased, PostedDate, AmountType, AmountDescription, Amount)
+SELECT 20103, 'DEMO-S1', '114-0000000-0000001', 'Order', 'M185', 1, '2026-12-17', a.AmountType, a.AmountDescription, a.Amount
+FROM (SELECT 'ItemPrice' AmountType, 'Principal' AmountDescription, 19.99 Amount UNION ALL SELECT 'ItemPrice', 'Shipping', 4.99 UNION ALL
+  SELECT 'ItemPrice', 'Tax', 1.60 UNION ALL SELECT 'ItemFees', 'Commission', -3.00 UNION ALL SELECT 'ItemFees', 'FBAPerUnitFulfillmentFee', -2.41) a;
+-- DLL's approval of purchase order PO-3001 (order 3003) and its pending request of a purchase order the company doesn't have
+INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountRequested, AmountAvailable, Status, ApprovalNumber, ExpirationDate, Source) VALUES
+  (20104, 'DAndH', 'PO-3001', 1200.00, 1200.00, 'a', 'DLL-778', '2027-03-18', 'Fran'), (20104, 'DAndH', 'DEMO-DLL-2', 500.00, NULL, 'p', NULL, NULL, 'Fran');
+-- Walmart's payment of its order 1796277083023 (less a fee), and a payment of an order the company doesn't have
+INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
+  (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);

@@ -644,3 +644,307 @@ CREATE TABLE IF NOT EXISTS Cart3DOrder (
   Cart3DOrderId INT PRIMARY KEY,
   CustomerId INT NOT NULL
 );
+
+-- FileUploadProcessor
+-- The files users upload (their rows are staged in the FileUploadXxx table of the upload's type) and the errors found
+-- in them. FileUploadProcessing takes the uploads in Status 'Pending'.
+ALTER TABLE `User` ADD COLUMN IF NOT EXISTS FirstName VARCHAR(100) NULL;
+
+CREATE TABLE IF NOT EXISTS FileUploadType (
+  FileUploadTypeId INT PRIMARY KEY,
+  TypeCode VARCHAR(50) NOT NULL UNIQUE,
+  Description VARCHAR(255) NOT NULL
+);
+
+INSERT IGNORE INTO FileUploadType (FileUploadTypeId, TypeCode, Description) VALUES
+  (1, 'UPSInvoice', 'UPS Invoice'), (2, 'FedExInvoice', 'FedEx Invoice'), (3, 'WalmartPaymentReport', 'Walmart Payment Report'),
+  (4, 'SettlementAz', 'Amazon Settlement'), (5, 'SettlementAzStandard', 'Amazon Settlement (Standard)'),
+  (6, 'CreditApprovalDLL', 'DLL Credit Approvals'), (7, 'CreditApprovalGE', 'GE Credit Approvals'), (8, 'VendorInvoice', 'Vendor Invoices');
+
+CREATE TABLE IF NOT EXISTS FileUpload (
+  FileUploadId INT AUTO_INCREMENT PRIMARY KEY,
+  FileUploadTypeId INT NOT NULL,
+  FileName VARCHAR(255) NOT NULL,
+  UploadDate DATETIME NOT NULL,
+  Status VARCHAR(50) NOT NULL,
+  TotalRecords INT NULL,
+  TotalErrors INT NULL,
+  TotalUpdates INT NULL,
+  TotalInserts INT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL,
+  FOREIGN KEY (FileUploadTypeId) REFERENCES FileUploadType (FileUploadTypeId)
+);
+
+CREATE TABLE IF NOT EXISTS FileUploadError (
+  FileUploadErrorId INT AUTO_INCREMENT PRIMARY KEY,
+  FileUploadId INT NOT NULL,
+  ReferenceNo VARCHAR(50) NULL,
+  Error TEXT NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+
+-- Staged rows of the uploads, one table per type.
+CREATE TABLE IF NOT EXISTS FileUploadUPSInvoice (
+  FileUploadUPSInvoiceId INT AUTO_INCREMENT PRIMARY KEY,
+  FileUploadId INT NOT NULL,
+  InvoiceNo VARCHAR(50) NOT NULL,
+  TrackingNo VARCHAR(100) NOT NULL,
+  ShipmentDate VARCHAR(8) NULL,                        -- yyyyMMdd
+  RecipientCity VARCHAR(100) NULL,
+  RecipientState VARCHAR(50) NULL,
+  NetAmount DECIMAL(12,2) NOT NULL                     -- one charge line; a shipment has several
+);
+
+CREATE TABLE IF NOT EXISTS FileUploadFedExInvoice (
+  FileUploadFedExInvoiceId INT AUTO_INCREMENT PRIMARY KEY,
+  FileUploadId INT NOT NULL,
+  InvoiceNo VARCHAR(50) NOT NULL,
+  TrackingNo VARCHAR(100) NOT NULL,
+  ShipmentDate VARCHAR(8) NULL,                        -- yyyyMMdd
+  RecipientCompany VARCHAR(100) NULL,
+  RecipientCity VARCHAR(100) NULL,
+  RecipientState VARCHAR(50) NULL,
+  ShipperCompany VARCHAR(100) NULL,
+  OrigReference2 VARCHAR(100) NULL,
+  OrigReference3 VARCHAR(100) NULL,
+  CustReference VARCHAR(100) NULL,
+  NetCharge DECIMAL(12,2) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS FileUploadWalmartPayment (
+  FileUploadWalmartPaymentId INT AUTO_INCREMENT PRIMARY KEY,
+  FileUploadId INT NOT NULL,
+  PurchaseOrderId VARCHAR(50) NOT NULL,
+  PaymentDate DATETIME NULL,
+  Amount DECIMAL(12,2) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS FileUploadAmazonSettlement (
+  FileUploadAmazonSettlementId INT AUTO_INCREMENT PRIMARY KEY,
+  FileUploadId INT NOT NULL,
+  SettlementId VARCHAR(50) NULL,
+  OrderId VARCHAR(50) NULL,
+  TransactionType VARCHAR(50) NULL,
+  Sku VARCHAR(100) NULL,
+  QuantityPurchased INT NULL,
+  PostedDate DATETIME NULL,
+  AmountType VARCHAR(100) NULL,
+  AmountDescription VARCHAR(100) NULL,
+  Amount DECIMAL(12,2) NULL
+);
+
+CREATE TABLE IF NOT EXISTS FileUploadCreditApprovalDll (
+  FileUploadCreditApprovalDllId INT AUTO_INCREMENT PRIMARY KEY,
+  FileUploadId INT NOT NULL,
+  VendorName VARCHAR(100) NULL,
+  Po VARCHAR(50) NULL,
+  AmountRequested DECIMAL(12,2) NULL,
+  AmountAvailable DECIMAL(12,2) NULL,
+  Status VARCHAR(10) NULL,                             -- a(pproved), p(ending), d(eclined), c(ancelled)
+  ApprovalNumber VARCHAR(50) NULL,
+  ExpirationDate DATETIME NULL,
+  Source VARCHAR(100) NULL
+);
+
+CREATE TABLE IF NOT EXISTS FileUploadCreditApprovalGe (
+  FileUploadCreditApprovalGeId INT AUTO_INCREMENT PRIMARY KEY,
+  FileUploadId INT NOT NULL,
+  VendorName VARCHAR(100) NULL,
+  Po VARCHAR(50) NULL,
+  ReferenceId VARCHAR(50) NULL,
+  OriginalAmount DECIMAL(12,2) NULL,
+  OpenAmount DECIMAL(12,2) NULL,
+  Status VARCHAR(20) NULL,                             -- approved, held, rejected
+  PreauthorizeRequest VARCHAR(20) NULL,
+  ExpiryDays INT NULL,
+  ApprovalNumber VARCHAR(50) NOT NULL DEFAULT '',
+  ApprovalDate DATETIME NULL,
+  RequestedBy VARCHAR(100) NULL
+);
+
+CREATE TABLE IF NOT EXISTS FileUploadVendorInvoice (
+  FileUploadVendorInvoiceId INT AUTO_INCREMENT PRIMARY KEY,
+  FileUploadId INT NOT NULL,
+  VendorName VARCHAR(100) NULL,
+  InvoiceNo VARCHAR(50) NULL,
+  ReferencePoNo VARCHAR(50) NULL,
+  InvoiceDate DATETIME NULL,
+  DueDate DATETIME NULL,
+  InvoiceAmount DECIMAL(12,2) NULL,
+  InvoiceType VARCHAR(20) NULL
+);
+
+-- The carriers' invoices: one row per invoice and tracking number, each with its reconciliation row, which links the
+-- shipment to the order it was for (an Ecomm order and vendor order, or a CNET purchase order and document).
+CREATE TABLE IF NOT EXISTS CarrierInvoiceReconciliation (
+  CarrierInvoiceReconciliationId INT AUTO_INCREMENT PRIMARY KEY,
+  Carrier VARCHAR(20) NOT NULL,
+  InvoiceNo VARCHAR(50) NOT NULL,
+  TrackingNo VARCHAR(100) NOT NULL,
+  ShippingCost DECIMAL(12,2) NOT NULL,
+  FileUploadId INT NOT NULL,
+  SourceType VARCHAR(20) NULL,                         -- Ecomm, CNET
+  InternalOrderId INT NULL,
+  VendorOrderId INT NULL,
+  CnetPurchaseOrderId INT NULL,
+  CnetDocumentId INT NULL,
+  Comments VARCHAR(500) NULL,
+  ManualMatch TINYINT(1) NOT NULL DEFAULT 0,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL,
+  UNIQUE (Carrier, InvoiceNo, TrackingNo)
+);
+
+CREATE TABLE IF NOT EXISTS UPSInvoiceMaster (
+  UPSInvoiceMasterId INT AUTO_INCREMENT PRIMARY KEY,
+  FileUploadId INT NOT NULL,
+  InvoiceNo VARCHAR(50) NOT NULL,
+  TrackingNo VARCHAR(100) NOT NULL,
+  ShipmentDate VARCHAR(8) NULL,
+  RecipientCity VARCHAR(100) NULL,
+  RecipientState VARCHAR(50) NULL,
+  NetAmount DECIMAL(12,2) NOT NULL,
+  CarrierInvoiceReconciliationId INT NULL,
+  UNIQUE (InvoiceNo, TrackingNo)
+);
+
+CREATE TABLE IF NOT EXISTS FedExInvoice (
+  FedExInvoiceId INT AUTO_INCREMENT PRIMARY KEY,
+  FileUploadId INT NOT NULL,
+  InvoiceNo VARCHAR(50) NOT NULL,
+  TrackingNo VARCHAR(100) NOT NULL,
+  ShipmentDate VARCHAR(8) NULL,
+  RecipientCompany VARCHAR(100) NULL,
+  RecipientCity VARCHAR(100) NULL,
+  RecipientState VARCHAR(50) NULL,
+  ShipperCompany VARCHAR(100) NULL,
+  OrigReference2 VARCHAR(100) NULL,
+  OrigReference3 VARCHAR(100) NULL,
+  CustReference VARCHAR(100) NULL,
+  NetCharge DECIMAL(12,2) NOT NULL,
+  CarrierInvoiceReconciliationId INT NULL,
+  UNIQUE (InvoiceNo, TrackingNo)
+);
+
+-- CNET (the other order system): its purchase orders, with their document and the tracking number they shipped with.
+CREATE TABLE IF NOT EXISTS CnetPurchaseOrder (
+  CnetPurchaseOrderId INT PRIMARY KEY,
+  CnetDocumentId INT NOT NULL,
+  PurchaseOrderNo VARCHAR(50) NOT NULL,
+  TrackingNo VARCHAR(100) NULL
+);
+
+-- The company's orders: ship-to addresses, and the shipping cost the carriers invoiced.
+CREATE TABLE IF NOT EXISTS OrderAddress (
+  OrderAddressId INT AUTO_INCREMENT PRIMARY KEY,
+  OrderId INT NOT NULL,
+  ShipTo TINYINT(1) NOT NULL DEFAULT 0,
+  City VARCHAR(100) NULL,
+  State VARCHAR(50) NULL
+);
+ALTER TABLE `Order` ADD COLUMN IF NOT EXISTS ShippingCost DECIMAL(12,2) NULL;
+
+-- Returns and other adjustments of an order, and the shipments they came back with.
+CREATE TABLE IF NOT EXISTS OrderAdjustment (
+  OrderAdjustmentId INT AUTO_INCREMENT PRIMARY KEY,
+  OrderId INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS OrderAdjustmentShipment (
+  OrderAdjustmentShipmentId INT AUTO_INCREMENT PRIMARY KEY,
+  OrderAdjustmentId INT NOT NULL,
+  TrackingNo VARCHAR(100) NULL,
+  FOREIGN KEY (OrderAdjustmentId) REFERENCES OrderAdjustment (OrderAdjustmentId)
+);
+
+-- Walmart's payments of its orders (the payment report).
+ALTER TABLE WalmartOrder ADD COLUMN IF NOT EXISTS PaymentAmount DECIMAL(12,2) NULL, ADD COLUMN IF NOT EXISTS PaymentDate DATETIME NULL;
+
+-- Amazon's settlement transactions, summed per order, type, SKU and quantity.
+CREATE TABLE IF NOT EXISTS AmazonSettlementTransactionNew (
+  AmazonSettlementTransactionId INT AUTO_INCREMENT PRIMARY KEY,
+  AmazonOrderId VARCHAR(50) NULL,
+  SettlementId VARCHAR(50) NULL,
+  TransactionDate DATETIME NOT NULL,
+  Type VARCHAR(50) NOT NULL,
+  Sku VARCHAR(100) NULL,
+  Description VARCHAR(500) NULL,
+  Quantity INT NOT NULL,
+  ProductSales DECIMAL(12,2) NOT NULL,
+  ShippingCredits DECIMAL(12,2) NOT NULL,
+  GiftWrapCredits DECIMAL(12,2) NOT NULL,
+  PromotionalRebates DECIMAL(12,2) NOT NULL,
+  SalesTaxCollected DECIMAL(12,2) NOT NULL,
+  SellingFees DECIMAL(12,2) NOT NULL,
+  FbaFees DECIMAL(12,2) NOT NULL,
+  OtherTransactionFees DECIMAL(12,2) NOT NULL,
+  Other DECIMAL(12,2) NOT NULL,
+  Total DECIMAL(12,2) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+
+-- The vendors' purchase orders financed by a credit line (DLL or GE), as the credit line's file last gave them, with
+-- the order each is for (the Ecomm order of the company's purchase order, or a CNET purchase order) and an audit of
+-- the changes.
+CREATE TABLE IF NOT EXISTS CreditLineApproval (
+  CreditLineApprovalId INT AUTO_INCREMENT PRIMARY KEY,
+  CreditLine VARCHAR(10) NOT NULL,
+  PoNumber VARCHAR(50) NOT NULL,
+  ReferenceId VARCHAR(50) NULL,
+  VendorName VARCHAR(100) NULL,
+  ApprovalStatus VARCHAR(20) NULL,
+  ApprovalNumber VARCHAR(50) NULL,
+  ApprovalDate DATETIME NULL,
+  ExpirationDate DATETIME NULL,
+  AmountRequested DECIMAL(12,2) NULL,
+  AmountOpen DECIMAL(12,2) NULL,
+  RequestSource VARCHAR(100) NULL,
+  PreauthorizeRequest VARCHAR(20) NULL,
+  DroppedDate DATETIME NULL,
+  OrderId INT NULL,
+  CnetPurchaseOrderId INT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS CreditLineApprovalAudit (
+  CreditLineApprovalAuditId INT AUTO_INCREMENT PRIMARY KEY,
+  CreditLineApprovalId INT NOT NULL,
+  AuditAction VARCHAR(20) NOT NULL,
+  FieldName VARCHAR(50) NOT NULL,
+  OldValue VARCHAR(100) NULL,
+  NewValue VARCHAR(100) NULL,
+  EventDate DATETIME NOT NULL,
+  EventFileUploadId INT NULL,
+  FOREIGN KEY (CreditLineApprovalId) REFERENCES CreditLineApproval (CreditLineApprovalId)
+);
+
+-- The vendors' invoices and credits, linked to the company's purchase order of their number.
+CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
+  VendorInvoiceStatementId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorId INT NOT NULL,
+  InvoiceNo VARCHAR(50) NOT NULL,
+  InvoiceType VARCHAR(20) NOT NULL,                    -- INVOICE, CREDIT
+  InvoiceDate DATETIME NOT NULL,
+  DueDate DATETIME NOT NULL,
+  AmountDue DECIMAL(12,2) NOT NULL,
+  ReferencePoNo VARCHAR(50) NOT NULL,
+  VendorPurchaseOrderId INT NULL,
+  SourceFileUploadId INT NULL,
+  Status VARCHAR(20) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);

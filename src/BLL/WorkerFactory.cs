@@ -134,7 +134,7 @@ namespace SyteFen.BLL
             _mapping.Add("VendorOrderTrackingUpdate", typeof(VendorOrderTrackingUpdate));
             _mapping.Add("VendorOrdersStatusUpdate", typeof(VendorOrdersStatusUpdate));
             _mapping.Add("VendorOrderSubmissionRetry", typeof(VendorOrderSubmissionRetry));
-            //pending _mapping.Add("FileUploadProcessing", typeof(FileUploadProcessor));
+            _mapping.Add("FileUploadProcessing", typeof(FileUploadProcessor));
             _mapping.Add("AutomaticOrderProcessing", typeof(AutomaticOrderProcessor));
             //pending _mapping.Add("CalvinoProductProcessor", typeof(ProductProcessor));
             //pending _mapping.Add("CALVINOEmailProcessor", typeof(CALVINOEmailProcessor));

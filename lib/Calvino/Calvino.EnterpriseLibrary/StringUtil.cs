@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace Calvino.EnterpriseLibrary
@@ -37,6 +38,23 @@ namespace Calvino.EnterpriseLibrary
         public static string ToStringForDatabase(this string value)
         {
             return string.IsNullOrWhiteSpace(value) ? null : value.Trim();
+        }
+
+        /// <summary>
+        /// The value as a text file field: tabs and line breaks made spaces, trimmed; empty when null.
+        /// </summary>
+        public static string ToStringForTxtFile(this string value)
+        {
+            return value == null ? "" : value.Replace('\t', ' ').Replace('\r', ' ').Replace('\n', ' ').Trim();
+        }
+
+        /// <summary>
+        /// Whether the value is a number.
+        /// </summary>
+        public static bool IsNumber(this string value)
+        {
+            decimal number;
+            return decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out number);
         }
     }
 }

@@ -20,5 +20,18 @@ namespace VaultDataLayer.Models
             return Context.VendorOrderPackageItems.Include(i => i.VendorOrderPackage.VendorOrder)
                 .Where(i => i.VendorOrderPackage.VendorOrder.OrderId == orderId).ToList();
         }
+
+        /// <summary>
+        /// The settlement transactions of the Amazon order.
+        /// </summary>
+        public IEnumerable<AmazonSettlementTransactionNew> GetAmazonSettlementTransactions(string amazonOrderId)
+        {
+            return Context.AmazonSettlementTransactions.Where(t => t.AmazonOrderId == amazonOrderId).ToList();
+        }
+
+        public void InsertOrUpdateAmazonSettlementTransaction(AmazonSettlementTransactionNew transaction)
+        {
+            Save(transaction, transaction.ObjectState);
+        }
     }
 }

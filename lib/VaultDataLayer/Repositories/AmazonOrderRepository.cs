@@ -14,6 +14,14 @@ namespace VaultDataLayer.Repositories
         }
 
         /// <summary>
+        /// The items of the Amazon order.
+        /// </summary>
+        public IEnumerable<AmazonOrderLineNew> AllLinesForOrder(string amazonOrderId)
+        {
+            return Context.AmazonOrders.Where(o => o.AmazonOrderId == amazonOrderId).SelectMany(o => o.AmazonOrderLines).ToList();
+        }
+
+        /// <summary>
         /// The Amazon order items Amazon does not show shipped whose internal order has a vendor package with a
         /// tracking number for the item's SKU (the manufacturer part number), each with its quantity shipped (at most the
         /// quantity ordered) and its carrier in the terms of the sales channel's marketplace.

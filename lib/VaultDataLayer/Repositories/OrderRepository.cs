@@ -88,5 +88,22 @@ namespace VaultDataLayer.Repositories
         }
 
         #endregion
+
+        #region Carrier invoices
+
+        public Order FindById(int orderId)
+        {
+            return Context.Orders.Find(orderId);
+        }
+
+        /// <summary>
+        /// The address the order ships to, or null.
+        /// </summary>
+        public OrderAddress FindOrderShipToAddress(int orderId)
+        {
+            return Context.OrderAddresses.FirstOrDefault(a => a.OrderId == orderId && a.ShipTo);
+        }
+
+        #endregion
     }
 }

@@ -1,11 +1,17 @@
 using System;
 using System.Linq;
 using MySql.Data.MySqlClient;
+using VaultDbModel;
 
 namespace VaultDataLayer.Repositories
 {
     public class VendorRepository : RepositoryBase
     {
+        public IQueryable<Vendor> All
+        {
+            get { return Context.Vendors; }
+        }
+
         /// <summary>
         /// Whether the vendor is active and its system is up at the time (outside its daily down time); else why not.
         /// </summary>

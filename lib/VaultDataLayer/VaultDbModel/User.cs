@@ -9,5 +9,6 @@ namespace VaultDbModel
         [Key]
         public int UserId { get; set; }
         public string UserName { get; set; }
+        public string FirstName { get; set; }
     }
 }

@@ -66,6 +66,20 @@ namespace VaultDbModel
         public DbSet<VendorPurchaseOrder> VendorPurchaseOrders { get; set; }
         public DbSet<Cart3DOrder> Cart3DOrders { get; set; }
         public DbSet<Cart3DCustomer> Cart3DCustomers { get; set; }
+        // FileUploadProcessor
+        public DbSet<FileUpload> FileUploads { get; set; }
+        public DbSet<FileUploadError> FileUploadErrors { get; set; }
+        public DbSet<FileUploadCreditApprovalDll> FileUploadCreditApprovalDlls { get; set; }
+        public DbSet<FileUploadCreditApprovalGe> FileUploadCreditApprovalGes { get; set; }
+        public DbSet<FileUploadVendorInvoice> FileUploadVendorInvoices { get; set; }
+        public DbSet<FileUploadAmazonSettlement> FileUploadAmazonSettlements { get; set; }
+        public DbSet<CreditLineApproval> CreditLineApprovals { get; set; }
+        public DbSet<CreditLineApprovalAudit> CreditLineApprovalAudits { get; set; }
+        public DbSet<Vendor> Vendors { get; set; }
+        public DbSet<VendorInvoiceStatement> VendorInvoiceStatements { get; set; }
+        public DbSet<AmazonSettlementTransactionNew> AmazonSettlementTransactions { get; set; }
+        public DbSet<OrderAddress> OrderAddresses { get; set; }
+        public DbSet<OrderAdjustmentShipment> OrderAdjustmentShipments { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

@@ -20,6 +20,20 @@ namespace VaultDbModel
         public string Status { get; set; }
         public DateTime? ModifyDate { get; set; }
 
+        /// <summary>
+        /// The company's order (OrderId).
+        /// </summary>
+        [NotMapped]
+        public int InternalOrderId { get { return OrderId; } set { OrderId = value; } }
+
+        /// <summary>
+        /// The number of the company's purchase order (VendorPurchaseOrder, when loaded).
+        /// </summary>
+        [NotMapped]
+        public string PurchaseOrderNo { get { return VendorPurchaseOrder == null ? null : VendorPurchaseOrder.PurchaseOrderNo; } }
+
+        public virtual VendorPurchaseOrder VendorPurchaseOrder { get; set; }
+
         public virtual ICollection<VendorOrderPackage> VendorOrderPackages { get; set; }
     }
 

@@ -1,0 +1,13 @@
+using System.Linq;
+using VaultDbModel;
+
+namespace VaultDataLayer.Repositories
+{
+    public class UserRepository : RepositoryBase
+    {
+        public IQueryable<User> All
+        {
+            get { return Context.Users; }
+        }
+    }
+}

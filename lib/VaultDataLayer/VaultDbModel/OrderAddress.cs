@@ -1,0 +1,19 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
+namespace VaultDbModel
+{
+    /// <summary>
+    /// An address of an order (ShipTo: the one it ships to).
+    /// </summary>
+    [Table("OrderAddress")]
+    public class OrderAddress
+    {
+        [Key]
+        public int OrderAddressId { get; set; }
+        public int OrderId { get; set; }
+        public bool ShipTo { get; set; }
+        public string City { get; set; }
+        public string State { get; set; }
+    }
+}
