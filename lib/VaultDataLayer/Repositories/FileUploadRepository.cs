@@ -173,7 +173,8 @@ namespace VaultDataLayer.Repositories
         {
             Context.Database.ExecuteSqlCommand(
                 "UPDATE `Order` o JOIN (SELECT InternalOrderId, SUM(ShippingCost) AS Cost FROM CarrierInvoiceReconciliation WHERE InternalOrderId IS NOT NULL " +
-                "GROUP BY InternalOrderId) r ON r.InternalOrderId = o.OrderId SET o.ShippingCost = r.Cost");
+                "GROUP BY InternalOrderId) r ON r.InternalOrderId = o.OrderId SET o.ShippingCost = r.Cost, o.ModifyDate = NOW(), o.ModifyUser = @userId " +
+                "WHERE NOT o.ShippingCost <=> r.Cost", new MySqlParameter("@userId", userId));
         }
 
         /// <summary>
