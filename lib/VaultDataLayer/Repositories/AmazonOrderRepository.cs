@@ -14,6 +14,14 @@ namespace VaultDataLayer.Repositories
         }
 
         /// <summary>
+        /// The items of the Amazon order.
+        /// </summary>
+        public IEnumerable<AmazonOrderLineNew> AllLinesForOrder(string amazonOrderId)
+        {
+            return Context.AmazonOrders.Where(o => o.AmazonOrderId == amazonOrderId).SelectMany(o => o.AmazonOrderLines).ToList();
+        }
+
+        /// <summary>
         /// The Amazon order items Amazon does not show shipped whose internal order has a vendor package with a
         /// tracking number for the item's SKU (the manufacturer part number), each with its quantity shipped (at most the
         /// quantity ordered) and its carrier in the terms of the sales channel's marketplace.
@@ -29,11 +37,6 @@ namespace VaultDataLayer.Repositories
                 "JOIN MarketplaceCarrierXref x ON x.VendorCarrierCode = p.CarrierCode AND x.MarketplaceId = (SELECT MarketplaceId FROM SalesChannel WHERE SalesChannelId = @salesChannelId) " +
                 "GROUP BY o.AmazonOrderId, l.OrderItemId, l.QuantityOrdered, p.VendorOrderPackageId, p.ShipDate, x.MarketplaceCarrierCode, x.MarketplaceCarrierName, p.TrackingNo",
                 new MySqlParameter("@salesChannelId", (object)salesChannelId ?? DBNull.Value)).ToList();
-        }
-
-        public IEnumerable<AmazonOrderLineNew> AllLinesForOrder(string amazonOrderId)
-        {
-            return Context.AmazonOrders.Where(o => o.AmazonOrderId == amazonOrderId).SelectMany(o => o.AmazonOrderLines).ToList();
         }
 
         public AmazonOrderLineNew FindAmazonOrderLineByIdNew(int amazonOrderLineId)

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.Linq;
 using MySql.Data.MySqlClient;
 using VaultDbModel;
@@ -11,6 +12,14 @@ namespace VaultDataLayer.Repositories
     /// </summary>
     public class OrderAdjustmentRepository : RepositoryBase
     {
+        /// <summary>
+        /// The adjustment shipments of the tracking number, each with its adjustment.
+        /// </summary>
+        public IEnumerable<OrderAdjustmentShipment> FindOrderAdjustmentShipmentsByTrackingNoIncludeOrderAdjustment(string trackingNo)
+        {
+            return Context.OrderAdjustmentShipments.Include(s => s.OrderAdjustment).Where(s => s.TrackingNo == trackingNo).ToList();
+        }
+
         public OrderAdjustmentType GetOrderAdjustmentTypeByDescription(string description)
         {
             return Context.OrderAdjustmentTypes.FirstOrDefault(t => t.Description == description);
