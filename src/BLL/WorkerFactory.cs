@@ -149,7 +149,7 @@ namespace SyteFen.BLL
 
         private static void AddMapping(string query, Type concreteType)
         {
-            //pending _mapping.Add(query, concreteType);
+            _mapping.Add(query, concreteType);
         }
 
         public static BaseWorker GetWorker(string desiredThing)
