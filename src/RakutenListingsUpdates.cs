@@ -12,6 +12,7 @@ using SyteFen.BLL;
 using VaultDbModel;
 using Calvino.IntegrationLibrary.Rakuten;
 using Calvino.ProductLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {
@@ -103,10 +104,10 @@ namespace SyteFen
                     }
                     errorMsg.Append("</ul>");
                     Email.SendErrorEmail(General.ProcessorName, TaskName, errorMsg.ToString());
-                    if (TaskStatus == TaskStatusEnum.Completed)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
-                else if (TaskStatus == TaskStatusEnum.Completed)
+                else if (TaskStatus == TaskStatusEnum.Unkown)
                 {
                     TaskStatus = TaskStatusEnum.Completed;
                 }
@@ -268,6 +269,12 @@ namespace SyteFen
         {
             DoWorkNew();
         }
+
+        // the listings go out; no file comes in
+        public override FileTranferResultEnum ProcessFile()
+        {
+            return FileTranferResultEnum.None;
+        }
         #endregion Overloaded Inherited Methods
 
         #region Private Methods
@@ -306,7 +313,7 @@ namespace SyteFen
                                 using (ProductListingSalesChannelRepository repo = new ProductListingSalesChannelRepository())
                                 {
                                     repo.UpdateMarketplaceClassification(listing.ProductListingId, listing.SalesChannelId
-                                    , marketplaceProductClassification.Description, marketplaceProductClassification.MarketplaceProductClassificationId
+                                    , marketplaceProductClassification.ClassificationCode, marketplaceProductClassification.MarketplaceProductClassificationId
                                     , General.ProcessorUserId);
                                 }
                             }
@@ -335,10 +342,10 @@ namespace SyteFen
         private void CreateAndSubmitNewProducts(List<spGetRakutenProductListings_Result> productListings)
         {
             ReportStatus(0, "Processing " + productListings.Count().ToString() + " New Products");
-            fileExport = new FileExport(TaskName, CurrentTaskRunDate, @"E:\MarketplaceFiles\Rakuten\Outbound\Listings\", "NewProducts", ".txt");
-            fileExport.FtpUrl = "trade.marketplace.buy.com";
-            fileExport.FtpUserId = "feeds@seller.example";
-            fileExport.FtpPassword = "FTP_PASSWORD";
+            fileExport = new FileExport(TaskName, CurrentTaskRunDate, fileExport.ExportFilePath, "NewProducts", ".txt");
+            fileExport.FtpUrl = FtpUrl;
+            fileExport.FtpUserId = FtpUserId;
+            fileExport.FtpPassword = FtpPassword;
             fileExport.FtpFilePath = "/NewSku/";
 
             CreateProductExportFile();
@@ -479,7 +486,7 @@ namespace SyteFen
                 exportData.Append(tabDelimiter ?? ""); //Additional image urls
                 exportData.Append(rakutenListing.ShippingWeight.ToString() + tabDelimiter);
                 exportData.Append(tabDelimiter ?? ""); //Features
-                exportData.Append((rakutenListing.Msrp.HasValue ? rakutenListing.Msrp.Value.ToString() : "") + tabDelimiter); //List Price
+                exportData.Append(rakutenListing.ListPrice.ToString() + tabDelimiter); //List Price
                 exportData.Append((rakutenListing.Msrp.HasValue ? rakutenListing.Msrp.Value.ToString() : "") + tabDelimiter); //MSRP
                 exportData.Append(rakutenListing.RakutenCategoryCode + tabDelimiter);
                 exportData.Append(tabDelimiter ?? ""); //Keywords

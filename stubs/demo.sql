@@ -291,3 +291,63 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 -- Walmart's payment of its order 1796277083023 (less a fee), and a payment of an order the company doesn't have
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
+
+-- issue 22: Rakuten (sales channel 6, which RakutenListingsUpdates names) on this machine's FTP server under /rakuten/
+-- (start.sh puts the files of tests/SyteFen.Tests/RakutenFiles there), new products to /NewSku/. Loading this again
+-- takes away what the last run made.
+INSERT IGNORE INTO Marketplace (MarketplaceId, Name) VALUES (22000, 'Rakuten');
+INSERT INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (6, 'Rakuten RenroTix', 22000) ON DUPLICATE KEY UPDATE Name = VALUES(Name), MarketplaceId = VALUES(MarketplaceId);
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
+  (22001, 'RakutenGetOrders', 'Rakuten Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01'),
+  (22002, 'RakutenGetPayments', 'Rakuten Get Payments', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01'),
+  (22003, 'RakutenRenroTixInventoryExport', 'Rakuten Inventory Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01'),
+  (22004, 'RakutenRenroTixTrackingExport', 'Rakuten Tracking Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01'),
+  (22005, 'RakutenProcessNewSkuResponse', 'Rakuten New SKU Responses', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), IsFtp = VALUES(IsFtp),
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+CREATE TEMPORARY TABLE RakutenParameter (TaskId INT, ParamName VARCHAR(100), ParamValue VARCHAR(1000));
+INSERT INTO RakutenParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
+JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL SELECT 'FtpPassword', 'ftppass' UNION ALL
+      SELECT 'SalesChannelId', '6' UNION ALL SELECT 'LocalFilePath', '/tmp/sytefen-svc/rakuten/{task}/' UNION ALL
+      SELECT 'LocalFileImportPath', '/tmp/sytefen-svc/rakuten/{task}/') p WHERE t.TaskId BETWEEN 22001 AND 22005;
+INSERT INTO RakutenParameter VALUES (22001, 'FtpFilePath', '/rakuten/orders/'), (22001, 'FtpPartialFileName', 'RakutenOrders'), (22001, 'FtpFileName', 'RakutenOrders.txt'),
+  (22001, 'CostMarkup', '85'), (22001, 'AdditionalFlatAmount', '0.99'),
+  (22002, 'FtpFilePath', '/rakuten/payments/'), (22002, 'FtpPartialFileName', 'Payments'), (22002, 'FtpFileName', 'Payments.zip'),
+  (22002, 'LocalFileNameZip', 'Payments.zip'), (22002, 'LocalFileName', 'PaymentReport.txt'),
+  (22003, 'FtpFilePath', '/rakuten/inventory/'), (22003, 'ExportFilePath', '/tmp/sytefen-svc/rakuten/listings/'), (22003, 'ExportFileName', 'Inventory'),
+  (22003, 'LocalFileExtension', '.txt'), (22003, 'DefaultHeaderRow', 'TemplateType=Offer\tVersion=2026.1'),
+  (22004, 'FtpFilePath', '/rakuten/tracking/'), (22004, 'ExportFilePath', '/tmp/sytefen-svc/rakuten/tracking/'), (22004, 'ExportFileName', 'ShipmentConfirmation'),
+  (22005, 'FtpFilePath', '/NewSku/Results/'), (22005, 'FtpPartialFileName', 'NewProducts'), (22005, 'FtpFileName', 'NewProducts.txt');
+DELETE FROM RakutenParameter WHERE TaskId IN (22003, 22004) AND ParamName IN ('LocalFilePath', 'LocalFileImportPath');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM RakutenParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM RakutenParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+DELETE l FROM RakutenOrderLine l JOIN RakutenOrder o ON o.RakutenOrderId = l.RakutenOrderId WHERE o.ReceiptId IN ('R-22101', 'R-22102');
+DELETE FROM RakutenOrder WHERE ReceiptId IN ('R-22101', 'R-22102');
+DELETE FROM `Order` WHERE MarketplaceOrderId IN ('R-22101', 'R-22102');
+DELETE FROM RakutenFeed WHERE FileName LIKE 'NewProducts%';
+-- For RakutenRenroTixInventoryExport: the keyboard 22001, on Rakuten at 30.00 with no stock while its price is now 34.99
+-- and ACD has 7 (in the inventory file), and the headset 22002 not yet known to Rakuten, whose Etilize category Rakuten calls 4000123 (in the
+-- new-products file).
+INSERT IGNORE INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CarrierShipWeight, CreateDate, CreateUser) VALUES
+  (22001, 'Logitech', 'K120', 'Keyboard K120', '097855070001', 1.50, '2026-12-01', 1), (22002, 'Logitech', 'H390', 'USB headset H390', '097855070002', 0.80, '2026-12-01', 1);
+INSERT IGNORE INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, ProductId) VALUES (1, 'ACD-K120', 'Logitech', 'K120', 7, 22001);
+REPLACE INTO ProductListing (ProductListingId, ProductId, EtilizeCategoryId, ListPrice, Msrp, ModifyDate) VALUES
+  (22001, 22001, 22001, 34.99, 39.99, '2026-12-01'), (22002, 22002, 22002, 49.99, 59.99, '2026-12-01'), (22004, NULL, NULL, 19.99, NULL, '2026-12-01'),
+  (22005, NULL, NULL, 9.99, NULL, '2026-12-01');
+REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SourceProductId, SellerSku, MarketplaceSku, ListPrice, Quantity) VALUES
+  (22001, 6, 22001, 'CALVINO22001', 'RK-22001', 30.00, 0), (22002, 6, 22002, 'CALVINO22002', NULL, 49.99, 0),
+  (22004, 6, 22004, 'CALVINO22004', NULL, 19.99, 0), (22005, 6, 22005, 'CALVINO22005', NULL, 9.99, 0);
+INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) VALUES (22000, 22001, '4000122'), (22000, 22002, '4000123');
+-- For RakutenRenroTixTrackingExport: receipt R-22001, whose item the vendor (ACD) shipped by UPS in one package.
+INSERT IGNORE INTO MarketplaceCarrierXref (MarketplaceId, VendorCarrierCode, MarketplaceCarrierCode, MarketplaceCarrierName) VALUES (22000, 'UPSG', '1', 'UPS');
+INSERT IGNORE INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES (22001, 'R-22001', '2026-12-16', '2026-12-16', 1);
+INSERT IGNORE INTO RakutenOrder (RakutenOrderId, ReceiptId, OrderDate, SalesChannelId, InternalOrderId, CreateDate, ModifyDate, ModifyUser) VALUES (22001, 'R-22001', '2026-12-16', 6, 22001, '2026-12-16', '2026-12-16', 1);
+REPLACE INTO RakutenOrderLine (RakutenOrderLineId, RakutenOrderId, ReceiptItemId, Sku, Quantity, QtyShipped, Price, EstimatedEarnings) VALUES (22001, 22001, '220011', 'K120', 1, 0, 34.99, 28.75);
+INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId, Status) VALUES (22001, 22001, 1, 'Shipped');
+INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (22001, 22001, '1Z999AA10000022001', 'UPSG', '2026-12-17');
+INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (22001, 22001, 'K120', 1);
+-- For RakutenProcessNewSkuResponse: the new-products file sent earlier for the listings 22004 and 22005 (Rakuten's
+-- response is /rakuten/NewSku/Results/NewProducts_20261201_0900.txt).
+INSERT INTO RakutenFeed (FileName, FeedType, RecordCount, CreateDate, CreateUser) VALUES ('NewProducts_20261201_0900.txt', 'NewSku', 2, '2026-12-01', 1);

@@ -1,7 +1,8 @@
 #!/bin/bash
 # Starts SyteFen on this machine: the services, the Vault schema and stubs/demo.sql, the vendor feeds' sample files on
-# the FTP server, Amazon's sample reports, the HTTP stand-in on 127.0.0.1:8089 (data in $SVC/standin, given the files of
-# tests/SyteFen.Tests/StandInFiles), then the window, on the Xvfb display :99 when no DISPLAY is set.
+# the FTP server, Amazon's sample reports, Rakuten's order, payment and response files (FTP), the HTTP stand-in on
+# 127.0.0.1:8089 (data in $SVC/standin, given the files of tests/SyteFen.Tests/StandInFiles), then the window, on the
+# Xvfb display :99 when no DISPLAY is set.
 # PROCESSOR and SERVER_LOCATION, when set, replace those of Processor.config.xml beside the exe.
 set -euo pipefail
 cd "$(dirname "$0")/.."
@@ -12,6 +13,11 @@ mkdir -p "$SVC/ftproot/vendors" && cp -n tests/SyteFen.Tests/VendorFiles/* "$SVC
 mkdir -p "$SVC/standin" && cp -rn tests/SyteFen.Tests/StandInFiles/. "$SVC/standin/"
 mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process"
 cp -n tests/SyteFen.Tests/AmazonReports/* "$SVC/amazon/process/"
+mkdir -p "$SVC"/ftproot/rakuten/{orders,payments,inventory,tracking} "$SVC/ftproot/NewSku/Results"
+cp -n tests/SyteFen.Tests/RakutenFiles/RakutenOrders_* "$SVC/ftproot/rakuten/orders/"
+cp -n tests/SyteFen.Tests/RakutenFiles/NewProducts_* "$SVC/ftproot/NewSku/Results/"
+[ -f "$SVC/ftproot/rakuten/payments/Payments_20261217.zip" ] ||
+  (cd tests/SyteFen.Tests/RakutenFiles && python3 -m zipfile -c "$SVC/ftproot/rakuten/payments/Payments_20261217.zip" PaymentReport.txt)
 dotnet build SyteFen.slnx -c Release -nologo -v q
 out=src/bin/Release/net48
 cp src/Processor.config.xml $out/

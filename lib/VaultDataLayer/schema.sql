@@ -1091,3 +1091,57 @@ CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL
 );
+
+-- issue 22: Rakuten and Flxpoint
+-- The Rakuten orders of the order files and their lines; the payments report's rows, staged as the file has them.
+CREATE TABLE IF NOT EXISTS RakutenOrder (
+  RakutenOrderId INT AUTO_INCREMENT PRIMARY KEY,
+  ReceiptId VARCHAR(50) NOT NULL UNIQUE,
+  MerchantShopperNumber VARCHAR(50) NULL,
+  OrderDate DATETIME NOT NULL,
+  BuyerEmail VARCHAR(255) NULL,
+  ShipToName VARCHAR(255) NULL,
+  ShipToCity VARCHAR(100) NULL,
+  ShipToState VARCHAR(50) NULL,
+  ShipToZip VARCHAR(20) NULL,
+  ShippingMethodId VARCHAR(20) NULL,
+  SalesChannelId INT NULL,
+  InternalOrderId INT NULL,
+  PaymentAmount DECIMAL(12,2) NULL,
+  PaymentDate DATETIME NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS RakutenOrderLine (
+  RakutenOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  RakutenOrderId INT NOT NULL,
+  ReceiptItemId VARCHAR(50) NOT NULL,
+  Sku VARCHAR(100) NULL,
+  Title VARCHAR(500) NULL,
+  Quantity INT NOT NULL,
+  QtyShipped INT NOT NULL DEFAULT 0,
+  QtyCancelled INT NOT NULL DEFAULT 0,
+  Price DECIMAL(12,2) NOT NULL,
+  EstimatedEarnings DECIMAL(12,2) NOT NULL,
+  UNIQUE (RakutenOrderId, ReceiptItemId),
+  FOREIGN KEY (RakutenOrderId) REFERENCES RakutenOrder (RakutenOrderId)
+);
+CREATE TABLE IF NOT EXISTS RakutenPaymentReport (
+  ReceiptId VARCHAR(50) NULL,
+  ReceiptItemId VARCHAR(50) NULL,
+  PaymentDate DATETIME NULL,
+  Amount DECIMAL(12,2) NULL
+);
+-- The files sent to Rakuten (NewSku: new products), processed once Rakuten's response to them was read.
+CREATE TABLE IF NOT EXISTS RakutenFeed (
+  RakutenFeedId INT AUTO_INCREMENT PRIMARY KEY,
+  FileName VARCHAR(255) NOT NULL,
+  FeedType VARCHAR(20) NOT NULL,
+  RecordCount INT NOT NULL,
+  Processed TINYINT(1) NOT NULL DEFAULT 0,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);

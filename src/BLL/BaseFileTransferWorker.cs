@@ -803,6 +803,7 @@ namespace SyteFen.BLL
                                                 case "SportsmansSupplyIncOrderStatus":
                                                 case "RakutenGetOrders":
                                                 case "RakutenGetPayments":
+                                                case "RakutenProcessNewSkuResponse":
                                                 case "NotionsMarketingOrderStatus":
                                                 case "NotionsMarketingInvoiceFeed":
                                                     filesToDownload.Add(fileName);

@@ -49,12 +49,12 @@ namespace SyteFen.BLL
             //pending _mapping.Add("NeweggGetOrderStatusesServiceRenroTix2", typeof(NeweggGetOrderStatus));
             //pending _mapping.Add("NeweggBusinessGetOrderStatusesService2", typeof(NeweggGetOrderStatus));
             //pending _mapping.Add("PayPalTransactionUpdates", typeof(PayPalTransactionUpdates));
-            //pending _mapping.Add("RakutenRenroTixTrackingExport", typeof(RakutenTrackingUpdates));
+            _mapping.Add("RakutenRenroTixTrackingExport", typeof(RakutenTrackingUpdates));
             //pending _mapping.Add("RakutenAppEagleExport", typeof(AppEagleExport));
-            //pending _mapping.Add("RakutenRenroTixInventoryExport", typeof(RakutenListingsUpdates));
-            //pending _mapping.Add("RakutenGetOrders", typeof(RakutenGetOrders));
-            //pending _mapping.Add("RakutenGetPayments", typeof(RakutenGetPayments));
-            //pending _mapping.Add("RakutenProcessNewSkuResponse", typeof(RakutenProcessReports));
+            _mapping.Add("RakutenRenroTixInventoryExport", typeof(RakutenListingsUpdates));
+            _mapping.Add("RakutenGetOrders", typeof(RakutenGetOrders));
+            _mapping.Add("RakutenGetPayments", typeof(RakutenGetPayments));
+            _mapping.Add("RakutenProcessNewSkuResponse", typeof(RakutenProcessReports));
             //pending _mapping.Add("SearsContentMatchingReport", typeof(SearsProcessReports));
             //pending _mapping.Add("SearsFeedProcessingReport", typeof(SearsProcessReports));
             //pending _mapping.Add("SearsGetOrders", typeof(SearsGetOrders));

@@ -22,11 +22,25 @@ namespace Calvino.ProductLibrary
         public MarketplaceProductClassification GetWalmartMarketplaceClassification(int productListingId, int marketplaceId, int? productParentId, int? etilizeProductId,
             int? etilizeCategoryId, int sourceProductId, out string errorMessage)
         {
+            return MarketplaceClassification("Walmart", productListingId, marketplaceId, etilizeCategoryId, out errorMessage);
+        }
+
+        /// <summary>
+        /// Rakuten's category for the listing, found as Walmart's is.
+        /// </summary>
+        public MarketplaceProductClassification GetRakutenMarketplaceClassification(int productListingId, int marketplaceId, int? productParentId, int? etilizeProductId,
+            int? etilizeCategoryId, int sourceProductId, out string errorMessage)
+        {
+            return MarketplaceClassification("Rakuten", productListingId, marketplaceId, etilizeCategoryId, out errorMessage);
+        }
+
+        private static MarketplaceProductClassification MarketplaceClassification(string marketplace, int productListingId, int marketplaceId, int? etilizeCategoryId, out string errorMessage)
+        {
             using (var context = new VaultDbContext())
             {
                 MarketplaceProductClassification classification = context.MarketplaceProductClassifications
                     .FirstOrDefault(c => c.MarketplaceId == marketplaceId && c.EtilizeCategoryId == etilizeCategoryId);
-                errorMessage = classification == null ? "No Walmart category for product listing " + productListingId + " (Etilize category " + etilizeCategoryId + ")." : null;
+                errorMessage = classification == null ? "No " + marketplace + " category for product listing " + productListingId + " (Etilize category " + etilizeCategoryId + ")." : null;
                 return classification;
             }
         }

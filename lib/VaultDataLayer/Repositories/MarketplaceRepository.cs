@@ -168,5 +168,29 @@ namespace VaultDataLayer.Repositories
                 "AND NOT EXISTS (SELECT 1 FROM OrderAdjustment a WHERE a.OrderId = t.InternalOrderId AND a.MarketplaceReferenceId <> '' " +
                 "AND INSTR(t.Description, TRIM(a.MarketplaceReferenceId)) > 0) ORDER BY t.TicketId").ToList();
         }
+
+        #region Rakuten feeds
+
+        /// <summary>
+        /// Logs a file sent to Rakuten (feedType "NewSku": new products) as not processed yet.
+        /// </summary>
+        public void LogRakutenFeed(string fileName, string feedType, int recordCount, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "INSERT INTO RakutenFeed (FileName, FeedType, RecordCount, Processed, CreateDate, CreateUser) VALUES (@fileName, @feedType, @recordCount, 0, NOW(), @userId)",
+                new MySqlParameter("@fileName", fileName), new MySqlParameter("@feedType", feedType), new MySqlParameter("@recordCount", recordCount), new MySqlParameter("@userId", userId));
+        }
+
+        /// <summary>
+        /// Marks the logged Rakuten feed of the file processed; returns the number of feeds marked.
+        /// </summary>
+        public int MarkRakutenFeedProcessed(string fileName, int userId)
+        {
+            return Context.Database.ExecuteSqlCommand(
+                "UPDATE RakutenFeed SET Processed = 1, ModifyDate = NOW(), ModifyUser = @userId WHERE FileName = @fileName AND NOT Processed",
+                new MySqlParameter("@fileName", fileName), new MySqlParameter("@userId", userId));
+        }
+
+        #endregion
     }
 }

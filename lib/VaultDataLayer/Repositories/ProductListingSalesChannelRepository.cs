@@ -59,5 +59,15 @@ namespace VaultDataLayer.Repositories
                 "WHERE c.SalesChannelId = @salesChannelId AND c.SellerSku = @sellerSku LIMIT 1",
                 new MySqlParameter("@salesChannelId", salesChannelId), new MySqlParameter("@sellerSku", sellerSku)).FirstOrDefault();
         }
+
+        /// <summary>
+        /// Stores the marketplace's SKU of the listing.
+        /// </summary>
+        public void UpdateMarketplaceSku(int productListingSalesChannelId, string marketplaceSku, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE ProductListingSalesChannel SET MarketplaceSku = @sku, ModifyDate = NOW(), ModifyUser = @userId WHERE ProductListingSalesChannelId = @id",
+                new MySqlParameter("@sku", marketplaceSku), new MySqlParameter("@userId", userId), new MySqlParameter("@id", productListingSalesChannelId));
+        }
     }
 }

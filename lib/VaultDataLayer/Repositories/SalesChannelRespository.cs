@@ -78,5 +78,36 @@ namespace VaultDataLayer.Repositories
                 "JOIN ProductListing pl ON pl.ProductListingId = c.ProductListingId LEFT JOIN Product p ON p.ProductId = pl.ProductId",
                 new MySqlParameter("@taskId", taskId)).ToList();
         }
+
+        /// <summary>
+        /// Brings the listings of the task's Rakuten sales channel (its parameter SalesChannelId) up to date as
+        /// CreateWalmartInventoryListings does.
+        /// </summary>
+        public void CreateRakutenInventoryListings(int taskId, bool zeroQtyExport, DateTime runDate, int userId)
+        {
+            CreateWalmartInventoryListings(taskId, TaskSalesChannelId(taskId), zeroQtyExport, runDate, userId);
+        }
+
+        /// <summary>
+        /// The listings of the task's Rakuten sales channel (its parameter SalesChannelId), with their products and
+        /// Rakuten categories, and their quantity (0 with zeroQtyExport).
+        /// </summary>
+        public List<spGetRakutenProductListings_Result> GetRakutenProductListings(int taskId, bool zeroQtyExport, DateTime runDate, int userId)
+        {
+            return Context.Database.SqlQuery<spGetRakutenProductListings_Result>(
+                "SELECT c.ProductListingId, c.ProductListingSalesChannelId, c.SellerSku, c.MarketplaceSku, c.MarketplaceProductClassificationId, " +
+                "c.MarketplaceClassificationCode AS ClassificationCode, c.ModifyDate, c.ListPriceModifyDate, c.QuantityModifyDate, c.ListPrice, c.Map, NULL AS MapType, c.Msrp, " +
+                "IF(@zeroQtyExport, 0, c.Quantity) AS Quantity, 0 AS OfferExpeditedShipping, 0 AS OfferTwoDayShipping, 0 AS OfferOneDayShipping, 0 AS OfferLocalDeliveryShippingRates, c.Active, " +
+                "c.ProductListingStatusReasonId, p.Description AS ProductName, p.MfgName AS Brand, p.MfgPartNo, p.Upc, p.CarrierShipWeight AS ShipWeight " +
+                "FROM ProductListingSalesChannel c JOIN ProductListing pl ON pl.ProductListingId = c.ProductListingId LEFT JOIN Product p ON p.ProductId = pl.ProductId " +
+                "WHERE c.SalesChannelId = @salesChannelId",
+                new MySqlParameter("@salesChannelId", TaskSalesChannelId(taskId)), new MySqlParameter("@zeroQtyExport", zeroQtyExport)).ToList();
+        }
+
+        private int TaskSalesChannelId(int taskId)
+        {
+            return Convert.ToInt32(Context.Database.SqlQuery<string>("SELECT ParamValue FROM vIntegrationParameter WHERE TaskId = @taskId AND ParamName = 'SalesChannelId'",
+                new MySqlParameter("@taskId", taskId)).Single());
+        }
     }
 }
