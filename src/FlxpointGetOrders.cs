@@ -46,6 +46,13 @@ namespace SyteFen
             finally
             {
                 _Orders = null;
+                if (TaskStatus == TaskStatusEnum.Unkown)
+                    TaskStatus = TaskErrors.Any() ? TaskStatusEnum.CompletedWithErrors : TaskStatusEnum.Completed;
+                if (TaskStatus != TaskStatusEnum.Failed)
+                {
+                    TaskLastRunFileDate = LastFileDate ?? TaskLastRunFileDate;
+                    TaskLastRunDate = CurrentTaskRunDate;
+                }
             }
 
         }

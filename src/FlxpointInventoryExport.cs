@@ -400,7 +400,7 @@ namespace SyteFen
             bool success = true;
             try
             {
-                var fileExport = new FileExport(this.TaskName, this.CurrentTaskRunDate, "E:\\MarketplaceFiles\\Flxpoint\\Outgoing\\Products\\", "FlxpointProductCostFeed", ".txt");
+                var fileExport = new FileExport(this.TaskName, this.CurrentTaskRunDate, StringUtil.GetDictionaryValueByKey(TaskParams, "ExportFilePath"), "FlxpointProductCostFeed", ".txt");
                 try
                 {
                     fileExport.DeleteFile("FlxpointProductCostFeed.txt");

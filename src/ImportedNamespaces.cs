@@ -43,6 +43,8 @@ namespace CalvinoDistributionIntegration.Web { }
 namespace CalvinoDistributionIntegration.Web.Newegg { }
 namespace CalvinoDistributionIntegration.Web.Rakuten { }
 namespace CalvinoDistributionIntegration.Web.Walmart { }
+namespace CalvinoDownloadCsv.Dal { }
+namespace CalvinoDownloadCsv.Helper { }
 namespace CalvinoEnterpriseManager { }
 namespace CalvinoFirstData { }
 namespace CalvinoIntegrationManager { }

@@ -305,12 +305,12 @@ INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequenc
   (22005, 'RakutenProcessNewSkuResponse', 'Rakuten New SKU Responses', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), IsFtp = VALUES(IsFtp),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
-CREATE TEMPORARY TABLE RakutenParameter (TaskId INT, ParamName VARCHAR(100), ParamValue VARCHAR(1000));
-INSERT INTO RakutenParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
+CREATE TEMPORARY TABLE FileTaskParameter (TaskId INT, ParamName VARCHAR(100), ParamValue VARCHAR(1000));
+INSERT INTO FileTaskParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
 JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL SELECT 'FtpPassword', 'ftppass' UNION ALL
       SELECT 'SalesChannelId', '6' UNION ALL SELECT 'LocalFilePath', '/tmp/sytefen-svc/rakuten/{task}/' UNION ALL
       SELECT 'LocalFileImportPath', '/tmp/sytefen-svc/rakuten/{task}/') p WHERE t.TaskId BETWEEN 22001 AND 22005;
-INSERT INTO RakutenParameter VALUES (22001, 'FtpFilePath', '/rakuten/orders/'), (22001, 'FtpPartialFileName', 'RakutenOrders'), (22001, 'FtpFileName', 'RakutenOrders.txt'),
+INSERT INTO FileTaskParameter VALUES (22001, 'FtpFilePath', '/rakuten/orders/'), (22001, 'FtpPartialFileName', 'RakutenOrders'), (22001, 'FtpFileName', 'RakutenOrders.txt'),
   (22001, 'CostMarkup', '85'), (22001, 'AdditionalFlatAmount', '0.99'),
   (22002, 'FtpFilePath', '/rakuten/payments/'), (22002, 'FtpPartialFileName', 'Payments'), (22002, 'FtpFileName', 'Payments.zip'),
   (22002, 'LocalFileNameZip', 'Payments.zip'), (22002, 'LocalFileName', 'PaymentReport.txt'),
@@ -318,10 +318,10 @@ INSERT INTO RakutenParameter VALUES (22001, 'FtpFilePath', '/rakuten/orders/'), 
   (22003, 'LocalFileExtension', '.txt'), (22003, 'DefaultHeaderRow', 'TemplateType=Offer\tVersion=2026.1'),
   (22004, 'FtpFilePath', '/rakuten/tracking/'), (22004, 'ExportFilePath', '/tmp/sytefen-svc/rakuten/tracking/'), (22004, 'ExportFileName', 'ShipmentConfirmation'),
   (22005, 'FtpFilePath', '/NewSku/Results/'), (22005, 'FtpPartialFileName', 'NewProducts'), (22005, 'FtpFileName', 'NewProducts.txt');
-DELETE FROM RakutenParameter WHERE TaskId IN (22003, 22004) AND ParamName IN ('LocalFilePath', 'LocalFileImportPath');
-INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM RakutenParameter;
+DELETE FROM FileTaskParameter WHERE TaskId IN (22003, 22004) AND ParamName IN ('LocalFilePath', 'LocalFileImportPath');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM FileTaskParameter;
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
-SELECT d.TaskId, p.ParameterId, d.ParamValue FROM RakutenParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM FileTaskParameter d JOIN Parameter p ON p.ParamName = d.ParamName
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
 DELETE l FROM RakutenOrderLine l JOIN RakutenOrder o ON o.RakutenOrderId = l.RakutenOrderId WHERE o.ReceiptId IN ('R-22101', 'R-22102');
 DELETE FROM RakutenOrder WHERE ReceiptId IN ('R-22101', 'R-22102');
@@ -351,3 +351,39 @@ INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrder
 -- For RakutenProcessNewSkuResponse: the new-products file sent earlier for the listings 22004 and 22005 (Rakuten's
 -- response is /rakuten/NewSku/Results/NewProducts_20261201_0900.txt).
 INSERT INTO RakutenFeed (FileName, FeedType, RecordCount, CreateDate, CreateUser) VALUES ('NewProducts_20261201_0900.txt', 'NewSku', 2, '2026-12-01', 1);
+-- Flxpoint (sales channel 22100): the dealers' orders of /flxpoint/orders/FlxpointOrders.csv on the FTP server (start.sh
+-- puts tests/SyteFen.Tests/FlxpointFiles there), and the product and cost feed of the keyboard and headset listed there,
+-- whose Etilize content the keyboard has.
+INSERT INTO SalesChannel (SalesChannelId, Name) VALUES (22100, 'Flxpoint Dealers') ON DUPLICATE KEY UPDATE Name = VALUES(Name);
+REPLACE INTO FlxpointFeedSetting (FlxpointFeedSettingId, SalesChannelId, Debug) VALUES (22100, 22100, 0);
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
+  (22006, 'FlxpointGetOrders', 'Flxpoint Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', NULL),
+  (22007, 'FlxpointInventoryExport', 'Flxpoint Inventory Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01', NULL)
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), IsFtp = VALUES(IsFtp),
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+DELETE FROM FileTaskParameter;
+INSERT INTO FileTaskParameter VALUES (22006, 'FtpUrl', '127.0.0.1:2121'), (22006, 'FtpUserId', 'ftpuser'), (22006, 'FtpPassword', 'ftppass'),
+  (22006, 'FtpFilePath', '/flxpoint/orders/'), (22006, 'FtpFileName', 'FlxpointOrders.csv'), (22006, 'LocalFilePath', '/tmp/sytefen-svc/flxpoint/orders/'),
+  (22006, 'SalesChannelId', '22100'), (22007, 'ExportFilePath', '/tmp/sytefen-svc/flxpoint/products/');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM FileTaskParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM FileTaskParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+DELETE l FROM OrderLine l JOIN `Order` o ON o.OrderId = l.OrderId WHERE o.SalesChannelId = 22100;
+DELETE FROM `Order` WHERE SalesChannelId = 22100;
+DELETE FROM FlxpointProduct WHERE ProductListingId IN (22011, 22012);
+REPLACE INTO ProductListing (ProductListingId, ProductId, ProductParentId, EtilizeProductId, EtilizeCategoryId, ListPrice, Msrp, Map, ModifyDate) VALUES
+  (22011, 22001, 22011, 22011, 22011, 34.99, 39.99, 29.99, '2026-12-01'), (22012, 22002, 22012, NULL, NULL, 49.99, 59.99, NULL, '2026-12-01');
+REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES
+  (22011, 22100, 'FLX-K120', 34.99, 0), (22012, 22100, 'FLX-H390', 49.99, 0);
+UPDATE VendorProduct SET Cost = 21.40 WHERE VendorSku = 'ACD-K120';
+REPLACE INTO EtilizeCategory (categoryid, name, navigationpath) VALUES (22011, 'Keyboards', 'Computer Accessories > Keyboards');
+DELETE FROM EtilizeProductAttribute WHERE productid = 22011;
+INSERT INTO EtilizeProductAttribute VALUES (22011, 22011, 1, 'General Information', 1, 'Product Name', 1, 'K120 Keyboard'),
+  (22011, 22011, 1, 'General Information', 1, 'Brand Name', 2, 'Logitech'), (22011, 22011, 1, 'General Information', 1, 'Product Type', 3, 'Keyboard'),
+  (22011, 22011, 2, 'Technical Information', 2, 'Connectivity', 1, 'USB'), (22011, 22011, 2, 'Technical Information', 2, 'Keys', 2, '104');
+REPLACE INTO EtilizeProductDescription VALUES (22011, 'Basic', 'Logitech K120 USB keyboard');
+DELETE FROM EtilizeProductFeature WHERE productid = 22011;
+INSERT INTO EtilizeProductFeature VALUES (22011, 1, 'Spill-resistant design');
+DELETE FROM EtilizeProductImage WHERE productid = 22011;
+INSERT INTO EtilizeProductImage VALUES (22011, 75, 'http://images.example/22011-75.jpg'), (22011, 110, 'http://images.example/22011-110.jpg');

@@ -1,8 +1,8 @@
 #!/bin/bash
 # Starts SyteFen on this machine: the services, the Vault schema and stubs/demo.sql, the vendor feeds' sample files on
-# the FTP server, Amazon's sample reports, Rakuten's order, payment and response files (FTP), the HTTP stand-in on
-# 127.0.0.1:8089 (data in $SVC/standin, given the files of tests/SyteFen.Tests/StandInFiles), then the window, on the
-# Xvfb display :99 when no DISPLAY is set.
+# the FTP server, Amazon's sample reports, Rakuten's order, payment and response files and Flxpoint's orders (FTP), the
+# HTTP stand-in on 127.0.0.1:8089 (data in $SVC/standin, given the files of tests/SyteFen.Tests/StandInFiles), then the
+# window, on the Xvfb display :99 when no DISPLAY is set.
 # PROCESSOR and SERVER_LOCATION, when set, replace those of Processor.config.xml beside the exe.
 set -euo pipefail
 cd "$(dirname "$0")/.."
@@ -18,6 +18,7 @@ cp -n tests/SyteFen.Tests/RakutenFiles/RakutenOrders_* "$SVC/ftproot/rakuten/ord
 cp -n tests/SyteFen.Tests/RakutenFiles/NewProducts_* "$SVC/ftproot/NewSku/Results/"
 [ -f "$SVC/ftproot/rakuten/payments/Payments_20261217.zip" ] ||
   (cd tests/SyteFen.Tests/RakutenFiles && python3 -m zipfile -c "$SVC/ftproot/rakuten/payments/Payments_20261217.zip" PaymentReport.txt)
+mkdir -p "$SVC/ftproot/flxpoint/orders" "$SVC/flxpoint/orders" && cp -n tests/SyteFen.Tests/FlxpointFiles/* "$SVC/ftproot/flxpoint/orders/"
 dotnet build SyteFen.slnx -c Release -nologo -v q
 out=src/bin/Release/net48
 cp src/Processor.config.xml $out/

@@ -1145,3 +1145,55 @@ CREATE TABLE IF NOT EXISTS RakutenFeed (
   ModifyDate DATETIME NULL,
   ModifyUser INT NULL
 );
+-- The Flxpoint sales channels (Debug: their orders are only checked) and the products of their feed.
+CREATE TABLE IF NOT EXISTS FlxpointFeedSetting (
+  FlxpointFeedSettingId INT AUTO_INCREMENT PRIMARY KEY,
+  SalesChannelId INT NULL,
+  Debug TINYINT(1) NOT NULL DEFAULT 0
+);
+CREATE TABLE IF NOT EXISTS FlxpointProduct (
+  ProductListingId INT PRIMARY KEY,
+  Title VARCHAR(500) NULL,
+  Description TEXT NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  Upc VARCHAR(50) NULL,
+  Brand VARCHAR(255) NULL,
+  ProductType VARCHAR(255) NULL,
+  ShipWeight DOUBLE NULL,
+  ParentCategory VARCHAR(255) NULL,
+  ChildCategory VARCHAR(255) NULL,
+  ImageUrl VARCHAR(500) NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NOT NULL
+);
+-- Etilize's product content: categories, attributes by header, descriptions by type, features, images by size.
+CREATE TABLE IF NOT EXISTS EtilizeCategory (
+  categoryid INT PRIMARY KEY,
+  name VARCHAR(255) NOT NULL,
+  navigationpath VARCHAR(1000) NULL                -- 'Parent > Child'
+);
+CREATE TABLE IF NOT EXISTS EtilizeProductAttribute (
+  productid INT NOT NULL,
+  categoryid INT NOT NULL,
+  headerid INT NOT NULL,
+  headername VARCHAR(255) NOT NULL,
+  headerdisplayorder INT NOT NULL,
+  attributename VARCHAR(255) NOT NULL,
+  attributedisplayorder INT NOT NULL,
+  displayvalue VARCHAR(4000) NULL
+);
+CREATE TABLE IF NOT EXISTS EtilizeProductDescription (
+  productid INT NOT NULL,
+  typedescription VARCHAR(50) NOT NULL,
+  description TEXT NULL
+);
+CREATE TABLE IF NOT EXISTS EtilizeProductFeature (
+  productid INT NOT NULL,
+  displayorder INT NOT NULL,
+  text VARCHAR(1000) NOT NULL
+);
+CREATE TABLE IF NOT EXISTS EtilizeProductImage (
+  productid INT NOT NULL,
+  size INT NOT NULL,
+  url VARCHAR(500) NOT NULL
+);

@@ -75,8 +75,8 @@ namespace SyteFen.BLL
             //pending _mapping.Add("JetProcessTrackingUpdates", typeof(JetProcessTrackingUpdates));
             //pending _mapping.Add("JetGetReturns", typeof(JetGetReturns));
             //pending _mapping.Add("JetGetRefunds", typeof(JetProcessRefunds));
-            //pending _mapping.Add("FlxpointInventoryExport", typeof(FlxpointInventoryExport));
-            //pending _mapping.Add("FlxpointGetOrders", typeof(FlxpointGetOrders));
+            _mapping.Add("FlxpointInventoryExport", typeof(FlxpointInventoryExport));
+            _mapping.Add("FlxpointGetOrders", typeof(FlxpointGetOrders));
             // New Supplier Feeds
             //pending _mapping.Add("AcdDistributionOrderSubmit", typeof(AcdToysOrderPlacement));
             _mapping.Add("AcdDistributionPriceAvailability", typeof(AcdToysPriceAvailabilityFeed));

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Calvino.EnterpriseLibrary
 {
@@ -55,6 +56,25 @@ namespace Calvino.EnterpriseLibrary
         {
             decimal number;
             return decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out number);
+        }
+
+        /// <summary>
+        /// The value as a CSV field: quoted, its quotes doubled, when it holds a comma, a quote or a line break; empty
+        /// when null.
+        /// </summary>
+        public static string ToStringForCsvFile(this string value)
+        {
+            if (value == null)
+                return "";
+            return value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? value : "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+
+        /// <summary>
+        /// The value without ".com" (a web site's name as the brand's).
+        /// </summary>
+        public static string StripDotCom(this string value)
+        {
+            return value == null ? null : Regex.Replace(value, @"\.com\b", "", RegexOptions.IgnoreCase);
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
@@ -37,6 +38,11 @@ namespace VaultDataLayer.Models
         public IQueryable<SalesChannel> GetSalesChannels()
         {
             return Context.SalesChannels;
+        }
+
+        public IEnumerable<FlxpointFeedSetting> GetFlxpointFeedSettings()
+        {
+            return Context.FlxpointFeedSettings.ToList();
         }
     }
 }

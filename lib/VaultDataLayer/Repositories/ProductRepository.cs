@@ -61,5 +61,38 @@ namespace VaultDataLayer.Repositories
         }
 
         #endregion
+
+        #region Flxpoint
+
+        /// <summary>
+        /// The listings of the Flxpoint sales channels that have no Flxpoint product yet, with their products and Etilize
+        /// categories.
+        /// </summary>
+        public List<spGetFlxpointNewProductListings_Result> GetFlxpointNewProductListings()
+        {
+            return Context.Database.SqlQuery<spGetFlxpointNewProductListings_Result>(
+                "SELECT DISTINCT l.ProductListingId, l.EtilizeProductId, l.EtilizeCategoryId, l.ProductParentId, p.MfgPartNo, p.Upc, p.CarrierShipWeight AS ShipWeight, " +
+                "ec.navigationpath AS CategoryNavigationPath, ec.name AS CategoryName FROM ProductListingSalesChannel c JOIN FlxpointFeedSetting s ON s.SalesChannelId = c.SalesChannelId " +
+                "JOIN ProductListing l ON l.ProductListingId = c.ProductListingId LEFT JOIN Product p ON p.ProductId = l.ProductId " +
+                "LEFT JOIN EtilizeCategory ec ON ec.categoryid = l.EtilizeCategoryId LEFT JOIN FlxpointProduct f ON f.ProductListingId = l.ProductListingId WHERE f.ProductListingId IS NULL").ToList();
+        }
+
+        public void InsertFlxpointProduct(FlxpointProduct flxpointProduct)
+        {
+            Context.FlxpointProducts.Add(flxpointProduct);
+            Context.SaveChanges();
+        }
+
+        /// <summary>
+        /// The catalog products listed under the product parent, with their shipping weights.
+        /// </summary>
+        public IEnumerable<vwProduct> GetvwProductsByProductParentId(int productParentId)
+        {
+            return Context.Database.SqlQuery<vwProduct>(
+                "SELECT DISTINCT p.ProductId, l.ProductParentId, p.CarrierShipWeight AS ShipWeight FROM ProductListing l JOIN Product p ON p.ProductId = l.ProductId WHERE l.ProductParentId = @productParentId",
+                new MySqlParameter("@productParentId", productParentId)).ToList();
+        }
+
+        #endregion
     }
 }

@@ -109,5 +109,27 @@ namespace VaultDataLayer.Repositories
             return Convert.ToInt32(Context.Database.SqlQuery<string>("SELECT ParamValue FROM vIntegrationParameter WHERE TaskId = @taskId AND ParamName = 'SalesChannelId'",
                 new MySqlParameter("@taskId", taskId)).Single());
         }
+
+        /// <summary>
+        /// Brings the listings of the Flxpoint sales channels up to date as CreateWalmartInventoryListings does.
+        /// </summary>
+        public void CreateFlxpointInventoryListings(int taskId, bool zeroQtyExport, DateTime runDate, int userId)
+        {
+            foreach (int salesChannelId in Context.FlxpointFeedSettings.Where(s => s.SalesChannelId != null).Select(s => s.SalesChannelId.Value).ToList())
+                CreateWalmartInventoryListings(taskId, salesChannelId, zeroQtyExport, runDate, userId);
+        }
+
+        /// <summary>
+        /// The Flxpoint sales channels' listings that have their Flxpoint product: the product, the vendors' lowest cost as
+        /// the wholesale cost, the listing's MSRP, MAP and quantity, and 1 as Archived when the listing is inactive.
+        /// </summary>
+        public List<spGetFlxpointProductCostFeed_Result> GetFlxpointProductCostFeed()
+        {
+            return Context.Database.SqlQuery<spGetFlxpointProductCostFeed_Result>(
+                "SELECT c.SellerSku AS Sku, f.Brand, f.MfgPartNo, f.ParentCategory, f.ChildCategory, f.Title, f.Description, f.Upc, f.ShipWeight, f.ImageUrl, f.ProductType, " +
+                "(SELECT MIN(vp.Cost) FROM VendorProduct vp WHERE vp.ProductId = l.ProductId) AS WholesaleCost, c.Msrp, c.Map, c.Quantity, IF(c.Active, 0, 1) AS Archived " +
+                "FROM ProductListingSalesChannel c JOIN FlxpointFeedSetting s ON s.SalesChannelId = c.SalesChannelId JOIN FlxpointProduct f ON f.ProductListingId = c.ProductListingId " +
+                "JOIN ProductListing l ON l.ProductListingId = c.ProductListingId ORDER BY c.SellerSku").ToList();
+        }
     }
 }

@@ -89,6 +89,8 @@ namespace VaultDbModel
         // issue 22
         public DbSet<RakutenOrder> RakutenOrders { get; set; }
         public DbSet<RakutenOrderLine> RakutenOrderLines { get; set; }
+        public DbSet<FlxpointFeedSetting> FlxpointFeedSettings { get; set; }
+        public DbSet<FlxpointProduct> FlxpointProducts { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
