@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
@@ -32,6 +33,16 @@ namespace VaultDataLayer.Models
         public User GetUserByUserName(string userName)
         {
             return Context.Users.FirstOrDefault(u => u.UserName == userName);
+        }
+
+        public IQueryable<SalesChannel> GetSalesChannels()
+        {
+            return Context.SalesChannels;
+        }
+
+        public IEnumerable<FlxpointFeedSetting> GetFlxpointFeedSettings()
+        {
+            return Context.FlxpointFeedSettings.ToList();
         }
     }
 }
