@@ -46,6 +46,7 @@ namespace SyteFen
                 if (catalogStatus == SyteFen.BLL.TaskStatusEnum.Completed)
                 {
                     categoryStackStatus = ProcessProductCategoryUpdates();
+                    coreProductUpdatesStatus = ProcessProductUpdates();
                     newProductsStatus = ProcessNewProducts();
                     ProcessMfgMapPriceUpdates();
                 }

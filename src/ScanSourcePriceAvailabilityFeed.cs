@@ -11,6 +11,7 @@ using VaultDataLayer.Repositories;
 using Calvino.ProductLibrary;
 using RestSharp.Extensions.MonoHttp;
 using Calvino.OrderLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {
@@ -52,8 +53,11 @@ namespace SyteFen
                 createBulkFile = CreateBulkFile(out bulkFilePath);
                 if (createBulkFile == TaskStatusEnum.Completed || createBulkFile == TaskStatusEnum.CompletedWithErrors)
                 {
+                    bulkInsertAvailibilityRecords = BulkInsertRecords(bulkFilePath);
                     if (bulkInsertAvailibilityRecords == TaskStatusEnum.Completed)
                     {
+                        ProcessProductCategoryUpdates();
+                        ProcessProductUpdates();
                         ProcessNewProducts();
                     }
                 }
@@ -239,7 +243,7 @@ namespace SyteFen
 
                 using (VendorFeedRepository repo = new VendorFeedRepository())
                 {
-                    recs = repo.PerformAcdToysProductCategoryUpdates(CurrentTaskRunDate);
+                    recs = repo.PerformScanSourceProductCategoryUpdates(CurrentTaskRunDate);
                 }
 
                 ReportStatus(0, recs.ToString() + " total records inserted");
@@ -266,7 +270,7 @@ namespace SyteFen
 
                 using (VendorFeedRepository repo = new VendorFeedRepository())
                 {
-                    recs = repo.PerformAcdToysProductUpdates(CurrentTaskRunDate);
+                    recs = repo.PerformScanSourceProductUpdates(CurrentTaskRunDate);
                 }
 
                 ReportStatus(0, recs.ToString() + " total records processed");
@@ -282,7 +286,7 @@ namespace SyteFen
             return taskStatus;
         }
 
-        private TaskStatusEnum BulkInsertRecords()
+        private TaskStatusEnum BulkInsertRecords(string bulkFilePath)
         {
             TaskStatusEnum taskStatus = TaskStatusEnum.Unkown;
             ReportStatus(0, "Beginning Scan Source Product record import");
@@ -293,7 +297,7 @@ namespace SyteFen
 
                 using (VendorFeedRepository repo = new VendorFeedRepository())
                 {
-                    recs = repo.BulkInsertAcdToysPriceAvailability(FileImportPathAndName);
+                    recs = repo.BulkInsertScanSourcePriceAvailability(bulkFilePath);
                 }
 
                 ReportStatus(0, recs.ToString() + " total records inserted");
@@ -311,21 +315,21 @@ namespace SyteFen
         private TaskStatusEnum ProcessNewProducts()
         {
             TaskStatusEnum taskStatus = TaskStatusEnum.Unkown;
-            List<spGetNewAcdToysProducts_Result> products = new List<spGetNewAcdToysProducts_Result>();
+            List<spGetNewScanSourceProducts_Result> products = new List<spGetNewScanSourceProducts_Result>();
             ReportStatus(0, "Processing New Scan Source Products.");
 
             try
             {
                 using (VendorFeedRepository repo = new VendorFeedRepository())
                 {
-                    products = repo.GetNewAcdToysProducts;
+                    products = repo.GetNewScanSourceProducts;
                 }
 
                 ReportStatus(0, products.Count().ToString() + " New products");
                 CalvinoProductService productService = new CalvinoProductService(General.ProcessorUserId);
 
                 int i = 0;
-                foreach (spGetNewAcdToysProducts_Result newProduct in products)
+                foreach (spGetNewScanSourceProducts_Result newProduct in products)
                 {
                     i++;
                     if (Worker.CancellationPending)

@@ -9,6 +9,7 @@ using VaultDbModel.Models;
 using Calvino.ProductLibrary;
 using Calvino.EnterpriseLibrary;
 using Calvino.OrderLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
  namespace SyteFen
 {

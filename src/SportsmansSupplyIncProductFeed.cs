@@ -11,6 +11,7 @@ using VaultDbModel.Models;
 using Calvino.ProductLibrary;
 using Calvino.EnterpriseLibrary;
 using Calvino.OrderLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
  namespace SyteFen
 {

@@ -291,3 +291,47 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 -- Walmart's payment of its order 1796277083023 (less a fee), and a payment of an order the company doesn't have
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
+
+-- issue 12: the vendor feeds of part 2 (VendorProcessor). The FTP feeds fetch their file from /vendors/ on the FTP server
+-- (start.sh puts the sample files of tests/SyteFen.Tests/VendorFiles there); the Notions Marketing feeds fetch theirs by
+-- SFTP from /home/sftpuser/vendors/ (start.sh links it to the FTP server's /home/sftpuser/vendors/) and delete it by FTP.
+-- SpRichardsProductPriceFeed processes its file on days 1 to 14 of the month only.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate, LastFileDate)
+SELECT t.TaskId, t.Name, t.Description, 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, t.Vendor, 1, v.VendorId, '2026-01-01', '2026-01-01'
+FROM (SELECT 12001 TaskId, 'NotionsMarketingPriceAvailabilityFeed' Name, 'Notions Marketing Price Availability' Description, 'NotionsMarketing' Vendor UNION ALL
+      SELECT 12002, 'NotionsMarketingProductFeed', 'Notions Marketing Products', 'NotionsMarketing' UNION ALL
+      SELECT 12003, 'ScanSourcePriceAvailability', 'ScanSource Price Availability', 'ScanSource' UNION ALL
+      SELECT 12004, 'SpRichardsAvail', 'SP Richards Availability', 'SpRichards' UNION ALL
+      SELECT 12005, 'SpRichardsProductPriceFeed', 'SP Richards Products and Prices', 'SpRichards' UNION ALL
+      SELECT 12006, 'SportsmansSupplyIncProductFeed', 'Sportsman''s Supply Products', 'SportsmansSupplyInc' UNION ALL
+      SELECT 12007, 'SportsmansSupplyIncPriceFeed', 'Sportsman''s Supply Prices', 'SportsmansSupplyInc' UNION ALL
+      SELECT 12008, 'SportsmansSupplyIncAvailabilityFeed', 'Sportsman''s Supply Availability', 'SportsmansSupplyInc') t
+JOIN Vendor v ON v.Name = t.Vendor
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), Active = VALUES(Active),
+  EntityName = VALUES(EntityName), IsFtp = VALUES(IsFtp), VendorId = VALUES(VendorId), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+
+DELETE FROM DemoParameter;
+INSERT INTO DemoParameter
+SELECT t.TaskId, p.ParamName, REPLACE(REPLACE(p.ParamValue, '{task}', t.Name), '{file}', f.FileName)
+FROM Task t
+JOIN (SELECT 12001 TaskId, 'price_qty.txt' FileName UNION ALL SELECT 12002, 'product_map.txt' UNION ALL SELECT 12003, 'scansource.csv' UNION ALL
+      SELECT 12004, 'availability.txt' UNION ALL SELECT 12005, 'sprichards_price.txt' UNION ALL SELECT 12006, 'product_map.txt' UNION ALL
+      SELECT 12007, 'price_qty.txt' UNION ALL SELECT 12008, 'availability.txt') f ON f.TaskId = t.TaskId
+JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL
+      SELECT 'FtpPassword', 'ftppass' UNION ALL SELECT 'FtpFilePath', '/vendors/' UNION ALL SELECT 'FtpFileName', '{file}' UNION ALL
+      SELECT 'LocalFileName', '{file}' UNION ALL SELECT 'LocalFilePath', '/tmp/sytefen-svc/vendorfiles/{task}/') p;
+UPDATE DemoParameter SET ParamValue = CASE ParamName WHEN 'FtpUrl' THEN '127.0.0.1' WHEN 'FtpUserId' THEN 'sftpuser' WHEN 'FtpPassword' THEN 'sftppass'
+  ELSE '/home/sftpuser/vendors/' END
+WHERE TaskId IN (12001, 12002) AND ParamName IN ('FtpUrl', 'FtpUserId', 'FtpPassword', 'FtpFilePath');
+INSERT INTO DemoParameter VALUES (12001, 'FtpPartialFileName', 'price_qty'), (12002, 'FtpPartialFileName', 'product_map'),
+  (12001, 'FtpPort', '2121'), (12002, 'FtpPort', '2121'), (12005, 'FtpPartialFileName', 'sprichards_price');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+-- products that the Notions Marketing and SP Richards stock files find: Notions' file leaves VS-0001 out
+INSERT INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, InventoryDate)
+SELECT v.VendorId, p.VendorSku, p.MfgName, p.MfgPartNo, 9, '2026-01-01' FROM Vendor v
+JOIN (SELECT 'VS-1001' VendorSku, 'Hasbro' MfgName, 'C1009' MfgPartNo UNION ALL SELECT 'VS-0001', 'Acme', 'A-0001') p
+WHERE v.Name IN ('NotionsMarketing', 'SpRichards')
+ON DUPLICATE KEY UPDATE QtyAvailable = 9, InventoryDate = '2026-01-01';

@@ -59,6 +59,7 @@ class Handler(FTPHandler):
         try: return super().ftp_SIZE(path)
         finally: self._current_type = saved
 auth = DummyAuthorizer(); auth.add_user("ftpuser", "ftppass", sys.argv[1], perm="elradfmwMT")
+auth.add_user("sftpuser", "sftppass", sys.argv[1], perm="elradfmwMT")  # the SFTP account, which FTP serves as well
 Handler.authorizer = auth
 FTPServer(("127.0.0.1", int(sys.argv[2])), Handler).serve_forever()
 PY

@@ -1091,3 +1091,27 @@ CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL
 );
+
+-- issue 12
+INSERT IGNORE INTO Vendor (VendorId, Name) VALUES
+  (12001, 'NotionsMarketing'), (12002, 'ScanSource'), (12003, 'SpRichards'), (12004, 'SportsmansSupplyInc');
+
+-- Staging tables of the vendor feeds, part 2 (header row skipped, columns in this order)
+CREATE TABLE IF NOT EXISTS SpRichardsPriceImport LIKE AcdToysPriceAvailabilityImport;
+CREATE TABLE IF NOT EXISTS SpRichardsAvailabilityImport LIKE IngramMicroAvailabilityImport;
+CREATE TABLE IF NOT EXISTS SSIInventoryImport LIKE IngramMicroAvailabilityImport;
+CREATE TABLE IF NOT EXISTS SSIPriceImport (VendorSku VARCHAR(100), Cost DECIMAL(12,2));
+CREATE TABLE IF NOT EXISTS NotionsPriceAvailImport (VendorSku VARCHAR(100), Cost DECIMAL(12,2), QtyAvailable INT);
+-- product files: Map is the manufacturer's minimum advertised price
+CREATE TABLE IF NOT EXISTS SSIProductImport (
+  VendorSku VARCHAR(100), MfgName VARCHAR(255), MfgPartNo VARCHAR(255), Description VARCHAR(1000), Upc VARCHAR(50),
+  CategoryCode VARCHAR(100), Category VARCHAR(255), Map DECIMAL(12,2));
+CREATE TABLE IF NOT EXISTS NotionsProductImport LIKE SSIProductImport;
+-- the bulk file that ScanSourcePriceAvailabilityFeed writes, and its rows in the other imports' columns
+CREATE TABLE IF NOT EXISTS ScanSourcePriceAvailabilityImport (
+  Cust_No VARCHAR(50), MfgName VARCHAR(255), VendorPartNo VARCHAR(100), MfgPartNo VARCHAR(255), Msrp DECIMAL(12,2),
+  Description VARCHAR(1000), Cost DECIMAL(12,2), Qty INT);
+CREATE OR REPLACE VIEW ScanSourcePriceAvailability AS
+SELECT VendorPartNo AS VendorSku, MfgName, MfgPartNo, Description, CAST(NULL AS CHAR(100)) AS CategoryCode,
+       CAST(NULL AS CHAR(255)) AS Category, Cost, Qty AS QtyAvailable
+FROM ScanSourcePriceAvailabilityImport;

@@ -22,9 +22,10 @@ namespace VaultDataLayer.Repositories
 
         /// <summary>
         /// Replaces the staging table's rows with the file's: '|'-delimited (or by the delimiter given), a header row
-        /// first, the table's columns in order; an empty value loads as NULL. Returns the number of rows loaded.
+        /// first, the table's columns in order; an empty value loads as NULL; no more than maxRows rows. Returns the number
+        /// of rows loaded.
         /// </summary>
-        protected int BulkInsert(string table, string path, char delimiter = '|')
+        protected int BulkInsert(string table, string path, char delimiter = '|', int maxRows = int.MaxValue)
         {
             var columns = Context.Database.SqlQuery<string>(
                 "SELECT COLUMN_NAME FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = @table ORDER BY ORDINAL_POSITION",
@@ -35,7 +36,7 @@ namespace VaultDataLayer.Repositories
             using (var transaction = Context.Database.BeginTransaction())
             {
                 Context.Database.ExecuteSqlCommand("DELETE FROM " + table);
-                foreach (string line in File.ReadLines(path).Skip(1).Where(l => l.Trim().Length > 0))
+                foreach (string line in File.ReadLines(path).Skip(1).Take(maxRows).Where(l => l.Trim().Length > 0))
                 {
                     string[] values = line.TrimEnd('\r').Split(delimiter);
                     Context.Database.ExecuteSqlCommand(insert, columns.Select((c, i) =>

@@ -23,6 +23,10 @@ namespace VaultDataLayer.Repositories
         private const string ESSENDANT = "Essendant";
         private const string INGRAM_MICRO = "IngramMicro";
         private const string KEYSTONE = "Keystone";
+        private const string NOTIONS_MARKETING = "NotionsMarketing";
+        private const string SCANSOURCE = "ScanSource";
+        private const string SPRICHARDS = "SpRichards";
+        private const string SSI = "SportsmansSupplyInc";
 
         private const string VENDOR_ID = "(SELECT VendorId FROM Vendor WHERE Name = @vendor)";
         // the vendor products not in the catalog yet, as spGetNewVendorProducts_Result gives them
@@ -203,8 +207,7 @@ namespace VaultDataLayer.Repositories
         /// </summary>
         public int PerformEssendantPostImportCleanup(DateTime runDate)
         {
-            int vendorId = Context.Database.SqlQuery<int>("SELECT VendorId FROM Vendor WHERE Name = @vendor", new MySqlParameter("@vendor", ESSENDANT)).Single();
-            return ClearPreviosVendorInventory(vendorId, runDate).Value;
+            return ClearPreviosVendorInventory(VendorId(ESSENDANT), runDate).Value;
         }
 
         public List<spGetNewEssendantProducts_Result> GetNewEssendantProducts
@@ -277,6 +280,151 @@ namespace VaultDataLayer.Repositories
 
         #endregion
 
+        #region NotionsMarketing
+
+        public int? BulkInsertNotionsPriceAvail(string path)
+        {
+            return BulkInsert("NotionsPriceAvailImport", path);
+        }
+
+        /// <summary>
+        /// A full file (not a delta) lists all the vendor's stock: what it does not list is out of stock.
+        /// </summary>
+        public int PerformNotionsPriceAvailUpdates(DateTime runDate, bool isDelta)
+        {
+            int count = UpdateVendorProducts(NOTIONS_MARKETING, "NotionsPriceAvailImport", runDate, false, "Cost", "QtyAvailable");
+            if (!isDelta)
+                ClearPreviosVendorInventory(VendorId(NOTIONS_MARKETING), runDate);
+            return count;
+        }
+
+        public int? BulkInsertNotionsProduct(string path)
+        {
+            return BulkInsert("NotionsProductImport", path);
+        }
+
+        public int? PerformNotionsProductCategoryUpdates(DateTime runDate)
+        {
+            return UpdateCategories(NOTIONS_MARKETING, StagedCategories("NotionsProductImport"), runDate, true);
+        }
+
+        public int PerformNotionsProductUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(NOTIONS_MARKETING, "NotionsProductImport", runDate, true, PRODUCT_COLUMNS);
+        }
+
+        public int PerformNotionsMfgMapPriceUpdates(DateTime runDate, int userId)
+        {
+            return UpdateMapPrices(NOTIONS_MARKETING, "NotionsProductImport", runDate, userId);
+        }
+
+        #endregion
+
+        #region ScanSource
+
+        public int? BulkInsertScanSourcePriceAvailability(string path)
+        {
+            return BulkInsert("ScanSourcePriceAvailabilityImport", path);
+        }
+
+        public int? PerformScanSourceProductCategoryUpdates(DateTime runDate)
+        {
+            return UpdateCategories(SCANSOURCE, StagedCategories("ScanSourcePriceAvailability"), runDate, true);
+        }
+
+        public int? PerformScanSourceProductUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(SCANSOURCE, "ScanSourcePriceAvailability", runDate, true, "MfgName", "MfgPartNo", "Description", "Cost", "QtyAvailable");
+        }
+
+        public List<spGetNewScanSourceProducts_Result> GetNewScanSourceProducts
+        {
+            get { return GetNewProducts<spGetNewScanSourceProducts_Result>(SCANSOURCE); }
+        }
+
+        #endregion
+
+        #region SpRichards
+
+        public int? BulkInsertSpRichardsAvailability(string path)
+        {
+            return BulkInsert("SpRichardsAvailabilityImport", path);
+        }
+
+        public int PerformSpRichardsProductInventoryUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(SPRICHARDS, "SpRichardsAvailabilityImport", runDate, false, "QtyAvailable");
+        }
+
+        /// <summary>
+        /// Loads the rows between the file's header and its footer (the last of the expected rows).
+        /// </summary>
+        public int? BulkInsertSpRichardsPrice(string path, int expectedRowsIncludingFooter)
+        {
+            return BulkInsert("SpRichardsPriceImport", path, '|', expectedRowsIncludingFooter - 1);
+        }
+
+        public int PerformSpRichardsProductUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(SPRICHARDS, "SpRichardsPriceImport", runDate, true, PRODUCT_COLUMNS.Concat(new[] { "Cost" }).ToArray());
+        }
+
+        public int SpRichardsProductCategoryInserts(DateTime runDate)
+        {
+            return UpdateCategories(SPRICHARDS, StagedCategories("SpRichardsPriceImport"), runDate, false);
+        }
+
+        public List<spGetNewSPRichardsProducts_Result> GetNewSPRichardsProducts
+        {
+            get { return GetNewProducts<spGetNewSPRichardsProducts_Result>(SPRICHARDS); }
+        }
+
+        #endregion
+
+        #region SportsmansSupplyInc
+
+        public int? BulkInsertSSIInventory(string path)
+        {
+            return BulkInsert("SSIInventoryImport", path);
+        }
+
+        public int PerformSSIProductInventoryUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(SSI, "SSIInventoryImport", runDate, false, "QtyAvailable");
+        }
+
+        public int? BulkInsertSSIPrice(string path)
+        {
+            return BulkInsert("SSIPriceImport", path);
+        }
+
+        public int PerformSSIProductPriceUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(SSI, "SSIPriceImport", runDate, false, "Cost");
+        }
+
+        public int? BulkInsertSSIProduct(string path)
+        {
+            return BulkInsert("SSIProductImport", path);
+        }
+
+        public int? PerformSSIProductCategoryUpdates(DateTime runDate)
+        {
+            return UpdateCategories(SSI, StagedCategories("SSIProductImport"), runDate, true);
+        }
+
+        public int PerformSSIProductUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(SSI, "SSIProductImport", runDate, true, PRODUCT_COLUMNS);
+        }
+
+        public int PerformSSIMfgMapPriceUpdates(DateTime runDate, int userId)
+        {
+            return UpdateMapPrices(SSI, "SSIProductImport", runDate, userId);
+        }
+
+        #endregion
+
         #region All vendors
 
         /// <summary>
@@ -341,6 +489,22 @@ namespace VaultDataLayer.Repositories
                 "UPDATE VendorProduct p JOIN " + staged + " s ON s.VendorSku = p.VendorSku SET " + string.Join(", ", sets) + ", p.ModifyDate = @runDate WHERE p.VendorId = " + VENDOR_ID,
                 Parameters(vendor, runDate));
             return (int)Context.Database.SqlQuery<long>("SELECT COUNT(*) FROM " + staged).Single();
+        }
+
+        /// <summary>
+        /// Gives the listings of the vendor's catalog products the manufacturer's minimum advertised price (MAP) staged.
+        /// </summary>
+        private int UpdateMapPrices(string vendor, string staged, DateTime runDate, int userId)
+        {
+            return Context.Database.ExecuteSqlCommand(
+                "UPDATE ProductListing l JOIN VendorProduct p ON p.ProductId = l.ProductId JOIN " + staged + " s ON s.VendorSku = p.VendorSku " +
+                "SET l.Map = s.Map, l.ModifyDate = @runDate, l.ModifyUser = @userId WHERE s.Map IS NOT NULL AND p.VendorId = " + VENDOR_ID,
+                Parameters(vendor, runDate).Concat(new object[] { new MySqlParameter("@userId", userId) }).ToArray());
+        }
+
+        private int VendorId(string vendor)
+        {
+            return Context.Database.SqlQuery<int>("SELECT VendorId FROM Vendor WHERE Name = @vendor", new MySqlParameter("@vendor", vendor)).Single();
         }
 
         private List<T> GetNewProducts<T>(string vendor)

@@ -22,4 +22,6 @@ namespace VaultDbModel
     public class spGetNewDouglasStewartProducts_Result : spGetNewVendorProducts_Result { }
     public class spGetNewEssendantProducts_Result : spGetNewVendorProducts_Result { }
     public class spGetNewIngramMicroProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewScanSourceProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewSPRichardsProducts_Result : spGetNewVendorProducts_Result { }
 }
