@@ -136,7 +136,7 @@ namespace SyteFen.Tests
         {
             var worker = (BaseFeed)Feed("SpRichardsProductPriceFeed", "SpRichards", "sprichards_price.txt", false, "FtpPartialFileName", "sprichards_price");
             worker.Process();
-            Assert.Equal(DateTime.Now.Day <= 14, Directory.Exists(worker.LocalFileImportPath + "Archive"));
+            Assert.Equal(DateTime.Now.Day <= 14, Directory.Exists(Path.Combine(Path.GetTempPath(), "sytefen-feedtests", worker.TaskName)));
 
             Assert.True(worker.FileIsReadyToBeProcessed());
             worker.TaskStatus = TaskStatusEnum.Unkown;
