@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using MySql.Data.MySqlClient;
 using SyteFen.BLL;
 using Xunit;
@@ -22,7 +23,7 @@ namespace SyteFen.Tests
         }
 
         /// <summary>
-        /// The worker of the task, its vendor's products and listings gone, and the sample file on the FTP server in the
+        /// The worker of the task, its vendor's products gone, and the sample file on the FTP server in the
         /// task's folder; by SFTP, the folder is reached through a link in the SFTP user's home as well.
         /// </summary>
         private BaseWorker Feed(string taskName, string vendor, string sampleFile, bool sftp = false, params string[] parameters)
@@ -37,21 +38,12 @@ namespace SyteFen.Tests
             if (Directory.Exists(localFolder))
                 Directory.Delete(localFolder, true);
 
-            db.Scalar("DELETE l FROM ProductListing l JOIN VendorProduct p ON p.ProductId = l.ProductId WHERE p.VendorId = " + VendorId(vendor));
             db.Scalar("DELETE FROM VendorProduct WHERE VendorId = " + VendorId(vendor));
             var all = new[] { "FtpUrl", sftp ? "127.0.0.1" : "127.0.0.1:2121", "FtpUserId", sftp ? "sftpuser" : "ftpuser", "FtpPassword", sftp ? "sftppass" : "ftppass",
                 "FtpFilePath", ftpFolder, "FtpFileName", sampleFile, "LocalFilePath", localFolder, "LocalFileName", sampleFile };
-            var worker = db.CreateWorker(taskName, VendorId(vendor), true, Concat(all, parameters));
+            var worker = db.CreateWorker(taskName, VendorId(vendor), true, all.Concat(parameters).ToArray());
             worker.TaskLastRunFileDate = DateTime.Now.AddDays(-1);
             return worker;
-        }
-
-        private static string[] Concat(string[] a, string[] b)
-        {
-            var all = new string[a.Length + b.Length];
-            a.CopyTo(all, 0);
-            b.CopyTo(all, a.Length);
-            return all;
         }
 
         private static void AssertCompleted(BaseWorker worker)
@@ -87,6 +79,7 @@ namespace SyteFen.Tests
         {
             var worker = Feed("SportsmansSupplyIncProductFeed", "SportsmansSupplyInc", "product_map.txt");
             db.Scalar("INSERT IGNORE INTO Product (MfgName, MfgPartNo, CreateDate, CreateUser) VALUES ('Hasbro', 'C1009', NOW(), 1)");
+            db.Scalar("DELETE FROM ProductListing WHERE ProductListingId = 12101");
             db.Scalar("INSERT INTO ProductListing (ProductListingId, ProductId, ListPrice, Map, ModifyDate) SELECT 12101, ProductId, 30, 19.99, NOW() FROM Product WHERE MfgName = 'Hasbro' AND MfgPartNo = 'C1009'");
             worker.Process();
 
