@@ -11,14 +11,19 @@ namespace Calvino.DataLayer.Managers { }
 namespace Calvino.DataLayer.Web { }
 namespace Calvino.EmailLibrary { }
 namespace Calvino.EnterpriseLibrary.AppException { }
+namespace Calvino.EnterpriseLibrary.Directory { }
 namespace Calvino.EnterpriseLibrary.Enums { }
 namespace Calvino.EnterpriseLibrary.SFtp { }
 namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
+namespace Calvino.IntegrationLibrary.Amazon.Reports { }
 namespace Calvino.IntegrationLibrary.GlobalFunctions { }
+namespace Calvino.IntegrationLibrary.JetMarketplace { }
 namespace Calvino.IntegrationLibrary.Json { }
+namespace Calvino.IntegrationLibrary.Marketplaces.AmazonMarketplace { }
 namespace Calvino.IntegrationLibrary.Xml { }
+namespace Calvino.OrderLibrary.Efficeo { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
 namespace Calvino.SearsApi { }
@@ -62,4 +67,6 @@ namespace SyteFen.Shared { }
 namespace SyteFen.Walmart { }
 namespace SyteFen.Winsoft { }
 namespace SyteFen.Wynit { }
+namespace VaultDataLayer.Entities { }
+namespace VaultDataLayer.Enums { }
 namespace WinSCPnet { }

@@ -18,6 +18,7 @@ using Calvino.IntegrationLibrary.NeweggMarketplace.ReportSubmitRequestJSON;
 using Calvino.IntegrationLibrary.NeweggMarketplace.ReportSubmitRequestResponseJSON;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
+using Email = Calvino.EnterpriseLibrary.Email;
 using SyteFen.BLL;
 
 namespace SyteFen
@@ -97,14 +98,14 @@ namespace SyteFen
 
                     Email.SendErrorEmail(SyteFen.BLL.General.ProcessorName, TaskName, errorMessageBody.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.None)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.None)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.Completed;
                     }

@@ -8,7 +8,8 @@ using Calvino.EnterpriseLibrary;
 using Calvino.EnterpriseLibrary.Directory;
 using Calvino.IntegrationLibrary.JetMarketplace;
 using VaultDbModel;
-using SyteFen.General;
+using Email = Calvino.EnterpriseLibrary.Email;
+using General = SyteFen.BLL.General;
 using VaultDataLayer.Models;
 using SyteFen.BLL;
 using Calvino.IntegrationLibrary;
@@ -84,10 +85,10 @@ namespace SyteFen
                     Email.SendErrorEmail(General.ProcessorName, "NeweggGetOrderStatuses", sb.ToString());
                     Email.SendEmail("processor-alerts@mail.example", null, General.ProcessorEmailAddress, TaskName + " Error", sb.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.New)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
-                else if (TaskStatus == TaskStatusEnum.New)
+                else if (TaskStatus == TaskStatusEnum.Unkown)
                     TaskStatus = TaskStatusEnum.Completed;
 
                 #endregion

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Calvino.EnterpriseLibrary;
 using VaultDbModel;
+using Email = Calvino.EnterpriseLibrary.Email;
 using VaultDataLayer.Models;
 using System.Xml.XPath;
 using Calvino.IntegrationLibrary.NeweggMarketplace;
@@ -11,6 +12,7 @@ using System.Net.Security;
 using System.Net;
 using System.Xml.Serialization;
 using VaultDataLayer.Repositories;
+using OrderRepository = VaultDataLayer.Models.OrderRepository;
 
 namespace SyteFen
 {
@@ -41,7 +43,7 @@ namespace SyteFen
 
         public override void DoWork()
         {
-            ReportStatus(BLL.TaskStatusEnum.InProcess, "Processing " + TaskName);
+            ReportStatus(0, "Processing " + TaskName);
             DateTime fileDate;
 
             if (!TaskLastRunFileDate.HasValue)
@@ -57,7 +59,7 @@ namespace SyteFen
 
                 //get orders updated after file date and before 5 minutes ago (haven't figured out why but Newegg can still have old orders flagged as new???)
                 //convert to (PST) time zone so we're filtering orders by Newegg's time zone
-                var timeZone = TimeZoneInfo.FindSystemTimeZoneById("Pacific Standard Time");
+                var timeZone = TimeZoneInfo.FindSystemTimeZoneById(System.Configuration.ConfigurationManager.AppSettings["PacificTimeZoneId"]);
                 var pstStartTime = TimeZoneInfo.ConvertTime(fileDate, timeZone);
                 var pstEndTime = TimeZoneInfo.ConvertTime(utcEndTime, timeZone);
 
@@ -84,10 +86,10 @@ namespace SyteFen
                     Email.SendErrorEmail(BLL.General.ProcessorName, "NeweggGetOrders", sbErrors.ToString());
                     Email.SendEmail("processor-alerts@mail.example", null, BLL.General.ProcessorEmailAddress, TaskName + " Error", sbErrors.ToString()); // Send Email to BLL.General.ProcessorEmailAddress
 
-                    if (TaskStatus == BLL.TaskStatusEnum.InProcess)
+                    if (TaskStatus == BLL.TaskStatusEnum.Unkown)
                         TaskStatus = BLL.TaskStatusEnum.CompletedWithErrors;
                 }
-                else if (TaskStatus == BLL.TaskStatusEnum.InProcess)
+                else if (TaskStatus == BLL.TaskStatusEnum.Unkown)
                     TaskStatus = BLL.TaskStatusEnum.Completed;
 
                 //Don't update last run date on error
@@ -291,7 +293,7 @@ namespace SyteFen
             try
             {
             
-                ReportStatus(BLL.TaskStatusEnum.InProcess, "Fetching new Newegg Orders");
+                ReportStatus(0, "Fetching new Newegg Orders");
 
                 GetOrderInfoRequest.NeweggAPIRequest request = new GetOrderInfoRequest.NeweggAPIRequest();
                 request.OperationType = GetOrderInfoRequest.NeweggAPIRequestOperationType.OrderInfo;
@@ -324,7 +326,7 @@ namespace SyteFen
 
             try
             {
-                ReportStatus(BLL.TaskStatusEnum.InProcess, "Processing " + responseBody.PageInfo.TotalCount.ToString() + " total Newegg orders.");
+                ReportStatus(0, "Processing " + responseBody.PageInfo.TotalCount.ToString() + " total Newegg orders.");
 
                 int processedCount = 0;
                 lockForAutomatedOrderProcessing = false;
@@ -358,7 +360,7 @@ namespace SyteFen
                         processedCount++;
                         if (processedCount % 5 == 0)
                         {
-                            ReportStatus(BLL.TaskStatusEnum.InProcess, processedCount.ToString() + " Newegg Orders processed");
+                            ReportStatus(0, processedCount.ToString() + " Newegg Orders processed");
                         }
 
                         //Add to BLL DB if it doesn't already exist
@@ -372,7 +374,7 @@ namespace SyteFen
 
                             if (objOrder != null)
                             {
-                                ReportStatus(BLL.TaskStatusEnum.InProcess, processedCount.ToString() + " Newegg Order already exists in our system. Newegg Order Id: " + order.OrderNumber);
+                                ReportStatus(0, processedCount.ToString() + " Newegg Order already exists in our system. Newegg Order Id: " + order.OrderNumber);
                             }
                             else
                             {
@@ -514,7 +516,7 @@ namespace SyteFen
                         }
                         catch (Exception ex)
                         {
-                            ReportStatus(BLL.TaskStatusEnum.InProcess, "An error occurred while trying to process Newegg Order " + order.OrderNumber);
+                            ReportStatus(0, "An error occurred while trying to process Newegg Order " + order.OrderNumber);
                             Email.SendErrorEmail(ex, BLL.General.ProcessorName, "NeweggMarketplaceGetOrders.ProcessNewEggOrders", "An error occured while trying to process Newegg Order " + order.OrderNumber);
                             TaskStatus = BLL.TaskStatusEnum.CompletedWithErrors;
                         }
@@ -523,13 +525,13 @@ namespace SyteFen
             }
             catch (Exception ex)
             {
-                ReportStatus(BLL.TaskStatusEnum.InProcess, "An error occurred while trying to ProcessNeweggOrders");
+                ReportStatus(0, "An error occurred while trying to ProcessNeweggOrders");
                 Email.SendErrorEmail(ex, BLL.General.ProcessorName, "NeweggMarketplaceGetOrders.ProcessNewEggOrders", "An error occured while trying to process Newegg Orders.");
                 TaskStatus = BLL.TaskStatusEnum.CompletedWithErrors;
             }
             finally
             {
-                ReportStatus(BLL.TaskStatusEnum.InProcess, "Done processing Newegg orders.");
+                ReportStatus(0, "Done processing Newegg orders.");
 
                 ConfirmNeweggOrderAsDownloaded(processedOrders);
             }
@@ -542,7 +544,7 @@ namespace SyteFen
         {
             if (neweggOrdersToConfirm.Any())
             {
-                ReportStatus(BLL.TaskStatusEnum.InProcess, "Confirming download of  " + neweggOrdersToConfirm.Count().ToString() + " Newegg orders.");
+                ReportStatus(0, "Confirming download of  " + neweggOrdersToConfirm.Count().ToString() + " Newegg orders.");
 
                 try
                 {
@@ -570,7 +572,7 @@ namespace SyteFen
                 }
                 finally
                 {
-                    ReportStatus(BLL.TaskStatusEnum.InProcess, "Done processing Newegg confirmations.");
+                    ReportStatus(0, "Done processing Newegg confirmations.");
                 }
             }
         }
@@ -580,7 +582,7 @@ namespace SyteFen
             try
             {
                 var orders = responseBody.DownloadedOrderList.OrderNumber.ToList();
-                ReportStatus(BLL.TaskStatusEnum.InProcess, "Processing " + orders.Count().ToString() + " total Newegg order confirmations.");
+                ReportStatus(0, "Processing " + orders.Count().ToString() + " total Newegg order confirmations.");
 
                 foreach (var neweggOrder in orders)
                 {
@@ -615,7 +617,7 @@ namespace SyteFen
                             }
                             catch (Exception ex)
                             {
-                                ReportStatus(BLL.TaskStatusEnum.InProcess, "An error occurred while trying to save confirmation for Newegg Order " + neweggOrder);
+                                ReportStatus(0, "An error occurred while trying to save confirmation for Newegg Order " + neweggOrder);
                                 Email.SendErrorEmail(ex, BLL.General.ProcessorName, "NeweggMarketplaceGetOrders.ProcessNeweggOrderConfirmations", "An error occured while trying to save confirmation for Newegg Order " + neweggOrder);
                                 TaskStatus = BLL.TaskStatusEnum.CompletedWithErrors;
                             }
@@ -623,7 +625,7 @@ namespace SyteFen
                     }
                     catch (Exception ex)
                     {
-                        ReportStatus(BLL.TaskStatusEnum.InProcess, "An error occurred while trying to process confirmation for Newegg Order " + neweggOrder);
+                        ReportStatus(0, "An error occurred while trying to process confirmation for Newegg Order " + neweggOrder);
                         Email.SendErrorEmail(ex, BLL.General.ProcessorName, "NeweggMarketplaceGetOrders.ProcessNeweggOrderConfirmations", "An error occured while trying to process confirmation for Newegg Order " + neweggOrder);
                         TaskStatus = BLL.TaskStatusEnum.CompletedWithErrors;
                     }
@@ -631,7 +633,7 @@ namespace SyteFen
             }
             catch (Exception ex)
             {
-                ReportStatus(BLL.TaskStatusEnum.InProcess, "An error occurred while trying to process confirmation for Newegg Orders ");
+                ReportStatus(0, "An error occurred while trying to process confirmation for Newegg Orders ");
                 Email.SendErrorEmail(ex, BLL.General.ProcessorName, "NeweggMarketplaceGetOrders.ProcessNeweggOrderConfirmations", "An error occured while trying to process confirmation for Newegg Orders ");
                 TaskStatus = BLL.TaskStatusEnum.CompletedWithErrors;
             }

@@ -141,14 +141,14 @@ namespace SyteFen
                     l_strEmailBody.Append("</ul>");
                     CalvinoEnterpriseLibrary.Email.SendErrorEmail(General.ProcessorName, TaskName, l_strEmailBody.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.Processing)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Processing)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.Completed;
                     }
@@ -595,7 +595,7 @@ namespace SyteFen
             string priceUpdateFeedString = null;
             NeweggPriceFeedRequest.NeweggPriceUpdateFeed l_objInventoryUpdateFeed = new NeweggPriceFeedRequest.NeweggPriceUpdateFeed();
 
-            if (l_objExportFile.CreateFile(NeweggBatchInventoryUpdateFileDefinition.FileHeader))
+            if (l_objExportFile.CreateFile(NeweggBatchPriceUpdateFileDefinition.FileHeader))
             {
                 ReportStatus(0, "Creating Batch Price Updates for " + exportData.Count().ToString() + " records");
                 try
@@ -668,7 +668,7 @@ namespace SyteFen
 
                             l_strFileName = CalvinoEnterpriseLibrary.StringUtil.GetDictionaryValueByKey(TaskParams, "ExportFileName").Replace("Inventory", "Price") + "_" + i.ToString();
                             l_objExportFile = new FileExport(TaskName, CurrentTaskRunDate, l_strExportFilePath, l_strFileName);
-                            l_objExportFile.CreateFile(NeweggBatchInventoryUpdateFileDefinition.FileHeader);
+                            l_objExportFile.CreateFile(NeweggBatchPriceUpdateFileDefinition.FileHeader);
                         }
                     }
 

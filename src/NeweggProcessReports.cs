@@ -8,6 +8,7 @@ using System.Data.SqlClient;
 using VaultDataLayer.Models;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
+using Email = Calvino.EnterpriseLibrary.Email;
 using SyteFen.BLL;
 using Calvino.IntegrationLibrary.Amazon.Reports;
 using Calvino.IntegrationLibrary.NeweggMarketplace;

@@ -10,6 +10,7 @@ using Calvino.EnterpriseLibrary;
 using Calvino.IntegrationLibrary.NeweggMarketplace.ShipmentResponse;
 using VaultDataLayer.Models;
 using VaultDbModel;
+using Email = Calvino.EnterpriseLibrary.Email;
 using VaultDataLayer.Entities;
 using VaultDataLayer.Enums;
 using System.Net.Security;
@@ -74,7 +75,7 @@ namespace SyteFen
             {
                 SetupTaskAndWebService();
 
-                TimeZoneInfo pacificZone = TimeZoneInfo.FindSystemTimeZoneById("Pacific Standard Time");
+                TimeZoneInfo pacificZone = TimeZoneInfo.FindSystemTimeZoneById(System.Configuration.ConfigurationManager.AppSettings["PacificTimeZoneId"]);
                 DateTime startTimePacific = TimeZoneInfo.ConvertTime(startTime, pacificZone);
                 DateTime endTimePacific = TimeZoneInfo.ConvertTime(endTime, pacificZone);
 

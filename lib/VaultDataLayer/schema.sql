@@ -334,6 +334,7 @@ CREATE TABLE IF NOT EXISTS MarketplaceProductClassification (
   MarketplaceId INT NOT NULL,
   EtilizeCategoryId INT NOT NULL,
   ClassificationCode VARCHAR(255) NOT NULL,
+  ReferralFeePercent DECIMAL(5,2) NULL,
   UNIQUE (MarketplaceId, EtilizeCategoryId)
 );
 
@@ -679,7 +680,22 @@ CREATE TABLE IF NOT EXISTS Ticket (
 CREATE TABLE IF NOT EXISTS NeweggOrderLine (
   NeweggOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
   NeweggOrderId VARCHAR(50) NOT NULL,
-  SellerPartNo VARCHAR(100) NULL
+  SellerPartNo VARCHAR(100) NULL,
+  NeweggItemNo VARCHAR(50) NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  UpcCode VARCHAR(50) NULL,
+  Description VARCHAR(500) NULL,
+  OrderedQty INT NOT NULL DEFAULT 0,
+  ShippedQty INT NOT NULL DEFAULT 0,
+  UnitPrice DECIMAL(12,2) NOT NULL DEFAULT 0,
+  ExtendUnitPrice DECIMAL(12,2) NOT NULL DEFAULT 0,
+  UnitShippingCharge DECIMAL(12,2) NOT NULL DEFAULT 0,
+  ExtendShippingCharge DECIMAL(12,2) NOT NULL DEFAULT 0,
+  Status INT NOT NULL DEFAULT 0,
+  StatusDescription VARCHAR(50) NULL,
+  EstimatedEarnings DECIMAL(12,2) NOT NULL DEFAULT 0,
+  CreateDate DATETIME NULL,
+  ModifyDate DATETIME NULL
 );
 
 -- Order adjustments (returns): the marketplace's reference (RMA number), the return shipments, the items returned
@@ -1091,3 +1107,73 @@ CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL
 );
+
+-- issue 19
+-- Newegg's orders (OrderStatus: 0 Unshipped, 1 Partially Shipped, 2 Shipped, 3 Invoiced, 4 Voided).
+CREATE TABLE IF NOT EXISTS NeweggOrder (
+  NeweggOrderId VARCHAR(50) PRIMARY KEY,
+  SellerId VARCHAR(50) NULL,
+  NeweggInvoiceNo INT NULL,
+  OrderDownloaded VARCHAR(10) NULL,
+  OrderDate DATETIME NOT NULL,
+  OrderStatus INT NOT NULL,
+  OrderStatusDescription VARCHAR(50) NULL,
+  CustomerName VARCHAR(100) NULL,
+  CustomerPhoneNumber VARCHAR(50) NULL,
+  CustomerEmailAddress VARCHAR(255) NULL,
+  ShipToAddressLine1 VARCHAR(255) NULL,
+  ShipToAddressLine2 VARCHAR(255) NULL,
+  ShipToCity VARCHAR(100) NULL,
+  ShipToState VARCHAR(50) NULL,
+  ShipToZipCode VARCHAR(20) NULL,
+  ShipToCountry VARCHAR(50) NULL,
+  ShipService VARCHAR(100) NULL,
+  ShipToFirstName VARCHAR(100) NULL,
+  ShipToLastName VARCHAR(100) NULL,
+  ShipToCompany VARCHAR(100) NULL,
+  OrderItemAmount DECIMAL(12,2) NOT NULL,
+  ShippingAmount DECIMAL(12,2) NOT NULL,
+  DiscountAmount DECIMAL(12,2) NOT NULL,
+  RefundAmount DECIMAL(12,2) NOT NULL,
+  OrderTotalAmount DECIMAL(12,2) NOT NULL,
+  OrderQty INT NOT NULL,
+  IsAutoVoid VARCHAR(10) NULL,
+  SalesChannel INT NOT NULL,
+  FulfillmentOption INT NOT NULL,
+  SalesChannelId INT NOT NULL,
+  InternalOrderId INT NULL,
+  LockedForAutomatedProcessing TINYINT(1) NOT NULL DEFAULT 0,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NOT NULL
+);
+
+-- The datafeeds submitted to Newegg, with Newegg's status and processing result.
+CREATE TABLE IF NOT EXISTS NeweggFeed (
+  NeweggFeedId INT AUTO_INCREMENT PRIMARY KEY,
+  SalesChannelId INT NOT NULL,
+  FeedId VARCHAR(50) NOT NULL,
+  FeedType VARCHAR(50) NOT NULL,
+  LocalFileName VARCHAR(255) NULL,
+  SubmitDate DATETIME NOT NULL,
+  FeedProcessingStatus VARCHAR(50) NULL,
+  RecordCount INT NOT NULL,
+  RequestDate DATETIME NULL,
+  ProcessedCount INT NULL,
+  SuccessCount INT NULL,
+  WithErrorCount INT NULL,
+  CreateUser INT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+-- Newegg's daily inventory report (comma-delimited, a header row first, in this column order).
+CREATE TABLE IF NOT EXISTS NeweggInventoryReport (
+  SellerPartNumber VARCHAR(100) NULL,
+  NeweggItemNumber VARCHAR(50) NULL,
+  Currency VARCHAR(10) NULL,
+  SellingPrice DECIMAL(12,2) NULL,
+  Inventory INT NULL
+);
+
+-- A flag the data provider reads as a boolean (TINYINT(1)).
+CREATE FUNCTION IF NOT EXISTS AsBool(b INT) RETURNS TINYINT(1) DETERMINISTIC RETURN b <> 0;

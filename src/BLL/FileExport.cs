@@ -116,7 +116,7 @@ namespace SyteFen.BLL
             TaskIsFtp = taskIsFtp;
         }
 
-        public FileExport(string taskName, DateTime exportDate, string exportFilePath, string exportFileName, string exportFileExtension)
+        public FileExport(string taskName, DateTime exportDate, string exportFilePath, string exportFileName, string exportFileExtension = null)
         {
             ExportDate = exportDate;
             ExportFileName = exportFileName;

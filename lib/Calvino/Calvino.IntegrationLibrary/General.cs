@@ -37,5 +37,21 @@ namespace Calvino.IntegrationLibrary
                 repository.UpdateOrderStatus(vendorPurchaseOrderId, status, 0);
             }
         }
+
+        /// <summary>
+        /// The marketplace cancelled its order: the internal order and its purchase orders not yet shipped are cancelled.
+        /// </summary>
+        public static void ProcessMarketplaceCancellation(string marketplace, string marketplaceOrderId, int internalOrderId, MarketplaceSalesChannelEnum salesChannel)
+        {
+            using (var repository = new OrderRepository())
+            {
+                repository.CancelOrder(internalOrderId, 0);
+            }
+        }
+    }
+
+    public enum MarketplaceSalesChannelEnum
+    {
+        Newegg
     }
 }

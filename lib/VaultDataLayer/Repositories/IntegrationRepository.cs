@@ -90,5 +90,19 @@ namespace VaultDataLayer.Repositories
                 return ex.GetBaseException().Message;
             }
         }
+
+        /// <summary>
+        /// Loads Newegg's inventory report and gives the listings of the inventory task's sales channel whose stock or
+        /// price on Newegg differs from the listing's, with the listing's.
+        /// </summary>
+        public List<spGetNeweggInventoryReportUpdates_Result> GetNeweggInventoryReportUpdates(int inventoryTaskId, string reportFilePathAndName)
+        {
+            BulkInsert("NeweggInventoryReport", reportFilePathAndName, ',');
+            return Context.Database.SqlQuery<spGetNeweggInventoryReportUpdates_Result>(
+                "SELECT c.SellerSku AS SellerPartNumber, AsBool(NOT r.Inventory <=> c.Quantity) AS UpdateInventory, AsBool(NOT r.SellingPrice <=> c.ListPrice) AS UpdatePrice, " +
+                "c.Quantity AS ExportQty, c.ListPrice AS ExportPrice, c.Msrp AS ExportMsrp, c.Map AS ExportMap, IF(c.Map > c.ListPrice, 'true', 'false') AS ExportCheckoutMap " +
+                SalesChannelRespository.TASK_LISTINGS + "JOIN NeweggInventoryReport r ON r.SellerPartNumber = c.SellerSku " +
+                "WHERE NOT (r.Inventory <=> c.Quantity AND r.SellingPrice <=> c.ListPrice) ORDER BY c.SellerSku", new MySqlParameter("@taskId", inventoryTaskId)).ToList();
+        }
     }
 }

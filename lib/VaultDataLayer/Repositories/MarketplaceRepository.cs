@@ -168,5 +168,13 @@ namespace VaultDataLayer.Repositories
                 "AND NOT EXISTS (SELECT 1 FROM OrderAdjustment a WHERE a.OrderId = t.InternalOrderId AND a.MarketplaceReferenceId <> '' " +
                 "AND INSTR(t.Description, TRIM(a.MarketplaceReferenceId)) > 0) ORDER BY t.TicketId").ToList();
         }
+
+        public List<spGetNeweggInventoryExportData_Result> GetNeweggInventoryExportData(int taskId, bool zeroQtyExport)
+        {
+            return Context.Database.SqlQuery<spGetNeweggInventoryExportData_Result>(
+                "SELECT c.SellerSku AS SellerPartNbr, " + SalesChannelRespository.NEWEGG_LISTING + "c.MarketplaceSku AS NewEggItemNbr, c.ListPrice AS SellingPrice, " +
+                "IF(@zeroQtyExport, 0, c.Quantity) AS Inventory " + SalesChannelRespository.TASK_LISTINGS + "WHERE c.SellerSku IS NOT NULL ORDER BY c.SellerSku",
+                new MySqlParameter("@taskId", taskId), new MySqlParameter("@zeroQtyExport", zeroQtyExport)).ToList();
+        }
     }
 }

@@ -122,5 +122,16 @@ namespace VaultDataLayer.Repositories
         }
 
         #endregion
+
+        /// <summary>
+        /// Cancels the order and its purchase orders that have not shipped.
+        /// </summary>
+        public void CancelOrder(int orderId, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE `Order` SET Status = 'Cancelled', ModifyDate = NOW(), ModifyUser = @userId WHERE OrderId = @orderId; " +
+                "UPDATE VendorPurchaseOrder SET OrderStatusId = 4, ModifyDate = NOW(), ModifyUser = @userId WHERE OrderId = @orderId AND OrderStatusId <> 3",
+                new MySqlParameter("@orderId", orderId), new MySqlParameter("@userId", userId));
+        }
     }
 }

@@ -59,5 +59,15 @@ namespace VaultDataLayer.Repositories
                 "WHERE c.SalesChannelId = @salesChannelId AND c.SellerSku = @sellerSku LIMIT 1",
                 new MySqlParameter("@salesChannelId", salesChannelId), new MySqlParameter("@sellerSku", sellerSku)).FirstOrDefault();
         }
+
+        /// <summary>
+        /// Dates the listing's price changed now, so that the price is sent again.
+        /// </summary>
+        public void UpdateListPriceModifyDateBySellerSku(int salesChannelId, string sellerSku, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE ProductListingSalesChannel SET ListPriceModifyDate = NOW(), ModifyDate = NOW(), ModifyUser = @userId WHERE SalesChannelId = @salesChannelId AND SellerSku = @sku",
+                new MySqlParameter("@userId", userId), new MySqlParameter("@salesChannelId", salesChannelId), new MySqlParameter("@sku", sellerSku));
+        }
     }
 }

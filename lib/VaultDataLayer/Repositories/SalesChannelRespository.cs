@@ -78,5 +78,63 @@ namespace VaultDataLayer.Repositories
                 "JOIN ProductListing pl ON pl.ProductListingId = c.ProductListingId LEFT JOIN Product p ON p.ProductId = pl.ProductId",
                 new MySqlParameter("@taskId", taskId)).ToList();
         }
+
+        #region Newegg
+
+        // the listings of the task's sales channel (its parameter SalesChannelId), with the task, products and channel
+        internal const string TASK_LISTINGS =
+            "FROM ProductListingSalesChannel c JOIN vIntegrationParameter t ON t.TaskId = @taskId AND t.ParamName = 'SalesChannelId' AND t.ParamValue = CAST(c.SalesChannelId AS CHAR) " +
+            "JOIN Task k ON k.TaskId = t.TaskId JOIN SalesChannel sc ON sc.SalesChannelId = c.SalesChannelId JOIN ProductListing pl ON pl.ProductListingId = c.ProductListingId " +
+            "LEFT JOIN Product p ON p.ProductId = pl.ProductId ";
+
+        // a listing as Newegg is sent it: the manufacturer under the name Newegg knows it by, MAP shown at checkout when above the price
+        internal const string NEWEGG_LISTING = "c.MarketplaceSku, 'USD' AS Currency, IF(c.Map > c.ListPrice, 'True', 'False') AS CheckoutMap, IF(c.Active, 'True', 'False') AS ActivationMark, " +
+            "COALESCE((SELECT b.Brand FROM MarketplaceMfgNameReference b WHERE b.MarketplaceId = sc.MarketplaceId AND b.MfgName = p.MfgName LIMIT 1), p.MfgName) AS MfgName, " +
+            "p.MfgPartNo, p.Upc, 'default' AS Shipping, 'New' AS ItemCondition, c.Msrp, c.Map, ";
+
+        /// <summary>
+        /// Brings the listings of the task's sales channel up to date with their product listings and stock.
+        /// </summary>
+        public void CreateNeweggInventoryListings(int taskId, bool zeroQtyExport, DateTime runDate, int userId)
+        {
+            int salesChannelId = Context.Database.SqlQuery<int>("SELECT CAST(ParamValue AS INT) FROM vIntegrationParameter WHERE TaskId = @taskId AND ParamName = 'SalesChannelId'",
+                new MySqlParameter("@taskId", taskId)).Single();
+            CreateWalmartInventoryListings(taskId, salesChannelId, zeroQtyExport, runDate, userId);
+        }
+
+        /// <summary>
+        /// The listings of the task's sales channel whose stock or price changed since the task last ran, or that are
+        /// not on Newegg yet (no Newegg item number).
+        /// </summary>
+        public IEnumerable<spGetNeweggProductListingUpdates_Result> GetNeweggProductListingUpdates(int taskId, bool zeroQtyExport, DateTime runDate, int userId)
+        {
+            return Context.Database.SqlQuery<spGetNeweggProductListingUpdates_Result>(
+                "SELECT c.SellerSku, " + NEWEGG_LISTING + "'Seller' AS FulfillmentOption, 'USA' AS WarehouseLocation, c.ListPrice, c.Quantity AS ListQuantity, " +
+                "AsBool(k.LastRunDate IS NULL OR c.QuantityModifyDate > k.LastRunDate) AS ExportQuantityChange, AsBool(k.LastRunDate IS NULL OR c.ListPriceModifyDate > k.LastRunDate) AS ExportPriceChange, " +
+                "AsBool(COALESCE(c.MarketplaceSku, '') = '') AS ExportItemCreation " + TASK_LISTINGS +
+                "WHERE c.SellerSku IS NOT NULL HAVING ExportQuantityChange OR ExportPriceChange OR ExportItemCreation ORDER BY c.SellerSku",
+                new MySqlParameter("@taskId", taskId)).ToList();
+        }
+
+        public IEnumerable<spGetNeweggProductListings_Result> GetNeweggProductListings(int taskId, bool zeroQtyExport, DateTime runDate, int userId)
+        {
+            return Context.Database.SqlQuery<spGetNeweggProductListings_Result>("SELECT c.SellerSku AS NeweggSku, " + NEWEGG_LISTING + "c.ListPrice, c.Quantity AS ListQuantity " +
+                TASK_LISTINGS + "WHERE c.SellerSku IS NOT NULL ORDER BY c.SellerSku", new MySqlParameter("@taskId", taskId)).ToList();
+        }
+
+        /// <summary>
+        /// The volume discounts of the task's listings whose price changed since the task last ran: no tiers are kept
+        /// here, so each is switched off.
+        /// </summary>
+        public List<spGetNeweggVolumePricingExport_Result> GetNeweggVolumePricingExport(int taskId, DateTime runDate)
+        {
+            return Context.Database.SqlQuery<spGetNeweggVolumePricingExport_Result>(
+                "SELECT c.SellerSku, c.MarketplaceSku, 'False' AS VolumeActivation, NULL AS Qty1LowerBound, NULL AS Qty2LowerBound, NULL AS Qty3LowerBound, NULL AS Qty1ListPrice, " +
+                "NULL AS Qty2ListPrice, NULL AS Qty3ListPrice, NULL AS Qty1Shipping, NULL AS Qty2Shipping, NULL AS Qty3Shipping " + TASK_LISTINGS +
+                "WHERE c.SellerSku IS NOT NULL AND c.MarketplaceSku <> '' AND (k.LastRunDate IS NULL OR c.ListPriceModifyDate > k.LastRunDate) ORDER BY c.SellerSku",
+                new MySqlParameter("@taskId", taskId)).ToList();
+        }
+
+        #endregion
     }
 }

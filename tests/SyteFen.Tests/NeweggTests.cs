@@ -1,0 +1,138 @@
+using System;
+using System.IO;
+using System.Linq;
+using MySql.Data.MySqlClient;
+using SyteFen.BLL;
+using Xunit;
+
+namespace SyteFen.Tests
+{
+    [Collection("Vault")]
+    public class NeweggTests : IClassFixture<StandInServer>
+    {
+        private static readonly string FtpRoot = Path.Combine(Environment.GetEnvironmentVariable("SVC") ?? "/tmp/sytefen-svc", "ftproot");
+        // the sales channels (of marketplace 201, Newegg) of the orders, the order statuses, the tracking and the listings
+        private const int ORDERS = 19001, STATUSES = 19002, TRACKING = 19003, LISTINGS = 19004;
+        private readonly VaultDatabase db;
+        private readonly StandInServer standIn;
+
+        public NeweggTests(VaultDatabase db, StandInServer standIn)
+        {
+            this.db = db;
+            this.standIn = standIn;
+            // listings 19001 (a mouse, its category's referral fee 12%), 19002 (another category) and 19003 (not on Newegg yet)
+            db.Scalar("INSERT IGNORE INTO Marketplace (MarketplaceId, Name) VALUES (201, 'Newegg'); " +
+                      "INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (19001, 'Newegg 19001', 201), (19002, 'Newegg 19002', 201), (19003, 'Newegg 19003', 201), (19004, 'Newegg 19004', 201); " +
+                      "REPLACE INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES (19001, 'Logitech', 'M19-1001', 'Wireless mouse', '097855019001', NOW(), 1), " +
+                      "(19002, 'Logitech', 'M19-1002', 'Mouse pad', NULL, NOW(), 1), (19003, 'Logitech', 'M19-1003', 'Keyboard', '097855019003', NOW(), 1); " +
+                      "REPLACE INTO ProductListing (ProductListingId, ProductId, EtilizeCategoryId, ListPrice, ModifyDate) VALUES (19001, 19001, 1919, 24.99, NOW()), (19002, 19002, 1920, 9.99, NOW()), (19003, 19003, 1919, 49.99, NOW()); " +
+                      "REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, MarketplaceSku, ListPrice, Quantity) VALUES " +
+                      "(19001, 19004, 'N19-1001', '9SIA19001', 24.99, 5), (19002, 19004, 'N19-1002', '9SIA19002', 9.99, 3), (19003, 19004, 'N19-1003', NULL, 49.99, 0); " +
+                      "REPLACE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode, ReferralFeePercent) VALUES (201, 1919, 'Mice', 12.00); " +
+                      "REPLACE INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, ProductId) VALUES (19, 'N19-V1001', 'Logitech', 'M19-1001', 5, 19001), (19, 'N19-V1002', 'Logitech', 'M19-1002', 3, 19002)");
+        }
+
+        private BaseWorker CreateWorker(string taskName, int salesChannelId, params string[] parameters)
+        {
+            return db.CreateWorker(taskName, 0, false, new[] { "ApiAuthorizationId", "A19-AUTH", "SecretKey", "A19-SECRET", "SellerId", "A19S", "SalesChannelId", salesChannelId.ToString() }
+                .Concat(parameters).ToArray());
+        }
+
+        private BaseWorker Run(BaseWorker worker, TaskStatusEnum status = TaskStatusEnum.Completed)
+        {
+            worker.Process();
+            if (status == TaskStatusEnum.Completed)
+                Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(status, worker.TaskStatus);
+            return worker;
+        }
+
+        private static string Folder(string name)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "sytefen-newegg", name) + "/";
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>
+        /// A Newegg order of the sales channel, its internal order, its item of listing 19001 and a package the vendor
+        /// shipped it in by UPS; the internal order's id.
+        /// </summary>
+        private int AddShippedOrder(string orderNumber, int salesChannelId)
+        {
+            return Convert.ToInt32(db.Scalar(
+                "INSERT INTO `Order` (MarketplaceOrderId, SalesChannelId, OrderDate, CreateDate, CreateUser) VALUES (@order, @channel, NOW(), NOW(), 1); " +
+                "INSERT INTO NeweggOrder (NeweggOrderId, OrderDate, OrderStatus, OrderStatusDescription, OrderItemAmount, ShippingAmount, DiscountAmount, RefundAmount, OrderTotalAmount, OrderQty, " +
+                "SalesChannel, FulfillmentOption, SalesChannelId, InternalOrderId, CreateDate, ModifyDate) VALUES (@order, NOW(), 0, 'Unshipped', 19.99, 0, 0, 0, 19.99, 1, 0, 0, @channel, (SELECT MAX(OrderId) FROM `Order`), NOW(), NOW()); " +
+                "INSERT INTO NeweggOrderLine (NeweggOrderId, SellerPartNo, NeweggItemNo, MfgPartNo, OrderedQty) VALUES (@order, 'N19-1001', '9SIA19001', 'M19-1001', 1); " +
+                "INSERT INTO VendorOrder (OrderId, VendorId) VALUES ((SELECT MAX(OrderId) FROM `Order`), 19); " +
+                "INSERT INTO VendorOrderPackage (VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (LAST_INSERT_ID(), CONCAT('1Z19', @order), 'UPSG', NOW()); " +
+                "INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (LAST_INSERT_ID(), 'M19-1001', 1); " +
+                "INSERT IGNORE INTO MarketplaceVendorCarrierXref VALUES ('Newegg', 19, 'UPSG', 'UPS Ground', 'UPS'); SELECT MAX(OrderId) FROM `Order`",
+                new MySqlParameter("@order", orderNumber), new MySqlParameter("@channel", salesChannelId)));
+        }
+
+        private void DeleteOrders(int salesChannelId)
+        {
+            db.Scalar("DELETE l FROM NeweggOrderLine l JOIN NeweggOrder o ON o.NeweggOrderId = l.NeweggOrderId WHERE o.SalesChannelId = @channel; DELETE FROM NeweggOrder WHERE SalesChannelId = @channel",
+                new MySqlParameter("@channel", salesChannelId));
+        }
+
+        [Fact]
+        public void NeweggGetOrdersStoresNewOrdersWithTheirEarningsAndConfirmsThem()
+        {
+            DeleteOrders(ORDERS);
+            string[] urls = { "ServiceUrl", "http://127.0.0.1:8091/newegg/ordermgmt/order/orderinfo?sellerid={0}",
+                "ConfirmationServiceUrl", "http://127.0.0.1:8091/newegg/ordermgmt/orderstatus/orders/confirmation?sellerid={0}", "EstimatedEarningsMultiplier", "0.85" };
+
+            Run(CreateWorker("NeweggGetOrdersServiceRenroTix2", ORDERS, urls));
+
+            Assert.Equal("true Unshipped US 1 64.97", db.Scalar("SELECT CONCAT_WS(' ', OrderDownloaded, OrderStatusDescription, ShipToCountry, LockedForAutomatedProcessing, OrderTotalAmount) FROM NeweggOrder WHERE NeweggOrderId = '19000001'"));
+            // the mouse's category pays 12% to Newegg; the pad's has no fee known, so it earns the task's multiplier
+            Assert.Equal("N19-1001 39.58|N19-1002 16.99", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', SellerPartNo, EstimatedEarnings) ORDER BY SellerPartNo SEPARATOR '|') FROM NeweggOrderLine WHERE NeweggOrderId = '19000001'"));
+            Assert.Contains("<OrderDownloaded>1</OrderDownloaded>", standIn.Received("PUT /newegg/ordermgmt/order/orderinfo?sellerid=A19S").Last());
+            Assert.Contains("<OrderNumber>19000001</OrderNumber>", Assert.Single(standIn.Received("POST /newegg/ordermgmt/orderstatus/orders/confirmation")));
+
+            // an order stored already is neither stored nor confirmed again
+            Run(CreateWorker("NeweggBusinessGetOrdersService2", ORDERS, urls));
+            Assert.Single(standIn.Received("POST /newegg/ordermgmt/orderstatus/orders/confirmation"));
+        }
+
+        [Fact]
+        public void NeweggGetOrderStatusCancelsTheInternalOrderOfAVoidedOrder()
+        {
+            DeleteOrders(STATUSES);
+            int orderId = AddShippedOrder("19000002", STATUSES);
+            db.Scalar("INSERT INTO VendorPurchaseOrder (OrderId, VendorId, PurchaseOrderNo, OrderStatusId, CreateDate) VALUES (@id, 19, 'PO19-1', 2, NOW()), (@id, 19, 'PO19-2', 3, NOW())",
+                new MySqlParameter("@id", orderId));
+
+            Run(CreateWorker("NeweggGetOrderStatusesServiceRenroTix2", STATUSES, "ServiceUrl", "http://127.0.0.1:8091/newegg/ordermgmt/orderstatus/orders?sellerid={0}"));
+
+            Assert.NotEmpty(standIn.Received("GET /newegg/ordermgmt/orderstatus/orders/19000002?sellerid=A19S"));
+            Assert.Equal("4 Void True", db.Scalar("SELECT CONCAT_WS(' ', OrderStatus, OrderStatusDescription, OrderDownloaded) FROM NeweggOrder WHERE NeweggOrderId = '19000002'"));
+            Assert.Equal("Cancelled", db.Scalar("SELECT Status FROM `Order` WHERE OrderId = @id", new MySqlParameter("@id", orderId)));
+            // the purchase order already shipped stays shipped
+            Assert.Equal("4 3", db.Scalar("SELECT GROUP_CONCAT(OrderStatusId ORDER BY PurchaseOrderNo SEPARATOR ' ') FROM VendorPurchaseOrder WHERE OrderId = @id", new MySqlParameter("@id", orderId)));
+        }
+
+        [Fact]
+        public void NeweggTrackingUpdatesShipsThePackagesAndReportsThoseNeweggRefused()
+        {
+            DeleteOrders(TRACKING);
+            AddShippedOrder("19000003", TRACKING);
+            AddShippedOrder("19000004", TRACKING);
+
+            var worker = Run(CreateWorker("NeweggTrackingExportRenroTix", TRACKING, "ServiceUrl", "http://127.0.0.1:8091/newegg/ordermgmt/orderstatus/orders?sellerid={0}"),
+                TaskStatusEnum.CompletedWithErrors);
+
+            string shipment = Assert.Single(standIn.Received("PUT /newegg/ordermgmt/orderstatus/orders/19000003?sellerid=A19S"));
+            Assert.Contains("<Action>2</Action>", shipment);
+            foreach (string element in new[] { "SONumber&gt;19000003&lt;", "TrackingNumber&gt;1Z1919000003&lt;", "ShipCarrier&gt;UPS&lt;", "ShipService&gt;UPS Ground&lt;", "SellerPartNumber&gt;N19-1001&lt;" })
+                Assert.Contains(element, shipment);
+            Assert.Contains(worker.TaskErrors, e => e.Contains("Package with tracking no 1Z19A0000000000004 failed to save for Newegg Order 19000004"));
+            Assert.Equal("Shipped Unshipped", db.Scalar("SELECT GROUP_CONCAT(OrderStatusDescription ORDER BY NeweggOrderId SEPARATOR ' ') FROM NeweggOrder WHERE SalesChannelId = @channel", new MySqlParameter("@channel", TRACKING)));
+        }
+    }
+}
