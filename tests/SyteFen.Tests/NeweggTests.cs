@@ -134,5 +134,105 @@ namespace SyteFen.Tests
             Assert.Contains(worker.TaskErrors, e => e.Contains("Package with tracking no 1Z19A0000000000004 failed to save for Newegg Order 19000004"));
             Assert.Equal("Shipped Unshipped", db.Scalar("SELECT GROUP_CONCAT(OrderStatusDescription ORDER BY NeweggOrderId SEPARATOR ' ') FROM NeweggOrder WHERE SalesChannelId = @channel", new MySqlParameter("@channel", TRACKING)));
         }
+
+        /// <summary>
+        /// Runs the inventory export of the task name on listings 19001-19003 (a new task: each is sent); the types of the
+        /// feeds it submitted.
+        /// </summary>
+        private string Export(string taskName, string exports, TaskStatusEnum status = TaskStatusEnum.Completed)
+        {
+            int before = standIn.Received("POST /newegg/datafeedmgmt/feeds/submitfeed").Length;
+            Run(CreateWorker(taskName, LISTINGS, "ExportFileName", "Newegg_Inventory", "ExportFilePath", exports), status);
+            return string.Join(" ", standIn.Received("POST /newegg/datafeedmgmt/feeds/submitfeed").Skip(before).Select(r => r.Split('\n')[0].Split('=').Last()));
+        }
+
+        [Fact]
+        public void NeweggInventoryExportSendsTheStockPriceItemAndVolumeDiscountFeeds()
+        {
+            string exports = Folder("export");
+            db.Scalar("DELETE FROM NeweggFeed WHERE SalesChannelId = @channel", new MySqlParameter("@channel", LISTINGS));
+
+            Assert.Equal("SubmitInventoryFeed SubmitPriceFeed SubmitItemCreationFeed SubmitVolumeDiscountFeed", Export("NeweggInventoryExport", exports));
+
+            string[] feeds = standIn.Received("POST /newegg/datafeedmgmt/feeds/submitfeed").Reverse().Take(4).Reverse().ToArray();
+            Assert.Contains("{\"SellerPartNumber\":\"N19-1001\",\"NeweggItemNumber\":\"9SIA19001\",\"WarehouseLocation\":\"USA\",\"FulfillmentOption\":\"Seller\",\"Inventory\":\"5\"}", feeds[0]);
+            Assert.Contains("\"SellerPartNumber\":\"N19-1002\",\"NeweggItemNumber\":\"9SIA19002\",\"CountryCode\":\"USA\",\"Currency\":\"USD\",\"MAP\":\"\",\"CheckoutMAP\":\"False\",\"SellingPrice\":\"9.99\"", feeds[1]);
+            // only the listing not on Newegg yet is created
+            Assert.Contains("\"SellerPartNumber\":\"N19-1003\",\"Manufacturer\":\"Logitech\"", feeds[2]);
+            Assert.DoesNotContain("N19-1001", feeds[2]);
+            Assert.Equal(4L, db.Scalar("SELECT COUNT(*) FROM NeweggFeed WHERE SalesChannelId = @channel AND FeedId = '19F0009' AND FeedProcessingStatus = 'SUBMITTED'", new MySqlParameter("@channel", LISTINGS)));
+            // the local copy of the price feed has the price file's header
+            string price = File.ReadAllText(Assert.Single(Directory.GetFiles(exports, "Newegg_Price_1_*")));
+            Assert.StartsWith("Version=2.0\r\nSeller Part #\tNE Item #\tCountry Code\tCurrency", price.Replace("\r\n", "\n").Replace("\n", "\r\n"));
+        }
+
+        [Theory]
+        [InlineData("NeweggBusinessInventoryExport", "SubmitInventoryPriceFeed SubmitItemCreationFeed SubmitVolumeDiscountFeed")]
+        [InlineData("NeweggInventoryExportUpdates", "SubmitItemCreationFeed SubmitVolumeDiscountFeed")]
+        public void NeweggInventoryExportSendsTheFeedsOfItsTaskName(string taskName, string feeds)
+        {
+            Assert.Equal(feeds, Export(taskName, Folder(taskName)));
+        }
+
+        [Fact]
+        public void NeweggInventoryExportMailsAFeedNeweggRefused()
+        {
+            string submitAnswer = Path.Combine(standIn.Data, "POST/newegg/datafeedmgmt/feeds/submitfeed");
+            object mails = db.Scalar("SELECT COUNT(*) FROM Email WHERE EmailType = 'NeweggFeedSubmitError'");
+            File.Move(submitAnswer, submitAnswer + ".off");
+            try
+            {
+                Assert.Equal("SubmitItemCreationFeed SubmitVolumeDiscountFeed", Export("NeweggBusinessInventoryExportUpdates", Folder("refused"), TaskStatusEnum.CompletedWithErrors));
+            }
+            finally
+            {
+                File.Move(submitAnswer + ".off", submitAnswer);
+            }
+            Assert.Equal(Convert.ToInt64(mails) + 2, db.Scalar("SELECT COUNT(*) FROM Email WHERE EmailType = 'NeweggFeedSubmitError'"));
+        }
+
+        [Fact]
+        public void NeweggReportPickupRecordsTheFeedResultsAndResendsRefusedPrices()
+        {
+            // a price feed whose listing N19-1001 Newegg refused for its price, an item feed whose N19-1003 has another manufacturer name there
+            db.Scalar("DELETE FROM NeweggFeed WHERE SalesChannelId = @channel; DELETE FROM MarketplaceMfgNameReference WHERE MarketplaceId = 201; " +
+                      "UPDATE ProductListingSalesChannel SET ListPriceModifyDate = NOW() - INTERVAL 1 DAY WHERE SalesChannelId = @channel; " +
+                      "INSERT INTO NeweggFeed (SalesChannelId, FeedId, FeedType, SubmitDate, FeedProcessingStatus, RecordCount) VALUES " +
+                      "(@channel, '19F0001', 'SubmitPriceFeed', NOW(), 'SUBMITTED', 2), (@channel, '19F0002', 'SubmitItemCreationFeed', NOW(), 'SUBMITTED', 1)",
+                new MySqlParameter("@channel", LISTINGS));
+
+            Run(CreateWorker("NeweggConsumerReportPickup", LISTINGS, "InternalMarketplaceId", "201", "LocalFileImportPath", Folder("pickup")));
+
+            Assert.Equal("19F0001 FINISHED 2 1 1|19F0002 FINISHED 1 0 1", db.Scalar(
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', FeedId, FeedProcessingStatus, ProcessedCount, SuccessCount, WithErrorCount) ORDER BY FeedId SEPARATOR '|') FROM NeweggFeed WHERE SalesChannelId = @channel",
+                new MySqlParameter("@channel", LISTINGS)));
+            Assert.Equal("N19-1001", db.Scalar("SELECT GROUP_CONCAT(SellerSku) FROM ProductListingSalesChannel WHERE SalesChannelId = @channel AND ListPriceModifyDate > NOW() - INTERVAL 1 HOUR",
+                new MySqlParameter("@channel", LISTINGS)));
+            Assert.Equal("Logitech International", db.Scalar("SELECT Brand FROM MarketplaceMfgNameReference WHERE MarketplaceId = 201 AND MfgName = 'Logitech'"));
+        }
+
+        [Fact]
+        public void NeweggProcessReportsSendsTheStockAndPricesNeweggLacks()
+        {
+            // on Newegg N19-1001 has no stock at 30.00 (the listing: 5 at 24.99), N19-1002 has 7 (the listing: 3)
+            string ftpFolder = "/newegg-w19-tests/";
+            Directory.CreateDirectory(FtpRoot + ftpFolder);
+            File.WriteAllText(FtpRoot + ftpFolder + "NeweggInventory.csv",
+                "Seller Part #,NE Item #,Currency,Selling Price,Inventory\nN19-1001,9SIA19001,USD,30.00,0\nN19-1002,9SIA19002,USD,9.99,7\n");
+            string inventoryTaskId = CreateWorker("NeweggInventoryExport", LISTINGS).TaskId.ToString();
+            string local = Folder("reports");
+            var worker = db.CreateWorker("NeweggConsumerProcessInventoryReport", 0, true, "SellerId", "A19S", "InventoryTaskId", inventoryTaskId, "FtpUrl", "127.0.0.1:2121",
+                "FtpUserId", "ftpuser", "FtpPassword", "ftppass", "FtpFilePath", ftpFolder, "FtpFileName", "NeweggInventory.csv", "LocalFilePath", local,
+                "LocalFileImportPath", local, "LocalFileName", "NeweggInventory.csv");
+            worker.TaskLastRunFileDate = DateTime.Now.AddDays(-1);
+
+            Run(worker);
+
+            string both = Assert.Single(standIn.Received("PUT /newegg/contentmgmt/item/inventoryandprice?sellerid=A19S"));
+            Assert.Contains("\"Value\":\"N19-1001\",\"Inventory\":\"5\",\"SellingPrice\":\"24.99\"", both);
+            Assert.Contains("\"Value\":\"N19-1002\",\"Inventory\":\"3\"", Assert.Single(standIn.Received("PUT /newegg/contentmgmt/item/inventory?sellerid=A19S")));
+            Assert.Empty(standIn.Received("PUT /newegg/contentmgmt/item/price"));
+            Assert.Single(Directory.GetFiles(local + "Archive/", "NeweggInventory*"));
+        }
     }
 }
