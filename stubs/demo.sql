@@ -291,3 +291,88 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 -- Walmart's payment of its order 1796277083023 (less a fee), and a payment of an order the company doesn't have
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
+
+-- issue 19: the Newegg jobs on the consumer (201, RenroTix) and business (19002) sales channels, their API the stand-in's
+-- /newegg (tests/SyteFen.Tests/StandInFiles/*/newegg; the business orders under /newegg/b2b). Orders 19000002 (voided
+-- on Newegg) and 19000003/19000004 (shipped by the vendor, Newegg refuses 19000004's package); listings N19-1001..N19-1003
+-- (N19-1001's price and stock changed, N19-1003 not on Newegg yet); a price and an item feed awaiting their results. The
+-- inventory reports are ftproot/newegg/NeweggInventory.csv and NeweggBusinessInventory.csv (start.sh copies
+-- tests/SyteFen.Tests/NeweggReports there).
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate, LastFileDate, IsFtp) VALUES
+  (19001, 'NeweggGetOrdersServiceRenroTix2', 'Newegg Get Orders RenroTix', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL, 0),
+  (19002, 'NeweggBusinessGetOrdersService2', 'Newegg Business Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', NULL, 0),
+  (19003, 'NeweggGetOrderStatusesServiceRenroTix2', 'Newegg Get Order Statuses RenroTix', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL, 0),
+  (19004, 'NeweggBusinessGetOrderStatusesService2', 'Newegg Business Get Order Statuses', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL, 0),
+  (19005, 'NeweggInventoryExport', 'Newegg Inventory Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL, 0),
+  (19006, 'NeweggBusinessInventoryExport', 'Newegg Business Inventory Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL, 0),
+  (19007, 'NeweggInventoryExportUpdates', 'Newegg Inventory Export Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL, 0),
+  (19008, 'NeweggBusinessInventoryExportUpdates', 'Newegg Business Inventory Export Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL, 0),
+  (19009, 'NeweggConsumerReportPickup', 'Newegg Consumer Report Pickup', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01', NULL, 0),
+  (19010, 'NeweggBusinessReportPickup', 'Newegg Business Report Pickup', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01', NULL, 0),
+  (19011, 'NeweggConsumerProcessInventoryReport', 'Newegg Consumer Process Inventory Report', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01', 1),
+  (19012, 'NeweggBusinessProcessInventoryReport', 'Newegg Business Process Inventory Report', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01', 1),
+  (19013, 'NeweggTrackingExportRenroTix', 'Newegg Tracking Export RenroTix', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL, 0),
+  (19014, 'NeweggBusinessTrackingExport', 'Newegg Business Tracking Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', NULL, 0)
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
+  LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate), IsFtp = VALUES(IsFtp);
+DELETE FROM DemoParameter;
+INSERT INTO DemoParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{channel}', IF(t.Name LIKE '%Business%', '19002', '201')) FROM Task t
+JOIN (SELECT 'ApiAuthorizationId' ParamName, 'demo-newegg-authorization' ParamValue UNION ALL SELECT 'SecretKey', 'demo-newegg-secret' UNION ALL
+      SELECT 'SellerId', 'A19S' UNION ALL SELECT 'SalesChannelId', '{channel}') p
+WHERE t.TaskId BETWEEN 19001 AND 19014;
+INSERT INTO DemoParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
+JOIN (SELECT 'ServiceUrl' ParamName, 'http://127.0.0.1:8089/newegg/ordermgmt/orderstatus/orders?sellerid={0}' ParamValue) p WHERE t.TaskId IN (19003, 19004, 19013, 19014)
+UNION ALL SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{b2b}', IF(t.TaskId = 19002, 'b2b/', '')) FROM Task t
+JOIN (SELECT 'ServiceUrl' ParamName, 'http://127.0.0.1:8089/newegg/{b2b}ordermgmt/order/orderinfo?sellerid={0}' ParamValue UNION ALL
+      SELECT 'ConfirmationServiceUrl', 'http://127.0.0.1:8089/newegg/{b2b}ordermgmt/orderstatus/orders/confirmation?sellerid={0}' UNION ALL
+      SELECT 'EstimatedEarningsMultiplier', '0.85') p WHERE t.TaskId IN (19001, 19002)
+UNION ALL SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
+JOIN (SELECT 'ExportFileName' ParamName, '{task}' ParamValue UNION ALL SELECT 'ExportFilePath', '/tmp/sytefen-svc/newegg/exports/') p
+WHERE t.TaskId BETWEEN 19005 AND 19008
+UNION ALL SELECT t.TaskId, p.ParamName, p.ParamValue FROM Task t
+JOIN (SELECT 'InternalMarketplaceId' ParamName, '201' ParamValue UNION ALL SELECT 'LocalFileImportPath', '/tmp/sytefen-svc/newegg/reports/') p WHERE t.TaskId IN (19009, 19010)
+UNION ALL SELECT t.TaskId, p.ParamName, REPLACE(REPLACE(p.ParamValue, '{task}', t.Name), '{file}', IF(t.TaskId = 19011, 'NeweggInventory.csv', 'NeweggBusinessInventory.csv')) FROM Task t
+JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL SELECT 'FtpPassword', 'ftppass' UNION ALL
+      SELECT 'FtpFilePath', '/newegg/' UNION ALL SELECT 'FtpFileName', '{file}' UNION ALL SELECT 'LocalFileName', '{file}' UNION ALL
+      SELECT 'LocalFilePath', '/tmp/sytefen-svc/newegg/{task}/' UNION ALL SELECT 'LocalFileImportPath', '/tmp/sytefen-svc/newegg/{task}/') p WHERE t.TaskId IN (19011, 19012);
+INSERT INTO DemoParameter VALUES (19011, 'InventoryTaskId', '19005'), (19012, 'InventoryTaskId', '19006');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+
+INSERT INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (19002, 'Newegg Business', 201) ON DUPLICATE KEY UPDATE MarketplaceId = VALUES(MarketplaceId);
+INSERT INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES (19001, 'Logitech', 'M19-1001', 'Wireless mouse', '097855019001', NOW(), 1),
+  (19002, 'Logitech', 'M19-1002', 'Mouse pad', NULL, NOW(), 1), (19003, 'Logitech', 'M19-1003', 'Keyboard', '097855019003', NOW(), 1)
+ON DUPLICATE KEY UPDATE Description = VALUES(Description);
+INSERT INTO ProductListing (ProductListingId, ProductId, EtilizeCategoryId, ListPrice, ModifyDate) VALUES (19001, 19001, 1919, 24.99, NOW()),
+  (19002, 19002, 1920, 9.99, NOW()), (19003, 19003, 1919, 49.99, NOW())
+ON DUPLICATE KEY UPDATE ListPrice = VALUES(ListPrice);
+INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, SellerSku, MarketplaceSku, ListPrice, Quantity) VALUES
+  (19001, 19001, 201, 'N19-1001', '9SIA19001', 22.99, 2), (19002, 19002, 201, 'N19-1002', '9SIA19002', 9.99, 3), (19003, 19003, 201, 'N19-1003', NULL, 49.99, 0),
+  (19004, 19001, 19002, 'N19-1001', '9SIA19001', 22.99, 2), (19005, 19002, 19002, 'N19-1002', '9SIA19002', 9.99, 3), (19006, 19003, 19002, 'N19-1003', NULL, 49.99, 0)
+ON DUPLICATE KEY UPDATE ListPrice = VALUES(ListPrice), Quantity = VALUES(Quantity), MarketplaceSku = VALUES(MarketplaceSku);
+INSERT INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode, ReferralFeePercent) VALUES (201, 1919, 'Mice', 12.00)
+ON DUPLICATE KEY UPDATE ReferralFeePercent = VALUES(ReferralFeePercent);
+INSERT INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, ProductId) VALUES (19, 'N19-V1001', 'Logitech', 'M19-1001', 5, 19001),
+  (19, 'N19-V1002', 'Logitech', 'M19-1002', 3, 19002)
+ON DUPLICATE KEY UPDATE QtyAvailable = VALUES(QtyAvailable);
+DELETE FROM NeweggFeed WHERE SalesChannelId IN (201, 19002);
+INSERT INTO NeweggFeed (NeweggFeedId, SalesChannelId, FeedId, FeedType, SubmitDate, FeedProcessingStatus, RecordCount) VALUES
+  (19001, 201, '19F0001', 'SubmitPriceFeed', NOW(), 'SUBMITTED', 2), (19002, 201, '19F0002', 'SubmitItemCreationFeed', NOW(), 'SUBMITTED', 1);
+DELETE FROM NeweggOrderLine WHERE NeweggOrderId LIKE '190000__';
+DELETE FROM NeweggOrder WHERE NeweggOrderId LIKE '190000__';
+INSERT INTO `Order` (OrderId, MarketplaceOrderId, SalesChannelId, Status, OrderDate, CreateDate, CreateUser) VALUES (19002, '19000002', 201, 'Processing', NOW(), NOW(), 1),
+  (19003, '19000003', 201, 'Processing', NOW(), NOW(), 1), (19004, '19000004', 19002, 'Processing', NOW(), NOW(), 1)
+ON DUPLICATE KEY UPDATE Status = VALUES(Status);
+INSERT INTO NeweggOrder (NeweggOrderId, OrderDate, OrderStatus, OrderStatusDescription, OrderItemAmount, ShippingAmount, DiscountAmount, RefundAmount, OrderTotalAmount,
+  OrderQty, SalesChannel, FulfillmentOption, SalesChannelId, InternalOrderId, CreateDate, ModifyDate) SELECT MarketplaceOrderId, NOW(), 0, 'Unshipped', 24.99, 0, 0, 0, 24.99,
+  1, 0, 0, SalesChannelId, OrderId, NOW(), NOW() FROM `Order` WHERE OrderId BETWEEN 19002 AND 19004;
+INSERT INTO NeweggOrderLine (NeweggOrderId, SellerPartNo, NeweggItemNo, MfgPartNo, OrderedQty) SELECT MarketplaceOrderId, 'N19-1001', '9SIA19001', 'M19-1001', 1
+FROM `Order` WHERE OrderId BETWEEN 19002 AND 19004;
+INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId, Status) VALUES (19003, 19003, 19, 'Shipped'), (19004, 19004, 19, 'Shipped');
+INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES
+  (19003, 19003, '1Z1919000003', 'UPSG', NOW()), (19004, 19004, '1Z1919000004', 'UPSG', NOW());
+INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (19003, 19003, 'M19-1001', 1), (19004, 19004, 'M19-1001', 1);
+INSERT IGNORE INTO MarketplaceVendorCarrierXref VALUES ('Newegg', 19, 'UPSG', 'UPS Ground', 'UPS');

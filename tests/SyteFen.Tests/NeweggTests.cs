@@ -29,7 +29,8 @@ namespace SyteFen.Tests
                       "REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, MarketplaceSku, ListPrice, Quantity) VALUES " +
                       "(19001, 19004, 'N19-1001', '9SIA19001', 24.99, 5), (19002, 19004, 'N19-1002', '9SIA19002', 9.99, 3), (19003, 19004, 'N19-1003', NULL, 49.99, 0); " +
                       "REPLACE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode, ReferralFeePercent) VALUES (201, 1919, 'Mice', 12.00); " +
-                      "REPLACE INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, ProductId) VALUES (19, 'N19-V1001', 'Logitech', 'M19-1001', 5, 19001), (19, 'N19-V1002', 'Logitech', 'M19-1002', 3, 19002)");
+                      "REPLACE INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, ProductId) VALUES (19, 'N19-V1001', 'Logitech', 'M19-1001', 5, 19001), (19, 'N19-V1002', 'Logitech', 'M19-1002', 3, 19002); " +
+                      "DELETE FROM MarketplaceMfgNameReference WHERE MarketplaceId = 201");
         }
 
         private BaseWorker CreateWorker(string taskName, int salesChannelId, params string[] parameters)
@@ -195,7 +196,7 @@ namespace SyteFen.Tests
         public void NeweggReportPickupRecordsTheFeedResultsAndResendsRefusedPrices()
         {
             // a price feed whose listing N19-1001 Newegg refused for its price, an item feed whose N19-1003 has another manufacturer name there
-            db.Scalar("DELETE FROM NeweggFeed WHERE SalesChannelId = @channel; DELETE FROM MarketplaceMfgNameReference WHERE MarketplaceId = 201; " +
+            db.Scalar("DELETE FROM NeweggFeed WHERE SalesChannelId = @channel; " +
                       "UPDATE ProductListingSalesChannel SET ListPriceModifyDate = NOW() - INTERVAL 1 DAY WHERE SalesChannelId = @channel; " +
                       "INSERT INTO NeweggFeed (SalesChannelId, FeedId, FeedType, SubmitDate, FeedProcessingStatus, RecordCount) VALUES " +
                       "(@channel, '19F0001', 'SubmitPriceFeed', NOW(), 'SUBMITTED', 2), (@channel, '19F0002', 'SubmitItemCreationFeed', NOW(), 'SUBMITTED', 1)",
@@ -217,8 +218,7 @@ namespace SyteFen.Tests
             // on Newegg N19-1001 has no stock at 30.00 (the listing: 5 at 24.99), N19-1002 has 7 (the listing: 3)
             string ftpFolder = "/newegg-w19-tests/";
             Directory.CreateDirectory(FtpRoot + ftpFolder);
-            File.WriteAllText(FtpRoot + ftpFolder + "NeweggInventory.csv",
-                "Seller Part #,NE Item #,Currency,Selling Price,Inventory\nN19-1001,9SIA19001,USD,30.00,0\nN19-1002,9SIA19002,USD,9.99,7\n");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "NeweggReports", "NeweggInventory.csv"), FtpRoot + ftpFolder + "NeweggInventory.csv", true);
             string inventoryTaskId = CreateWorker("NeweggInventoryExport", LISTINGS).TaskId.ToString();
             string local = Folder("reports");
             var worker = db.CreateWorker("NeweggConsumerProcessInventoryReport", 0, true, "SellerId", "A19S", "InventoryTaskId", inventoryTaskId, "FtpUrl", "127.0.0.1:2121",
