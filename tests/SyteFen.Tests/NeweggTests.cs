@@ -176,6 +176,24 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void NeweggInventoryExportSendsOnlyTheChangesSinceItsLastRun()
+        {
+            // the task ran yesterday; since then the mouse's price went up, and the listings' stock is the vendors'
+            db.Scalar("UPDATE ProductListing SET ListPrice = 26.99 WHERE ProductListingId = 19001");
+            var worker = CreateWorker("NeweggInventoryExport", LISTINGS, "ExportFileName", "Newegg_Inventory", "ExportFilePath", Folder("changes"));
+            db.Scalar("UPDATE Task SET LastRunDate = NOW() - INTERVAL 1 DAY WHERE TaskId = @taskId", new MySqlParameter("@taskId", worker.TaskId));
+            int before = standIn.Received("POST /newegg/datafeedmgmt/feeds/submitfeed").Length;
+
+            Run(worker);
+
+            string[] feeds = standIn.Received("POST /newegg/datafeedmgmt/feeds/submitfeed").Skip(before).ToArray();
+            Assert.Equal(new[] { "SubmitPriceFeed", "SubmitItemCreationFeed", "SubmitVolumeDiscountFeed" }, feeds.Select(r => r.Split('\n')[0].Split('=').Last()));
+            Assert.Contains("\"SellerPartNumber\":\"N19-1001\"", feeds[0]);
+            Assert.Contains("\"SellingPrice\":\"26.99\"", feeds[0]);
+            Assert.DoesNotContain("N19-1002", feeds[0]);
+        }
+
+        [Fact]
         public void NeweggInventoryExportMailsAFeedNeweggRefused()
         {
             string submitAnswer = Path.Combine(standIn.Data, "POST/newegg/datafeedmgmt/feeds/submitfeed");
