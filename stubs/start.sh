@@ -21,6 +21,7 @@ cp -n tests/SyteFen.Tests/RakutenFiles/NewProducts_* "$SVC/ftproot/NewSku/Result
 [ -f "$SVC/ftproot/rakuten/payments/Payments_20261217.zip" ] ||
   (cd tests/SyteFen.Tests/RakutenFiles && python3 -m zipfile -c "$SVC/ftproot/rakuten/payments/Payments_20261217.zip" PaymentReport.txt)
 mkdir -p "$SVC/ftproot/flxpoint/orders" "$SVC/flxpoint/orders" && cp -n tests/SyteFen.Tests/FlxpointFiles/* "$SVC/ftproot/flxpoint/orders/"
+mkdir -p "$SVC/ftproot/newegg" "$SVC/newegg/exports" && cp -n tests/SyteFen.Tests/NeweggReports/* "$SVC/ftproot/newegg/"
 dotnet build SyteFen.slnx -c Release -nologo -v q
 out=src/bin/Release/net48
 cp src/Processor.config.xml $out/

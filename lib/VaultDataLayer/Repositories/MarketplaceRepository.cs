@@ -192,5 +192,13 @@ namespace VaultDataLayer.Repositories
         }
 
         #endregion
+
+        public List<spGetNeweggInventoryExportData_Result> GetNeweggInventoryExportData(int taskId, bool zeroQtyExport)
+        {
+            return Context.Database.SqlQuery<spGetNeweggInventoryExportData_Result>(
+                "SELECT c.SellerSku AS SellerPartNbr, " + SalesChannelRespository.NEWEGG_LISTING + "c.MarketplaceSku AS NewEggItemNbr, c.ListPrice AS SellingPrice, " +
+                "IF(@zeroQtyExport, 0, c.Quantity) AS Inventory " + SalesChannelRespository.TASK_LISTINGS + "WHERE c.SellerSku IS NOT NULL ORDER BY c.SellerSku",
+                new MySqlParameter("@taskId", taskId), new MySqlParameter("@zeroQtyExport", zeroQtyExport)).ToList();
+        }
     }
 }

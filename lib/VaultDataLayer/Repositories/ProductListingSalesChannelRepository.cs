@@ -69,5 +69,15 @@ namespace VaultDataLayer.Repositories
                 "UPDATE ProductListingSalesChannel SET MarketplaceSku = @sku, ModifyDate = NOW(), ModifyUser = @userId WHERE ProductListingSalesChannelId = @id",
                 new MySqlParameter("@sku", marketplaceSku), new MySqlParameter("@userId", userId), new MySqlParameter("@id", productListingSalesChannelId));
         }
+
+        /// <summary>
+        /// Dates the listing's price changed now, so that the price is sent again.
+        /// </summary>
+        public void UpdateListPriceModifyDateBySellerSku(int salesChannelId, string sellerSku, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE ProductListingSalesChannel SET ListPriceModifyDate = NOW(), ModifyDate = NOW(), ModifyUser = @userId WHERE SalesChannelId = @salesChannelId AND SellerSku = @sku",
+                new MySqlParameter("@userId", userId), new MySqlParameter("@salesChannelId", salesChannelId), new MySqlParameter("@sku", sellerSku));
+        }
     }
 }

@@ -91,6 +91,9 @@ namespace VaultDbModel
         public DbSet<RakutenOrderLine> RakutenOrderLines { get; set; }
         public DbSet<FlxpointFeedSetting> FlxpointFeedSettings { get; set; }
         public DbSet<FlxpointProduct> FlxpointProducts { get; set; }
+        // issue 19
+        public DbSet<NeweggOrder> NeweggOrders { get; set; }
+        public DbSet<NeweggFeed> NeweggFeeds { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
