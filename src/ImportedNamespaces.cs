@@ -12,15 +12,19 @@ namespace Calvino.DataLayer.Web { }
 namespace Calvino.EmailLibrary { }
 namespace Calvino.EnterpriseLibrary.AppException { }
 namespace Calvino.EnterpriseLibrary.Enums { }
+namespace Calvino.EnterpriseLibrary.Extensions { }
 namespace Calvino.EnterpriseLibrary.SFtp { }
 namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
 namespace Calvino.IntegrationLibrary.GlobalFunctions { }
 namespace Calvino.IntegrationLibrary.Json { }
+namespace Calvino.IntegrationLibrary.MessageFactories { }
+namespace Calvino.IntegrationLibrary.Messages { }
 namespace Calvino.IntegrationLibrary.Xml { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
+namespace Calvino.ProductLibrary.ProductFeed { }
 namespace Calvino.SearsApi { }
 namespace Calvino.UpdUpsLibrary { }
 namespace Calvino.Walmart { }
@@ -28,6 +32,7 @@ namespace Calvino.Walmart.PriceCA { }
 namespace Calvino.Workflow.DataModel { }
 namespace Calvino.Workflow.DataModel.ExecutionTypes { }
 namespace Calvino.Workflow.Entities { }
+namespace Calvino.WorkflowLibrary { }
 namespace CalvinoArchitect { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.DataModel { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.Exceptions { }

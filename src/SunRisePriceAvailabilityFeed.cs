@@ -7,6 +7,7 @@ using System.Net;
 using System.ComponentModel;
 
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.ProductLibrary;
 using Calvino.EnterpriseLibrary.ReadWriteCsv;
 
@@ -264,7 +265,7 @@ namespace SyteFen
                                         columnValue = columnValue.Replace("&#39;", "\'");
                                     }
 
-                                    if (columnCount < 29)
+                                    if (columnCount < 27)
                                     {
                                         fileRow.Append(columnValue + delimiter);
                                     }

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using SyteFen;
 using SyteFen.BLL;
 using Calvino.ProductLibrary;

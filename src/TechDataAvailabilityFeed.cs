@@ -4,6 +4,7 @@ using System.Text;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using SyteFen;
 using SyteFen.BLL;
 using Calvino.ProductLibrary;

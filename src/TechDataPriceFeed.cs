@@ -3,6 +3,7 @@ using System.Text;
 using System.Linq;
 
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 using System.Net;
@@ -68,8 +69,8 @@ namespace SyteFen
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls12;
 
                 WebClient webClient = new WebClient();
-                string url = "https://www.techdata.com/reseller/pfGet.asp?UserID=YOUR_USER_ID&password=YOUR_PASSWORD";
-                string outputPathAndFilename = "F://VendorFiles/TechData/Incoming/techdata.zip";
+                string url = StringUtil.GetDictionaryValueByKey(TaskParams, "HttpFileUrl");
+                string outputPathAndFilename = LocalFileImportPath + "techdata.zip";
 
                 webClient.DownloadFile(url, outputPathAndFilename);
             }

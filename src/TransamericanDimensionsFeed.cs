@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Calvino.EnterpriseLibrary.ReadWriteCsv;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using SyteFen.BLL;
@@ -25,7 +26,7 @@ namespace SyteFen
         public override void ProcessFeedFile()
         {
             TaskStatusEnum bulkInsertStatus = TaskStatusEnum.Unkown;
-            TaskStatusEnum processInventoryStatus = TaskStatusEnum.Cancelled;
+            TaskStatusEnum processInventoryStatus = TaskStatusEnum.Unkown;
             TaskStatusEnum processPriceStatus = TaskStatusEnum.Unkown;
             TaskStatusEnum processAvailabilityStatus = TaskStatusEnum.Unkown;
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Calvino.EnterpriseLibrary.ReadWriteCsv;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using SyteFen.BLL;

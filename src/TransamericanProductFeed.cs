@@ -5,6 +5,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Calvino.EnterpriseLibrary.ReadWriteCsv;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using SyteFen.BLL;

@@ -8,6 +8,7 @@ using VaultDataLayer.Repositories;
 using VaultDbModel;
 using SyteFen.BLL;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.ProductLibrary;
 namespace SyteFen
 {

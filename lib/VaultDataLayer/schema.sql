@@ -1091,3 +1091,61 @@ CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL
 );
+
+-- issue 13
+INSERT IGNORE INTO Vendor (VendorId, Name) VALUES
+  (13001, 'SunRise'), (13002, 'SuppliesNetwork'), (13003, 'Synnex'), (13004, 'TechData'), (13005, 'Transamerican'), (13006, 'Wynit');
+
+-- Staging tables of the vendor feeds, part 3 (header row skipped, columns in this order)
+CREATE TABLE IF NOT EXISTS SynnexInventoryImport LIKE IngramMicroAvailabilityImport;
+CREATE TABLE IF NOT EXISTS TechDataProductAvailabilityImport LIKE IngramMicroAvailabilityImport;
+CREATE TABLE IF NOT EXISTS TransamericanPriceAvailabilityImport LIKE IngramMicroAvailabilityImport;
+CREATE TABLE IF NOT EXISTS TechDataProductImport LIKE AcdToysPriceAvailabilityImport;
+CREATE TABLE IF NOT EXISTS TransamericanPriceImport LIKE AcdToysPriceAvailabilityImport;
+CREATE TABLE IF NOT EXISTS WynitPriceAvailabilityImport LIKE AcdToysPriceAvailabilityImport;
+CREATE TABLE IF NOT EXISTS SynnexProductCategoryImport LIKE DAndHProductCategoryImport;
+CREATE TABLE IF NOT EXISTS TechDataProductPriceImport (VendorSku VARCHAR(100), Cost DECIMAL(12,2));
+CREATE TABLE IF NOT EXISTS TransamericanDimensionsImport (
+  VendorSku VARCHAR(100), Length DECIMAL(8,2), Width DECIMAL(8,2), Height DECIMAL(8,2), Weight DECIMAL(8,2));
+
+-- the bulk file that SunRisePriceAvailabilityFeed writes: '|'-delimited, each value but the last ending in '^'
+CREATE TABLE IF NOT EXISTS SunrisePriceAvailabilityImport (
+  ItemNo VARCHAR(100), Brand VARCHAR(255), Model VARCHAR(255), ShortDesc VARCHAR(1000), LongDesc TEXT, MainCat VARCHAR(100),
+  SubCat1 VARCHAR(100), SubCat2 VARCHAR(100), Retail VARCHAR(20), WholeSale VARCHAR(20), GoldMem VARCHAR(20), PKG VARCHAR(20),
+  Shipping VARCHAR(20), GoldMemShip VARCHAR(20), Stocked VARCHAR(20), Quantity VARCHAR(20), ETA VARCHAR(50), Discontinued VARCHAR(20),
+  Image VARCHAR(500), Thumbnail VARCHAR(500), MAPPrice VARCHAR(20), UPC VARCHAR(50), Weight VARCHAR(20), RegSale VARCHAR(20),
+  GoldSale VARCHAR(20), Added VARCHAR(50), DOTColor VARCHAR(50), HiResImg VARCHAR(500));
+CREATE OR REPLACE VIEW SunrisePriceAvailability AS
+SELECT TRIM(TRAILING '^' FROM ItemNo) AS VendorSku, TRIM(TRAILING '^' FROM Brand) AS MfgName, TRIM(TRAILING '^' FROM Model) AS MfgPartNo,
+       TRIM(TRAILING '^' FROM ShortDesc) AS Description, TRIM(TRAILING '^' FROM UPC) AS Upc,
+       NULLIF(CONCAT_WS('.', NULLIF(TRIM(TRAILING '^' FROM MainCat), ''), NULLIF(TRIM(TRAILING '^' FROM SubCat1), '')), '') AS CategoryCode,
+       CONCAT_WS(' / ', NULLIF(TRIM(TRAILING '^' FROM MainCat), ''), NULLIF(TRIM(TRAILING '^' FROM SubCat1), '')) AS Category,
+       CAST(NULLIF(TRIM(TRAILING '^' FROM WholeSale), '') AS DECIMAL(12,2)) AS Cost, CAST(NULLIF(TRIM(TRAILING '^' FROM Quantity), '') AS SIGNED) AS QtyAvailable
+FROM SunrisePriceAvailabilityImport;
+
+-- the bulk file that SuppliesNetworkPriceAvailabilityFeed writes (comma-delimited), and its rows in the other imports' columns
+CREATE TABLE IF NOT EXISTS SuppliesNetworkPriceAvailabilityImport (
+  ReferenceId VARCHAR(100), OemNumber VARCHAR(255), Retail DECIMAL(12,2), Cost DECIMAL(12,2), HardCopyDescription TEXT,
+  EShortDescription VARCHAR(1000), ELongDescription TEXT, Manufacturer VARCHAR(255), Mac VARCHAR(50), Uom VARCHAR(20),
+  Dimensions VARCHAR(100), Length DECIMAL(8,2), Width DECIMAL(8,2), Height DECIMAL(8,2), SellWeight DECIMAL(8,2),
+  ProductCategory VARCHAR(100), ProductType VARCHAR(255), QohStl INT, QohCar INT, QohDal INT, QohFrn INT, Upc VARCHAR(50),
+  CountryOfOrigin VARCHAR(50));
+CREATE OR REPLACE VIEW SuppliesNetworkPriceAvailability AS
+SELECT ReferenceId AS VendorSku, Manufacturer AS MfgName, OemNumber AS MfgPartNo, EShortDescription AS Description, Upc,
+       ProductCategory AS CategoryCode, ProductCategory AS Category, Cost, QohStl + QohCar + QohDal + QohFrn AS QtyAvailable
+FROM SuppliesNetworkPriceAvailabilityImport;
+
+-- the bulk file that SynnexPriceAvailabilityFeed writes (tab-delimited), up to its UPC column, and its rows in the other
+-- imports' columns
+CREATE TABLE IF NOT EXISTS SynnexPriceAvailabilityImport (
+  TradingPartnerCode VARCHAR(50), DetailRecordId VARCHAR(50), MfgPartNo VARCHAR(255), VendorPartNo VARCHAR(100), VendorSku VARCHAR(100),
+  Status VARCHAR(20), Description VARCHAR(1000), MfgName VARCHAR(255), VendorInternal1 VARCHAR(50), QtyAvail INT,
+  VendorInternal2 VARCHAR(50), VendorInternal3 VARCHAR(50), UnitCost DECIMAL(12,2), Msrp VARCHAR(20), WarehouseQtyAvail1 VARCHAR(20),
+  WarehouseQtyAvail2 VARCHAR(20), Returnable VARCHAR(20), WarehouseQtyAvail3 VARCHAR(20), Shippable VARCHAR(20),
+  WarehouseQtyAvail4 VARCHAR(20), UnitCostNoRebate VARCHAR(20), WarehouseQtyAvail5 VARCHAR(20), MediaType VARCHAR(50),
+  WarehouseQtyAvail6 VARCHAR(20), CategoryCode VARCHAR(100), WarehouseQtyAvail7 VARCHAR(20), VendorInternal4 VARCHAR(50),
+  ShipWeight VARCHAR(20), Serialized VARCHAR(20), WarehouseQtyAvail8 VARCHAR(20), WarehouseQtyAvail9 VARCHAR(20),
+  VendorReserved1 VARCHAR(50), UnitCostHealthCare VARCHAR(20), UpcCode VARCHAR(50));
+CREATE OR REPLACE VIEW SynnexPriceAvailability AS
+SELECT VendorSku, MfgName, MfgPartNo, Description, UpcCode AS Upc, CategoryCode, CategoryCode AS Category, UnitCost AS Cost, QtyAvail AS QtyAvailable
+FROM SynnexPriceAvailabilityImport;

@@ -282,6 +282,14 @@ namespace SyteFen.BLL
             return TaskStatus == TaskStatusEnum.Failed ? FileTranferResultEnum.Error : FileTranferResultEnum.Success;
         }
 
+        /// <summary>
+        /// How many new products go by between two progress reports, by how many there are.
+        /// </summary>
+        public int GetImportLoggingThreshold(int productCount)
+        {
+            return productCount > 1000 ? 100 : (productCount > 200 ? 50 : 25);
+        }
+
         #endregion
     }
 }

@@ -24,7 +24,7 @@ namespace SyteFen.Tests
         /// Runs the task as the program does: a task row of the vendor (none of its products known yet, unless
         /// knownVendor) whose file, the sample, waits on the FTP server.
         /// </summary>
-        private BaseWorker RunFeed(string taskName, int vendorId, string sampleFile, bool knownVendor = false)
+        internal BaseWorker RunFeed(string taskName, int vendorId, string sampleFile, bool knownVendor = false)
         {
             string ftpFolder = "/feedtests/" + taskName + "/";
             Directory.CreateDirectory(FtpRoot + ftpFolder);
@@ -45,19 +45,19 @@ namespace SyteFen.Tests
             return worker;
         }
 
-        private object Scalar(string sql, int vendorId)
+        internal object Scalar(string sql, int vendorId)
         {
             return db.Scalar(sql, new MySqlParameter("@vendorId", vendorId));
         }
 
-        private string Product(int vendorId, string vendorSku)
+        internal string Product(int vendorId, string vendorSku)
         {
             return Convert.ToString(db.Scalar(
                 "SELECT CONCAT_WS(' ', vp.Cost, vp.QtyAvailable, vp.CategoryCode, p.MfgName, p.MfgPartNo) FROM VendorProduct vp LEFT JOIN Product p ON p.ProductId = vp.ProductId WHERE vp.VendorId = @vendorId AND vp.VendorSku = @sku",
                 new MySqlParameter("@vendorId", vendorId), new MySqlParameter("@sku", vendorSku)));
         }
 
-        private string Category(int vendorId, string code)
+        internal string Category(int vendorId, string code)
         {
             return Convert.ToString(db.Scalar(
                 "SELECT CONCAT_WS('/', LevelOneDescription, LevelTwoDescription, LevelThreeDescription) FROM VendorProductCategory WHERE VendorId = @vendorId AND Code = @code",
@@ -67,7 +67,7 @@ namespace SyteFen.Tests
         /// <summary>
         /// The vendor's products are those of the price and availability sample, each created in the catalog.
         /// </summary>
-        private void AssertPriceAvailabilityLoaded(int vendorId)
+        internal void AssertPriceAvailabilityLoaded(int vendorId)
         {
             Assert.Equal("18.50 40 Toys.Games.Board Hasbro C1009", Product(vendorId, "VS-1001"));
             Assert.Equal("21.75 0 Computers.Accessories.Mice.Wireless Logitech 910-005565", Product(vendorId, "VS-1002"));

@@ -23,6 +23,12 @@ namespace VaultDataLayer.Repositories
         private const string ESSENDANT = "Essendant";
         private const string INGRAM_MICRO = "IngramMicro";
         private const string KEYSTONE = "Keystone";
+        private const string SUNRISE = "SunRise";
+        private const string SUPPLIES_NETWORK = "SuppliesNetwork";
+        private const string SYNNEX = "Synnex";
+        private const string TECHDATA = "TechData";
+        private const string TRANSAMERICAN = "Transamerican";
+        private const string WYNIT = "Wynit";
 
         private const string VENDOR_ID = "(SELECT VendorId FROM Vendor WHERE Name = @vendor)";
         // the vendor products not in the catalog yet, as spGetNewVendorProducts_Result gives them
@@ -273,6 +279,204 @@ namespace VaultDataLayer.Repositories
         public int PerformKeystoneAutoProductUpdates(DateTime runDate)
         {
             return UpdateVendorProducts(KEYSTONE, "KeystonePriceAvailabilityImport", runDate, true, ALL_COLUMNS);
+        }
+
+        #endregion
+
+        #region SunRise
+
+        public int? BulkInsertSunrisePriceAvailability(string path)
+        {
+            return BulkInsert("SunrisePriceAvailabilityImport", path);
+        }
+
+        public int? PerformSunriseProductCategoryInserts(DateTime runDate)
+        {
+            return UpdateCategories(SUNRISE, StagedCategories("SunrisePriceAvailability"), runDate, false);
+        }
+
+        public int PerformSunriseProductUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(SUNRISE, "SunrisePriceAvailability", runDate, true, ALL_COLUMNS);
+        }
+
+        public List<spGetNewSunriseProducts_Result> GetNewSunriseProducts
+        {
+            get { return GetNewProducts<spGetNewSunriseProducts_Result>(SUNRISE); }
+        }
+
+        #endregion
+
+        #region SuppliesNetwork
+
+        public int? BulkInsertSuppliesNetworkPriceAvailability(string path)
+        {
+            return BulkInsert("SuppliesNetworkPriceAvailabilityImport", path, ',');
+        }
+
+        public int PerformSuppliesNetworkProductCategoryUpdates(DateTime runDate)
+        {
+            return UpdateCategories(SUPPLIES_NETWORK, StagedCategories("SuppliesNetworkPriceAvailability"), runDate, true);
+        }
+
+        public int PerformSuppliesNetworkProductUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(SUPPLIES_NETWORK, "SuppliesNetworkPriceAvailability", runDate, true, ALL_COLUMNS);
+        }
+
+        public List<spGetNewSuppliesNetworkProducts_Result> GetNewSuppliesNetworkProducts
+        {
+            get { return GetNewProducts<spGetNewSuppliesNetworkProducts_Result>(SUPPLIES_NETWORK); }
+        }
+
+        #endregion
+
+        #region Synnex
+
+        public int? BulkInsertSynnexProductCategory(string path)
+        {
+            return BulkInsert("SynnexProductCategoryImport", path);
+        }
+
+        public int PerformSynnexProductCategoryUpdates(DateTime runDate)
+        {
+            return UpdateCategories(SYNNEX, "SELECT * FROM SynnexProductCategoryImport", runDate, true);
+        }
+
+        public int? BulkInsertSynnexInventoryV2(string path)
+        {
+            return BulkInsert("SynnexInventoryImport", path);
+        }
+
+        /// <summary>
+        /// Gives the stock of the file to the known products of the vendor (the task's).
+        /// </summary>
+        public int PerformSynnexInventoryUpdatesV2(int vendorId, DateTime runDate)
+        {
+            string vendor = Context.Database.SqlQuery<string>("SELECT Name FROM Vendor WHERE VendorId = @vendorId", new MySqlParameter("@vendorId", vendorId)).Single();
+            return UpdateVendorProducts(vendor, "SynnexInventoryImport", runDate, false, "QtyAvailable");
+        }
+
+        public int? BulkInsertSynnexPriceAvailabilityV2(string path)
+        {
+            return BulkInsert("SynnexPriceAvailabilityImport", path, '\t');
+        }
+
+        public int PerformSynnexProductUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(SYNNEX, "SynnexPriceAvailability", runDate, true, PRODUCT_COLUMNS.Concat(new[] { "QtyAvailable" }).ToArray());
+        }
+
+        public int PerformSynnexProductPriceUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(SYNNEX, "SynnexPriceAvailability", runDate, false, "Cost");
+        }
+
+        public List<spGetNewSynnexProducts_Result> GetNewSynnexProducts
+        {
+            get { return GetNewProducts<spGetNewSynnexProducts_Result>(SYNNEX); }
+        }
+
+        #endregion
+
+        #region TechData
+
+        public int? BulkInsertTechDataProductAvailability(string path)
+        {
+            return BulkInsert("TechDataProductAvailabilityImport", path);
+        }
+
+        public int PerformTechDataProductInventoryUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(TECHDATA, "TechDataProductAvailabilityImport", runDate, false, "QtyAvailable");
+        }
+
+        public int? BulkInsertTechDataProductPrices(string path)
+        {
+            return BulkInsert("TechDataProductPriceImport", path);
+        }
+
+        public int PerformTechDataProductPriceUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(TECHDATA, "TechDataProductPriceImport", runDate, false, "Cost");
+        }
+
+        public int? BulkInsertTechDataProducts(string path)
+        {
+            return BulkInsert("TechDataProductImport", path);
+        }
+
+        public int PerformTechDataProductCategoryUpdates(DateTime runDate)
+        {
+            return UpdateCategories(TECHDATA, StagedCategories("TechDataProductImport"), runDate, true);
+        }
+
+        public int PerformTechDataProductUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(TECHDATA, "TechDataProductImport", runDate, true, PRODUCT_COLUMNS);
+        }
+
+        public List<spGetNewTechDataProducts_Result> GetNewTechDataProducts
+        {
+            get { return GetNewProducts<spGetNewTechDataProducts_Result>(TECHDATA); }
+        }
+
+        #endregion
+
+        #region Transamerican
+
+        public int? BulkInsertTransamericanDimensions(string path)
+        {
+            return BulkInsert("TransamericanDimensionsImport", path);
+        }
+
+        public int? BulkInsertTransamericanPriceAvailability(string path)
+        {
+            return BulkInsert("TransamericanPriceAvailabilityImport", path);
+        }
+
+        public int PerformTransamericanProductInventoryUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(TRANSAMERICAN, "TransamericanPriceAvailabilityImport", runDate, false, "QtyAvailable");
+        }
+
+        public int? BulkInsertTransamericanPrice(string path)
+        {
+            return BulkInsert("TransamericanPriceImport", path);
+        }
+
+        public int? PerformTransamericanProductCategoryUpdates(DateTime runDate)
+        {
+            return UpdateCategories(TRANSAMERICAN, StagedCategories("TransamericanPriceImport"), runDate, true);
+        }
+
+        public int PerformTransamericanProductUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(TRANSAMERICAN, "TransamericanPriceImport", runDate, true, ALL_COLUMNS);
+        }
+
+        #endregion
+
+        #region Wynit
+
+        public int? BulkInsertWynitPriceAvailability(string path)
+        {
+            return BulkInsert("WynitPriceAvailabilityImport", path);
+        }
+
+        public int PerformWynitProductUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(WYNIT, "WynitPriceAvailabilityImport", runDate, true, ALL_COLUMNS);
+        }
+
+        public int WynitProductCategoryInserts(DateTime runDate)
+        {
+            return UpdateCategories(WYNIT, StagedCategories("WynitPriceAvailabilityImport"), runDate, false);
+        }
+
+        public List<spGetNewWynitProducts_Result> GetNewWynitProducts
+        {
+            get { return GetNewProducts<spGetNewWynitProducts_Result>(WYNIT); }
         }
 
         #endregion

@@ -22,4 +22,9 @@ namespace VaultDbModel
     public class spGetNewDouglasStewartProducts_Result : spGetNewVendorProducts_Result { }
     public class spGetNewEssendantProducts_Result : spGetNewVendorProducts_Result { }
     public class spGetNewIngramMicroProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewSunriseProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewSuppliesNetworkProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewSynnexProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewTechDataProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewWynitProducts_Result : spGetNewVendorProducts_Result { }
 }
