@@ -291,3 +291,52 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 -- Walmart's payment of its order 1796277083023 (less a fee), and a payment of an order the company doesn't have
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
+
+-- issue 13: the vendor feeds of part 3 (VendorProcessor). The FTP feeds fetch their file from /vendors/ on the FTP server
+-- (start.sh puts the sample files of tests/SyteFen.Tests/VendorFiles there); SunrisePriceAvailability downloads its CSV from
+-- the stand-in, and TechDataProductFeed, finding no file in its folder, downloads its zip from the stand-in.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate, LastFileDate)
+SELECT t.TaskId, t.Name, t.Description, 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, t.Vendor, t.IsFtp, v.VendorId, '2026-01-01', '2026-01-01'
+FROM (SELECT 13001 TaskId, 'SunrisePriceAvailability' Name, 'SunRise Price Availability' Description, 'SunRise' Vendor, 0 IsFtp UNION ALL
+      SELECT 13002, 'SuppliesNetworkPriceAvailabilityFeed', 'Supplies Network Price Availability', 'SuppliesNetwork', 1 UNION ALL
+      SELECT 13003, 'SynnexCategoryFeed2', 'Synnex Categories', 'Synnex', 1 UNION ALL
+      SELECT 13004, 'SynnexInventoryFeed2', 'Synnex Inventory', 'Synnex', 1 UNION ALL
+      SELECT 13005, 'SynnexPriceAvailFeed2', 'Synnex Price Availability', 'Synnex', 1 UNION ALL
+      SELECT 13006, 'TechDataAvailabilityFeed', 'TechData Availability', 'TechData', 1 UNION ALL
+      SELECT 13007, 'TechDataPriceFeed', 'TechData Prices', 'TechData', 1 UNION ALL
+      SELECT 13008, 'TechDataProductFeed', 'TechData Products', 'TechData', 0 UNION ALL
+      SELECT 13009, 'TransamericanPriceAvailability', 'Transamerican Price Availability', 'Transamerican', 1 UNION ALL
+      SELECT 13010, 'TransamericanProductFeed', 'Transamerican Products', 'Transamerican', 1 UNION ALL
+      SELECT 13011, 'TransamericanDimensionsFeed', 'Transamerican Dimensions', 'Transamerican', 1 UNION ALL
+      SELECT 13012, 'WynitPriceAvail', 'Wynit Price Availability', 'Wynit', 1) t
+JOIN Vendor v ON v.Name = t.Vendor
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), Active = VALUES(Active),
+  EntityName = VALUES(EntityName), IsFtp = VALUES(IsFtp), VendorId = VALUES(VendorId), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+
+DELETE FROM DemoParameter;
+INSERT INTO DemoParameter
+SELECT t.TaskId, p.ParamName, REPLACE(REPLACE(p.ParamValue, '{task}', t.Name), '{file}', f.FileName)
+FROM Task t
+JOIN (SELECT 13002 TaskId, 'suppliesnetwork.csv' FileName UNION ALL SELECT 13003, 'synnex_category.csv' UNION ALL SELECT 13004, 'availability.txt' UNION ALL
+      SELECT 13005, 'synnex_price.txt' UNION ALL SELECT 13006, 'availability.txt' UNION ALL SELECT 13007, 'price.txt' UNION ALL
+      SELECT 13009, 'availability.txt' UNION ALL SELECT 13010, 'price_availability.txt' UNION ALL SELECT 13011, 'dimensions.txt' UNION ALL
+      SELECT 13012, 'price_availability.txt') f ON f.TaskId = t.TaskId
+JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL
+      SELECT 'FtpPassword', 'ftppass' UNION ALL SELECT 'FtpFilePath', '/vendors/' UNION ALL SELECT 'FtpFileName', '{file}' UNION ALL
+      SELECT 'LocalFileName', '{file}' UNION ALL SELECT 'LocalFilePath', '/tmp/sytefen-svc/vendorfiles/{task}/') p;
+INSERT INTO DemoParameter VALUES (13001, 'HttpFileUrl', 'http://127.0.0.1:8089/sunrise/sunrise.csv'), (13001, 'LocalFileName', 'sunrise.csv'),
+  (13001, 'LocalFileImportPath', '/tmp/sytefen-svc/vendorfiles/SunrisePriceAvailability/'),
+  (13001, 'LocalFilePath', '/tmp/sytefen-svc/vendorfiles/SunrisePriceAvailability/'),
+  (13008, 'HttpFileUrl', 'http://127.0.0.1:8089/techdata/reseller/pfGet.asp?UserID=demo&password=demo'),
+  (13008, 'LocalFileImportPath', '/tmp/sytefen-svc/vendorfiles/TechDataProductFeed/'), (13008, 'LocalFileNameZip', 'techdata.zip'),
+  (13008, 'LocalFileName', 'TECHDATA.TXT');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+-- products that the Synnex, TechData and Transamerican stock and price files find: they leave VS-0001 out
+INSERT INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, InventoryDate)
+SELECT v.VendorId, p.VendorSku, p.MfgName, p.MfgPartNo, 9, '2026-01-01' FROM Vendor v
+JOIN (SELECT 'VS-1001' VendorSku, 'Hasbro' MfgName, 'C1009' MfgPartNo UNION ALL SELECT 'VS-0001', 'Acme', 'A-0001') p
+WHERE v.Name IN ('Synnex', 'TechData', 'Transamerican')
+ON DUPLICATE KEY UPDATE QtyAvailable = 9, InventoryDate = '2026-01-01';
