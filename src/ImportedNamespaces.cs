@@ -13,6 +13,7 @@ namespace Calvino.EmailLibrary { }
 namespace Calvino.EnterpriseLibrary.AppException { }
 namespace Calvino.EnterpriseLibrary.Directory { }
 namespace Calvino.EnterpriseLibrary.Enums { }
+namespace Calvino.EnterpriseLibrary.Extensions { }
 namespace Calvino.EnterpriseLibrary.SFtp { }
 namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
@@ -22,10 +23,13 @@ namespace Calvino.IntegrationLibrary.GlobalFunctions { }
 namespace Calvino.IntegrationLibrary.JetMarketplace { }
 namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Marketplaces.AmazonMarketplace { }
+namespace Calvino.IntegrationLibrary.MessageFactories { }
+namespace Calvino.IntegrationLibrary.Messages { }
 namespace Calvino.IntegrationLibrary.Xml { }
 namespace Calvino.OrderLibrary.Efficeo { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
+namespace Calvino.ProductLibrary.ProductFeed { }
 namespace Calvino.SearsApi { }
 namespace Calvino.UpdUpsLibrary { }
 namespace Calvino.Walmart { }
@@ -33,6 +37,7 @@ namespace Calvino.Walmart.PriceCA { }
 namespace Calvino.Workflow.DataModel { }
 namespace Calvino.Workflow.DataModel.ExecutionTypes { }
 namespace Calvino.Workflow.Entities { }
+namespace Calvino.WorkflowLibrary { }
 namespace CalvinoArchitect { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.DataModel { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.Exceptions { }

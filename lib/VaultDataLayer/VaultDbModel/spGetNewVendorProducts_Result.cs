@@ -24,4 +24,9 @@ namespace VaultDbModel
     public class spGetNewIngramMicroProducts_Result : spGetNewVendorProducts_Result { }
     public class spGetNewScanSourceProducts_Result : spGetNewVendorProducts_Result { }
     public class spGetNewSPRichardsProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewSunriseProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewSuppliesNetworkProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewSynnexProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewTechDataProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewWynitProducts_Result : spGetNewVendorProducts_Result { }
 }
