@@ -27,7 +27,6 @@ namespace Calvino.Walmart { }
 namespace Calvino.Walmart.PriceCA { }
 namespace Calvino.Workflow.DataModel { }
 namespace Calvino.Workflow.DataModel.ExecutionTypes { }
-namespace Calvino.Workflow.Entities { }
 namespace CalvinoArchitect { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.DataModel { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.Exceptions { }

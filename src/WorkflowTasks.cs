@@ -49,12 +49,12 @@ namespace SyteFen
 
                     Email.SendErrorEmail(General.ProcessorName, TaskName, sbErrorMessages.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.Ready)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
                 else
                 {
-                    if(TaskStatus == TaskStatusEnum.Ready)
+                    if(TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
                 }
 

@@ -291,3 +291,23 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 -- Walmart's payment of its order 1796277083023 (less a fee), and a payment of an order the company doesn't have
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
+
+-- issue 16: the processor 'SyteFen' mails the queued mails that are due (16001; 16002 is due tomorrow) and moves
+-- workflow request 16001 (product parent 16001) from its initial state to its review, doing IT's activity.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (16001, 'CALVINOEmailProcessor', 'CALVINO Email Processor', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
+  (16002, 'WorkflowTasks', 'Workflow Tasks', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
+REPLACE INTO Email (EmailId, EmailType, EmailFrom, EmailTo, Subject, Body, Status, DeliveryDate, CreateDate, CreateUser) VALUES
+  (16001, 'Report', 'reports@company.example', 'sales.team@company.example', 'Daily sales report', '<p>Orders: 12</p>', 'SCHEDULED', '2026-12-01', '2026-12-01', 3),
+  (16002, 'Report', 'reports@company.example', 'sales.team@company.example', 'Weekly sales report', '<p>Orders: 80</p>', 'SCHEDULED', '2099-01-01', '2026-12-01', 3);
+REPLACE INTO WorkflowState (StateId, Name, StateTypeId, NextStateId) VALUES
+  (16001, 'New Product Submitted', 1, 16002), (16002, 'New Product Review', 2, 16003), (16003, 'New Product Approved', 3, NULL);
+REPLACE INTO WorkflowStateActivity (StateId, ActivityTypeId) VALUES (16002, 1), (16002, 2);
+DELETE FROM RequestActivity WHERE RequestId = 16001;
+DELETE FROM RequestAction WHERE RequestId = 16001;
+DELETE FROM ProductParentMarketplaceOverride WHERE ProductParentId = 16001;
+REPLACE INTO Request (RequestId, CurrentStateId, CreateDate, CreateUser) VALUES (16001, 16001, '2026-12-18', 3);
+REPLACE INTO RequestDataItem (RequestDataItemId, RequestId, DataItemTypeName, Value) VALUES (16001, 16001, 'ProductParentId', '16001');

@@ -1091,3 +1091,81 @@ CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL
 );
+
+-- issue 16
+-- Workflow: a request leaves its initial state for the next one, where an action waits for the state's activities
+-- (those of an activity type marked SyteFen are done by the processor).
+CREATE TABLE IF NOT EXISTS WorkflowStatus (
+  StatusId INT PRIMARY KEY,
+  Name VARCHAR(30) NOT NULL UNIQUE
+);
+INSERT IGNORE INTO WorkflowStatus (StatusId, Name) VALUES (1, 'Open'), (2, 'InProgress'), (3, 'Complete');
+
+CREATE TABLE IF NOT EXISTS ActivityType (
+  ActivityTypeId INT PRIMARY KEY,
+  Name VARCHAR(50) NOT NULL,
+  SyteFen TINYINT(1) NOT NULL DEFAULT 0
+);
+INSERT IGNORE INTO ActivityType (ActivityTypeId, Name, SyteFen) VALUES (1, 'IT', 1), (2, 'Merchandising', 0);
+
+CREATE TABLE IF NOT EXISTS WorkflowState (
+  StateId INT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  StateTypeId INT NOT NULL,                       -- 1 Initial, 2 Normal, 3 Final
+  NextStateId INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS WorkflowStateActivity (
+  StateId INT NOT NULL,
+  ActivityTypeId INT NOT NULL,
+  PRIMARY KEY (StateId, ActivityTypeId)
+);
+
+CREATE TABLE IF NOT EXISTS Request (
+  RequestId INT AUTO_INCREMENT PRIMARY KEY,
+  CurrentStateId INT NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS RequestDataItem (
+  RequestDataItemId INT AUTO_INCREMENT PRIMARY KEY,
+  RequestId INT NOT NULL,
+  DataItemTypeName VARCHAR(100) NOT NULL,
+  Value VARCHAR(1000) NULL
+);
+
+CREATE TABLE IF NOT EXISTS RequestAction (
+  RequestActionId INT AUTO_INCREMENT PRIMARY KEY,
+  RequestId INT NOT NULL,
+  StateId INT NOT NULL,
+  StatusId INT NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS RequestActivity (
+  RequestActivityId INT AUTO_INCREMENT PRIMARY KEY,
+  RequestId INT NOT NULL,
+  RequestActionId INT NOT NULL,
+  ActivityTypeId INT NOT NULL,
+  StatusId INT NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+-- A product parent's review on the marketplaces (IT's activity of a workflow request).
+CREATE TABLE IF NOT EXISTS ProductParentMarketplaceOverride (
+  ProductParentMarketplaceOverrideId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductParentId INT NOT NULL,
+  MarketplaceId INT NOT NULL,
+  RequestId INT NULL,
+  Comments VARCHAR(500) NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  UNIQUE (ProductParentId, MarketplaceId)
+);

@@ -137,7 +137,7 @@ namespace SyteFen.BLL
             _mapping.Add("FileUploadProcessing", typeof(FileUploadProcessor));
             _mapping.Add("AutomaticOrderProcessing", typeof(AutomaticOrderProcessor));
             //pending _mapping.Add("CalvinoProductProcessor", typeof(ProductProcessor));
-            //pending _mapping.Add("CALVINOEmailProcessor", typeof(CALVINOEmailProcessor));
+            _mapping.Add("CALVINOEmailProcessor", typeof(CALVINOEmailProcessor));
             _mapping.Add("AutomatedReturnsProcessor", typeof(ReturnsProcessor));
             //pending _mapping.Add("BlitzDataUpdates", typeof(BlitzDataUpdates));
             _mapping.Add("EcommOrderProfitabilityTests", typeof(EcommProfitabilityTests));
@@ -145,6 +145,7 @@ namespace SyteFen.BLL
             _mapping.Add("AmazonTrackingExportRenroTix", typeof(AmazonTrackingUpdates));
             _mapping.Add("AmazonRenewedTrackingExport", typeof(AmazonTrackingUpdates));
             //pending _mapping.Add("CalvinoLeadScore", typeof(SalesforceIntegration));
+            _mapping.Add("WorkflowTasks", typeof(WorkflowTasks));
         }
 
         private static void AddMapping(string query, Type concreteType)

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace VaultDataLayer.Repositories
 {
@@ -23,6 +24,16 @@ namespace VaultDataLayer.Repositories
                 CreateUser = userId
             };
             Save(email, VaultDbModel.ObjectState.Added);
+        }
+
+        public IQueryable<VaultDbModel.Email> All
+        {
+            get { return Context.Emails; }
+        }
+
+        public void InsertOrUpdate(VaultDbModel.Email email)
+        {
+            Save(email, email.ObjectState);
         }
     }
 }
