@@ -213,7 +213,7 @@ namespace SyteFen
             int exportIndex = 0;
             int lastIndex = 0;
 
-            string leadExportDirectory = "E://MarketplaceFiles/Salesforce/Outbound/";
+            string leadExportDirectory = TaskParams.GetDictionaryValueByKey("ExportFilePath");
             string leadExportFileNamePrefix = "SalesforceLeads";
             string leadExportArchiveSubdirectory = leadExportDirectory + "Archive/";
 

@@ -292,11 +292,14 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
 
--- issue 16: the processor 'SyteFen' mails the queued mails that are due (16001; 16002 is due tomorrow) and moves
--- workflow request 16001 (product parent 16001) from its initial state to its review, doing IT's activity.
+-- issue 16: the processor 'SyteFen' mails the queued mails that are due (16001; 16002 is due tomorrow), moves
+-- workflow request 16001 (product parent 16001) from its initial state to its review, doing IT's activity, scores the
+-- Amazon business order 16001 as a Warm lead (score 5) and exports it for a sales rep to /tmp/sytefen-svc/salesforce/outbound/.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
   (16001, 'CALVINOEmailProcessor', 'CALVINO Email Processor', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
-  (16002, 'WorkflowTasks', 'Workflow Tasks', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01')
+  (16002, 'WorkflowTasks', 'Workflow Tasks', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
+  (16003, 'CalvinoLeadScore', 'Calvino Lead Score', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
+  (16004, 'SalesforceLeadExports', 'Salesforce Lead Exports', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
@@ -311,3 +314,24 @@ DELETE FROM RequestAction WHERE RequestId = 16001;
 DELETE FROM ProductParentMarketplaceOverride WHERE ProductParentId = 16001;
 REPLACE INTO Request (RequestId, CurrentStateId, CreateDate, CreateUser) VALUES (16001, 16001, '2026-12-18', 3);
 REPLACE INTO RequestDataItem (RequestDataItemId, RequestId, DataItemTypeName, Value) VALUES (16001, 16001, 'ProductParentId', '16001');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT 16004, ParameterId, '/tmp/sytefen-svc/salesforce/outbound/' FROM Parameter WHERE ParamName = 'ExportFilePath'
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT INTO `User` (UserId, UserName, SalesRep) VALUES (16001, 'rep.one@company.example', 1), (16002, 'rep.two@company.example', 1)
+ON DUPLICATE KEY UPDATE SalesRep = 1;
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (16001, 'Amazon Leads', 1);
+REPLACE INTO ProductListing (ProductListingId, ProductId, ProductParentId, EtilizeCategoryId, MfgPartNo, ModifyDate) VALUES (16001, 16001, 16001, 16001, 'LEAD-MPN-1', NOW());
+REPLACE INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (16001, 16001, 16001, 'CALVINO16001', 42.50, 5);
+REPLACE INTO EtilizeCategoryLeadScore (EtilizeCategoryId, LeadScore) VALUES (16001, 2);
+DELETE FROM OrderLead WHERE OrderId = 16001;
+DELETE FROM OrderLine WHERE OrderId = 16001;
+DELETE FROM OrderAddress WHERE OrderId = 16001;
+REPLACE INTO `Order` (OrderId, MarketplaceOrderId, SalesChannelId, IsBusinessOrder, OrderContactName, OrderContactPhone, OrderDate, CreateDate, CreateUser)
+VALUES (16001, '114-1600000-0016001', 16001, 1, 'Ann Buyer', '512-555-0100', '2026-12-10', '2026-12-10', 1);
+INSERT INTO OrderAddress (OrderId, ShipTo, Address1, City, State, PostalCode, AddressType) VALUES (16001, 1, '1 Main St', 'Austin', 'TX', '78701', 'Commercial');
+REPLACE INTO VendorPurchaseOrder (VendorPurchaseOrderId, OrderId, VendorId, PurchaseOrderNo, OrderStatusId, CreateDate) VALUES (16001, 16001, 4, 'PO-16001', 3, '2026-12-10');
+INSERT INTO OrderLine (OrderId, ProductParentId, Quantity, UnitPrice, VendorPurchaseOrderId) VALUES (16001, 16001, 20, 40.00, 16001);
+INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchaseOrderId, VendorOrderNo, Status) VALUES (16001, 16001, 4, 16001, 'DH-16001', 'Shipped');
+INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierDescription, ShipDate) VALUES (16001, 16001, '1Z1600000000000001', 'UPS Ground', '2026-12-11');
+INSERT IGNORE INTO AmazonOrderNew (AmazonOrderNewId, AmazonOrderId, PurchaseDate, LastUpdateDate, OrderStatus, ModifyDate, ModifyUser) VALUES (16001, '114-1600000-0016001', '2026-12-10', '2026-12-11', 'Shipped', '2026-12-11', 1);
+INSERT IGNORE INTO AmazonOrderLineNew (AmazonOrderLineId, AmazonOrderNewId, OrderItemId, SellerSku, Title, QuantityOrdered, QuantityShipped) VALUES (16001, 16001, '1', 'CALVINO16001', 'Wireless Mouse', 20, 20);

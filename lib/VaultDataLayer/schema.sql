@@ -4,7 +4,8 @@
 CREATE TABLE IF NOT EXISTS `User` (
   UserId INT AUTO_INCREMENT PRIMARY KEY,
   UserName VARCHAR(256) NOT NULL UNIQUE,
-  FirstName VARCHAR(100) NULL
+  FirstName VARCHAR(100) NULL,
+  SalesRep TINYINT(1) NOT NULL DEFAULT 0          -- assigned the Salesforce leads in turn
 );
 
 CREATE TABLE IF NOT EXISTS Task (
@@ -190,6 +191,9 @@ CREATE TABLE IF NOT EXISTS `Order` (
   Status VARCHAR(50) NOT NULL DEFAULT 'New',      -- New, then Processing once automatic order processing took it
   AssignedUserId INT NULL,                        -- the purchaser
   ShippingCost DECIMAL(12,2) NULL,                -- what the carriers invoiced
+  IsBusinessOrder TINYINT(1) NOT NULL DEFAULT 0,
+  OrderContactName VARCHAR(255) NULL,
+  OrderContactPhone VARCHAR(50) NULL,
   OrderDate DATETIME NOT NULL,
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL,
@@ -244,6 +248,7 @@ CREATE TABLE IF NOT EXISTS VendorOrderPackage (
   VendorOrderId INT NOT NULL,
   TrackingNo VARCHAR(100) NULL,
   CarrierCode VARCHAR(50) NULL,
+  CarrierDescription VARCHAR(100) NULL,
   ShipDate DATETIME NULL,
   FOREIGN KEY (VendorOrderId) REFERENCES VendorOrder (VendorOrderId)
 );
@@ -549,7 +554,7 @@ LEFT JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.Pro
 LEFT JOIN ProductListing l ON l.ProductListingId = c.ProductListingId;
 
 CREATE OR REPLACE VIEW vProductListing AS
-SELECT c.ProductListingSalesChannelId, l.ProductParentId, c.SalesChannelId, c.SourceProductId, x.MarketplaceProductListingXrefId, x.MarketplaceSku,
+SELECT c.ProductListingSalesChannelId, l.ProductParentId, c.SalesChannelId, c.SellerSku, l.MfgPartNo, c.SourceProductId, x.MarketplaceProductListingXrefId, x.MarketplaceSku,
        src.SourceDescription AS MarketplaceProductListingSource, s.StatusName AS MarketplaceProductListingStatus
 FROM ProductListingSalesChannel c
 JOIN ProductListing l ON l.ProductListingId = c.ProductListingId
@@ -608,10 +613,11 @@ CREATE TABLE IF NOT EXISTS MarketplaceListingAttribute (
 -- VendorOrderTrackingUpdate (the company's integration service sends them to the vendors), ProductCarrierShipWeightUpdate.
 CREATE TABLE IF NOT EXISTS OrderStatus (
   OrderStatusId INT PRIMARY KEY,
-  Description VARCHAR(50) NOT NULL UNIQUE
+  Description VARCHAR(50) NOT NULL UNIQUE,
+  IncludeInAnalytics TINYINT(1) NOT NULL DEFAULT 1
 );
-INSERT IGNORE INTO OrderStatus (OrderStatusId, Description) VALUES
-  (1, 'Awaiting Vendor Submission'), (2, 'Submitted to Vendor'), (3, 'Shipped'), (4, 'Cancelled');
+INSERT IGNORE INTO OrderStatus (OrderStatusId, Description, IncludeInAnalytics) VALUES
+  (1, 'Awaiting Vendor Submission', 1), (2, 'Submitted to Vendor', 1), (3, 'Shipped', 1), (4, 'Cancelled', 0);
 
 -- The company's purchase order to a vendor for its order
 CREATE TABLE IF NOT EXISTS VendorPurchaseOrder (
@@ -661,7 +667,9 @@ CREATE TABLE IF NOT EXISTS OrderLine (
   ProductParentId INT NULL,
   Quantity INT NOT NULL,
   UnitPrice DECIMAL(12,2) NOT NULL,
-  UnitCost DECIMAL(12,2) NULL
+  UnitCost DECIMAL(12,2) NULL,
+  OrderStatusId INT NULL,                         -- the line's (none: as the order)
+  VendorPurchaseOrderId INT NULL                  -- the purchase order it is bought on
 );
 
 -- The support tickets (Zendesk; ZendeskCreateDate in UTC), with the sales channel and orders they are about.
@@ -679,7 +687,9 @@ CREATE TABLE IF NOT EXISTS Ticket (
 CREATE TABLE IF NOT EXISTS NeweggOrderLine (
   NeweggOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
   NeweggOrderId VARCHAR(50) NOT NULL,
-  SellerPartNo VARCHAR(100) NULL
+  SellerPartNo VARCHAR(100) NULL,
+  OrderedQty INT NULL,
+  Description VARCHAR(500) NULL
 );
 
 -- Order adjustments (returns): the marketplace's reference (RMA number), the return shipments, the items returned
@@ -1005,8 +1015,13 @@ CREATE TABLE IF NOT EXISTS OrderAddress (
   OrderAddressId INT AUTO_INCREMENT PRIMARY KEY,
   OrderId INT NOT NULL,
   ShipTo TINYINT(1) NOT NULL DEFAULT 0,
+  Address1 VARCHAR(255) NULL,
+  Address2 VARCHAR(255) NULL,
+  Address3 VARCHAR(255) NULL,
   City VARCHAR(100) NULL,
-  State VARCHAR(50) NULL
+  State VARCHAR(50) NULL,
+  PostalCode VARCHAR(20) NULL,
+  AddressType VARCHAR(20) NULL                    -- Commercial or Residential
 );
 
 -- Amazon's settlement transactions, summed per order, type, SKU and quantity.
@@ -1169,3 +1184,40 @@ CREATE TABLE IF NOT EXISTS ProductParentMarketplaceOverride (
   CreateUser INT NOT NULL,
   UNIQUE (ProductParentId, MarketplaceId)
 );
+
+-- Salesforce leads: each order scored once (CalvinoLeadScore: its business flag, address type, total, units and the
+-- lead scores of its products' Etilize categories); SalesforceLeadExports exports the leads of shipped orders.
+CREATE TABLE IF NOT EXISTS EtilizeCategoryLeadScore (
+  EtilizeCategoryId INT PRIMARY KEY,
+  LeadScore INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS OrderLead (
+  OrderLeadId INT AUTO_INCREMENT PRIMARY KEY,
+  MarketplaceId INT NULL,
+  MarketplaceOrderId VARCHAR(100) NULL,
+  OrderId INT NOT NULL UNIQUE,
+  IsBusinessOrder TINYINT(1) NOT NULL,
+  AddressType VARCHAR(20) NULL,
+  OrderTotal DECIMAL(12,2) NOT NULL,
+  UnitsOrdered INT NOT NULL,
+  ProductCategoryScore INT NOT NULL,
+  LeadScore INT NOT NULL,
+  LeadExportType VARCHAR(30) NULL,
+  AssignedUserId INT NULL,
+  ExportDate DATETIME NULL,
+  ExportError VARCHAR(500) NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NOT NULL
+);
+
+-- An order's lines with their product, the vendor they are bought from, and whether their statuses count.
+CREATE OR REPLACE VIEW vwOrderLineItem AS
+SELECT l.OrderLineId, l.OrderId, (SELECT MIN(pl.ProductId) FROM ProductListing pl WHERE pl.ProductParentId = l.ProductParentId) AS ProductId,
+       v.Name AS Vendor, IFNULL(ls.IncludeInAnalytics, 1) = 1 AS OrderLineItemStatusIncludeInAnalytics,
+       IFNULL(ps.IncludeInAnalytics, 1) = 1 AS VendorPurchasOrderStatusIncludeInAnalytics
+FROM OrderLine l
+LEFT JOIN OrderStatus ls ON ls.OrderStatusId = l.OrderStatusId
+LEFT JOIN VendorPurchaseOrder p ON p.VendorPurchaseOrderId = l.VendorPurchaseOrderId
+LEFT JOIN OrderStatus ps ON ps.OrderStatusId = p.OrderStatusId
+LEFT JOIN Vendor v ON v.VendorId = p.VendorId;

@@ -144,7 +144,8 @@ namespace SyteFen.BLL
             //pending _mapping.Add("ProcessZendeskTickets", typeof(ProcessZendeskTickets));
             _mapping.Add("AmazonTrackingExportRenroTix", typeof(AmazonTrackingUpdates));
             _mapping.Add("AmazonRenewedTrackingExport", typeof(AmazonTrackingUpdates));
-            //pending _mapping.Add("CalvinoLeadScore", typeof(SalesforceIntegration));
+            _mapping.Add("CalvinoLeadScore", typeof(SalesforceIntegration));
+            _mapping.Add("SalesforceLeadExports", typeof(SalesforceIntegration));
             _mapping.Add("WorkflowTasks", typeof(WorkflowTasks));
         }
 

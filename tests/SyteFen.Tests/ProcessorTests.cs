@@ -112,5 +112,127 @@ namespace SyteFen.Tests
         }
 
         #endregion
+
+        #region CalvinoLeadScore and SalesforceLeadExports
+
+        [Fact]
+        public void LeadScoreAddsTheOrdersPointsAndTheCategoryScoresOfItsLinesThatCount()
+        {
+            db.Scalar("DELETE FROM OrderLead; DELETE FROM OrderLine WHERE OrderId = 16001; DELETE FROM OrderAddress WHERE OrderId = 16001; DELETE FROM VendorPurchaseOrder WHERE OrderId = 16001; " +
+                      "INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (16001, 'Amazon Leads', 1); " +
+                      "REPLACE INTO `Order` (OrderId, MarketplaceOrderId, SalesChannelId, IsBusinessOrder, OrderDate, CreateDate, CreateUser) VALUES (16001, '114-1600000-0000001', 16001, 1, NOW(), NOW(), 1); " +
+                      "INSERT INTO OrderAddress (OrderId, ShipTo, AddressType) VALUES (16001, 1, 'Commercial'); " +
+                      "REPLACE INTO ProductListing (ProductListingId, ProductId, ProductParentId, EtilizeCategoryId, MfgPartNo, ModifyDate) VALUES (16001, 16001, 16001, 16001, 'LEAD-MPN-1', NOW()); " +
+                      "REPLACE INTO EtilizeCategoryLeadScore (EtilizeCategoryId, LeadScore) VALUES (16001, 2); " +
+                      // shipped by D&H, and a line of a cancelled purchase order, which does not count
+                      "INSERT INTO VendorPurchaseOrder (VendorPurchaseOrderId, OrderId, VendorId, PurchaseOrderNo, OrderStatusId, CreateDate) VALUES (16001, 16001, 4, 'PO-16001', 3, NOW()), (16002, 16001, 4, 'PO-16002', 4, NOW()); " +
+                      "INSERT INTO OrderLine (OrderId, ProductParentId, Quantity, UnitPrice, VendorPurchaseOrderId) VALUES (16001, 16001, 20, 40.00, 16001), (16001, 16001, 5, 10.00, 16002)");
+
+            Run("CalvinoLeadScore");
+
+            Assert.Equal("1 Commercial 850.00 25 2 6", db.Scalar("SELECT CONCAT_WS(' ', IsBusinessOrder, AddressType, OrderTotal, UnitsOrdered, ProductCategoryScore, LeadScore) FROM OrderLead WHERE OrderId = 16001"));
+        }
+
+        [Fact]
+        public void LeadScoreReportsAnOrderWithoutLinesThatCountAndScoresItAll()
+        {
+            db.Scalar("DELETE FROM OrderLead; DELETE FROM OrderLine WHERE OrderId = 16002; DELETE FROM OrderAddress WHERE OrderId = 16002; " +
+                      "INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (16001, 'Amazon Leads', 1); " +
+                      "REPLACE INTO `Order` (OrderId, MarketplaceOrderId, SalesChannelId, OrderDate, CreateDate, CreateUser) VALUES (16002, '114-1600000-0000002', 16001, NOW(), NOW(), 1); " +
+                      "INSERT INTO OrderAddress (OrderId, ShipTo, AddressType) VALUES (16002, 1, 'Residential'); " +
+                      "INSERT INTO OrderLine (OrderId, ProductParentId, Quantity, UnitPrice) VALUES (16002, NULL, 1, 900.00)");
+
+            var worker = Run("CalvinoLeadScore");
+
+            Assert.Contains("No valid line items returned for Order # 16002", worker.TaskErrors);
+            Assert.Equal(1, Convert.ToInt32(db.Scalar("SELECT LeadScore FROM OrderLead WHERE OrderId = 16002")));
+        }
+
+        private static readonly string LeadFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SalesforceLeads") + "/";
+
+        /// <summary>
+        /// Clears the leads and makes the two sales reps; the lead export's folder empty.
+        /// </summary>
+        private void ClearLeads()
+        {
+            db.Scalar("DELETE FROM OrderLead; DELETE FROM Email; UPDATE `User` SET SalesRep = 0; " +
+                      "REPLACE INTO `User` (UserId, UserName, SalesRep) VALUES (16001, 'rep.one@company.example', 1), (16002, 'rep.two@company.example', 1); " +
+                      "INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (16001, 'Amazon Leads', 1); " +
+                      "REPLACE INTO ProductListing (ProductListingId, ProductId, ProductParentId, MfgPartNo, ModifyDate) VALUES (16001, 16001, 16001, 'LEAD-MPN-1', NOW()); " +
+                      "DELETE FROM ProductListingSalesChannel WHERE ProductListingId = 16001; " +
+                      "INSERT INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice) VALUES (16001, 16001, 'CALVINO16001', 42.50)");
+            if (Directory.Exists(LeadFolder))
+                Directory.Delete(LeadFolder, true);
+            Directory.CreateDirectory(LeadFolder);
+        }
+
+        /// <summary>
+        /// An Amazon order of the contact shipped by D&amp;H with a tracking number, scored as a lead.
+        /// </summary>
+        private void AddLead(int orderId, string contact, int leadScore)
+        {
+            string amazonOrderId = "114-1600000-" + orderId.ToString("0000000");
+            db.Scalar("DELETE FROM OrderAddress WHERE OrderId = @orderId; DELETE p FROM VendorOrderPackage p JOIN VendorOrder v ON v.VendorOrderId = p.VendorOrderId WHERE v.OrderId = @orderId; " +
+                      "DELETE FROM VendorOrder WHERE OrderId = @orderId; DELETE l FROM AmazonOrderLineNew l JOIN AmazonOrderNew a ON a.AmazonOrderNewId = l.AmazonOrderNewId WHERE a.AmazonOrderId = @amazonOrderId; " +
+                      "DELETE FROM AmazonOrderNew WHERE AmazonOrderId = @amazonOrderId; " +
+                      "REPLACE INTO `Order` (OrderId, MarketplaceOrderId, SalesChannelId, OrderContactName, OrderContactPhone, OrderDate, CreateDate, CreateUser) VALUES (@orderId, @amazonOrderId, 16001, @contact, '512-555-0100', NOW(), NOW(), 1); " +
+                      "INSERT INTO OrderAddress (OrderId, ShipTo, Address1, City, State, PostalCode) VALUES (@orderId, 1, '1 Main St', 'Austin', 'TX', '78701'); " +
+                      "INSERT INTO VendorOrder (OrderId, VendorId, VendorOrderNo, Status) VALUES (@orderId, 4, @amazonOrderId, 'Shipped'); " +
+                      "INSERT INTO VendorOrderPackage (VendorOrderId, TrackingNo, CarrierDescription, ShipDate) VALUES (LAST_INSERT_ID(), CONCAT('1Z16', @orderId), 'UPS Ground', NOW()); " +
+                      "INSERT INTO AmazonOrderNew (AmazonOrderId, PurchaseDate, LastUpdateDate, OrderStatus, ModifyDate, ModifyUser) VALUES (@amazonOrderId, NOW(), NOW(), 'Shipped', NOW(), 1); " +
+                      "INSERT INTO AmazonOrderLineNew (AmazonOrderNewId, OrderItemId, SellerSku, Title, QuantityOrdered, QuantityShipped) VALUES (LAST_INSERT_ID(), '1', 'CALVINO16001', 'Wireless Mouse', 30, 30); " +
+                      "INSERT INTO OrderLead (OrderLeadId, MarketplaceId, MarketplaceOrderId, OrderId, IsBusinessOrder, OrderTotal, UnitsOrdered, ProductCategoryScore, LeadScore, CreateDate, ModifyDate) " +
+                      "VALUES (@orderId, 1, @amazonOrderId, @orderId, 1, 1275.00, 30, 2, @score, NOW(), NOW())",
+                new MySqlParameter("@orderId", orderId), new MySqlParameter("@amazonOrderId", amazonOrderId), new MySqlParameter("@contact", contact), new MySqlParameter("@score", leadScore));
+        }
+
+        private static string[] LeadFile(string type)
+        {
+            return File.ReadAllLines(Assert.Single(Directory.GetFiles(LeadFolder, "SalesforceLeads_" + type + "_*.csv")));
+        }
+
+        private BaseWorker ExportLeads()
+        {
+            var worker = db.CreateWorker("SalesforceLeadExports", 0, false, "ExportFilePath", LeadFolder);
+            worker.Process();
+            return worker;
+        }
+
+        [Fact]
+        public void LeadExportWritesAHotLeadForASalesRepAndAColdOneForTheQueue()
+        {
+            ClearLeads();
+            AddLead(16011, "Ann Buyer", 8);
+            AddLead(16012, "Bob Other", 3);
+
+            var worker = ExportLeads();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            string assigned = LeadFile("Assigned")[1];
+            Assert.StartsWith("\"New\",\"rep.one@company.example\",\"Hot\",\"Ecommerce Order\",\"Ann\",\"Buyer\",\"--\",\"512-555-0100\",\"1 Main St\",\"Austin\",\"TX\",\"78701\",\"16011\",\"8\"", assigned);
+            Assert.Contains("Tracking #: 1Z1616011", assigned);
+            Assert.Contains("Qty: 30  MfgPartNo: LEAD-MPN-1", assigned);
+            Assert.Contains("\"Bob\",\"Other\"", LeadFile("Queue")[1]);
+            Assert.Equal("16011 Assigned User 16001,16012 Queue", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', OrderLeadId, LeadExportType, AssignedUserId) ORDER BY OrderLeadId) FROM OrderLead WHERE ExportDate IS NOT NULL"));
+            Assert.Equal(1L, db.Scalar("SELECT COUNT(*) FROM Email WHERE EmailType = 'Salesforce Lead Result' AND Body LIKE '%1 leads were assigned to Assigned users file%'"));
+        }
+
+        [Fact]
+        public void LeadExportAssignsTheSalesRepsInTurnAndKeepsADuplicateLeadOut()
+        {
+            ClearLeads();
+            AddLead(16011, "Ann Buyer", 7);
+            AddLead(16012, "Bob Other", 9);
+            AddLead(16013, "Ann Buyer", 9);
+
+            ExportLeads();
+
+            Assert.Equal(2, LeadFile("Assigned").Length - 1);
+            Assert.Contains("\"16013\"", LeadFile("ExportErrors")[1]);
+            Assert.Equal("16011 16001,16012 16002,16013 Duplicate Lead. Related to Lead Id 16011", db.Scalar(
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', OrderLeadId, IF(ExportError IS NULL, AssignedUserId, ExportError)) ORDER BY OrderLeadId) FROM OrderLead"));
+        }
+
+        #endregion
     }
 }

@@ -56,5 +56,13 @@ namespace Calvino.EnterpriseLibrary
             decimal number;
             return decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out number);
         }
+
+        /// <summary>
+        /// The value as a CSV field: in double quotes, its double quotes doubled; empty quotes when null.
+        /// </summary>
+        public static string ToStringForCsvFile(this string value)
+        {
+            return "\"" + (value ?? "").Replace("\"", "\"\"") + "\"";
+        }
     }
 }

@@ -168,5 +168,18 @@ namespace VaultDataLayer.Repositories
                 "AND NOT EXISTS (SELECT 1 FROM OrderAdjustment a WHERE a.OrderId = t.InternalOrderId AND a.MarketplaceReferenceId <> '' " +
                 "AND INSTR(t.Description, TRIM(a.MarketplaceReferenceId)) > 0) ORDER BY t.TicketId").ToList();
         }
+
+        /// <summary>
+        /// The leads not exported yet of orders a vendor shipped, rated Hot (score 7 or more), Warm (5 or 6) or Cold.
+        /// </summary>
+        public List<spGetMarketplaceOrdersForSalesforceLeads_Result> GetMarketplaceOrdersForSalesforceLeads()
+        {
+            return Context.Database.SqlQuery<spGetMarketplaceOrdersForSalesforceLeads_Result>(
+                "SELECT d.OrderLeadId, d.OrderId, d.LeadScore, CASE WHEN d.LeadScore >= 7 THEN 'Hot' WHEN d.LeadScore >= 5 THEN 'Warm' ELSE 'Cold' END AS LeadRating, " +
+                "m.Name AS MarketplaceName, o.MarketplaceOrderId, o.SalesChannelId, o.OrderDate AS PurchaseDate, d.OrderTotal, d.IsBusinessOrder " +
+                "FROM OrderLead d JOIN `Order` o ON o.OrderId = d.OrderId JOIN Marketplace m ON m.MarketplaceId = d.MarketplaceId " +
+                "WHERE d.ExportDate IS NULL AND EXISTS (SELECT 1 FROM VendorOrder v JOIN VendorOrderPackage k ON k.VendorOrderId = v.VendorOrderId " +
+                "WHERE v.OrderId = d.OrderId AND k.TrackingNo IS NOT NULL) ORDER BY d.OrderLeadId").ToList();
+        }
     }
 }

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.Linq;
+using System.Linq.Expressions;
 using MySql.Data.MySqlClient;
 using VaultDbModel;
 
@@ -119,6 +121,52 @@ namespace VaultDataLayer.Repositories
         public OrderAddress FindOrderShipToAddress(int orderId)
         {
             return Context.OrderAddresses.FirstOrDefault(a => a.OrderId == orderId && a.ShipTo);
+        }
+
+        #endregion
+
+        #region Salesforce leads
+
+        /// <summary>
+        /// The orders of the sales channels not scored as leads yet, with their ship-to address type, total and units.
+        /// </summary>
+        public List<spGetOrdersForLeadScoring_Result> GetOrdersForLeadScoring()
+        {
+            return Context.Database.SqlQuery<spGetOrdersForLeadScoring_Result>(
+                "SELECT o.OrderId AS InternalOrderId, c.MarketplaceId, o.MarketplaceOrderId, IF(o.IsBusinessOrder, 'true', 'false') AS IsBusinessOrder, " +
+                "(SELECT a.AddressType FROM OrderAddress a WHERE a.OrderId = o.OrderId AND a.ShipTo = 1 LIMIT 1) AS AddressType, " +
+                "SUM(l.Quantity * l.UnitPrice) AS OrderTotal, CAST(SUM(l.Quantity) AS SIGNED) AS UnitsOrdered " +
+                "FROM `Order` o JOIN SalesChannel c ON c.SalesChannelId = o.SalesChannelId JOIN OrderLine l ON l.OrderId = o.OrderId " +
+                "WHERE NOT EXISTS (SELECT 1 FROM OrderLead d WHERE d.OrderId = o.OrderId) GROUP BY o.OrderId, c.MarketplaceId, o.MarketplaceOrderId, o.IsBusinessOrder").ToList();
+        }
+
+        public IEnumerable<vwOrderLineItem> AllvwOrderLineItemsForOrder(int orderId)
+        {
+            return Context.vwOrderLineItems.Where(i => i.OrderId == orderId).ToList();
+        }
+
+        public void InsertOrUpdateOrderLead(OrderLead orderLead)
+        {
+            Save(orderLead, orderLead.ObjectState);
+        }
+
+        /// <summary>
+        /// Records the lead's export: to the assigned user's file or the queue, or the error that kept it out.
+        /// </summary>
+        public void UpdateOrderLead(int orderLeadId, string leadExportType, int? assignedUserId, DateTime exportDate, string errorMessage)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE OrderLead SET LeadExportType = @type, AssignedUserId = @userId, ExportDate = @date, ExportError = @error, ModifyDate = NOW() WHERE OrderLeadId = @id",
+                new MySqlParameter("@type", leadExportType), new MySqlParameter("@userId", (object)assignedUserId ?? DBNull.Value), new MySqlParameter("@date", exportDate),
+                new MySqlParameter("@error", (object)errorMessage ?? DBNull.Value), new MySqlParameter("@id", orderLeadId));
+        }
+
+        public Order FindByIdIncluding(int orderId, params Expression<Func<Order, object>>[] includeProperties)
+        {
+            IQueryable<Order> query = Context.Orders;
+            foreach (var includeProperty in includeProperties)
+                query = query.Include(includeProperty);
+            return query.FirstOrDefault(o => o.OrderId == orderId);
         }
 
         #endregion

@@ -61,5 +61,17 @@ namespace VaultDataLayer.Repositories
         }
 
         #endregion
+
+        /// <summary>
+        /// The lead score of the product's Etilize category (0 when it has none).
+        /// </summary>
+        public ProductLeadScore GetProductLeadScore(int productId)
+        {
+            return new ProductLeadScore
+            {
+                LeadScore = Context.Database.SqlQuery<int?>("SELECT MAX(s.LeadScore) FROM ProductListing l JOIN EtilizeCategoryLeadScore s ON s.EtilizeCategoryId = l.EtilizeCategoryId WHERE l.ProductId = @productId",
+                    new MySqlParameter("@productId", productId)).FirstOrDefault() ?? 0
+            };
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using VaultDbModel;
 
@@ -8,6 +9,11 @@ namespace VaultDataLayer.Repositories
         public IQueryable<User> All
         {
             get { return Context.Users; }
+        }
+
+        public List<spGetSalesRepsForLeadAssignment_Result> GetSalesRepsForLeadAssignment()
+        {
+            return Context.Database.SqlQuery<spGetSalesRepsForLeadAssignment_Result>("SELECT UserId, UserName FROM `User` WHERE SalesRep = 1 ORDER BY UserId").ToList();
         }
     }
 }

@@ -33,5 +33,10 @@ namespace VaultDataLayer.Repositories
         {
             return Context.VendorOrders.Include(v => v.VendorPurchaseOrder).Where(v => v.VendorPurchaseOrder.PurchaseOrderNo == purchaseOrderNo).ToList();
         }
+
+        public IEnumerable<VendorOrderPackage> FindVendorOrderPackagesByOrderId(int orderId)
+        {
+            return Context.VendorOrderPackages.Where(p => p.VendorOrder.OrderId == orderId).ToList();
+        }
     }
 }

@@ -67,6 +67,8 @@ namespace VaultDbModel
         public int ProductListingSalesChannelId { get; set; }
         public int? ProductParentId { get; set; }
         public int? SalesChannelId { get; set; }
+        public string SellerSku { get; set; }
+        public string MfgPartNo { get; set; }
         public int? SourceProductId { get; set; }
         public int? MarketplaceProductListingXrefId { get; set; }
         public string MarketplaceSku { get; set; }

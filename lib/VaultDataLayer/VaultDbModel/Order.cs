@@ -17,8 +17,13 @@ namespace VaultDbModel
         public DateTime OrderDate { get; set; }
         public DateTime CreateDate { get; set; }
         public int CreateUser { get; set; }
+        public bool IsBusinessOrder { get; set; }
+        public string OrderContactName { get; set; }
+        public string OrderContactPhone { get; set; }
 
         public virtual ICollection<VendorOrder> VendorOrders { get; set; }
+        public virtual ICollection<OrderLine> OrderLines { get; set; }
+        public virtual ICollection<OrderAddress> OrderAddresses { get; set; }
     }
 
     /// <summary>

@@ -86,6 +86,9 @@ namespace VaultDbModel
         public DbSet<AmazonSettlementTransactionNew> AmazonSettlementTransactions { get; set; }
         public DbSet<OrderAddress> OrderAddresses { get; set; }
         public DbSet<OrderAdjustmentShipment> OrderAdjustmentShipments { get; set; }
+        // issue 16
+        public DbSet<OrderLead> OrderLeads { get; set; }
+        public DbSet<vwOrderLineItem> vwOrderLineItems { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
