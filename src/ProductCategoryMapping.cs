@@ -10,6 +10,7 @@ using VaultDataLayer.Repositories;
 using VaultDbModel;
 
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 
 
@@ -95,10 +96,10 @@ public class ProductCategoryMapping : BaseWorker {
 
                     Email.SendErrorEmail(General.ProcessorName, TaskName, body.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.Running)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
-                else if (TaskStatus == TaskStatusEnum.Running)
+                else if (TaskStatus == TaskStatusEnum.Unkown)
                 {
                     TaskStatus = TaskStatusEnum.Completed;
                 }

@@ -294,12 +294,14 @@ INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate
 
 -- issue 16: the processor 'SyteFen' mails the queued mails that are due (16001; 16002 is due tomorrow), moves
 -- workflow request 16001 (product parent 16001) from its initial state to its review, doing IT's activity, scores the
--- Amazon business order 16001 as a Warm lead (score 5) and exports it for a sales rep to /tmp/sytefen-svc/salesforce/outbound/.
+-- Amazon business order 16001 as a Warm lead (score 5) and exports it for a sales rep to /tmp/sytefen-svc/salesforce/outbound/,
+-- and puts the notebook case of product parent 16002 (Etilize product 16002) in its category.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
   (16001, 'CALVINOEmailProcessor', 'CALVINO Email Processor', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
   (16002, 'WorkflowTasks', 'Workflow Tasks', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
   (16003, 'CalvinoLeadScore', 'Calvino Lead Score', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
-  (16004, 'SalesforceLeadExports', 'Salesforce Lead Exports', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01')
+  (16004, 'SalesforceLeadExports', 'Salesforce Lead Exports', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
+  (16005, 'ProductCategoryMapping', 'Product Category Mapping', 'SyteFen', 'Local', 'Interval', 60, 1, 1, '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
@@ -335,3 +337,10 @@ INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchase
 INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierDescription, ShipDate) VALUES (16001, 16001, '1Z1600000000000001', 'UPS Ground', '2026-12-11');
 INSERT IGNORE INTO AmazonOrderNew (AmazonOrderNewId, AmazonOrderId, PurchaseDate, LastUpdateDate, OrderStatus, ModifyDate, ModifyUser) VALUES (16001, '114-1600000-0016001', '2026-12-10', '2026-12-11', 'Shipped', '2026-12-11', 1);
 INSERT IGNORE INTO AmazonOrderLineNew (AmazonOrderLineId, AmazonOrderNewId, OrderItemId, SellerSku, Title, QuantityOrdered, QuantityShipped) VALUES (16001, 16001, '1', 'CALVINO16001', 'Wireless Mouse', 20, 20);
+REPLACE INTO Category (CategoryId, Name, ParentCategoryId) VALUES
+  (16001, 'Computers & Tablets', NULL), (16002, 'Laptops & Notebooks', 16001), (16003, 'Bags, Cases & Covers', 16002);
+REPLACE INTO ProductListing (ProductListingId, ProductParentId, EtilizeProductId, EtilizeCategoryId, MfgPartNo, ModifyDate) VALUES (16002, 16002, 16002, 4830, 'CASE-15', NOW());
+DELETE FROM ProductParentCategoryXref WHERE ProductParentId = 16002;
+DELETE FROM EtilizeProductAttribute WHERE productid = 16002;
+INSERT INTO EtilizeProductAttribute (productid, categoryid, headername, attributename, displayvalue) VALUES
+  (16002, 4830, 'General Information', 'Product Type', 'Carrying Case'), (16002, 4830, 'General Information', 'Application/Usage', 'Notebook');

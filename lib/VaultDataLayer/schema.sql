@@ -1221,3 +1221,50 @@ LEFT JOIN OrderStatus ls ON ls.OrderStatusId = l.OrderStatusId
 LEFT JOIN VendorPurchaseOrder p ON p.VendorPurchaseOrderId = l.VendorPurchaseOrderId
 LEFT JOIN OrderStatus ps ON ps.OrderStatusId = p.OrderStatusId
 LEFT JOIN Vendor v ON v.VendorId = p.VendorId;
+
+-- Product categories (vCategoryPath: each category's path of names from the top, ' / ' between), the product
+-- parents' categories, and the Etilize content: categories (BusinessRuleMapping: products of the category are put in a
+-- category by business rules, ProductCategoryMapping) and the products' attributes.
+CREATE TABLE IF NOT EXISTS Category (
+  CategoryId INT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  ParentCategoryId INT NULL
+);
+
+CREATE OR REPLACE VIEW vCategoryPath AS
+WITH RECURSIVE p (CategoryId, CategoryPathByName) AS (
+  SELECT CategoryId, CAST(Name AS CHAR(1000)) FROM Category WHERE ParentCategoryId IS NULL
+  UNION ALL
+  SELECT c.CategoryId, CONCAT(p.CategoryPathByName, ' / ', c.Name) FROM Category c JOIN p ON p.CategoryId = c.ParentCategoryId)
+SELECT CategoryId, CategoryPathByName FROM p;
+
+CREATE TABLE IF NOT EXISTS ProductParentCategoryXref (
+  ProductParentId INT NOT NULL,
+  CategoryId INT NOT NULL,
+  IsPrimary TINYINT(1) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  PRIMARY KEY (ProductParentId, CategoryId)
+);
+
+CREATE TABLE IF NOT EXISTS ProductCategoryProcessingLog (
+  ProductCategoryProcessingLogId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductParentId INT NOT NULL,
+  Message VARCHAR(500) NOT NULL,
+  CreateDate DATETIME NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS EtilizeCategory (
+  EtilizeCategoryId INT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  BusinessRuleMapping TINYINT(1) NOT NULL DEFAULT 0
+);
+INSERT IGNORE INTO EtilizeCategory (EtilizeCategoryId, Name, BusinessRuleMapping) VALUES (140, 'Carrying Cases', 1), (4830, 'Carrying Cases', 1);
+
+CREATE TABLE IF NOT EXISTS EtilizeProductAttribute (
+  productid INT NOT NULL,
+  categoryid INT NOT NULL,
+  headername VARCHAR(100) NOT NULL,
+  attributename VARCHAR(100) NOT NULL,
+  displayvalue VARCHAR(1000) NULL
+);

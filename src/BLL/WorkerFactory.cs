@@ -147,6 +147,7 @@ namespace SyteFen.BLL
             _mapping.Add("CalvinoLeadScore", typeof(SalesforceIntegration));
             _mapping.Add("SalesforceLeadExports", typeof(SalesforceIntegration));
             _mapping.Add("WorkflowTasks", typeof(WorkflowTasks));
+            _mapping.Add("ProductCategoryMapping", typeof(ProductCategoryMapping));
         }
 
         private static void AddMapping(string query, Type concreteType)

@@ -234,5 +234,46 @@ namespace SyteFen.Tests
         }
 
         #endregion
+
+        #region ProductCategoryMapping
+
+        /// <summary>
+        /// The product parent's listing of the Etilize product (its id) of the Etilize category, with the usages.
+        /// </summary>
+        private void AddEtilizeProduct(int productParentId, int etilizeCategoryId, params string[] usages)
+        {
+            db.Scalar("REPLACE INTO Category (CategoryId, Name, ParentCategoryId) VALUES (16001, 'Electronics', NULL), (16002, 'Cell Phones', 16001), (16003, 'Bags, Cases & Covers', 16002); " +
+                      "DELETE FROM ProductParentCategoryXref WHERE ProductParentId = @id; DELETE FROM EtilizeProductAttribute WHERE productid = @id; " +
+                      "REPLACE INTO ProductListing (ProductListingId, ProductParentId, EtilizeProductId, EtilizeCategoryId, ModifyDate) VALUES (@id, @id, @id, @categoryId, NOW())",
+                new MySqlParameter("@id", productParentId), new MySqlParameter("@categoryId", etilizeCategoryId));
+            foreach (string usage in usages)
+                db.Scalar("INSERT INTO EtilizeProductAttribute (productid, categoryid, headername, attributename, displayvalue) VALUES (@id, @categoryId, 'General Information', 'Application/Usage', @usage)",
+                    new MySqlParameter("@id", productParentId), new MySqlParameter("@categoryId", etilizeCategoryId), new MySqlParameter("@usage", usage));
+        }
+
+        [Fact]
+        public void ProductCategoryMappingPutsACarryingCaseInTheCategoryOfItsUsage()
+        {
+            AddEtilizeProduct(16021, 4830, "Smartphone", "iPhone");
+
+            Run("ProductCategoryMapping");
+
+            Assert.Equal("16003 1", db.Scalar("SELECT CONCAT_WS(' ', CategoryId, IsPrimary) FROM ProductParentCategoryXref WHERE ProductParentId = 16021"));
+        }
+
+        [Fact]
+        public void ProductCategoryMappingLogsAProductWhoseUsageHasNoCategoryPath()
+        {
+            AddEtilizeProduct(16022, 140, "Toaster");
+
+            var worker = Run("ProductCategoryMapping");
+
+            Assert.Contains("ProductParentId: 16022 - No Category Path defined for usage", worker.TaskErrors);
+            Assert.Equal(TaskStatusEnum.CompletedWithErrors, worker.TaskStatus);
+            Assert.Equal(0L, db.Scalar("SELECT COUNT(*) FROM ProductParentCategoryXref WHERE ProductParentId = 16022"));
+            Assert.Equal("No Category Path defined for usage", db.Scalar("SELECT MAX(Message) FROM ProductCategoryProcessingLog WHERE ProductParentId = 16022"));
+        }
+
+        #endregion
     }
 }
