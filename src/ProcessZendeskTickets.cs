@@ -10,6 +10,7 @@ using VaultDataLayer.Models;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Newtonsoft.Json.Linq;
+using OrderRepository = VaultDataLayer.Repositories.OrderRepository;
 
 namespace SyteFen {
     public class ProcessZendeskTickets : BaseWorker {
@@ -277,7 +278,7 @@ namespace SyteFen {
 
                     if (jsonResult.next_page != null) {
                         next_page = jsonResult.next_page.ToString();
-                        AddError("Fetch Next Page");
+                        ReportStatus(0, "Fetch Next Page");
                     } else {
                         boolRun = false;
                     }

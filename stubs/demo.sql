@@ -295,13 +295,17 @@ INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate
 -- issue 16: the processor 'SyteFen' mails the queued mails that are due (16001; 16002 is due tomorrow), moves
 -- workflow request 16001 (product parent 16001) from its initial state to its review, doing IT's activity, scores the
 -- Amazon business order 16001 as a Warm lead (score 5) and exports it for a sales rep to /tmp/sytefen-svc/salesforce/outbound/,
--- and puts the notebook case of product parent 16002 (Etilize product 16002) in its category.
+-- puts the notebook case of product parent 16002 (Etilize product 16002) in its category, and takes the Zendesk tickets of
+-- the stand-in (tests/SyteFen.Tests/StandInFiles/*/zendesk, with 8089 for 8091): ticket 16031 about order 16031 gets its
+-- order id, purchaser and agent sent back, TD's shipment notice of PO-16032 becomes a package, and the customer's
+-- Saturday ticket 16032 an out of office comment.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
   (16001, 'CALVINOEmailProcessor', 'CALVINO Email Processor', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
   (16002, 'WorkflowTasks', 'Workflow Tasks', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
   (16003, 'CalvinoLeadScore', 'Calvino Lead Score', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
   (16004, 'SalesforceLeadExports', 'Salesforce Lead Exports', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
-  (16005, 'ProductCategoryMapping', 'Product Category Mapping', 'SyteFen', 'Local', 'Interval', 60, 1, 1, '2026-01-01')
+  (16005, 'ProductCategoryMapping', 'Product Category Mapping', 'SyteFen', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (16006, 'ProcessZendeskTickets', 'Process Zendesk Tickets', 'SyteFen', 'Local', 'Interval', 30, 1, 1, '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
@@ -344,3 +348,21 @@ DELETE FROM ProductParentCategoryXref WHERE ProductParentId = 16002;
 DELETE FROM EtilizeProductAttribute WHERE productid = 16002;
 INSERT INTO EtilizeProductAttribute (productid, categoryid, headername, attributename, displayvalue) VALUES
   (16002, 4830, 'General Information', 'Product Type', 'Carrying Case'), (16002, 4830, 'General Information', 'Application/Usage', 'Notebook');
+UPDATE Task SET LastFileDate = '2026-01-01' WHERE TaskId = 16006;
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('ZendeskAuthorizationKey');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT 16006, ParameterId, 'YWdlbnRAY29tcGFueS5leGFtcGxlL3Rva2VuOnNlY3JldA==' FROM Parameter WHERE ParamName = 'ZendeskAuthorizationKey'
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+REPLACE INTO TicketField (ZendeskTicketFieldId, Title) VALUES (16001, 'vault internal order id'), (16002, 'vault internal assigned user'), (16003, 'assignee');
+REPLACE INTO TicketAgent (ZendeskUserId, UserId, Name) VALUES (16001001, 16001, 'Rep One');
+DELETE u FROM TicketFieldUpdate u JOIN Ticket t ON t.TicketId = u.TicketId WHERE t.ZendeskTicketId BETWEEN 16031 AND 16033;
+DELETE u FROM TicketCommentUpdate u JOIN Ticket t ON t.TicketId = u.TicketId WHERE t.ZendeskTicketId BETWEEN 16031 AND 16033;
+DELETE FROM Ticket WHERE ZendeskTicketId BETWEEN 16031 AND 16033;
+INSERT INTO `Order` (OrderId, MarketplaceOrderId, AssignedUserId, OrderDate, CreateDate, CreateUser) VALUES
+  (16031, '114-1600000-0016031', 16001, '2026-12-09', '2026-12-09', 1), (16032, 'DEMO-16032', NULL, '2026-12-09', '2026-12-09', 1)
+ON DUPLICATE KEY UPDATE AssignedUserId = VALUES(AssignedUserId);
+REPLACE INTO VendorPurchaseOrder (VendorPurchaseOrderId, OrderId, VendorId, PurchaseOrderNo, OrderStatusId, CreateDate) VALUES (16032, 16032, 4, 'PO-16032', 2, '2026-12-09');
+INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchaseOrderId, VendorOrderNo, Status) VALUES (16032, 16032, 4, 16032, 'TD-16032', 'Submitted');
+DELETE i FROM VendorOrderPackageItem i JOIN VendorOrderPackage p ON p.VendorOrderPackageId = i.VendorOrderPackageId WHERE p.VendorOrderId = 16032;
+DELETE FROM VendorOrderPackage WHERE VendorOrderId = 16032;
+REPLACE INTO VendorOrderLine (VendorOrderLineId, VendorOrderId, MfgPartNo, QtyOrdered) VALUES (16032, 16032, 'M185', 2);

@@ -250,6 +250,11 @@ CREATE TABLE IF NOT EXISTS VendorOrderPackage (
   CarrierCode VARCHAR(50) NULL,
   CarrierDescription VARCHAR(100) NULL,
   ShipDate DATETIME NULL,
+  EntryMethod VARCHAR(20) NULL,                   -- how it came: Email (the vendor's shipment notice), ...
+  CreateDate DATETIME NULL,
+  CreateUser INT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL,
   FOREIGN KEY (VendorOrderId) REFERENCES VendorOrder (VendorOrderId)
 );
 
@@ -258,6 +263,10 @@ CREATE TABLE IF NOT EXISTS VendorOrderPackageItem (
   VendorOrderPackageId INT NOT NULL,
   MfgPartNo VARCHAR(255) NULL,
   QtyShipped INT NULL,
+  CreateDate DATETIME NULL,
+  CreateUser INT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL,
   FOREIGN KEY (VendorOrderPackageId) REFERENCES VendorOrderPackage (VendorOrderPackageId)
 );
 
@@ -680,7 +689,15 @@ CREATE TABLE IF NOT EXISTS Ticket (
   SalesChannelId INT NULL,
   MarketplaceOrderId VARCHAR(100) NULL,
   InternalOrderId INT NULL,
-  ZendeskCreateDate DATETIME NOT NULL
+  ZendeskCreateDate DATETIME NOT NULL,
+  ZendeskTicketId BIGINT NULL UNIQUE,
+  ZendeskTicketUrl VARCHAR(500) NULL,
+  Status VARCHAR(30) NULL,
+  AssigneeId BIGINT NULL,
+  RequesterId BIGINT NULL,
+  FromAddress VARCHAR(255) NULL,
+  ZendeskUpdateDate DATETIME NULL,                -- UTC
+  ModifyDate DATETIME NULL
 );
 
 -- Newegg's order items.
@@ -1267,4 +1284,67 @@ CREATE TABLE IF NOT EXISTS EtilizeProductAttribute (
   headername VARCHAR(100) NOT NULL,
   attributename VARCHAR(100) NOT NULL,
   displayvalue VARCHAR(1000) NULL
+);
+
+-- The items the company ordered from the vendor.
+CREATE TABLE IF NOT EXISTS VendorOrderLine (
+  VendorOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorOrderId INT NOT NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  QtyOrdered INT NOT NULL
+);
+
+-- Zendesk: each run stages the tickets updated lately with their custom fields, merges them into Ticket (linking the
+-- order a ticket names), and queues the field values to send back (TicketFieldUpdate, by the Zendesk fields' titles);
+-- the agents, and the comments queued on tickets (e.g. out of office) with their log.
+CREATE TABLE IF NOT EXISTS StagingZendeskTicket (
+  Url VARCHAR(500) NULL, ZendeskTicketId BIGINT NOT NULL, CreatedAt DATETIME NOT NULL, UpdatedAt DATETIME NOT NULL, Subject VARCHAR(500) NULL,
+  Description TEXT NULL, Priority VARCHAR(20) NULL, Status VARCHAR(30) NULL, AssigneeId BIGINT NULL, RequesterId BIGINT NULL, GroupId BIGINT NULL,
+  Tags TEXT NULL, CustomFields TEXT NULL, FromAddress VARCHAR(255) NULL, FromName VARCHAR(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS StagingZendeskTicketCustomField (
+  ZendeskTicketId BIGINT NOT NULL,
+  ZendeskTicketFieldId BIGINT NOT NULL,
+  Value VARCHAR(1000) NULL
+);
+
+CREATE TABLE IF NOT EXISTS TicketField (
+  ZendeskTicketFieldId BIGINT PRIMARY KEY,
+  Title VARCHAR(100) NOT NULL UNIQUE
+);
+
+CREATE TABLE IF NOT EXISTS TicketFieldUpdate (
+  TicketFieldUpdateId INT AUTO_INCREMENT PRIMARY KEY,
+  TicketId INT NOT NULL,
+  ZendeskTicketFieldId BIGINT NOT NULL,
+  UpdateValue VARCHAR(1000) NOT NULL,
+  Status VARCHAR(20) NOT NULL,                    -- Pending, Submitted
+  ZendeskJobId VARCHAR(100) NULL,
+  SubmitDate DATETIME NULL,
+  CreateDate DATETIME NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS TicketAgent (
+  ZendeskUserId BIGINT PRIMARY KEY,
+  UserId INT NULL,
+  Name VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS TicketCommentUpdate (
+  TicketCommentUpdateId INT AUTO_INCREMENT PRIMARY KEY,
+  TicketId INT NOT NULL,
+  CommentType VARCHAR(30) NOT NULL,
+  Status VARCHAR(20) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS TicketCommentLog (
+  TicketCommentLogId INT AUTO_INCREMENT PRIMARY KEY,
+  TicketId INT NOT NULL,
+  Message VARCHAR(1000) NOT NULL,
+  CommentCreated TINYINT(1) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
 );

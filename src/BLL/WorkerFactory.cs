@@ -141,7 +141,7 @@ namespace SyteFen.BLL
             _mapping.Add("AutomatedReturnsProcessor", typeof(ReturnsProcessor));
             //pending _mapping.Add("BlitzDataUpdates", typeof(BlitzDataUpdates));
             _mapping.Add("EcommOrderProfitabilityTests", typeof(EcommProfitabilityTests));
-            //pending _mapping.Add("ProcessZendeskTickets", typeof(ProcessZendeskTickets));
+            _mapping.Add("ProcessZendeskTickets", typeof(ProcessZendeskTickets));
             _mapping.Add("AmazonTrackingExportRenroTix", typeof(AmazonTrackingUpdates));
             _mapping.Add("AmazonRenewedTrackingExport", typeof(AmazonTrackingUpdates));
             _mapping.Add("CalvinoLeadScore", typeof(SalesforceIntegration));

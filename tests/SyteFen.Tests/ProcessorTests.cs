@@ -8,16 +8,19 @@ using Xunit;
 namespace SyteFen.Tests
 {
     /// <summary>
-    /// The mail, workflow, lead and product category jobs of the processor SyteFen.
+    /// The mail, workflow, lead, product category and Zendesk jobs of the processor SyteFen (Zendesk's API: the stand-in's
+    /// StandInFiles/*/zendesk).
     /// </summary>
     [Collection("Vault")]
-    public class ProcessorTests
+    public class ProcessorTests : IClassFixture<StandInServer>
     {
         private readonly VaultDatabase db;
+        private readonly StandInServer standIn;
 
-        public ProcessorTests(VaultDatabase db)
+        public ProcessorTests(VaultDatabase db, StandInServer standIn)
         {
             this.db = db;
+            this.standIn = standIn;
             // as Main_Load sets them for the processor SyteFen
             General.ProcessorName = "SyteFen";
             General.ProcessorUserId = 3;
@@ -272,6 +275,68 @@ namespace SyteFen.Tests
             Assert.Equal(TaskStatusEnum.CompletedWithErrors, worker.TaskStatus);
             Assert.Equal(0L, db.Scalar("SELECT COUNT(*) FROM ProductParentCategoryXref WHERE ProductParentId = 16022"));
             Assert.Equal("No Category Path defined for usage", db.Scalar("SELECT MAX(Message) FROM ProductCategoryProcessingLog WHERE ProductParentId = 16022"));
+        }
+
+        #endregion
+
+        #region ProcessZendeskTickets
+
+        /// <summary>
+        /// Zendesk's fields and agent; order 16031, whose purchaser is the agent's user, and purchase order PO-16032 of
+        /// vendor order 16032 (two mice); no tickets of the stand-in's yet.
+        /// </summary>
+        private BaseWorker ZendeskWorker()
+        {
+            db.Scalar("DELETE FROM TicketFieldUpdate; DELETE FROM TicketCommentUpdate; DELETE FROM TicketCommentLog; DELETE FROM Ticket WHERE ZendeskTicketId BETWEEN 16031 AND 16033; " +
+                      "REPLACE INTO TicketField (ZendeskTicketFieldId, Title) VALUES (16001, 'vault internal order id'), (16002, 'vault internal assigned user'), (16003, 'assignee'); " +
+                      "REPLACE INTO `User` (UserId, UserName) VALUES (16001, 'rep.one@company.example'); REPLACE INTO TicketAgent (ZendeskUserId, UserId, Name) VALUES (16001001, 16001, 'Rep One'); " +
+                      "REPLACE INTO `Order` (OrderId, MarketplaceOrderId, AssignedUserId, OrderDate, CreateDate, CreateUser) VALUES (16031, '114-1600000-0016031', 16001, NOW(), NOW(), 1), " +
+                      "(16032, 'DEMO-16032', NULL, NOW(), NOW(), 1); " +
+                      "DELETE i FROM VendorOrderPackageItem i JOIN VendorOrderPackage p ON p.VendorOrderPackageId = i.VendorOrderPackageId WHERE p.VendorOrderId = 16032; " +
+                      "DELETE FROM VendorOrderPackage WHERE VendorOrderId = 16032; DELETE FROM VendorOrderLine WHERE VendorOrderId = 16032; " +
+                      "REPLACE INTO VendorPurchaseOrder (VendorPurchaseOrderId, OrderId, VendorId, PurchaseOrderNo, OrderStatusId, CreateDate) VALUES (16032, 16032, 4, 'PO-16032', 2, NOW()); " +
+                      "REPLACE INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchaseOrderId, VendorOrderNo, Status) VALUES (16032, 16032, 4, 16032, 'TD-16032', 'Submitted'); " +
+                      "INSERT INTO VendorOrderLine (VendorOrderId, MfgPartNo, QtyOrdered) VALUES (16032, 'M185', 2)");
+            var worker = db.CreateWorker("ProcessZendeskTickets", 0, false, "ZendeskAuthorizationKey", "YWdlbnRAY29tcGFueS5leGFtcGxlL3Rva2VuOnNlY3JldA==");
+            worker.TaskLastRunFileDate = DateTime.Now.AddHours(-1);
+            return worker;
+        }
+
+        [Fact]
+        public void ZendeskTicketsAreStagedLinkedToTheirOrdersAndTheirFieldsSentBack()
+        {
+            var worker = ZendeskWorker();
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(3L, db.Scalar("SELECT COUNT(*) FROM Ticket WHERE ZendeskTicketId BETWEEN 16031 AND 16033"));
+            Assert.Equal(16031, Convert.ToInt32(db.Scalar("SELECT InternalOrderId FROM Ticket WHERE ZendeskTicketId = 16031")));
+            string update = standIn.Received("PUT /zendesk/api/v2/tickets/update_many.json").Last();
+            Assert.Contains("{ \"tickets\": [ { \"id\": 16031, \"assignee_id\": 16001001,\"custom_fields\": [{\"id\": 16001, \"value\": \"16031\"}, " +
+                            "{\"id\": 16002, \"value\": \"rep.one@company.example\"}]}] }", update);
+            Assert.Equal("3 Submitted 8b726e606741012ffc2d782bcb7848fe", db.Scalar("SELECT CONCAT_WS(' ', COUNT(*), MIN(Status), MAX(ZendeskJobId)) FROM TicketFieldUpdate"));
+            // the vendor's shipment notice of PO-16032 becomes its package
+            Assert.Equal("1Z16032TRACK UPS Ground Email M185 2", db.Scalar("SELECT CONCAT_WS(' ', p.TrackingNo, p.CarrierCode, p.EntryMethod, i.MfgPartNo, i.QtyShipped) " +
+                                                                          "FROM VendorOrderPackage p JOIN VendorOrderPackageItem i ON i.VendorOrderPackageId = p.VendorOrderPackageId WHERE p.VendorOrderId = 16032"));
+            // a customer's ticket updated on a Saturday gets the out of office comment
+            Assert.Equal("OutOfOffice Pending", db.Scalar("SELECT CONCAT_WS(' ', u.CommentType, u.Status) FROM TicketCommentUpdate u JOIN Ticket t ON t.TicketId = u.TicketId WHERE t.ZendeskTicketId = 16032"));
+        }
+
+        [Fact]
+        public void ZendeskOutOfOfficeCommentIsQueuedOnceAndNotWhereAnAgentAnsweredLast()
+        {
+            var worker = ZendeskWorker();
+            worker.Process();
+            db.Scalar("DELETE FROM TicketCommentLog");
+            worker.TaskLastRunDate = null;
+
+            worker.Process();
+
+            Assert.Equal(1L, db.Scalar("SELECT COUNT(*) FROM TicketCommentUpdate"));
+            Assert.Equal(1L, db.Scalar("SELECT COUNT(*) FROM VendorOrderPackage WHERE VendorOrderId = 16032"));
+            Assert.StartsWith("Ticket already has a pending ticket comment update.", (string)db.Scalar("SELECT Message FROM TicketCommentLog l JOIN Ticket t ON t.TicketId = l.TicketId WHERE t.ZendeskTicketId = 16032"));
+            Assert.StartsWith("Ticket last comment was from an agent. TicketCommentId: 7003", (string)db.Scalar("SELECT Message FROM TicketCommentLog l JOIN Ticket t ON t.TicketId = l.TicketId WHERE t.ZendeskTicketId = 16033"));
         }
 
         #endregion

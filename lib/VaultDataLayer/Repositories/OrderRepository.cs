@@ -170,5 +170,23 @@ namespace VaultDataLayer.Repositories
         }
 
         #endregion
+
+        #region Vendor order packages
+
+        public IEnumerable<VendorOrderPackage> GetVendorOrderPackages(int vendorOrderId)
+        {
+            return Context.VendorOrderPackages.Where(p => p.VendorOrderId == vendorOrderId).ToList();
+        }
+
+        /// <summary>
+        /// Saves the package (and its new items) as its ObjectState says; its id, or null when it could not be saved.
+        /// </summary>
+        public int? InsertOrUpdateVendorOrderPackage(VendorOrderPackage package)
+        {
+            Save(package, package.ObjectState);
+            return package.VendorOrderPackageId;
+        }
+
+        #endregion
     }
 }

@@ -38,5 +38,10 @@ namespace VaultDataLayer.Repositories
         {
             return Context.VendorOrderPackages.Where(p => p.VendorOrder.OrderId == orderId).ToList();
         }
+
+        public IEnumerable<VendorOrderLine> GetVendorOrderLines(int vendorOrderId)
+        {
+            return Context.VendorOrderLines.Where(l => l.VendorOrderId == vendorOrderId).ToList();
+        }
     }
 }

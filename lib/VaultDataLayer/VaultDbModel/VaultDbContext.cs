@@ -89,6 +89,9 @@ namespace VaultDbModel
         // issue 16
         public DbSet<OrderLead> OrderLeads { get; set; }
         public DbSet<vwOrderLineItem> vwOrderLineItems { get; set; }
+        public DbSet<VendorOrderLine> VendorOrderLines { get; set; }
+        public DbSet<TicketAgent> TicketAgents { get; set; }
+        public DbSet<TicketCommentUpdate> TicketCommentUpdates { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

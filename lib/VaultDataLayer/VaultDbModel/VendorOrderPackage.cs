@@ -43,6 +43,11 @@ namespace VaultDbModel
     [Table("VendorOrderPackage")]
     public class VendorOrderPackage
     {
+        public VendorOrderPackage()
+        {
+            VendorOrderPackageItems = new List<VendorOrderPackageItem>();
+        }
+
         [Key]
         public int VendorOrderPackageId { get; set; }
         public int VendorOrderId { get; set; }
@@ -50,6 +55,14 @@ namespace VaultDbModel
         public string CarrierCode { get; set; }
         public string CarrierDescription { get; set; }
         public DateTime? ShipDate { get; set; }
+        public string EntryMethod { get; set; }
+        public DateTime? CreateDate { get; set; }
+        public int? CreateUser { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        public int? ModifyUser { get; set; }
+
+        [NotMapped]
+        public ObjectState ObjectState { get; set; }
 
         public virtual VendorOrder VendorOrder { get; set; }
         public virtual ICollection<VendorOrderPackageItem> VendorOrderPackageItems { get; set; }
@@ -63,6 +76,13 @@ namespace VaultDbModel
         public int VendorOrderPackageId { get; set; }
         public string MfgPartNo { get; set; }
         public int? QtyShipped { get; set; }
+        public DateTime? CreateDate { get; set; }
+        public int? CreateUser { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        public int? ModifyUser { get; set; }
+
+        [NotMapped]
+        public ObjectState ObjectState { get; set; }
 
         public virtual VendorOrderPackage VendorOrderPackage { get; set; }
     }
