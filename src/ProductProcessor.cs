@@ -6,6 +6,7 @@ using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Calvino.EnterpriseLibrary;
 using SyteFen.BLL;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {
@@ -158,14 +159,14 @@ namespace SyteFen
 
                     Email.SendErrorEmail(General.ProcessorName, TaskName, sb.ToString());
 
-                    if (this.TaskStatus == TaskStatusEnum.Unknown)
+                    if (this.TaskStatus == TaskStatusEnum.Unkown)
                     {
                         this.TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
                 else
                 {
-                    if (this.TaskStatus == TaskStatusEnum.Unknown)
+                    if (this.TaskStatus == TaskStatusEnum.Unkown)
                     {
                         this.TaskStatus = TaskStatusEnum.Completed;
                     }

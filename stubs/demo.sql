@@ -298,14 +298,16 @@ INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate
 -- puts the notebook case of product parent 16002 (Etilize product 16002) in its category, and takes the Zendesk tickets of
 -- the stand-in (tests/SyteFen.Tests/StandInFiles/*/zendesk, with 8089 for 8091): ticket 16031 about order 16031 gets its
 -- order id, purchaser and agent sent back, TD's shipment notice of PO-16032 becomes a package, and the customer's
--- Saturday ticket 16032 an out of office comment.
+-- Saturday ticket 16032 an out of office comment; the product processor gives Ingram Micro's unassigned products their
+-- parents: 16011 that of its key data (16011), 16012 a new one (outside 08:15-11:00, when it pauses).
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
   (16001, 'CALVINOEmailProcessor', 'CALVINO Email Processor', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
   (16002, 'WorkflowTasks', 'Workflow Tasks', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
   (16003, 'CalvinoLeadScore', 'Calvino Lead Score', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
   (16004, 'SalesforceLeadExports', 'Salesforce Lead Exports', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
   (16005, 'ProductCategoryMapping', 'Product Category Mapping', 'SyteFen', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
-  (16006, 'ProcessZendeskTickets', 'Process Zendesk Tickets', 'SyteFen', 'Local', 'Interval', 30, 1, 1, '2026-01-01')
+  (16006, 'ProcessZendeskTickets', 'Process Zendesk Tickets', 'SyteFen', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
+  (16007, 'CalvinoProductProcessor', 'Calvino Product Processor', 'SyteFen', 'Local', 'Interval', 30, 1, 1, '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
@@ -366,3 +368,10 @@ INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchase
 DELETE i FROM VendorOrderPackageItem i JOIN VendorOrderPackage p ON p.VendorOrderPackageId = i.VendorOrderPackageId WHERE p.VendorOrderId = 16032;
 DELETE FROM VendorOrderPackage WHERE VendorOrderId = 16032;
 REPLACE INTO VendorOrderLine (VendorOrderLineId, VendorOrderId, MfgPartNo, QtyOrdered) VALUES (16032, 16032, 'M185', 2);
+REPLACE INTO ProductParent (ProductParentId, MfgPartNo, MfgPartNoStripped, ProductUnitOfMeasureId, ProductIdentifierTypeId, ProductIdentifierValue, LocaleId,
+  ProductStatusId, CreateVendorId, CreateDate, CreateUser) VALUES (16011, 'M-185-W16', 'M185W16', 2, 1, '097855016001', 1, 1, 4, '2026-12-01', 3);
+DELETE FROM ProductParent WHERE MfgPartNo = 'NEW-PART-16012';
+DELETE FROM ProductNote WHERE ProductId IN (16011, 16012);
+REPLACE INTO Product (ProductId, MfgName, MfgPartNo, ProductParentId, VendorId, ProductIdentifierTypeId, ProductIdentifierValue, ProductUnitOfMeasureId, LocaleId, Valid, CreateDate, CreateUser)
+VALUES (16011, 'Logitech', 'M185-W16', 1, 7, 1, '097855016001', 2, 1, 1, '2026-12-18', 1), (16012, 'Logitech', 'NEW-PART-16012', 1, 7, NULL, NULL, 2, 1, 1, '2026-12-18', 1);
+REPLACE INTO ProductDescription (ProductId, UnitOfMeasure) VALUES (16011, 'BX'), (16012, 'EA');

@@ -113,7 +113,7 @@ CREATE TABLE IF NOT EXISTS Vendor (
 );
 
 INSERT IGNORE INTO Vendor (VendorId, Name) VALUES
-  (1, 'AcdDistribution'), (2, 'Arbitech'), (3, 'Asi'), (4, 'DAndH'), (5, 'DouglasStewart'), (6, 'Essendant'),
+  (100, 'CALVINO'), (1, 'AcdDistribution'), (2, 'Arbitech'), (3, 'Asi'), (4, 'DAndH'), (5, 'DouglasStewart'), (6, 'Essendant'),
   (7, 'IngramMicro'), (8, 'Keystone'), (13, 'BlueStar');
 
 CREATE TABLE IF NOT EXISTS VendorProductCategory (
@@ -129,11 +129,21 @@ CREATE TABLE IF NOT EXISTS VendorProductCategory (
   UNIQUE (VendorId, Code)
 );
 
--- The catalog: one product per manufacturer and part number.
+-- The catalog: one product per manufacturer and part number, grouped under a product parent (a new one under the
+-- parent CALVINO-UNASSIGNED (1) until CalvinoProductProcessor assigns it), with the key data that match it to one.
 CREATE TABLE IF NOT EXISTS Product (
   ProductId INT AUTO_INCREMENT PRIMARY KEY,
   MfgName VARCHAR(50) NOT NULL,
   MfgPartNo VARCHAR(50) NOT NULL,
+  MfgPartNoStripped VARCHAR(50) AS (UPPER(REGEXP_REPLACE(MfgPartNo, '[^0-9A-Za-z]', ''))) PERSISTENT,
+  ProductParentId INT NOT NULL DEFAULT 1,
+  VendorId INT NULL,                              -- the vendor whose feed brought it
+  ProductIdentifierTypeId INT NULL,               -- e.g. UPC
+  ProductIdentifierValue VARCHAR(50) NULL,
+  ProductUnitOfMeasureId INT NULL,
+  LocaleId INT NULL DEFAULT 1,                    -- 1: en-US
+  Valid TINYINT(1) NULL,
+  EtilizeProductId INT NULL,
   Description VARCHAR(1000) NULL,
   Upc VARCHAR(50) NULL,
   CarrierShipWeight DECIMAL(8,2) NULL,            -- pounds, as the carrier weighed a package holding one unit
@@ -1347,4 +1357,51 @@ CREATE TABLE IF NOT EXISTS TicketCommentLog (
   CommentCreated TINYINT(1) NOT NULL,
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL
+);
+
+-- Product parents: a product as the company sells it, whatever vendors' products stand under it (Products); the
+-- products' descriptions and notes, and the vendors' units of measure in the company's (ManualReview: a product of
+-- that unit is reviewed by hand when a parent of its part number and identifier has the company's unit).
+CREATE TABLE IF NOT EXISTS ProductParent (
+  ProductParentId INT AUTO_INCREMENT PRIMARY KEY,
+  MfgPartNo VARCHAR(50) NOT NULL,
+  MfgPartNoStripped VARCHAR(50) NULL,
+  ProductUnitOfMeasureId INT NULL,
+  ProductIdentifierTypeId INT NULL,
+  ProductIdentifierValue VARCHAR(50) NULL,
+  LocaleId INT NULL,
+  ProductStatusId INT NULL,
+  CreateVendorId INT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+INSERT IGNORE INTO ProductParent (ProductParentId, MfgPartNo, MfgPartNoStripped, CreateVendorId, CreateDate, CreateUser) VALUES
+  (1, 'CALVINO-UNASSIGNED', 'CALVINOUNASSIGNED', 100, '2026-01-01', 1), (2, 'CALVINO-MANUALREVIEW', 'CALVINOMANUALREVIEW', 100, '2026-01-01', 1);
+
+CREATE TABLE IF NOT EXISTS ProductStatus (
+  ProductStatusId INT PRIMARY KEY,
+  Description VARCHAR(50) NOT NULL
+);
+INSERT IGNORE INTO ProductStatus (ProductStatusId, Description) VALUES (1, 'Active'), (2, 'Archived');
+
+CREATE TABLE IF NOT EXISTS ProductDescription (
+  ProductId INT PRIMARY KEY,
+  UnitOfMeasure VARCHAR(20) NULL
+);
+
+CREATE TABLE IF NOT EXISTS ProductNote (
+  ProductNoteId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductId INT NOT NULL,
+  NoteType VARCHAR(50) NOT NULL,
+  NoteText VARCHAR(2000) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS VendorUnitOfMeasureRule (
+  VendorId INT NOT NULL,
+  VendorUnitOfMeasure VARCHAR(20) NOT NULL,
+  ProductUnitOfMeasureId INT NOT NULL,
+  ManualReview TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (VendorId, VendorUnitOfMeasure, ProductUnitOfMeasureId)
 );

@@ -136,7 +136,7 @@ namespace SyteFen.BLL
             _mapping.Add("VendorOrderSubmissionRetry", typeof(VendorOrderSubmissionRetry));
             _mapping.Add("FileUploadProcessing", typeof(FileUploadProcessor));
             _mapping.Add("AutomaticOrderProcessing", typeof(AutomaticOrderProcessor));
-            //pending _mapping.Add("CalvinoProductProcessor", typeof(ProductProcessor));
+            _mapping.Add("CalvinoProductProcessor", typeof(ProductProcessor));
             _mapping.Add("CALVINOEmailProcessor", typeof(CALVINOEmailProcessor));
             _mapping.Add("AutomatedReturnsProcessor", typeof(ReturnsProcessor));
             //pending _mapping.Add("BlitzDataUpdates", typeof(BlitzDataUpdates));

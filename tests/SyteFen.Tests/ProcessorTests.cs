@@ -340,5 +340,73 @@ namespace SyteFen.Tests
         }
 
         #endregion
+
+        #region CalvinoProductProcessor
+
+        /// <summary>
+        /// Only the products added here stand under the parent CALVINO-UNASSIGNED (1); parent 16001 holds D&amp;H's box of
+        /// ten M-185-W16 (UPC 097855016001).
+        /// </summary>
+        private void ClearUnassignedProducts()
+        {
+            db.Scalar("UPDATE Product SET ProductParentId = 0 WHERE ProductParentId IN (1, 2); DELETE FROM ProductNote; DELETE FROM ProductParent WHERE ProductParentId > 2; " +
+                      "DELETE FROM Product WHERE ProductId BETWEEN 16000 AND 16999; DELETE FROM ProductDescription WHERE ProductId BETWEEN 16000 AND 16999; " +
+                      "INSERT INTO ProductParent (ProductParentId, MfgPartNo, MfgPartNoStripped, ProductUnitOfMeasureId, ProductIdentifierTypeId, ProductIdentifierValue, LocaleId, " +
+                      "ProductStatusId, CreateVendorId, CreateDate, CreateUser) VALUES (16001, 'M-185-W16', 'M185W16', 2, 1, '097855016001', 1, 1, 4, NOW(), 3)");
+        }
+
+        private void AddUnassignedProduct(int productId, int vendorId, string mfgPartNo, string upc, string unitOfMeasure)
+        {
+            db.Scalar("INSERT INTO Product (ProductId, MfgName, MfgPartNo, VendorId, ProductIdentifierTypeId, ProductIdentifierValue, ProductUnitOfMeasureId, LocaleId, Valid, CreateDate, CreateUser) " +
+                      "VALUES (@id, 'Logitech', @mpn, @vendorId, IF(@upc IS NULL, NULL, 1), @upc, 2, 1, 1, NOW(), 1); INSERT INTO ProductDescription (ProductId, UnitOfMeasure) VALUES (@id, @uom)",
+                new MySqlParameter("@id", productId), new MySqlParameter("@mpn", mfgPartNo), new MySqlParameter("@vendorId", vendorId),
+                new MySqlParameter("@upc", (object)upc ?? DBNull.Value), new MySqlParameter("@uom", unitOfMeasure));
+        }
+
+        private static bool ProductProcessorPauses()
+        {
+            return DateTime.Now.TimeOfDay > new TimeSpan(8, 15, 0) && DateTime.Now.TimeOfDay < new TimeSpan(11, 0, 0);
+        }
+
+        [Fact]
+        public void ProductProcessorAssignsAProductToTheParentOfItsKeyDataOrToANewParent()
+        {
+            ClearUnassignedProducts();
+            AddUnassignedProduct(16001, 7, "M185-W16", "097855016001", "BX");
+            AddUnassignedProduct(16002, 7, "NEW-PART-16002", null, "EA");
+
+            var worker = Run("CalvinoProductProcessor");
+
+            if (ProductProcessorPauses())
+            {
+                Assert.Equal(1, Convert.ToInt32(db.Scalar("SELECT ProductParentId FROM Product WHERE ProductId = 16001")));
+                return;
+            }
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(16001, Convert.ToInt32(db.Scalar("SELECT ProductParentId FROM Product WHERE ProductId = 16001")));
+            Assert.Equal("NEW-PART-16002 NEWPART16002 7 Active", db.Scalar("SELECT CONCAT_WS(' ', pp.MfgPartNo, pp.MfgPartNoStripped, pp.CreateVendorId, s.Description) FROM Product p " +
+                                                                       "JOIN ProductParent pp ON pp.ProductParentId = p.ProductParentId JOIN ProductStatus s ON s.ProductStatusId = pp.ProductStatusId WHERE p.ProductId = 16002"));
+        }
+
+        [Fact]
+        public void ProductProcessorSendsAnAmbiguousProductToManualReviewAndReportsAMissingUnitOfMeasureRule()
+        {
+            ClearUnassignedProducts();
+            db.Scalar("INSERT INTO ProductParent (ProductParentId, MfgPartNo, MfgPartNoStripped, ProductUnitOfMeasureId, ProductIdentifierTypeId, ProductIdentifierValue, LocaleId, " +
+                      "CreateVendorId, CreateDate, CreateUser) VALUES (16002, 'M185W16', 'M185W16', 2, 1, '097855016001', 1, 8, NOW(), 3)");
+            AddUnassignedProduct(16003, 7, "M185-W16", "097855016001", "BX");
+            AddUnassignedProduct(16004, 7, "K-400-W16", "097855016004", "PK");
+
+            var worker = Run("CalvinoProductProcessor");
+
+            if (ProductProcessorPauses())
+                return;
+            Assert.Equal("2 More than 1 ProductParent was found with matching key data. ProductParentIds: 16001, 16002", db.Scalar(
+                "SELECT CONCAT_WS(' ', p.ProductParentId, n.NoteText) FROM Product p JOIN ProductNote n ON n.ProductId = p.ProductId WHERE p.ProductId = 16003"));
+            Assert.Contains("ProductId 16004: Vendor Unit of Measure rule does not exist for VendorId 7 and UOM PK", worker.TaskErrors);
+            Assert.Equal(1, Convert.ToInt32(db.Scalar("SELECT ProductParentId FROM Product WHERE ProductId = 16004")));
+        }
+
+        #endregion
     }
 }

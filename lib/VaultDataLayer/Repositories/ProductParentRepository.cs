@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using MySql.Data.MySqlClient;
@@ -45,6 +46,54 @@ namespace VaultDataLayer.Repositories
         {
             Context.Database.ExecuteSqlCommand("INSERT INTO ProductCategoryProcessingLog (ProductParentId, Message, CreateDate) VALUES (@parentId, @message, NOW())",
                 new MySqlParameter("@parentId", productParentId), new MySqlParameter("@message", message));
+        }
+
+        #endregion
+
+        #region Product parents
+
+        public IQueryable<ProductParent> All
+        {
+            get { return Context.ProductParents; }
+        }
+
+        public IQueryable<ProductStatus> AllProductStatuses
+        {
+            get { return Context.ProductStatuses; }
+        }
+
+        public ProductParent FindById(int productParentId)
+        {
+            return Context.ProductParents.Find(productParentId);
+        }
+
+        public IEnumerable<ProductParent> FindByMfgpartNo(string mfgPartNo)
+        {
+            return Context.ProductParents.Where(p => p.MfgPartNo == mfgPartNo).ToList();
+        }
+
+        /// <summary>
+        /// A new active product parent of the key data, created by the vendor's product; its id, or null and why not.
+        /// </summary>
+        public int? Insert(int? vendorId, string mfgPartNo, string mfgPartNoStripped, int? productUnitOfMeasureId, int? productIdentifierTypeId,
+            string productIdentifierValue, int localeId, int userId, out string message)
+        {
+            message = null;
+            try
+            {
+                return Context.Database.SqlQuery<int>(
+                    "INSERT INTO ProductParent (MfgPartNo, MfgPartNoStripped, ProductUnitOfMeasureId, ProductIdentifierTypeId, ProductIdentifierValue, LocaleId, " +
+                    "ProductStatusId, CreateVendorId, CreateDate, CreateUser) SELECT @mfgPartNo, @stripped, @uom, @typeId, @value, @localeId, ProductStatusId, @vendorId, NOW(), @userId " +
+                    "FROM ProductStatus WHERE Description = 'Active'; SELECT CAST(LAST_INSERT_ID() AS SIGNED)",
+                    new MySqlParameter("@mfgPartNo", mfgPartNo), new MySqlParameter("@stripped", mfgPartNoStripped), new MySqlParameter("@uom", (object)productUnitOfMeasureId ?? DBNull.Value),
+                    new MySqlParameter("@typeId", (object)productIdentifierTypeId ?? DBNull.Value), new MySqlParameter("@value", productIdentifierValue),
+                    new MySqlParameter("@localeId", localeId), new MySqlParameter("@vendorId", (object)vendorId ?? DBNull.Value), new MySqlParameter("@userId", userId)).Single();
+            }
+            catch (Exception ex)
+            {
+                message = "Product Parent not created: " + ex.Message;
+                return null;
+            }
         }
 
         #endregion

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.Linq;
+using System.Linq.Expressions;
 using MySql.Data.MySqlClient;
 using VaultDbModel;
 
@@ -73,5 +75,44 @@ namespace VaultDataLayer.Repositories
                     new MySqlParameter("@productId", productId)).FirstOrDefault() ?? 0
             };
         }
+
+        #region Product parents
+
+        public IQueryable<Product> All
+        {
+            get { return Context.Products; }
+        }
+
+        public IQueryable<Product> AllIncluding(params Expression<Func<Product, object>>[] includeProperties)
+        {
+            IQueryable<Product> query = Context.Products;
+            foreach (var includeProperty in includeProperties)
+                query = query.Include(includeProperty);
+            return query;
+        }
+
+        /// <summary>
+        /// Gives the products without an Etilize product the one whose manufacturer part number is theirs.
+        /// </summary>
+        public void AssignProductEtilizeXrefs()
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE Product p JOIN EtilizeProductAttribute a ON a.attributename = 'Manufacturer Part Number' AND a.displayvalue = p.MfgPartNo " +
+                "SET p.EtilizeProductId = a.productid WHERE p.EtilizeProductId IS NULL");
+        }
+
+        public bool AssignProductParentId(int productId, int productParentId)
+        {
+            return Context.Database.ExecuteSqlCommand("UPDATE Product SET ProductParentId = @parentId, ModifyDate = NOW() WHERE ProductId = @productId",
+                new MySqlParameter("@parentId", productParentId), new MySqlParameter("@productId", productId)) > 0;
+        }
+
+        public void AddProductNote(int productId, string noteType, string noteText, int userId)
+        {
+            Context.Database.ExecuteSqlCommand("INSERT INTO ProductNote (ProductId, NoteType, NoteText, CreateDate, CreateUser) VALUES (@productId, @type, @text, NOW(), @userId)",
+                new MySqlParameter("@productId", productId), new MySqlParameter("@type", noteType), new MySqlParameter("@text", noteText), new MySqlParameter("@userId", userId));
+        }
+
+        #endregion
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using MySql.Data.MySqlClient;
 using VaultDbModel;
@@ -24,6 +25,12 @@ namespace VaultDataLayer.Repositories
                 "THEN CONCAT('The vendor''s system is down from ', UnavailableFrom, ' to ', UnavailableTo, '.') ELSE '' END FROM Vendor WHERE VendorId = @vendorId",
                 new MySqlParameter("@at", at), new MySqlParameter("@vendorId", vendorId)).FirstOrDefault() ?? "The vendor is unknown.";
             return errorResponse == "";
+        }
+
+        public IEnumerable<vVendorUnitOfMeasureRule> AllVendorUnitOfMeasureRules()
+        {
+            return Context.Database.SqlQuery<vVendorUnitOfMeasureRule>(
+                "SELECT VendorId, VendorUnitOfMeasure, ProductUnitOfMeasureId, ManualReview FROM VendorUnitOfMeasureRule").ToList();
         }
     }
 }

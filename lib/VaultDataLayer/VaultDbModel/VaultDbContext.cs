@@ -92,6 +92,9 @@ namespace VaultDbModel
         public DbSet<VendorOrderLine> VendorOrderLines { get; set; }
         public DbSet<TicketAgent> TicketAgents { get; set; }
         public DbSet<TicketCommentUpdate> TicketCommentUpdates { get; set; }
+        public DbSet<Product> Products { get; set; }
+        public DbSet<ProductParent> ProductParents { get; set; }
+        public DbSet<ProductStatus> ProductStatuses { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

@@ -12,5 +12,6 @@ namespace VaultDbModel
         [Key, DatabaseGenerated(DatabaseGeneratedOption.None)]
         public int VendorId { get; set; }
         public string Name { get; set; }
+        public bool Active { get; set; }
     }
 }
