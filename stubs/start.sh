@@ -10,6 +10,7 @@ bash stubs/services.sh
 mariadb -uroot vault < stubs/demo.sql
 mkdir -p "$SVC/ftproot/vendors" && cp -n tests/SyteFen.Tests/VendorFiles/* "$SVC/ftproot/vendors/"
 mkdir -p "$SVC/standin" && cp -rn tests/SyteFen.Tests/StandInFiles/. "$SVC/standin/"
+sed -i "s/127.0.0.1:8091/127.0.0.1:8089/" "$SVC/standin/GET/zendesk/api/v2/search.json"   # Zendesk's next page, on this stand-in
 mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process" "$SVC/salesforce/outbound"
 cp -n tests/SyteFen.Tests/AmazonReports/* "$SVC/amazon/process/"
 dotnet build SyteFen.slnx -c Release -nologo -v q
