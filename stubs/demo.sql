@@ -348,8 +348,8 @@ REPLACE INTO Category (CategoryId, Name, ParentCategoryId) VALUES
 REPLACE INTO ProductListing (ProductListingId, ProductParentId, EtilizeProductId, EtilizeCategoryId, MfgPartNo, ModifyDate) VALUES (16002, 16002, 16002, 4830, 'CASE-15', NOW());
 DELETE FROM ProductParentCategoryXref WHERE ProductParentId = 16002;
 DELETE FROM EtilizeProductAttribute WHERE productid = 16002;
-INSERT INTO EtilizeProductAttribute (productid, categoryid, headername, attributename, displayvalue) VALUES
-  (16002, 4830, 'General Information', 'Product Type', 'Carrying Case'), (16002, 4830, 'General Information', 'Application/Usage', 'Notebook');
+INSERT INTO EtilizeProductAttribute (productid, categoryid, headerid, headername, headerdisplayorder, attributename, attributedisplayorder, displayvalue) VALUES
+  (16002, 4830, 1, 'General Information', 1, 'Product Type', 1, 'Carrying Case'), (16002, 4830, 1, 'General Information', 1, 'Application/Usage', 2, 'Notebook');
 UPDATE Task SET LastFileDate = '2026-01-01' WHERE TaskId = 16006;
 INSERT IGNORE INTO Parameter (ParamName) VALUES ('ZendeskAuthorizationKey');
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)

@@ -715,8 +715,8 @@ CREATE TABLE IF NOT EXISTS NeweggOrderLine (
   NeweggOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
   NeweggOrderId VARCHAR(50) NOT NULL,
   SellerPartNo VARCHAR(100) NULL,
-  OrderedQty INT NULL,
-  Description VARCHAR(500) NULL
+  Description VARCHAR(500) NULL,
+  OrderedQty INT NOT NULL DEFAULT 0
 );
 
 -- Order adjustments (returns): the marketplace's reference (RMA number), the return shipments, the items returned
@@ -1250,8 +1250,8 @@ LEFT JOIN OrderStatus ps ON ps.OrderStatusId = p.OrderStatusId
 LEFT JOIN Vendor v ON v.VendorId = p.VendorId;
 
 -- Product categories (vCategoryPath: each category's path of names from the top, ' / ' between), the product
--- parents' categories, and the Etilize content: categories (BusinessRuleMapping: products of the category are put in a
--- category by business rules, ProductCategoryMapping) and the products' attributes.
+-- parents' categories, the Etilize categories whose products are put in a category by business rules
+-- (ProductCategoryMapping), and the Etilize products' attributes.
 CREATE TABLE IF NOT EXISTS Category (
   CategoryId INT PRIMARY KEY,
   Name VARCHAR(100) NOT NULL,
@@ -1281,19 +1281,20 @@ CREATE TABLE IF NOT EXISTS ProductCategoryProcessingLog (
   CreateDate DATETIME NOT NULL
 );
 
-CREATE TABLE IF NOT EXISTS EtilizeCategory (
-  EtilizeCategoryId INT PRIMARY KEY,
-  Name VARCHAR(100) NOT NULL,
-  BusinessRuleMapping TINYINT(1) NOT NULL DEFAULT 0
+CREATE TABLE IF NOT EXISTS EtilizeBusinessRuleCategory (
+  EtilizeCategoryId INT PRIMARY KEY
 );
-INSERT IGNORE INTO EtilizeCategory (EtilizeCategoryId, Name, BusinessRuleMapping) VALUES (140, 'Carrying Cases', 1), (4830, 'Carrying Cases', 1);
+INSERT IGNORE INTO EtilizeBusinessRuleCategory (EtilizeCategoryId) VALUES (140), (4830);
 
 CREATE TABLE IF NOT EXISTS EtilizeProductAttribute (
   productid INT NOT NULL,
   categoryid INT NOT NULL,
-  headername VARCHAR(100) NOT NULL,
-  attributename VARCHAR(100) NOT NULL,
-  displayvalue VARCHAR(1000) NULL
+  headerid INT NOT NULL,
+  headername VARCHAR(255) NOT NULL,
+  headerdisplayorder INT NOT NULL,
+  attributename VARCHAR(255) NOT NULL,
+  attributedisplayorder INT NOT NULL,
+  displayvalue VARCHAR(4000) NULL
 );
 
 -- The items the company ordered from the vendor.

@@ -212,10 +212,10 @@ namespace SyteFen.Tests
 
             Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
             string assigned = LeadFile("Assigned")[1];
-            Assert.StartsWith("\"New\",\"rep.one@company.example\",\"Hot\",\"Ecommerce Order\",\"Ann\",\"Buyer\",\"--\",\"512-555-0100\",\"1 Main St\",\"Austin\",\"TX\",\"78701\",\"16011\",\"8\"", assigned);
+            Assert.StartsWith("New,rep.one@company.example,Hot,Ecommerce Order,Ann,Buyer,--,512-555-0100,1 Main St,Austin,TX,78701,16011,8,Assigned User,", assigned);
             Assert.Contains("Tracking #: 1Z1616011", assigned);
             Assert.Contains("Qty: 30  MfgPartNo: LEAD-MPN-1", assigned);
-            Assert.Contains("\"Bob\",\"Other\"", LeadFile("Queue")[1]);
+            Assert.Contains(",Bob,Other,", LeadFile("Queue")[1]);
             Assert.Equal("16011 Assigned User 16001,16012 Queue", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', OrderLeadId, LeadExportType, AssignedUserId) ORDER BY OrderLeadId) FROM OrderLead WHERE ExportDate IS NOT NULL"));
             Assert.Equal(1L, db.Scalar("SELECT COUNT(*) FROM Email WHERE EmailType = 'Salesforce Lead Result' AND Body LIKE '%1 leads were assigned to Assigned users file%'"));
         }
@@ -231,7 +231,7 @@ namespace SyteFen.Tests
             ExportLeads();
 
             Assert.Equal(2, LeadFile("Assigned").Length - 1);
-            Assert.Contains("\"16013\"", LeadFile("ExportErrors")[1]);
+            Assert.Contains(",16013,9,", LeadFile("ExportErrors")[1]);
             Assert.Equal("16011 16001,16012 16002,16013 Duplicate Lead. Related to Lead Id 16011", db.Scalar(
                 "SELECT GROUP_CONCAT(CONCAT_WS(' ', OrderLeadId, IF(ExportError IS NULL, AssignedUserId, ExportError)) ORDER BY OrderLeadId) FROM OrderLead"));
         }
@@ -250,7 +250,8 @@ namespace SyteFen.Tests
                       "REPLACE INTO ProductListing (ProductListingId, ProductParentId, EtilizeProductId, EtilizeCategoryId, ModifyDate) VALUES (@id, @id, @id, @categoryId, NOW())",
                 new MySqlParameter("@id", productParentId), new MySqlParameter("@categoryId", etilizeCategoryId));
             foreach (string usage in usages)
-                db.Scalar("INSERT INTO EtilizeProductAttribute (productid, categoryid, headername, attributename, displayvalue) VALUES (@id, @categoryId, 'General Information', 'Application/Usage', @usage)",
+                db.Scalar("INSERT INTO EtilizeProductAttribute (productid, categoryid, headerid, headername, headerdisplayorder, attributename, attributedisplayorder, displayvalue) " +
+                          "VALUES (@id, @categoryId, 1, 'General Information', 1, 'Application/Usage', 1, @usage)",
                     new MySqlParameter("@id", productParentId), new MySqlParameter("@categoryId", etilizeCategoryId), new MySqlParameter("@usage", usage));
         }
 

@@ -58,11 +58,14 @@ namespace Calvino.EnterpriseLibrary
         }
 
         /// <summary>
-        /// The value as a CSV field: in double quotes, its double quotes doubled; empty quotes when null.
+        /// The value as a CSV field: quoted, its quotes doubled, when it holds a comma, a quote or a line break; empty
+        /// when null.
         /// </summary>
         public static string ToStringForCsvFile(this string value)
         {
-            return "\"" + (value ?? "").Replace("\"", "\"\"") + "\"";
+            if (value == null)
+                return "";
+            return value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? value : "\"" + value.Replace("\"", "\"\"") + "\"";
         }
     }
 }

@@ -5,15 +5,16 @@ using VaultDbModel;
 
 namespace VaultDataLayer.Repositories
 {
-    /// <summary>
-    /// The Etilize content of the products.
-    /// </summary>
     public class EtilizeRepository : RepositoryBase
     {
+        /// <summary>
+        /// The product's attributes in the category, in their headers' and their own display order.
+        /// </summary>
         public IEnumerable<vEtilizeProductAttribute> AllEtilizeBasicProductAttributesById(int etilizeProductId, int etilizeCategoryId)
         {
             return Context.Database.SqlQuery<vEtilizeProductAttribute>(
-                "SELECT attributename, displayvalue FROM EtilizeProductAttribute WHERE productid = @productId AND categoryid = @categoryId",
+                "SELECT headerid, headername, headerdisplayorder, attributename, attributedisplayorder, displayvalue FROM EtilizeProductAttribute " +
+                "WHERE productid = @productId AND categoryid = @categoryId ORDER BY headerdisplayorder, attributedisplayorder",
                 new MySqlParameter("@productId", etilizeProductId), new MySqlParameter("@categoryId", etilizeCategoryId)).ToList();
         }
     }

@@ -29,7 +29,7 @@ namespace VaultDataLayer.Repositories
                 "SELECT l.ProductParentId, MIN(l.EtilizeProductId) AS EtilizeProductId, MIN(l.EtilizeCategoryId) AS EtilizeCategoryId, " +
                 "(SELECT MIN(a.displayvalue) FROM EtilizeProductAttribute a JOIN ProductListing p ON p.EtilizeProductId = a.productid " +
                 "WHERE p.ProductParentId = l.ProductParentId AND a.attributename = 'Product Type') AS EtilizeProductType " +
-                "FROM ProductListing l JOIN EtilizeCategory c ON c.EtilizeCategoryId = l.EtilizeCategoryId AND c.BusinessRuleMapping = 1 " +
+                "FROM ProductListing l JOIN EtilizeBusinessRuleCategory c ON c.EtilizeCategoryId = l.EtilizeCategoryId " +
                 "WHERE l.ProductParentId IS NOT NULL AND l.EtilizeProductId IS NOT NULL " +
                 "AND NOT EXISTS (SELECT 1 FROM ProductParentCategoryXref x WHERE x.ProductParentId = l.ProductParentId) GROUP BY l.ProductParentId").ToList();
         }

@@ -13,7 +13,7 @@ namespace VaultDbModel
         public int NeweggOrderLineId { get; set; }
         public string NeweggOrderId { get; set; }
         public string SellerPartNo { get; set; }
-        public int? OrderedQty { get; set; }
         public string Description { get; set; }
+        public int OrderedQty { get; set; }
     }
 }

@@ -11,7 +11,11 @@ namespace VaultDbModel
     /// </summary>
     public class vEtilizeProductAttribute
     {
+        public int headerid { get; set; }
+        public string headername { get; set; }
+        public int headerdisplayorder { get; set; }
         public string attributename { get; set; }
+        public int attributedisplayorder { get; set; }
         public string displayvalue { get; set; }
     }
 
