@@ -561,3 +561,87 @@ SELECT v.VendorId, p.VendorSku, p.MfgName, p.MfgPartNo, 9, '2026-01-01' FROM Ven
 JOIN (SELECT 'VS-1001' VendorSku, 'Hasbro' MfgName, 'C1009' MfgPartNo UNION ALL SELECT 'VS-0001', 'Acme', 'A-0001') p
 WHERE v.Name IN ('Synnex', 'TechData', 'Transamerican')
 ON DUPLICATE KEY UPDATE QtyAvailable = 9, InventoryDate = '2026-01-01';
+
+-- issue 16: the processor 'SyteFen' mails the queued mails that are due (16001; 16002 is due tomorrow), moves
+-- workflow request 16001 (product parent 16001) from its initial state to its review, doing IT's activity, scores the
+-- Amazon business order 16001 as a Warm lead (score 5) and exports it for a sales rep to /tmp/sytefen-svc/salesforce/outbound/,
+-- puts the notebook case of product parent 16002 (Etilize product 16002) in its category, and takes the Zendesk tickets of
+-- the stand-in (tests/SyteFen.Tests/StandInFiles/*/zendesk, with 8089 for 8091): ticket 16031 about order 16031 gets its
+-- order id, purchaser and agent sent back, TD's shipment notice of PO-16032 becomes a package, and the customer's
+-- Saturday ticket 16032 an out of office comment; the product processor gives Ingram Micro's unassigned products their
+-- parents: 16011 that of its key data (16011), 16012 a new one (outside 08:15-11:00, when it pauses).
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (16001, 'CALVINOEmailProcessor', 'CALVINO Email Processor', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
+  (16002, 'WorkflowTasks', 'Workflow Tasks', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
+  (16003, 'CalvinoLeadScore', 'Calvino Lead Score', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
+  (16004, 'SalesforceLeadExports', 'Salesforce Lead Exports', 'SyteFen', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
+  (16005, 'ProductCategoryMapping', 'Product Category Mapping', 'SyteFen', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (16006, 'ProcessZendeskTickets', 'Process Zendesk Tickets', 'SyteFen', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
+  (16007, 'CalvinoProductProcessor', 'Calvino Product Processor', 'SyteFen', 'Local', 'Interval', 30, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
+REPLACE INTO Email (EmailId, EmailType, EmailFrom, EmailTo, Subject, Body, Status, DeliveryDate, CreateDate, CreateUser) VALUES
+  (16001, 'Report', 'reports@company.example', 'sales.team@company.example', 'Daily sales report', '<p>Orders: 12</p>', 'SCHEDULED', '2026-12-01', '2026-12-01', 3),
+  (16002, 'Report', 'reports@company.example', 'sales.team@company.example', 'Weekly sales report', '<p>Orders: 80</p>', 'SCHEDULED', '2099-01-01', '2026-12-01', 3);
+REPLACE INTO WorkflowState (StateId, Name, StateTypeId, NextStateId) VALUES
+  (16001, 'New Product Submitted', 1, 16002), (16002, 'New Product Review', 2, 16003), (16003, 'New Product Approved', 3, NULL);
+REPLACE INTO WorkflowStateActivity (StateId, ActivityTypeId) VALUES (16002, 1), (16002, 2);
+DELETE FROM RequestActivity WHERE RequestId = 16001;
+DELETE FROM RequestAction WHERE RequestId = 16001;
+DELETE FROM ProductParentMarketplaceOverride WHERE ProductParentId = 16001;
+REPLACE INTO Request (RequestId, CurrentStateId, CreateDate, CreateUser) VALUES (16001, 16001, '2026-12-18', 3);
+REPLACE INTO RequestDataItem (RequestDataItemId, RequestId, DataItemTypeName, Value) VALUES (16001, 16001, 'ProductParentId', '16001');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT 16004, ParameterId, '/tmp/sytefen-svc/salesforce/outbound/' FROM Parameter WHERE ParamName = 'ExportFilePath'
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT INTO `User` (UserId, UserName, SalesRep) VALUES (16001, 'rep.one@company.example', 1), (16002, 'rep.two@company.example', 1)
+ON DUPLICATE KEY UPDATE SalesRep = 1;
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (16001, 'Amazon Leads', 1);
+REPLACE INTO ProductListing (ProductListingId, ProductId, ProductParentId, EtilizeCategoryId, MfgPartNo, ModifyDate) VALUES (16001, 16001, 16001, 16001, 'LEAD-MPN-1', NOW());
+REPLACE INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (16001, 16001, 16001, 'CALVINO16001', 42.50, 5);
+REPLACE INTO EtilizeCategoryLeadScore (EtilizeCategoryId, LeadScore) VALUES (16001, 2);
+DELETE FROM OrderLead WHERE OrderId = 16001;
+DELETE FROM OrderLine WHERE OrderId = 16001;
+DELETE FROM OrderAddress WHERE OrderId = 16001;
+REPLACE INTO `Order` (OrderId, MarketplaceOrderId, SalesChannelId, IsBusinessOrder, OrderContactName, OrderContactPhone, OrderDate, CreateDate, CreateUser)
+VALUES (16001, '114-1600000-0016001', 16001, 1, 'Ann Buyer', '512-555-0100', '2026-12-10', '2026-12-10', 1);
+INSERT INTO OrderAddress (OrderId, ShipTo, Address1, City, State, PostalCode, AddressType) VALUES (16001, 1, '1 Main St', 'Austin', 'TX', '78701', 'Commercial');
+REPLACE INTO VendorPurchaseOrder (VendorPurchaseOrderId, OrderId, VendorId, PurchaseOrderNo, OrderStatusId, CreateDate) VALUES (16001, 16001, 4, 'PO-16001', 3, '2026-12-10');
+INSERT INTO OrderLine (OrderId, ProductParentId, Quantity, UnitPrice, VendorPurchaseOrderId) VALUES (16001, 16001, 20, 40.00, 16001);
+INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchaseOrderId, VendorOrderNo, Status) VALUES (16001, 16001, 4, 16001, 'DH-16001', 'Shipped');
+INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierDescription, ShipDate) VALUES (16001, 16001, '1Z1600000000000001', 'UPS Ground', '2026-12-11');
+INSERT IGNORE INTO AmazonOrderNew (AmazonOrderNewId, AmazonOrderId, PurchaseDate, LastUpdateDate, OrderStatus, ModifyDate, ModifyUser) VALUES (16001, '114-1600000-0016001', '2026-12-10', '2026-12-11', 'Shipped', '2026-12-11', 1);
+INSERT IGNORE INTO AmazonOrderLineNew (AmazonOrderLineId, AmazonOrderNewId, OrderItemId, SellerSku, Title, QuantityOrdered, QuantityShipped) VALUES (16001, 16001, '1', 'CALVINO16001', 'Wireless Mouse', 20, 20);
+REPLACE INTO Category (CategoryId, Name, ParentCategoryId) VALUES
+  (16001, 'Computers & Tablets', NULL), (16002, 'Laptops & Notebooks', 16001), (16003, 'Bags, Cases & Covers', 16002);
+REPLACE INTO ProductListing (ProductListingId, ProductParentId, EtilizeProductId, EtilizeCategoryId, MfgPartNo, ModifyDate) VALUES (16002, 16002, 16002, 4830, 'CASE-15', NOW());
+DELETE FROM ProductParentCategoryXref WHERE ProductParentId = 16002;
+DELETE FROM EtilizeProductAttribute WHERE productid = 16002;
+INSERT INTO EtilizeProductAttribute (productid, categoryid, headerid, headername, headerdisplayorder, attributename, attributedisplayorder, displayvalue) VALUES
+  (16002, 4830, 1, 'General Information', 1, 'Product Type', 1, 'Carrying Case'), (16002, 4830, 1, 'General Information', 1, 'Application/Usage', 2, 'Notebook');
+UPDATE Task SET LastFileDate = '2026-01-01' WHERE TaskId = 16006;
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('ZendeskAuthorizationKey');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT 16006, ParameterId, 'YWdlbnRAY29tcGFueS5leGFtcGxlL3Rva2VuOnNlY3JldA==' FROM Parameter WHERE ParamName = 'ZendeskAuthorizationKey'
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+REPLACE INTO TicketField (ZendeskTicketFieldId, Title) VALUES (16001, 'vault internal order id'), (16002, 'vault internal assigned user'), (16003, 'assignee');
+REPLACE INTO TicketAgent (ZendeskUserId, UserId, Name) VALUES (16001001, 16001, 'Rep One');
+DELETE u FROM TicketFieldUpdate u JOIN Ticket t ON t.TicketId = u.TicketId WHERE t.ZendeskTicketId BETWEEN 16031 AND 16033;
+DELETE u FROM TicketCommentUpdate u JOIN Ticket t ON t.TicketId = u.TicketId WHERE t.ZendeskTicketId BETWEEN 16031 AND 16033;
+DELETE FROM Ticket WHERE ZendeskTicketId BETWEEN 16031 AND 16033;
+INSERT INTO `Order` (OrderId, MarketplaceOrderId, AssignedUserId, OrderDate, CreateDate, CreateUser) VALUES
+  (16031, '114-1600000-0016031', 16001, '2026-12-09', '2026-12-09', 1), (16032, 'DEMO-16032', NULL, '2026-12-09', '2026-12-09', 1)
+ON DUPLICATE KEY UPDATE AssignedUserId = VALUES(AssignedUserId);
+REPLACE INTO VendorPurchaseOrder (VendorPurchaseOrderId, OrderId, VendorId, PurchaseOrderNo, OrderStatusId, CreateDate) VALUES (16032, 16032, 4, 'PO-16032', 2, '2026-12-09');
+INSERT IGNORE INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchaseOrderId, VendorOrderNo, Status) VALUES (16032, 16032, 4, 16032, 'TD-16032', 'Submitted');
+DELETE i FROM VendorOrderPackageItem i JOIN VendorOrderPackage p ON p.VendorOrderPackageId = i.VendorOrderPackageId WHERE p.VendorOrderId = 16032;
+DELETE FROM VendorOrderPackage WHERE VendorOrderId = 16032;
+REPLACE INTO VendorOrderLine (VendorOrderLineId, VendorOrderId, MfgPartNo, QtyOrdered) VALUES (16032, 16032, 'M185', 2);
+REPLACE INTO ProductParent (ProductParentId, MfgPartNo, MfgPartNoStripped, ProductUnitOfMeasureId, ProductIdentifierTypeId, ProductIdentifierValue, LocaleId,
+  ProductStatusId, CreateVendorId, CreateDate, CreateUser) VALUES (16011, 'M-185-W16', 'M185W16', 2, 1, '097855016001', 1, 1, 4, '2026-12-01', 3);
+DELETE FROM ProductParent WHERE MfgPartNo = 'NEW-PART-16012';
+DELETE FROM ProductNote WHERE ProductId IN (16011, 16012);
+REPLACE INTO Product (ProductId, MfgName, MfgPartNo, ProductParentId, VendorId, ProductIdentifierTypeId, ProductIdentifierValue, ProductUnitOfMeasureId, LocaleId, Valid, CreateDate, CreateUser)
+VALUES (16011, 'Logitech', 'M185-W16', 1, 7, 1, '097855016001', 2, 1, 1, '2026-12-18', 1), (16012, 'Logitech', 'NEW-PART-16012', 1, 7, NULL, NULL, 2, 1, 1, '2026-12-18', 1);
+REPLACE INTO ProductDescription (ProductId, UnitOfMeasure) VALUES (16011, 'BX'), (16012, 'EA');

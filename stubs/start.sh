@@ -14,7 +14,8 @@ mkdir -p "$SVC/ftproot/home/sftpuser/vendors" && cp -n tests/SyteFen.Tests/Vendo
 [ -e /home/sftpuser/vendors ] || ln -s "$SVC/ftproot/home/sftpuser/vendors" /home/sftpuser/vendors
 mkdir -p "$SVC/vendorfiles/SunrisePriceAvailability"
 mkdir -p "$SVC/standin" && cp -rn tests/SyteFen.Tests/StandInFiles/. "$SVC/standin/"
-mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process"
+sed -i "s/127.0.0.1:8091/127.0.0.1:8089/" "$SVC/standin/GET/zendesk/api/v2/search.json"   # Zendesk's next page, on this stand-in
+mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process" "$SVC/salesforce/outbound"
 cp -n tests/SyteFen.Tests/AmazonReports/* "$SVC/amazon/process/"
 mkdir -p "$SVC"/ftproot/rakuten/{orders,payments,inventory,tracking} "$SVC/ftproot/NewSku/Results"
 cp -n tests/SyteFen.Tests/RakutenFiles/RakutenOrders_* "$SVC/ftproot/rakuten/orders/"

@@ -4,7 +4,8 @@
 CREATE TABLE IF NOT EXISTS `User` (
   UserId INT AUTO_INCREMENT PRIMARY KEY,
   UserName VARCHAR(256) NOT NULL UNIQUE,
-  FirstName VARCHAR(100) NULL
+  FirstName VARCHAR(100) NULL,
+  SalesRep TINYINT(1) NOT NULL DEFAULT 0          -- assigned the Salesforce leads in turn
 );
 
 CREATE TABLE IF NOT EXISTS Task (
@@ -112,7 +113,7 @@ CREATE TABLE IF NOT EXISTS Vendor (
 );
 
 INSERT IGNORE INTO Vendor (VendorId, Name) VALUES
-  (1, 'AcdDistribution'), (2, 'Arbitech'), (3, 'Asi'), (4, 'DAndH'), (5, 'DouglasStewart'), (6, 'Essendant'),
+  (100, 'CALVINO'), (1, 'AcdDistribution'), (2, 'Arbitech'), (3, 'Asi'), (4, 'DAndH'), (5, 'DouglasStewart'), (6, 'Essendant'),
   (7, 'IngramMicro'), (8, 'Keystone'), (13, 'BlueStar');
 
 CREATE TABLE IF NOT EXISTS VendorProductCategory (
@@ -128,11 +129,21 @@ CREATE TABLE IF NOT EXISTS VendorProductCategory (
   UNIQUE (VendorId, Code)
 );
 
--- The catalog: one product per manufacturer and part number.
+-- The catalog: one product per manufacturer and part number, grouped under a product parent (a new one under the
+-- parent CALVINO-UNASSIGNED (1) until CalvinoProductProcessor assigns it), with the key data that match it to one.
 CREATE TABLE IF NOT EXISTS Product (
   ProductId INT AUTO_INCREMENT PRIMARY KEY,
   MfgName VARCHAR(50) NOT NULL,
   MfgPartNo VARCHAR(50) NOT NULL,
+  MfgPartNoStripped VARCHAR(50) AS (UPPER(REGEXP_REPLACE(MfgPartNo, '[^0-9A-Za-z]', ''))) PERSISTENT,
+  ProductParentId INT NOT NULL DEFAULT 1,
+  VendorId INT NULL,                              -- the vendor whose feed brought it
+  ProductIdentifierTypeId INT NULL,               -- e.g. UPC
+  ProductIdentifierValue VARCHAR(50) NULL,
+  ProductUnitOfMeasureId INT NULL,
+  LocaleId INT NULL DEFAULT 1,                    -- 1: en-US
+  Valid TINYINT(1) NULL,
+  EtilizeProductId INT NULL,
   Description VARCHAR(1000) NULL,
   Upc VARCHAR(50) NULL,
   CarrierShipWeight DECIMAL(8,2) NULL,            -- pounds, as the carrier weighed a package holding one unit
@@ -190,6 +201,9 @@ CREATE TABLE IF NOT EXISTS `Order` (
   Status VARCHAR(50) NOT NULL DEFAULT 'New',      -- New, then Processing once automatic order processing took it
   AssignedUserId INT NULL,                        -- the purchaser
   ShippingCost DECIMAL(12,2) NULL,                -- what the carriers invoiced
+  IsBusinessOrder TINYINT(1) NOT NULL DEFAULT 0,
+  OrderContactName VARCHAR(255) NULL,
+  OrderContactPhone VARCHAR(50) NULL,
   OrderDate DATETIME NOT NULL,
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL,
@@ -244,7 +258,13 @@ CREATE TABLE IF NOT EXISTS VendorOrderPackage (
   VendorOrderId INT NOT NULL,
   TrackingNo VARCHAR(100) NULL,
   CarrierCode VARCHAR(50) NULL,
+  CarrierDescription VARCHAR(100) NULL,
   ShipDate DATETIME NULL,
+  EntryMethod VARCHAR(20) NULL,                   -- how it came: Email (the vendor's shipment notice), ...
+  CreateDate DATETIME NULL,
+  CreateUser INT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL,
   FOREIGN KEY (VendorOrderId) REFERENCES VendorOrder (VendorOrderId)
 );
 
@@ -253,6 +273,10 @@ CREATE TABLE IF NOT EXISTS VendorOrderPackageItem (
   VendorOrderPackageId INT NOT NULL,
   MfgPartNo VARCHAR(255) NULL,
   QtyShipped INT NULL,
+  CreateDate DATETIME NULL,
+  CreateUser INT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL,
   FOREIGN KEY (VendorOrderPackageId) REFERENCES VendorOrderPackage (VendorOrderPackageId)
 );
 
@@ -550,7 +574,7 @@ LEFT JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.Pro
 LEFT JOIN ProductListing l ON l.ProductListingId = c.ProductListingId;
 
 CREATE OR REPLACE VIEW vProductListing AS
-SELECT c.ProductListingSalesChannelId, l.ProductParentId, c.SalesChannelId, c.SourceProductId, x.MarketplaceProductListingXrefId, x.MarketplaceSku,
+SELECT c.ProductListingSalesChannelId, l.ProductParentId, c.SalesChannelId, c.SellerSku, l.MfgPartNo, c.SourceProductId, x.MarketplaceProductListingXrefId, x.MarketplaceSku,
        src.SourceDescription AS MarketplaceProductListingSource, s.StatusName AS MarketplaceProductListingStatus
 FROM ProductListingSalesChannel c
 JOIN ProductListing l ON l.ProductListingId = c.ProductListingId
@@ -609,10 +633,11 @@ CREATE TABLE IF NOT EXISTS MarketplaceListingAttribute (
 -- VendorOrderTrackingUpdate (the company's integration service sends them to the vendors), ProductCarrierShipWeightUpdate.
 CREATE TABLE IF NOT EXISTS OrderStatus (
   OrderStatusId INT PRIMARY KEY,
-  Description VARCHAR(50) NOT NULL UNIQUE
+  Description VARCHAR(50) NOT NULL UNIQUE,
+  IncludeInAnalytics TINYINT(1) NOT NULL DEFAULT 1
 );
-INSERT IGNORE INTO OrderStatus (OrderStatusId, Description) VALUES
-  (1, 'Awaiting Vendor Submission'), (2, 'Submitted to Vendor'), (3, 'Shipped'), (4, 'Cancelled');
+INSERT IGNORE INTO OrderStatus (OrderStatusId, Description, IncludeInAnalytics) VALUES
+  (1, 'Awaiting Vendor Submission', 1), (2, 'Submitted to Vendor', 1), (3, 'Shipped', 1), (4, 'Cancelled', 0);
 
 -- The company's purchase order to a vendor for its order
 CREATE TABLE IF NOT EXISTS VendorPurchaseOrder (
@@ -662,7 +687,9 @@ CREATE TABLE IF NOT EXISTS OrderLine (
   ProductParentId INT NULL,
   Quantity INT NOT NULL,
   UnitPrice DECIMAL(12,2) NOT NULL,
-  UnitCost DECIMAL(12,2) NULL
+  UnitCost DECIMAL(12,2) NULL,
+  OrderStatusId INT NULL,                         -- the line's (none: as the order)
+  VendorPurchaseOrderId INT NULL                  -- the purchase order it is bought on
 );
 
 -- The support tickets (Zendesk; ZendeskCreateDate in UTC), with the sales channel and orders they are about.
@@ -673,7 +700,15 @@ CREATE TABLE IF NOT EXISTS Ticket (
   SalesChannelId INT NULL,
   MarketplaceOrderId VARCHAR(100) NULL,
   InternalOrderId INT NULL,
-  ZendeskCreateDate DATETIME NOT NULL
+  ZendeskCreateDate DATETIME NOT NULL,
+  ZendeskTicketId BIGINT NULL UNIQUE,
+  ZendeskTicketUrl VARCHAR(500) NULL,
+  Status VARCHAR(30) NULL,
+  AssigneeId BIGINT NULL,
+  RequesterId BIGINT NULL,
+  FromAddress VARCHAR(255) NULL,
+  ZendeskUpdateDate DATETIME NULL,                -- UTC
+  ModifyDate DATETIME NULL
 );
 
 -- Newegg's order items.
@@ -1021,8 +1056,13 @@ CREATE TABLE IF NOT EXISTS OrderAddress (
   OrderAddressId INT AUTO_INCREMENT PRIMARY KEY,
   OrderId INT NOT NULL,
   ShipTo TINYINT(1) NOT NULL DEFAULT 0,
+  Address1 VARCHAR(255) NULL,
+  Address2 VARCHAR(255) NULL,
+  Address3 VARCHAR(255) NULL,
   City VARCHAR(100) NULL,
-  State VARCHAR(50) NULL
+  State VARCHAR(50) NULL,
+  PostalCode VARCHAR(20) NULL,
+  AddressType VARCHAR(20) NULL                    -- Commercial or Residential
 );
 
 -- Amazon's settlement transactions, summed per order, type, SKU and quantity.
@@ -1365,3 +1405,265 @@ CREATE TABLE IF NOT EXISTS SynnexPriceAvailabilityImport (
 CREATE OR REPLACE VIEW SynnexPriceAvailability AS
 SELECT VendorSku, MfgName, MfgPartNo, Description, UpcCode AS Upc, CategoryCode, CategoryCode AS Category, UnitCost AS Cost, QtyAvail AS QtyAvailable
 FROM SynnexPriceAvailabilityImport;
+
+-- issue 16
+-- Workflow: a request leaves its initial state for the next one, where an action waits for the state's activities
+-- (those of an activity type marked SyteFen are done by the processor).
+CREATE TABLE IF NOT EXISTS WorkflowStatus (
+  StatusId INT PRIMARY KEY,
+  Name VARCHAR(30) NOT NULL UNIQUE
+);
+INSERT IGNORE INTO WorkflowStatus (StatusId, Name) VALUES (1, 'Open'), (2, 'InProgress'), (3, 'Complete');
+
+CREATE TABLE IF NOT EXISTS ActivityType (
+  ActivityTypeId INT PRIMARY KEY,
+  Name VARCHAR(50) NOT NULL,
+  SyteFen TINYINT(1) NOT NULL DEFAULT 0
+);
+INSERT IGNORE INTO ActivityType (ActivityTypeId, Name, SyteFen) VALUES (1, 'IT', 1), (2, 'Merchandising', 0);
+
+CREATE TABLE IF NOT EXISTS WorkflowState (
+  StateId INT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  StateTypeId INT NOT NULL,                       -- 1 Initial, 2 Normal, 3 Final
+  NextStateId INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS WorkflowStateActivity (
+  StateId INT NOT NULL,
+  ActivityTypeId INT NOT NULL,
+  PRIMARY KEY (StateId, ActivityTypeId)
+);
+
+CREATE TABLE IF NOT EXISTS Request (
+  RequestId INT AUTO_INCREMENT PRIMARY KEY,
+  CurrentStateId INT NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS RequestDataItem (
+  RequestDataItemId INT AUTO_INCREMENT PRIMARY KEY,
+  RequestId INT NOT NULL,
+  DataItemTypeName VARCHAR(100) NOT NULL,
+  Value VARCHAR(1000) NULL
+);
+
+CREATE TABLE IF NOT EXISTS RequestAction (
+  RequestActionId INT AUTO_INCREMENT PRIMARY KEY,
+  RequestId INT NOT NULL,
+  StateId INT NOT NULL,
+  StatusId INT NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS RequestActivity (
+  RequestActivityId INT AUTO_INCREMENT PRIMARY KEY,
+  RequestId INT NOT NULL,
+  RequestActionId INT NOT NULL,
+  ActivityTypeId INT NOT NULL,
+  StatusId INT NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+-- A product parent's review on the marketplaces (IT's activity of a workflow request).
+CREATE TABLE IF NOT EXISTS ProductParentMarketplaceOverride (
+  ProductParentMarketplaceOverrideId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductParentId INT NOT NULL,
+  MarketplaceId INT NOT NULL,
+  RequestId INT NULL,
+  Comments VARCHAR(500) NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  UNIQUE (ProductParentId, MarketplaceId)
+);
+
+-- Salesforce leads: each order scored once (CalvinoLeadScore: its business flag, address type, total, units and the
+-- lead scores of its products' Etilize categories); SalesforceLeadExports exports the leads of shipped orders.
+CREATE TABLE IF NOT EXISTS EtilizeCategoryLeadScore (
+  EtilizeCategoryId INT PRIMARY KEY,
+  LeadScore INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS OrderLead (
+  OrderLeadId INT AUTO_INCREMENT PRIMARY KEY,
+  MarketplaceId INT NULL,
+  MarketplaceOrderId VARCHAR(100) NULL,
+  OrderId INT NOT NULL UNIQUE,
+  IsBusinessOrder TINYINT(1) NOT NULL,
+  AddressType VARCHAR(20) NULL,
+  OrderTotal DECIMAL(12,2) NOT NULL,
+  UnitsOrdered INT NOT NULL,
+  ProductCategoryScore INT NOT NULL,
+  LeadScore INT NOT NULL,
+  LeadExportType VARCHAR(30) NULL,
+  AssignedUserId INT NULL,
+  ExportDate DATETIME NULL,
+  ExportError VARCHAR(500) NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NOT NULL
+);
+
+-- An order's lines with their product, the vendor they are bought from, and whether their statuses count.
+CREATE OR REPLACE VIEW vwOrderLineItem AS
+SELECT l.OrderLineId, l.OrderId, (SELECT MIN(pl.ProductId) FROM ProductListing pl WHERE pl.ProductParentId = l.ProductParentId) AS ProductId,
+       v.Name AS Vendor, IFNULL(ls.IncludeInAnalytics, 1) = 1 AS OrderLineItemStatusIncludeInAnalytics,
+       IFNULL(ps.IncludeInAnalytics, 1) = 1 AS VendorPurchasOrderStatusIncludeInAnalytics
+FROM OrderLine l
+LEFT JOIN OrderStatus ls ON ls.OrderStatusId = l.OrderStatusId
+LEFT JOIN VendorPurchaseOrder p ON p.VendorPurchaseOrderId = l.VendorPurchaseOrderId
+LEFT JOIN OrderStatus ps ON ps.OrderStatusId = p.OrderStatusId
+LEFT JOIN Vendor v ON v.VendorId = p.VendorId;
+
+-- Product categories (vCategoryPath: each category's path of names from the top, ' / ' between), the product
+-- parents' categories, the Etilize categories whose products are put in a category by business rules
+-- (ProductCategoryMapping), and the Etilize products' attributes.
+CREATE TABLE IF NOT EXISTS Category (
+  CategoryId INT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL,
+  ParentCategoryId INT NULL
+);
+
+CREATE OR REPLACE VIEW vCategoryPath AS
+WITH RECURSIVE p (CategoryId, CategoryPathByName) AS (
+  SELECT CategoryId, CAST(Name AS CHAR(1000)) FROM Category WHERE ParentCategoryId IS NULL
+  UNION ALL
+  SELECT c.CategoryId, CONCAT(p.CategoryPathByName, ' / ', c.Name) FROM Category c JOIN p ON p.CategoryId = c.ParentCategoryId)
+SELECT CategoryId, CategoryPathByName FROM p;
+
+CREATE TABLE IF NOT EXISTS ProductParentCategoryXref (
+  ProductParentId INT NOT NULL,
+  CategoryId INT NOT NULL,
+  IsPrimary TINYINT(1) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  PRIMARY KEY (ProductParentId, CategoryId)
+);
+
+CREATE TABLE IF NOT EXISTS ProductCategoryProcessingLog (
+  ProductCategoryProcessingLogId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductParentId INT NOT NULL,
+  Message VARCHAR(500) NOT NULL,
+  CreateDate DATETIME NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS EtilizeBusinessRuleCategory (
+  EtilizeCategoryId INT PRIMARY KEY
+);
+INSERT IGNORE INTO EtilizeBusinessRuleCategory (EtilizeCategoryId) VALUES (140), (4830);
+
+-- The items the company ordered from the vendor.
+CREATE TABLE IF NOT EXISTS VendorOrderLine (
+  VendorOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorOrderId INT NOT NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  QtyOrdered INT NOT NULL
+);
+
+-- Zendesk: each run stages the tickets updated lately with their custom fields, merges them into Ticket (linking the
+-- order a ticket names), and queues the field values to send back (TicketFieldUpdate, by the Zendesk fields' titles);
+-- the agents, and the comments queued on tickets (e.g. out of office) with their log.
+CREATE TABLE IF NOT EXISTS StagingZendeskTicket (
+  Url VARCHAR(500) NULL, ZendeskTicketId BIGINT NOT NULL, CreatedAt DATETIME NOT NULL, UpdatedAt DATETIME NOT NULL, Subject VARCHAR(500) NULL,
+  Description TEXT NULL, Priority VARCHAR(20) NULL, Status VARCHAR(30) NULL, AssigneeId BIGINT NULL, RequesterId BIGINT NULL, GroupId BIGINT NULL,
+  Tags TEXT NULL, CustomFields TEXT NULL, FromAddress VARCHAR(255) NULL, FromName VARCHAR(255) NULL
+);
+
+CREATE TABLE IF NOT EXISTS StagingZendeskTicketCustomField (
+  ZendeskTicketId BIGINT NOT NULL,
+  ZendeskTicketFieldId BIGINT NOT NULL,
+  Value VARCHAR(1000) NULL
+);
+
+CREATE TABLE IF NOT EXISTS TicketField (
+  ZendeskTicketFieldId BIGINT PRIMARY KEY,
+  Title VARCHAR(100) NOT NULL UNIQUE
+);
+
+CREATE TABLE IF NOT EXISTS TicketFieldUpdate (
+  TicketFieldUpdateId INT AUTO_INCREMENT PRIMARY KEY,
+  TicketId INT NOT NULL,
+  ZendeskTicketFieldId BIGINT NOT NULL,
+  UpdateValue VARCHAR(1000) NOT NULL,
+  Status VARCHAR(20) NOT NULL,                    -- Pending, Submitted
+  ZendeskJobId VARCHAR(100) NULL,
+  SubmitDate DATETIME NULL,
+  CreateDate DATETIME NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS TicketAgent (
+  ZendeskUserId BIGINT PRIMARY KEY,
+  UserId INT NULL,
+  Name VARCHAR(100) NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS TicketCommentUpdate (
+  TicketCommentUpdateId INT AUTO_INCREMENT PRIMARY KEY,
+  TicketId INT NOT NULL,
+  CommentType VARCHAR(30) NOT NULL,
+  Status VARCHAR(20) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS TicketCommentLog (
+  TicketCommentLogId INT AUTO_INCREMENT PRIMARY KEY,
+  TicketId INT NOT NULL,
+  Message VARCHAR(1000) NOT NULL,
+  CommentCreated TINYINT(1) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+
+-- Product parents: a product as the company sells it, whatever vendors' products stand under it (Products); the
+-- products' descriptions and notes, and the vendors' units of measure in the company's (ManualReview: a product of
+-- that unit is reviewed by hand when a parent of its part number and identifier has the company's unit).
+CREATE TABLE IF NOT EXISTS ProductParent (
+  ProductParentId INT AUTO_INCREMENT PRIMARY KEY,
+  MfgPartNo VARCHAR(50) NOT NULL,
+  MfgPartNoStripped VARCHAR(50) NULL,
+  ProductUnitOfMeasureId INT NULL,
+  ProductIdentifierTypeId INT NULL,
+  ProductIdentifierValue VARCHAR(50) NULL,
+  LocaleId INT NULL,
+  ProductStatusId INT NULL,
+  CreateVendorId INT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+INSERT IGNORE INTO ProductParent (ProductParentId, MfgPartNo, MfgPartNoStripped, CreateVendorId, CreateDate, CreateUser) VALUES
+  (1, 'CALVINO-UNASSIGNED', 'CALVINOUNASSIGNED', 100, '2026-01-01', 1), (2, 'CALVINO-MANUALREVIEW', 'CALVINOMANUALREVIEW', 100, '2026-01-01', 1);
+
+CREATE TABLE IF NOT EXISTS ProductStatus (
+  ProductStatusId INT PRIMARY KEY,
+  Description VARCHAR(50) NOT NULL
+);
+INSERT IGNORE INTO ProductStatus (ProductStatusId, Description) VALUES (1, 'Active'), (2, 'Archived');
+
+CREATE TABLE IF NOT EXISTS ProductDescription (
+  ProductId INT PRIMARY KEY,
+  UnitOfMeasure VARCHAR(20) NULL
+);
+
+CREATE TABLE IF NOT EXISTS ProductNote (
+  ProductNoteId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductId INT NOT NULL,
+  NoteType VARCHAR(50) NOT NULL,
+  NoteText VARCHAR(2000) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS VendorUnitOfMeasureRule (
+  VendorId INT NOT NULL,
+  VendorUnitOfMeasure VARCHAR(20) NOT NULL,
+  ProductUnitOfMeasureId INT NOT NULL,
+  ManualReview TINYINT(1) NOT NULL DEFAULT 0,
+  PRIMARY KEY (VendorId, VendorUnitOfMeasure, ProductUnitOfMeasureId)
+);

@@ -136,15 +136,18 @@ namespace SyteFen.BLL
             _mapping.Add("VendorOrderSubmissionRetry", typeof(VendorOrderSubmissionRetry));
             _mapping.Add("FileUploadProcessing", typeof(FileUploadProcessor));
             _mapping.Add("AutomaticOrderProcessing", typeof(AutomaticOrderProcessor));
-            //pending _mapping.Add("CalvinoProductProcessor", typeof(ProductProcessor));
-            //pending _mapping.Add("CALVINOEmailProcessor", typeof(CALVINOEmailProcessor));
+            _mapping.Add("CalvinoProductProcessor", typeof(ProductProcessor));
+            _mapping.Add("CALVINOEmailProcessor", typeof(CALVINOEmailProcessor));
             _mapping.Add("AutomatedReturnsProcessor", typeof(ReturnsProcessor));
             //pending _mapping.Add("BlitzDataUpdates", typeof(BlitzDataUpdates));
             _mapping.Add("EcommOrderProfitabilityTests", typeof(EcommProfitabilityTests));
-            //pending _mapping.Add("ProcessZendeskTickets", typeof(ProcessZendeskTickets));
+            _mapping.Add("ProcessZendeskTickets", typeof(ProcessZendeskTickets));
             _mapping.Add("AmazonTrackingExportRenroTix", typeof(AmazonTrackingUpdates));
             _mapping.Add("AmazonRenewedTrackingExport", typeof(AmazonTrackingUpdates));
-            //pending _mapping.Add("CalvinoLeadScore", typeof(SalesforceIntegration));
+            _mapping.Add("CalvinoLeadScore", typeof(SalesforceIntegration));
+            _mapping.Add("SalesforceLeadExports", typeof(SalesforceIntegration));
+            _mapping.Add("WorkflowTasks", typeof(WorkflowTasks));
+            _mapping.Add("ProductCategoryMapping", typeof(ProductCategoryMapping));
         }
 
         private static void AddMapping(string query, Type concreteType)

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.Linq;
+using System.Linq.Expressions;
 using MySql.Data.MySqlClient;
 using VaultDbModel;
 
@@ -91,6 +93,57 @@ namespace VaultDataLayer.Repositories
             return Context.Database.SqlQuery<vwProduct>(
                 "SELECT DISTINCT p.ProductId, l.ProductParentId, p.CarrierShipWeight AS ShipWeight FROM ProductListing l JOIN Product p ON p.ProductId = l.ProductId WHERE l.ProductParentId = @productParentId",
                 new MySqlParameter("@productParentId", productParentId)).ToList();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// The lead score of the product's Etilize category (0 when it has none).
+        /// </summary>
+        public ProductLeadScore GetProductLeadScore(int productId)
+        {
+            return new ProductLeadScore
+            {
+                LeadScore = Context.Database.SqlQuery<int?>("SELECT MAX(s.LeadScore) FROM ProductListing l JOIN EtilizeCategoryLeadScore s ON s.EtilizeCategoryId = l.EtilizeCategoryId WHERE l.ProductId = @productId",
+                    new MySqlParameter("@productId", productId)).FirstOrDefault() ?? 0
+            };
+        }
+
+        #region Product parents
+
+        public IQueryable<Product> All
+        {
+            get { return Context.Products; }
+        }
+
+        public IQueryable<Product> AllIncluding(params Expression<Func<Product, object>>[] includeProperties)
+        {
+            IQueryable<Product> query = Context.Products;
+            foreach (var includeProperty in includeProperties)
+                query = query.Include(includeProperty);
+            return query;
+        }
+
+        /// <summary>
+        /// Gives the products without an Etilize product the one whose manufacturer part number is theirs.
+        /// </summary>
+        public void AssignProductEtilizeXrefs()
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE Product p JOIN EtilizeProductAttribute a ON a.attributename = 'Manufacturer Part Number' AND a.displayvalue = p.MfgPartNo " +
+                "SET p.EtilizeProductId = a.productid WHERE p.EtilizeProductId IS NULL");
+        }
+
+        public bool AssignProductParentId(int productId, int productParentId)
+        {
+            return Context.Database.ExecuteSqlCommand("UPDATE Product SET ProductParentId = @parentId, ModifyDate = NOW() WHERE ProductId = @productId",
+                new MySqlParameter("@parentId", productParentId), new MySqlParameter("@productId", productId)) > 0;
+        }
+
+        public void AddProductNote(int productId, string noteType, string noteText, int userId)
+        {
+            Context.Database.ExecuteSqlCommand("INSERT INTO ProductNote (ProductId, NoteType, NoteText, CreateDate, CreateUser) VALUES (@productId, @type, @text, NOW(), @userId)",
+                new MySqlParameter("@productId", productId), new MySqlParameter("@type", noteType), new MySqlParameter("@text", noteText), new MySqlParameter("@userId", userId));
         }
 
         #endregion

@@ -33,5 +33,15 @@ namespace VaultDataLayer.Repositories
         {
             return Context.VendorOrders.Include(v => v.VendorPurchaseOrder).Where(v => v.VendorPurchaseOrder.PurchaseOrderNo == purchaseOrderNo).ToList();
         }
+
+        public IEnumerable<VendorOrderPackage> FindVendorOrderPackagesByOrderId(int orderId)
+        {
+            return Context.VendorOrderPackages.Where(p => p.VendorOrder.OrderId == orderId).ToList();
+        }
+
+        public IEnumerable<VendorOrderLine> GetVendorOrderLines(int vendorOrderId)
+        {
+            return Context.VendorOrderLines.Where(l => l.VendorOrderId == vendorOrderId).ToList();
+        }
     }
 }

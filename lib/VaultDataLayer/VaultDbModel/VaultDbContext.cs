@@ -94,6 +94,15 @@ namespace VaultDbModel
         // issue 19
         public DbSet<NeweggOrder> NeweggOrders { get; set; }
         public DbSet<NeweggFeed> NeweggFeeds { get; set; }
+        // issue 16
+        public DbSet<OrderLead> OrderLeads { get; set; }
+        public DbSet<vwOrderLineItem> vwOrderLineItems { get; set; }
+        public DbSet<VendorOrderLine> VendorOrderLines { get; set; }
+        public DbSet<TicketAgent> TicketAgents { get; set; }
+        public DbSet<TicketCommentUpdate> TicketCommentUpdates { get; set; }
+        public DbSet<Product> Products { get; set; }
+        public DbSet<ProductParent> ProductParents { get; set; }
+        public DbSet<ProductStatus> ProductStatuses { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
