@@ -13,6 +13,7 @@ namespace Calvino.EmailLibrary { }
 namespace Calvino.EnterpriseLibrary.AppException { }
 namespace Calvino.EnterpriseLibrary.Enums { }
 namespace Calvino.EnterpriseLibrary.SFtp { }
+namespace Calvino.EnterpriseLibrary.Web { }
 namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
@@ -21,6 +22,7 @@ namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Xml { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
+namespace Calvino.ProductLibrary.ProductFeed { }
 namespace Calvino.SearsApi { }
 namespace Calvino.UpdUpsLibrary { }
 namespace Calvino.Walmart { }

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using SyteFen.BLL;

@@ -7,6 +7,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Calvino.EnterpriseLibrary.ReadWriteCsv;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Calvino.IntegrationLibrary.Cart3D;
@@ -89,7 +90,7 @@ namespace SyteFen
 
                 if (TaskStatus != TaskStatusEnum.Failed)
                 {
-                    TaskLastRunFileDate = LastFileDate;
+                    TaskLastRunFileDate = LastFileDate ?? FeedFileDate;
                     TaskLastRunDate = CurrentTaskRunDate;
                 }
             }

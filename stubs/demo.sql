@@ -291,3 +291,35 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 -- Walmart's payment of its order 1796277083023 (less a fee), and a payment of an order the company doesn't have
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
+
+-- issue 17: TestFreaksRatingFeed and TestFreaksReviewExport (processor VendorProcessor): the ratings file
+-- testfreaks_ratings.csv on the FTP server's /testfreaks/ (start.sh puts it there), the web store (sales channel 17001,
+-- the stand-in's /cart3d) knowing catalog ids 17001 and 17002 as listings 17001 and 17002; order 17001 of the store,
+-- delivered yesterday, whose review request goes to /testfreaks/ on the FTP server.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
+  (17001, 'TestFreaksRatingFeed', 'TestFreaks Rating Feed', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', NULL),
+  (17002, 'TestFreaksReviewExport', 'TestFreaks Review Export', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', NULL)
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
+  LogTaskRun = VALUES(LogTaskRun), IsFtp = VALUES(IsFtp), LastRunDate = VALUES(LastRunDate), LastFileDate = NULL;
+CREATE TEMPORARY TABLE DemoParameter17 (TaskId INT, ParamName VARCHAR(100), ParamValue VARCHAR(1000));
+INSERT INTO DemoParameter17 VALUES (17001, 'FtpUrl', '127.0.0.1:2121'), (17001, 'FtpUserId', 'ftpuser'), (17001, 'FtpPassword', 'ftppass'),
+  (17001, 'FtpFilePath', '/testfreaks/'), (17001, 'FtpFileName', 'testfreaks_ratings.csv'), (17001, 'LocalFileName', 'testfreaks_ratings.csv'),
+  (17001, 'LocalFilePath', '/tmp/sytefen-svc/testfreaks/ratings/'), (17001, 'SalesChannelId', '17001'),
+  (17002, 'FtpUrl', '127.0.0.1:2121'), (17002, 'FtpUserId', 'ftpuser'), (17002, 'FtpPassword', 'ftppass'), (17002, 'FtpFilePath', '/testfreaks/'),
+  (17002, 'ExportFilePath', '/tmp/sytefen-svc/testfreaks/reviews/'), (17002, 'ExportFileName', 'TestFreaksReviewRequests'),
+  (17002, 'ExportNotification', 'reviews@company.example');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter17;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter17 d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (17001, 'BuyCALVINO Web Store');
+REPLACE INTO ProductListing (ProductListingId, ProductParentId, ModifyDate) VALUES (17001, 17001, '2026-12-01'), (17002, 17002, '2026-12-01');
+DELETE FROM ProductListingSalesChannel WHERE ProductListingId IN (17001, 17002);
+INSERT INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES
+  (17001, 17001, 'CALVINO17001', 14.99, 3), (17002, 17001, 'CALVINO17002', 39.99, 2);
+DELETE FROM ProductTestFreaksRating WHERE CatalogId IN (17001, 17002);
+REPLACE INTO Cart3DOrder (Cart3DOrderId, CustomerId, InvoiceNo, OrderDate, CustomerName, CustomerEmail, EstimatedDeliveryDate, ReviewRequestSubmitDate) VALUES
+  (17001, 17001, 117001, NOW() - INTERVAL 5 DAY, 'Dana Reyes, Jr.', 'dana@customer.example', NOW() - INTERVAL 1 DAY, NULL);
+DELETE FROM Cart3DOrderItem WHERE Cart3DOrderId = 17001;
+INSERT INTO Cart3DOrderItem (Cart3DOrderId, CatalogId, ItemName) VALUES (17001, 17001, 'Logitech M185 Wireless Mouse'), (17001, 17002, 'USB-C Hub 7-in-1');

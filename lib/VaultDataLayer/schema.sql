@@ -281,6 +281,8 @@ CREATE TABLE IF NOT EXISTS ProductListing (
   EtilizeCategoryId INT NULL,
   ProductListingStatusId INT NULL,
   MfgPartNo VARCHAR(255) NULL,
+  StarRating DECIMAL(3,2) NULL,
+  ReviewCount INT NULL,
   ListPrice DECIMAL(12,2) NOT NULL DEFAULT 0,
   Map DECIMAL(12,2) NULL,
   Msrp DECIMAL(12,2) NULL,
@@ -650,7 +652,14 @@ CREATE TABLE IF NOT EXISTS Cart3DCustomer (
 );
 CREATE TABLE IF NOT EXISTS Cart3DOrder (
   Cart3DOrderId INT PRIMARY KEY,
-  CustomerId INT NOT NULL
+  CustomerId INT NOT NULL,
+  InvoiceNo INT NULL,
+  OrderDate DATETIME NULL,
+  CustomerName VARCHAR(200) NULL,
+  CustomerEmail VARCHAR(200) NULL,
+  EstimatedDeliveryDate DATETIME NULL,
+  ReviewRequestSubmitDate DATETIME NULL,
+  ModifyDate DATETIME NULL
 );
 
 -- ReturnsProcessor, EcommProfitabilityTests
@@ -1086,6 +1095,40 @@ CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
   VendorPurchaseOrderId INT NULL,
   SourceFileUploadId INT NULL,
   Status VARCHAR(20) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+
+-- issue 17
+-- The web store's order items: the store's catalog id of the product sold.
+CREATE TABLE IF NOT EXISTS Cart3DOrderItem (
+  Cart3DOrderItemId INT AUTO_INCREMENT PRIMARY KEY,
+  Cart3DOrderId INT NOT NULL,
+  CatalogId INT NOT NULL,
+  ItemName VARCHAR(500) NULL
+);
+
+-- The ratings file of TestFreaks (reviews of the web store's products, by the store's catalog id), staged as it comes.
+CREATE TABLE IF NOT EXISTS TestFreaksRatingImport (
+  CatalogId INT NULL,
+  ProductName VARCHAR(500) NULL,
+  ProductUrl VARCHAR(1000) NULL,
+  Rating DECIMAL(3,2) NULL,
+  ReviewCount INT NULL,
+  ExpertRating DECIMAL(3,2) NULL,
+  ExpertReviewCount INT NULL,
+  UserRating DECIMAL(3,2) NULL,
+  UserReviewCount INT NULL
+);
+-- The products' ratings, one per catalog id, with the product parent its store SKU (a product listing id) belongs to.
+CREATE TABLE IF NOT EXISTS ProductTestFreaksRating (
+  ProductTestFreaksRatingId INT AUTO_INCREMENT PRIMARY KEY,
+  CatalogId INT NOT NULL UNIQUE,
+  ProductParentId INT NULL,
+  Rating DECIMAL(3,2) NULL,
+  ReviewCount INT NULL,
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL,
   ModifyDate DATETIME NOT NULL,

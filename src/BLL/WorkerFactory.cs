@@ -119,8 +119,8 @@ namespace SyteFen.BLL
             //pending _mapping.Add("TechDataAvailabilityFeed", typeof(TechDataAvailabilityFeed));
             //pending _mapping.Add("TechDataPriceFeed", typeof(TechDataPriceFeed));
             //pending _mapping.Add("TechDataProductFeed", typeof(TechDataProductFeed));
-            //pending _mapping.Add("TestFreaksRatingFeed", typeof(TestFreaksRatingFeed));
-            //pending _mapping.Add("TestFreaksReviewExport", typeof(TestFreakReviewRequestExport));
+            _mapping.Add("TestFreaksRatingFeed", typeof(TestFreaksRatingFeed));
+            _mapping.Add("TestFreaksReviewExport", typeof(TestFreakReviewRequestExport));
             //pending _mapping.Add("TransamericanPriceAvailability", typeof(TransamericanPriceAvailability));
             //pending _mapping.Add("TransamericanProductFeed", typeof(TransamericanProductFeed));
             //pending _mapping.Add("TransamericanDimensionsFeed", typeof(TransamericanDimensionsFeed));

@@ -9,5 +9,14 @@ namespace VaultDataLayer.Repositories
         {
             return Context.Cart3DOrders.FirstOrDefault(o => o.Cart3DOrderId == cart3DOrderId);
         }
+
+        /// <summary>
+        /// Saves the order as its ObjectState says; returns its id.
+        /// </summary>
+        public int? InsertOrUpdate(Cart3DOrder cart3DOrder)
+        {
+            Save(cart3DOrder, cart3DOrder.ObjectState);
+            return cart3DOrder.Cart3DOrderId;
+        }
     }
 }

@@ -168,5 +168,16 @@ namespace VaultDataLayer.Repositories
                 "AND NOT EXISTS (SELECT 1 FROM OrderAdjustment a WHERE a.OrderId = t.InternalOrderId AND a.MarketplaceReferenceId <> '' " +
                 "AND INSTR(t.Description, TRIM(a.MarketplaceReferenceId)) > 0) ORDER BY t.TicketId").ToList();
         }
+
+        /// <summary>
+        /// The web store's order items delivered by now whose order has not been sent for a review request.
+        /// </summary>
+        public List<spGetCart3dOrdersNeedingReviews_Result> All3dCartOrdersNeedingReview()
+        {
+            return Context.Database.SqlQuery<spGetCart3dOrdersNeedingReviews_Result>(
+                "SELECT o.Cart3DOrderId, o.InvoiceNo, o.OrderDate, o.CustomerId, o.CustomerName, o.CustomerEmail, i.CatalogId AS ProductCatalogId, i.ItemName AS ProductName, " +
+                "o.EstimatedDeliveryDate FROM Cart3DOrder o JOIN Cart3DOrderItem i ON i.Cart3DOrderId = o.Cart3DOrderId " +
+                "WHERE o.ReviewRequestSubmitDate IS NULL AND o.EstimatedDeliveryDate <= NOW() ORDER BY o.Cart3DOrderId, i.Cart3DOrderItemId").ToList();
+        }
     }
 }

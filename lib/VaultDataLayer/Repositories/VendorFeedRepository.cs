@@ -356,5 +356,41 @@ namespace VaultDataLayer.Repositories
         }
 
         #endregion
+
+        #region TestFreaks
+
+        /// <summary>
+        /// Loads the ratings file (comma-delimited, header row first) into TestFreaksRatingImport.
+        /// </summary>
+        public int? BulkInsertTestFreaksRatings(string path)
+        {
+            return BulkInsert("TestFreaksRatingImport", path, ',');
+        }
+
+        /// <summary>
+        /// Adds the staged ratings of new catalog ids and updates the others.
+        /// </summary>
+        public void PerformTestFreaksRatingsUpdate(DateTime runDate, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "INSERT INTO ProductTestFreaksRating (CatalogId, Rating, ReviewCount, CreateDate, CreateUser, ModifyDate, ModifyUser) " +
+                "SELECT CatalogId, Rating, ReviewCount, @runDate, @userId, @runDate, @userId FROM TestFreaksRatingImport WHERE CatalogId IS NOT NULL " +
+                "ON DUPLICATE KEY UPDATE Rating = VALUES(Rating), ReviewCount = VALUES(ReviewCount), ModifyDate = VALUES(ModifyDate), ModifyUser = VALUES(ModifyUser)",
+                new MySqlParameter("@runDate", runDate), new MySqlParameter("@userId", userId));
+        }
+
+        /// <summary>
+        /// Gives the product parents' listings their rating and review count.
+        /// </summary>
+        public void PerformProductListingStarRatingUpdates(DateTime runDate, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE ProductListing l JOIN ProductTestFreaksRating r ON r.ProductParentId = l.ProductParentId " +
+                "SET l.StarRating = r.Rating, l.ReviewCount = r.ReviewCount, l.ModifyDate = @runDate, l.ModifyUser = @userId " +
+                "WHERE NOT (l.StarRating <=> r.Rating AND l.ReviewCount <=> r.ReviewCount)",
+                new MySqlParameter("@runDate", runDate), new MySqlParameter("@userId", userId));
+        }
+
+        #endregion
     }
 }

@@ -37,6 +37,10 @@ namespace VaultDbModel
         [Key]
         public int Cart3DOrderId { get; set; }
         public int CustomerId { get; set; }
+        public DateTime? ReviewRequestSubmitDate { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        [NotMapped]
+        public ObjectState ObjectState { get; set; }
     }
 
     [Table("Cart3DCustomer")]

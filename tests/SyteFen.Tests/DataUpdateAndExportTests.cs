@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using MySql.Data.MySqlClient;
+using SyteFen.BLL;
+using Xunit;
+
+namespace SyteFen.Tests
+{
+    [Collection("Vault")]
+    public class DataUpdateAndExportTests : IClassFixture<StandInServer>
+    {
+        private static readonly string FtpRoot = Path.Combine(Environment.GetEnvironmentVariable("SVC") ?? "/tmp/sytefen-svc", "ftproot");
+        private static readonly string Temp = Path.Combine(Path.GetTempPath(), "sytefen-w17tests") + "/";
+        private const string RATINGS = "testfreaks_ratings.csv";
+        private readonly VaultDatabase db;
+        private readonly StandInServer standIn;
+
+        public DataUpdateAndExportTests(VaultDatabase db, StandInServer standIn)
+        {
+            this.db = db;
+            this.standIn = standIn;
+        }
+
+        private static string Folder(string name)
+        {
+            string folder = Temp + name + "/";
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        private static void AssertCompleted(BaseWorker worker)
+        {
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+        }
+
+        #region TestFreaks
+
+        // the web store's listings 17001 and 17002 (of product parents 17001, 17002), which its catalog ids 17001 and 17002 are
+        private void AddStoreListings()
+        {
+            db.Scalar("DELETE FROM ProductTestFreaksRating; DELETE FROM ProductListingSalesChannel WHERE ProductListingId IN (17001, 17002); " +
+                      "REPLACE INTO ProductListing (ProductListingId, ProductParentId, ModifyDate) VALUES (17001, 17001, NOW()), (17002, 17002, NOW()); " +
+                      "INSERT INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, ListPrice, Quantity) VALUES (17001, 17001, 14.99, 1), (17002, 17001, 39.99, 1)");
+        }
+
+        [Fact]
+        public void TestFreaksRatingFeedRatesTheStoresListings()
+        {
+            AddStoreListings();
+            Directory.CreateDirectory(FtpRoot + "/w17tests/");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VendorFiles", RATINGS), FtpRoot + "/w17tests/" + RATINGS, true);
+            string local = Folder("ratings");
+            var worker = db.CreateWorker("TestFreaksRatingFeed", 0, true, "FtpUrl", "127.0.0.1:2121", "FtpUserId", "ftpuser", "FtpPassword", "ftppass",
+                "FtpFilePath", "/w17tests/", "FtpFileName", RATINGS, "LocalFilePath", local, "LocalFileName", RATINGS, "SalesChannelId", "17001");
+
+            worker.Process();
+
+            AssertCompleted(worker);
+            Assert.Equal("17001 4.50 12|17002 3.80 5", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', ProductListingId, StarRating, ReviewCount) ORDER BY ProductListingId SEPARATOR '|') FROM ProductListing WHERE ProductListingId IN (17001, 17002)"));
+            Assert.NotEmpty(standIn.Received("GET /cart3d/Products/17002"));
+            Assert.Single(Directory.GetFiles(local + "Archive/", "testfreaks_solvodor_*.csv"));
+        }
+
+        [Fact]
+        public void TestFreaksRatingFeedFromALocalFileKeepsTheFilesDateForTheNextRun()
+        {
+            AddStoreListings();
+            string local = Folder("localratings");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VendorFiles", RATINGS), local + RATINGS, true);
+            DateTime fileDate = DateTime.Now.AddMinutes(-5);
+            File.SetLastWriteTime(local + RATINGS, fileDate);
+            var worker = db.CreateWorker("TestFreaksRatingFeed", 0, false, "LocalFilePath", local, "LocalFileName", RATINGS, "SalesChannelId", "17001");
+            worker.TaskLastRunFileDate = fileDate.AddDays(-1);
+
+            worker.Process();
+
+            AssertCompleted(worker);
+            Assert.Equal(fileDate, worker.TaskLastRunFileDate);
+            Assert.Equal(2L, db.Scalar("SELECT COUNT(*) FROM ProductTestFreaksRating WHERE ProductParentId IS NOT NULL"));
+        }
+
+        [Fact]
+        public void TestFreaksReviewExportSendsTheDeliveredOrdersOnce()
+        {
+            db.Scalar("DELETE FROM Cart3DOrder; DELETE FROM Cart3DOrderItem; " +
+                      "INSERT INTO Cart3DOrder (Cart3DOrderId, CustomerId, InvoiceNo, OrderDate, CustomerName, CustomerEmail, EstimatedDeliveryDate) VALUES " +
+                      "(17001, 1, 117001, '2026-12-01', 'Dana Reyes, Jr.', 'dana@customer.example', NOW() - INTERVAL 1 DAY), " +
+                      "(17002, 2, 117002, '2026-12-01', 'Lee Park', 'lee@customer.example', NOW() + INTERVAL 2 DAY); " +
+                      "INSERT INTO Cart3DOrderItem (Cart3DOrderId, CatalogId, ItemName) VALUES (17001, 17001, 'Mouse'), (17002, 17002, 'Hub')");
+            string ftpFolder = "/w17tests/reviews/";
+            if (Directory.Exists(FtpRoot + ftpFolder))
+                Directory.Delete(FtpRoot + ftpFolder, true);
+            Directory.CreateDirectory(FtpRoot + ftpFolder);
+            string[] parameters = { "FtpUrl", "127.0.0.1:2121", "FtpUserId", "ftpuser", "FtpPassword", "ftppass", "FtpFilePath", ftpFolder,
+                "ExportFilePath", Folder("reviews"), "ExportFileName", "TestFreaksReviewRequests" };
+            var worker = db.CreateWorker("TestFreaksReviewExport", 0, true, parameters);
+
+            worker.Process();
+            db.CreateWorker("TestFreaksReviewExport", 0, true, parameters).Process();
+
+            AssertCompleted(worker);
+            string[] sent = Directory.GetFiles(FtpRoot + ftpFolder);
+            Assert.Single(sent);
+            Assert.Equal(new[] { "OrderNumber,OrderDate,CustomerId,CustomerName,CustomerEmail,ProductCatalogId,ProductName,EstimatedDeliveryDate",
+                "117001," + new DateTime(2026, 12, 1).ToShortDateString() + ",1,\"Dana Reyes, Jr.\",dana@customer.example,17001,Mouse," + DateTime.Now.AddDays(-1).ToShortDateString() }, File.ReadAllLines(sent[0]));
+            Assert.Equal(1L, db.Scalar("SELECT COUNT(*) FROM Cart3DOrder WHERE ReviewRequestSubmitDate IS NOT NULL"));
+        }
+
+        #endregion
+    }
+}
