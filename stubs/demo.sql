@@ -292,7 +292,16 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
 
--- issue 17: TestFreaksRatingFeed and TestFreaksReviewExport (processor VendorProcessor): the ratings file
+-- issue 17: CnetLeadUpdates (processor MarketplaceProcessor): lead 17001 becomes a CNET customer through ChannelOnline
+-- (the stand-in's /channelonline).
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (17003, 'CnetLeadUpdates', 'CNET Lead Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), Active = VALUES(Active), LastRunDate = VALUES(LastRunDate);
+DELETE FROM CnetAccount WHERE MarketplaceOrderLeadsId = 17001;
+REPLACE INTO MarketplaceOrderLeads (MarketplaceOrderLeadsId, CompanyName, FirstName, LastName, Email, Phone, AccountId, AddressId, ContactId, CnetCustomerNo) VALUES
+  (17001, 'Reyes Dental', 'Dana', 'Reyes', 'dana@reyesdental.example', '512-555-0117', 17001, 17001, 17001, NULL);
+
+-- TestFreaksRatingFeed and TestFreaksReviewExport (processor VendorProcessor): the ratings file
 -- testfreaks_ratings.csv on the FTP server's /testfreaks/ (start.sh puts it there), the web store (sales channel 17001,
 -- the stand-in's /cart3d) knowing catalog ids 17001 and 17002 as listings 17001 and 17002; order 17001 of the store,
 -- delivered yesterday, whose review request goes to /testfreaks/ on the FTP server.

@@ -1134,3 +1134,28 @@ CREATE TABLE IF NOT EXISTS ProductTestFreaksRating (
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL
 );
+-- The sales leads (account, address and contact of the lead's company), and the CNET customers made of them.
+CREATE TABLE IF NOT EXISTS MarketplaceOrderLeads (
+  MarketplaceOrderLeadsId INT AUTO_INCREMENT PRIMARY KEY,
+  CompanyName VARCHAR(200) NULL,
+  FirstName VARCHAR(100) NOT NULL,
+  LastName VARCHAR(100) NOT NULL,
+  Email VARCHAR(200) NULL,
+  Phone VARCHAR(50) NULL,
+  AccountId INT NOT NULL,
+  AddressId INT NOT NULL,
+  ContactId INT NOT NULL,
+  CnetCustomerNo VARCHAR(50) NULL
+);
+CREATE TABLE IF NOT EXISTS CnetAccount (
+  CnetAccountId INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerNo VARCHAR(50) NOT NULL UNIQUE,
+  FirstName VARCHAR(100) NULL,
+  LastName VARCHAR(100) NULL,
+  AccountId INT NULL,
+  AddressId INT NULL,
+  ContactId INT NULL,
+  MarketplaceOrderLeadsId INT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);

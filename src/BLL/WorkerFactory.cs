@@ -34,7 +34,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("ChannelAdvisorListingAllUpdates", typeof(ChannelAdvisorListingUpdates));
             //pending _mapping.Add("ChannelAdvisorTrackingUpdates", typeof(ChannelAdvisorTrackingUpdates));
             //pending _mapping.Add("CnetGetDataUpdates", typeof(CnetDataUpdates));
-            //pending _mapping.Add("CnetLeadUpdates", typeof(CnetLeadUpdates));
+            _mapping.Add("CnetLeadUpdates", typeof(CnetLeadUpdates));
             //pending _mapping.Add("EbayAppEagleExport", typeof(AppEagleExport));
             //pending _mapping.Add("EbayTransactionUpdates", typeof(EbayTransactionUpdates));
             //pending _mapping.Add("MarketplaceScheduledExports", typeof(ScheduledExport));

@@ -36,6 +36,22 @@ namespace SyteFen.Tests
             Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
         }
 
+        [Fact]
+        public void CnetLeadUpdatesMakesTheNewLeadsCnetCustomers()
+        {
+            db.Scalar("DELETE FROM CnetAccount; DELETE FROM MarketplaceOrderLeads; INSERT INTO MarketplaceOrderLeads " +
+                      "(MarketplaceOrderLeadsId, CompanyName, FirstName, LastName, AccountId, AddressId, ContactId, CnetCustomerNo) VALUES " +
+                      "(17001, 'Reyes Dental', 'Dana', 'Reyes', 1, 2, 3, NULL), (17002, 'Park Labs', 'Lee', 'Park', 4, 5, 6, 'C-9')");
+            var worker = db.CreateWorker("CnetLeadUpdates", 0, false);
+
+            worker.Process();
+
+            AssertCompleted(worker);
+            Assert.Equal("C-17001 Dana Reyes 1 2 3 17001", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', CustomerNo, FirstName, LastName, AccountId, AddressId, ContactId, MarketplaceOrderLeadsId)) FROM CnetAccount"));
+            Assert.Equal("C-17001", db.Scalar("SELECT CnetCustomerNo FROM MarketplaceOrderLeads WHERE MarketplaceOrderLeadsId = 17001"));
+            Assert.Contains("<companyName>Reyes Dental</companyName>", Assert.Single(standIn.Received("POST /channelonline/import_customers?version=7.5")));
+        }
+
         #region TestFreaks
 
         // the web store's listings 17001 and 17002 (of product parents 17001, 17002), which its catalog ids 17001 and 17002 are

@@ -179,5 +179,29 @@ namespace VaultDataLayer.Repositories
                 "o.EstimatedDeliveryDate FROM Cart3DOrder o JOIN Cart3DOrderItem i ON i.Cart3DOrderId = o.Cart3DOrderId " +
                 "WHERE o.ReviewRequestSubmitDate IS NULL AND o.EstimatedDeliveryDate <= NOW() ORDER BY o.Cart3DOrderId, i.Cart3DOrderItemId").ToList();
         }
+
+        /// <summary>
+        /// The sales leads that are no CNET customer yet.
+        /// </summary>
+        public List<spGetSalesLeadsForSSIS_Result> GetCnetLeadsToProcess()
+        {
+            return Context.Database.SqlQuery<spGetSalesLeadsForSSIS_Result>(
+                "SELECT MarketplaceOrderLeadsId, CompanyName, FirstName, LastName, Email, Phone, AccountId, AddressId, ContactId FROM MarketplaceOrderLeads " +
+                "WHERE CnetCustomerNo IS NULL ORDER BY MarketplaceOrderLeadsId").ToList();
+        }
+
+        /// <summary>
+        /// Adds the CNET customer made of the lead, and marks the lead with its customer number.
+        /// </summary>
+        public void CreateCnetAccountByLead(int marketplaceOrderLeadsId, string customerNo, string firstName, string lastName, int accountId, int addressId, int contactId, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "INSERT INTO CnetAccount (CustomerNo, FirstName, LastName, AccountId, AddressId, ContactId, MarketplaceOrderLeadsId, CreateDate, CreateUser) " +
+                "VALUES (@customerNo, @firstName, @lastName, @accountId, @addressId, @contactId, @leadId, NOW(), @userId); " +
+                "UPDATE MarketplaceOrderLeads SET CnetCustomerNo = @customerNo WHERE MarketplaceOrderLeadsId = @leadId",
+                new MySqlParameter("@customerNo", customerNo), new MySqlParameter("@firstName", firstName), new MySqlParameter("@lastName", lastName),
+                new MySqlParameter("@accountId", accountId), new MySqlParameter("@addressId", addressId), new MySqlParameter("@contactId", contactId),
+                new MySqlParameter("@leadId", marketplaceOrderLeadsId), new MySqlParameter("@userId", userId));
+        }
     }
 }
