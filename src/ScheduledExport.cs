@@ -5,6 +5,7 @@ using System.Text;
 using System.IO;
 using SyteFen.BLL;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using SyteFen.MarketplaceProcessor.AppEagle;
 
 namespace SyteFen
@@ -232,14 +233,14 @@ namespace SyteFen
 
                     Email.SendErrorEmail(General.ProcessorName, TaskName, sb.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.Undefined)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Undefined)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.Completed;
                     }
@@ -451,7 +452,7 @@ namespace SyteFen
 
         private void ProcessAppEagleFiles()
         {
-            string localFilePath = @"E:\MarketplaceFiles\Amazon\Outbound\Repricing\";
+            string localFilePath = StringUtil.GetDictionaryValueByKey(TaskParams, "AppEagleFilePath");
 
             string fileName = "AppEagle.csv";
 
@@ -489,7 +490,7 @@ namespace SyteFen
 
                 if (createNew == true)
                 {
-                    FileExport export = new FileExport("AppEagle", DateTime.Now, @"E:\MarketplaceFiles\Amazon\Outbound\Repricing\", "AppEagle", ".csv");
+                    FileExport export = new FileExport("AppEagle", DateTime.Now, localFilePath, "AppEagle", ".csv");
 
                     string delimiter = ",";
 

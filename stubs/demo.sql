@@ -301,6 +301,19 @@ DELETE FROM CnetAccount WHERE MarketplaceOrderLeadsId = 17001;
 REPLACE INTO MarketplaceOrderLeads (MarketplaceOrderLeadsId, CompanyName, FirstName, LastName, Email, Phone, AccountId, AddressId, ContactId, CnetCustomerNo) VALUES
   (17001, 'Reyes Dental', 'Dana', 'Reyes', 'dana@reyesdental.example', '512-555-0117', 17001, 17001, 17001, NULL);
 
+-- MarketplaceScheduledExports (processor MarketplaceProcessor): Sam (user 17001) scheduled a run of AmazonExportQtyUpdates
+-- (task 11) with zero quantities; the blank AppEagle.csv is made again in /tmp/sytefen-svc/amazon/repricing/ when older than 75 minutes.
+INSERT INTO `User` (UserId, UserName, FirstName, EmailAddress) VALUES (17001, 'sam@company.example', 'Sam', 'sam@company.example')
+ON DUPLICATE KEY UPDATE EmailAddress = VALUES(EmailAddress);
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (17004, 'MarketplaceScheduledExports', 'Marketplace Scheduled Exports', 'MarketplaceProcessor', 'Local', 'Interval', 5, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), Active = VALUES(Active), LastRunDate = VALUES(LastRunDate);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('AppEagleFilePath');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 17004, ParameterId, '/tmp/sytefen-svc/amazon/repricing/' FROM Parameter
+WHERE ParamName = 'AppEagleFilePath' ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+REPLACE INTO ScheduledExport (ScheduledExportId, ExportTaskId, ProcessorName, ZeroQty, Status, CreateDate, CreateUser) VALUES
+  (17001, 11, 'MARKETPLACEPROCESSOR', 1, 'SCHEDULED', NOW(), 17001);
+
 -- TestFreaksRatingFeed and TestFreaksReviewExport (processor VendorProcessor): the ratings file
 -- testfreaks_ratings.csv on the FTP server's /testfreaks/ (start.sh puts it there), the web store (sales channel 17001,
 -- the stand-in's /cart3d) knowing catalog ids 17001 and 17002 as listings 17001 and 17002; order 17001 of the store,

@@ -4,7 +4,8 @@
 CREATE TABLE IF NOT EXISTS `User` (
   UserId INT AUTO_INCREMENT PRIMARY KEY,
   UserName VARCHAR(256) NOT NULL UNIQUE,
-  FirstName VARCHAR(100) NULL
+  FirstName VARCHAR(100) NULL,
+  EmailAddress VARCHAR(256) NULL
 );
 
 CREATE TABLE IF NOT EXISTS Task (
@@ -1158,4 +1159,16 @@ CREATE TABLE IF NOT EXISTS CnetAccount (
   MarketplaceOrderLeadsId INT NULL,
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL
+);
+-- The exports a user scheduled to run once (by the processor named, in capitals), with their status.
+CREATE TABLE IF NOT EXISTS ScheduledExport (
+  ScheduledExportId INT AUTO_INCREMENT PRIMARY KEY,
+  ExportTaskId INT NOT NULL,
+  ProcessorName VARCHAR(100) NOT NULL,
+  ZeroQty TINYINT(1) NULL,
+  Status VARCHAR(50) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
 );

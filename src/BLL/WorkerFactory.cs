@@ -37,7 +37,7 @@ namespace SyteFen.BLL
             _mapping.Add("CnetLeadUpdates", typeof(CnetLeadUpdates));
             //pending _mapping.Add("EbayAppEagleExport", typeof(AppEagleExport));
             //pending _mapping.Add("EbayTransactionUpdates", typeof(EbayTransactionUpdates));
-            //pending _mapping.Add("MarketplaceScheduledExports", typeof(ScheduledExport));
+            _mapping.Add("MarketplaceScheduledExports", typeof(ScheduledExport));
             //pending _mapping.Add("NeweggBusinessInventoryExport", typeof(NeweggInventoryExport));
             //pending _mapping.Add("NeweggBusinessProcessInventoryReport", typeof(NeweggProcessReports));
             //pending _mapping.Add("NeweggConsumerProcessInventoryReport", typeof(NeweggProcessReports));

@@ -52,6 +52,29 @@ namespace SyteFen.Tests
             Assert.Contains("<companyName>Reyes Dental</companyName>", Assert.Single(standIn.Received("POST /channelonline/import_customers?version=7.5")));
         }
 
+        [Fact]
+        public void MarketplaceScheduledExportsRunsTheScheduledExportAndTellsTheUser()
+        {
+            db.Scalar("DELETE FROM Cart3DOrder; DELETE FROM ScheduledExport; DELETE FROM Email; " +
+                      "INSERT INTO `User` (UserId, UserName, EmailAddress) VALUES (17001, 'sam', 'sam@company.example') ON DUPLICATE KEY UPDATE EmailAddress = VALUES(EmailAddress)");
+            var export = db.CreateWorker("TestFreaksReviewExport", 0, false, "ExportFilePath", Folder("scheduled"), "ExportFileName", "Reviews");
+            db.Scalar("INSERT INTO ScheduledExport (ExportTaskId, ProcessorName, ZeroQty, Status, CreateDate, CreateUser) VALUES (@taskId, 'MARKETPLACEPROCESSOR', NULL, 'SCHEDULED', NOW(), 17001)",
+                new MySqlParameter("@taskId", export.TaskId));
+            string appEagle = Folder("repricing");
+            File.WriteAllText(appEagle + "AppEagle.csv", "SKU\nOLD");
+            File.SetLastWriteTime(appEagle + "AppEagle.csv", DateTime.Now.AddHours(-2));
+            General.ProcessorName = "MarketplaceProcessor";
+            var worker = db.CreateWorker("MarketplaceScheduledExports", 0, false, "AppEagleFilePath", appEagle);
+
+            worker.Process();
+
+            AssertCompleted(worker);
+            Assert.Equal("Completed", db.Scalar("SELECT Status FROM ScheduledExport"));
+            Assert.Equal("Completed", db.Scalar("SELECT LastRunResult FROM Task WHERE TaskId = @taskId", new MySqlParameter("@taskId", export.TaskId)));
+            Assert.Equal("sam@company.example Scheduled Export Completed for TestFreaksReviewExport", db.Scalar("SELECT CONCAT_WS(' ', EmailTo, Subject) FROM Email WHERE EmailType = 'ScheduledExportAlert'"));
+            Assert.Equal(new[] { "SKU,INVENTORY,MARKETPLACE_ID,CURRENCY,MIN_PRICE,MAX_PRICE,MANUAL_PRICE,MAP_PRICE,MANAGED,STRATEGY_ID" }, File.ReadAllLines(appEagle + "AppEagle.csv"));
+        }
+
         #region TestFreaks
 
         // the web store's listings 17001 and 17002 (of product parents 17001, 17002), which its catalog ids 17001 and 17002 are

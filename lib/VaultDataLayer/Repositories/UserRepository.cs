@@ -9,5 +9,10 @@ namespace VaultDataLayer.Repositories
         {
             get { return Context.Users; }
         }
+
+        public User FindById(int userId)
+        {
+            return Context.Users.FirstOrDefault(u => u.UserId == userId);
+        }
     }
 }

@@ -88,6 +88,7 @@ namespace VaultDbModel
         public DbSet<OrderAdjustmentShipment> OrderAdjustmentShipments { get; set; }
         // issue 17
         public DbSet<ProductTestFreaksRating> ProductTestFreaksRatings { get; set; }
+        public DbSet<ScheduledExport> ScheduledExports { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
