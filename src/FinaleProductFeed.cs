@@ -18,6 +18,7 @@ using Calvino.ProductLibrary;
 using SyteFen.BLL;
 using DL = VaultDataLayer;
 using GEN = Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {

@@ -314,6 +314,24 @@ WHERE ParamName = 'AppEagleFilePath' ON DUPLICATE KEY UPDATE ParamValue = VALUES
 REPLACE INTO ScheduledExport (ScheduledExportId, ExportTaskId, ProcessorName, ZeroQty, Status, CreateDate, CreateUser) VALUES
   (17001, 11, 'MARKETPLACEPROCESSOR', 1, 'SCHEDULED', NOW(), 17001);
 
+-- FinaleProductFeed (processor VendorProcessor): the warehouse's product feed from Finale (the stand-in's /finale), two
+-- refurbished products new to the catalog, listed on Amazon RenroTix (sales channel 2).
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, EntityName, LastRunDate, LastFileDate) VALUES
+  (17005, 'FinaleProductFeed', 'Finale Product Feed', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 0, 'Finale', '2026-01-01', '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), Active = VALUES(Active),
+  IsFtp = VALUES(IsFtp), EntityName = VALUES(EntityName), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('LocalFilePath'), ('LocalFileName');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT 17005, ParameterId, IF(ParamName = 'LocalFilePath', '/tmp/sytefen-svc/finale/', 'finale_products.csv') FROM Parameter
+WHERE ParamName IN ('LocalFilePath', 'LocalFileName') ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+DELETE x FROM MarketplaceProductListingXref x JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.ProductListingSalesChannelId
+  JOIN ProductListing l ON l.ProductListingId = c.ProductListingId JOIN Product p ON p.ProductParentId = l.ProductParentId WHERE p.MfgPartNo IN ('910-002225-R', 'A8346-R');
+DELETE c FROM ProductListingSalesChannel c JOIN ProductListing l ON l.ProductListingId = c.ProductListingId JOIN Product p ON p.ProductParentId = l.ProductParentId
+  WHERE p.MfgPartNo IN ('910-002225-R', 'A8346-R');
+DELETE l FROM ProductListing l JOIN Product p ON p.ProductParentId = l.ProductParentId WHERE p.MfgPartNo IN ('910-002225-R', 'A8346-R');
+DELETE FROM VendorProduct WHERE VendorSku IN ('WH-17001', 'WH-17002');
+DELETE FROM Product WHERE MfgPartNo IN ('910-002225-R', 'A8346-R');
+
 -- TestFreaksRatingFeed and TestFreaksReviewExport (processor VendorProcessor): the ratings file
 -- testfreaks_ratings.csv on the FTP server's /testfreaks/ (start.sh puts it there), the web store (sales channel 17001,
 -- the stand-in's /cart3d) knowing catalog ids 17001 and 17002 as listings 17001 and 17002; order 17001 of the store,

@@ -11,7 +11,7 @@ mariadb -uroot vault < stubs/demo.sql
 mkdir -p "$SVC/ftproot/vendors" && cp -n tests/SyteFen.Tests/VendorFiles/* "$SVC/ftproot/vendors/"
 mkdir -p "$SVC/ftproot/testfreaks" && cp -n tests/SyteFen.Tests/VendorFiles/testfreaks_ratings.csv "$SVC/ftproot/testfreaks/"
 mkdir -p "$SVC/standin" && cp -rn tests/SyteFen.Tests/StandInFiles/. "$SVC/standin/"
-mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process" "$SVC/amazon/repricing"
+mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process" "$SVC/amazon/repricing" "$SVC/finale"
 cp -n tests/SyteFen.Tests/AmazonReports/* "$SVC/amazon/process/"
 dotnet build SyteFen.slnx -c Release -nologo -v q
 out=src/bin/Release/net48

@@ -141,6 +141,7 @@ CREATE TABLE IF NOT EXISTS Product (
   CarrierWidth DECIMAL(8,2) NULL,
   CarrierHeight DECIMAL(8,2) NULL,
   CarrierDimensionalWeight DECIMAL(8,2) NULL,
+  ProductParentId INT NULL,
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL,
   ModifyDate DATETIME NULL,
@@ -315,6 +316,7 @@ CREATE TABLE IF NOT EXISTS ProductListingSalesChannel (
   Map DECIMAL(12,2) NULL,
   Msrp DECIMAL(12,2) NULL,
   Quantity INT NOT NULL,
+  UnitCost DECIMAL(12,2) NULL,
   Active TINYINT(1) NOT NULL DEFAULT 1,
   ManualListing TINYINT(1) NOT NULL DEFAULT 0,
   AllowBackOrders TINYINT(1) NOT NULL DEFAULT 0,
@@ -1171,4 +1173,37 @@ CREATE TABLE IF NOT EXISTS ScheduledExport (
   CreateUser INT NOT NULL,
   ModifyDate DATETIME NULL,
   ModifyUser INT NULL
+);
+
+-- The company's warehouse (Finale Inventory) is the vendor Finale; its product feed, staged as it comes (tab-delimited).
+INSERT IGNORE INTO Vendor (VendorId, Name) VALUES (17001, 'Finale');
+CREATE TABLE IF NOT EXISTS FinaleProductImport (
+  VendorSku VARCHAR(100), Description VARCHAR(1000), MfgName VARCHAR(50), MfgPartNo VARCHAR(50), Upc VARCHAR(50), ProductCondition VARCHAR(50),
+  AmazonAsin VARCHAR(20), AmazonSellerSku VARCHAR(100), Cost DECIMAL(12,2), QtyAvailable INT, CreateDate DATETIME);
+-- The product parents (a product in one condition, which listings are of) and their attributes.
+CREATE TABLE IF NOT EXISTS ProductParent (
+  ProductParentId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorId INT NOT NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  MfgPartNoStripped VARCHAR(255) NULL,
+  ProductUnitOfMeasureId INT NULL,
+  ProductIdentifierTypeId INT NOT NULL,
+  ProductIdentifierValue VARCHAR(50) NULL,
+  LocaleId INT NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS ProductAttribute (
+  ProductAttributeId INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL UNIQUE
+);
+CREATE TABLE IF NOT EXISTS ProductParentAttribute (
+  ProductParentAttributeId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductParentId INT NOT NULL,
+  ProductAttributeId INT NOT NULL,
+  DisplayValue VARCHAR(500) NOT NULL,
+  SortOrder INT NOT NULL DEFAULT 0,
+  Active TINYINT(1) NOT NULL DEFAULT 1,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
 );

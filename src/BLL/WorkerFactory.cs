@@ -129,7 +129,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("WynitOrderUpdates", typeof(WynitOrderUpdates));
             //pending _mapping.Add("EssendantOrderSubmit", typeof(EssendantOrderSubmit));
             //pending _mapping.Add("EssendantOrderUpdates", typeof(EssendantOrderUpdates));
-            //pending _mapping.Add("FinaleProductFeed", typeof(FinaleProductFeed));
+            _mapping.Add("FinaleProductFeed", typeof(FinaleProductFeed));
             _mapping.Add("ProductCarrierShipWeightUpdate", typeof(ProductCarrierShipWeight));
             _mapping.Add("VendorOrderTrackingUpdate", typeof(VendorOrderTrackingUpdate));
             _mapping.Add("VendorOrdersStatusUpdate", typeof(VendorOrdersStatusUpdate));

@@ -75,6 +75,30 @@ namespace SyteFen.Tests
             Assert.Equal(new[] { "SKU,INVENTORY,MARKETPLACE_ID,CURRENCY,MIN_PRICE,MAX_PRICE,MANUAL_PRICE,MAP_PRICE,MANAGED,STRATEGY_ID" }, File.ReadAllLines(appEagle + "AppEagle.csv"));
         }
 
+        [Fact]
+        public void FinaleProductFeedAddsTheWarehousesNewProductsAndListsThemOnAmazon()
+        {
+            db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (2, 'Amazon RenroTix', 1); " +
+                      "DELETE x FROM MarketplaceProductListingXref x JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.ProductListingSalesChannelId " +
+                      "JOIN ProductListing l ON l.ProductListingId = c.ProductListingId JOIN ProductParent p ON p.ProductParentId = l.ProductParentId; " +
+                      "DELETE c FROM ProductListingSalesChannel c JOIN ProductListing l ON l.ProductListingId = c.ProductListingId JOIN ProductParent p ON p.ProductParentId = l.ProductParentId; " +
+                      "DELETE l FROM ProductListing l JOIN ProductParent p ON p.ProductParentId = l.ProductParentId; " +
+                      "DELETE FROM ProductParent; DELETE FROM ProductParentAttribute; DELETE FROM VendorProduct WHERE VendorId = 17001; DELETE FROM Product WHERE MfgPartNo IN ('910-002225-R', 'A8346-R')");
+            var worker = db.CreateWorker("FinaleProductFeed", 0, false, "LocalFilePath", Folder("finale"), "LocalFileName", "finale_products.csv");
+            worker.TaskLastRunFileDate = DateTime.Now.AddDays(-1);
+
+            worker.Process();
+
+            AssertCompleted(worker);
+            Assert.Equal("WH-17001 4 Like New|WH-17002 2 Very Good", db.Scalar(
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', vp.VendorSku, vp.QtyAvailable, a.DisplayValue) ORDER BY vp.VendorSku SEPARATOR '|') FROM VendorProduct vp JOIN Product p ON p.ProductId = vp.ProductId " +
+                "JOIN ProductParentAttribute a ON a.ProductParentId = p.ProductParentId JOIN ProductAttribute n ON n.ProductAttributeId = a.ProductAttributeId AND n.Name = 'Condition' WHERE vp.VendorId = 17001"));
+            Assert.Equal("RT-17001 13.80 12.00 4 B004YAVF8I VERIFIED|RT-17002 23.00 20.00 2 B07ZVKTP53 VERIFIED", db.Scalar(
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', c.SellerSku, c.ListPrice, c.UnitCost, c.Quantity, x.MarketplaceSku, s.StatusName) ORDER BY c.SellerSku SEPARATOR '|') " +
+                "FROM ProductListingSalesChannel c JOIN MarketplaceProductListingXref x ON x.ProductListingSalesChannelId = c.ProductListingSalesChannelId " +
+                "JOIN MarketplaceProductListingStatus s ON s.MarketplaceProductListingStatusId = x.MarketplaceProductListingStatusId WHERE c.SellerSku LIKE 'RT-1700%'"));
+        }
+
         #region TestFreaks
 
         // the web store's listings 17001 and 17002 (of product parents 17001, 17002), which its catalog ids 17001 and 17002 are

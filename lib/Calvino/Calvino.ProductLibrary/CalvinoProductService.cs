@@ -54,6 +54,32 @@ namespace Calvino.ProductLibrary
             return (int)Status.Created;
         }
 
+        /// <summary>
+        /// Adds the warehouse's product to the catalog, of the product parent, and links the warehouse's product to it.
+        /// </summary>
+        public void CreateNewCalvinoProduct(spGetNewCalvinoProducts_Result product, int productParentId, ref List<string> errors)
+        {
+            int errorCount = errors.Count;
+            CheckLength(product.MfgName, "manufacturer", MAX_MFG_NAME, errors);
+            CheckLength(product.MfgPartNo, "manufacturer part number", MAX_MFG_PART_NO, errors);
+            if (errors.Count > errorCount)
+                return;
+
+            using (var context = new VaultDbContext())
+            {
+                context.Database.ExecuteSqlCommand(
+                    "INSERT INTO Product (MfgName, MfgPartNo, Description, Upc, ProductParentId, CreateDate, CreateUser) VALUES (@mfgName, @mfgPartNo, @description, @upc, @parentId, NOW(), @userId) " +
+                    "ON DUPLICATE KEY UPDATE ProductParentId = IFNULL(ProductParentId, VALUES(ProductParentId)); " +
+                    "INSERT INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, Description, Upc, Cost, QtyAvailable, ProductId, ModifyDate) " +
+                    "SELECT @vendorId, @vendorSku, @mfgName, @mfgPartNo, @description, @upc, @cost, @qty, ProductId, NOW() FROM Product WHERE MfgName = @mfgName AND MfgPartNo = @mfgPartNo " +
+                    "ON DUPLICATE KEY UPDATE ProductId = VALUES(ProductId)",
+                    new MySqlParameter("@mfgName", product.MfgName.Trim()), new MySqlParameter("@mfgPartNo", product.MfgPartNo.Trim()),
+                    new MySqlParameter("@description", product.Description), new MySqlParameter("@upc", product.Upc), new MySqlParameter("@parentId", productParentId),
+                    new MySqlParameter("@userId", userId), new MySqlParameter("@vendorId", product.VendorId), new MySqlParameter("@vendorSku", product.VendorSku),
+                    new MySqlParameter("@cost", product.Cost), new MySqlParameter("@qty", product.QtyAvailable));
+            }
+        }
+
         private static void CheckLength(string value, string name, int maxLength, List<string> errors)
         {
             if (string.IsNullOrWhiteSpace(value))

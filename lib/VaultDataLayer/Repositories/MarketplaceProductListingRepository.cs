@@ -89,5 +89,14 @@ namespace VaultDataLayer.Repositories
                 "JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.ProductListingSalesChannelId JOIN ProductListing l ON l.ProductListingId = c.ProductListingId " +
                 "WHERE x.MarketplaceId = 1").ToList();
         }
+
+        /// <summary>
+        /// The sources of marketplace matches, each for every marketplace.
+        /// </summary>
+        public IEnumerable<MarketplaceProductListingSource> GetMarketplaceProductListingSources()
+        {
+            return Context.Database.SqlQuery<MarketplaceProductListingSource>(
+                "SELECT s.SourceId AS MarketplaceProductListingSourceId, m.MarketplaceId, s.SourceDescription FROM MarketplaceProductListingSource s CROSS JOIN Marketplace m").ToList();
+        }
     }
 }

@@ -61,5 +61,17 @@ namespace VaultDataLayer.Repositories
         }
 
         #endregion
+
+        /// <summary>
+        /// The warehouse's (Finale's) catalog products whose product parent has no listing, for the Amazon sales channel at their cost.
+        /// </summary>
+        public List<spGetWarehouseProductsNeedingListings_Result> GetWarehouseProductsNeedingListings()
+        {
+            return Context.Database.SqlQuery<spGetWarehouseProductsNeedingListings_Result>(
+                "SELECT vp.VendorSku, p.ProductParentId, p.ProductId, p.MfgPartNo, vp.QtyAvailable, vp.Cost AS ListPriceCost, c.SalesChannelId, m.Name AS SalesChannel " +
+                "FROM VendorProduct vp JOIN Vendor v ON v.VendorId = vp.VendorId AND v.Name = 'Finale' JOIN Product p ON p.ProductId = vp.ProductId " +
+                "JOIN SalesChannel c ON c.Name = 'Amazon RenroTix' JOIN Marketplace m ON m.MarketplaceId = c.MarketplaceId " +
+                "WHERE p.ProductParentId IS NOT NULL AND NOT EXISTS (SELECT 1 FROM ProductListing l WHERE l.ProductParentId = p.ProductParentId) ORDER BY vp.VendorSku").ToList();
+        }
     }
 }

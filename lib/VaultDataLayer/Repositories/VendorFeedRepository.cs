@@ -392,5 +392,44 @@ namespace VaultDataLayer.Repositories
         }
 
         #endregion
+
+        #region Finale
+
+        private const string FINALE = "Finale";
+
+        /// <summary>
+        /// Loads the warehouse's product feed (tab-delimited, header row first) into FinaleProductImport.
+        /// </summary>
+        public int? BulkInsertFinaleProducts(string path)
+        {
+            return BulkInsert("FinaleProductImport", path, '\t');
+        }
+
+        /// <summary>
+        /// The staged products not in the catalog yet, each with the product parent of its part number when the
+        /// catalog has one (a product in stock condition); identified by UPC, in the US locale.
+        /// </summary>
+        public List<spGetNewCalvinoProducts_Result> GetNewCalvinoProducts()
+        {
+            return Context.Database.SqlQuery<spGetNewCalvinoProducts_Result>(
+                "SELECT i.VendorSku, v.VendorId, i.Description, i.MfgName, i.MfgPartNo, REGEXP_REPLACE(i.MfgPartNo, '[^A-Za-z0-9]', '') AS MfgPartNoStripped, i.Upc, " +
+                "i.ProductCondition AS `Condition`, i.AmazonAsin, i.AmazonSellerSku AS AzSellerSku, i.Cost, IFNULL(i.QtyAvailable, 0) AS QtyAvailable, i.CreateDate, " +
+                "(SELECT MIN(p.ProductParentId) FROM Product p WHERE p.MfgName = i.MfgName AND p.MfgPartNo = i.MfgPartNo) AS ProductParentId, " +
+                "NULL AS ProductUnitOfMeasureId, 1 AS ProductIdentifierTypeId, 1 AS LocaleId FROM FinaleProductImport i JOIN Vendor v ON v.Name = @vendor " +
+                "LEFT JOIN VendorProduct vp ON vp.VendorId = v.VendorId AND vp.VendorSku = i.VendorSku WHERE i.VendorSku IS NOT NULL AND vp.ProductId IS NULL ORDER BY i.VendorSku",
+                new MySqlParameter("@vendor", FINALE)).ToList();
+        }
+
+        /// <summary>
+        /// Gives the warehouse's products the staged cost and stock.
+        /// </summary>
+        public void ProcessFinaleProductUpdates(DateTime runDate)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE VendorProduct vp JOIN FinaleProductImport i ON i.VendorSku = vp.VendorSku SET vp.Cost = i.Cost, vp.QtyAvailable = IFNULL(i.QtyAvailable, 0), " +
+                "vp.InventoryDate = @runDate, vp.ModifyDate = @runDate WHERE vp.VendorId = " + VENDOR_ID, Parameters(FINALE, runDate));
+        }
+
+        #endregion
     }
 }

@@ -89,6 +89,7 @@ namespace VaultDbModel
         // issue 17
         public DbSet<ProductTestFreaksRating> ProductTestFreaksRatings { get; set; }
         public DbSet<ScheduledExport> ScheduledExports { get; set; }
+        public DbSet<ProductParentAttribute> ProductParentAttributes { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

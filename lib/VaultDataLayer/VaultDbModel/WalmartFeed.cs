@@ -60,6 +60,10 @@ namespace VaultDbModel
         public decimal? Map { get; set; }
         public decimal? Msrp { get; set; }
         public int Quantity { get; set; }
+        public decimal? UnitCost { get; set; }
+        public DateTime? ListPriceModifyDate { get; set; }
+        public DateTime? QuantityModifyDate { get; set; }
+        public DateTime? ProductModifyDate { get; set; }
         public bool Active { get; set; }
         public bool ManualListing { get; set; }
         public bool AllowBackOrders { get; set; }
@@ -86,6 +90,8 @@ namespace VaultDbModel
         [Key]
         public int ProductListingId { get; set; }
         public int? ProductParentId { get; set; }
+        [Column("ProductId")]
+        public int? SourceProductId { get; set; }
         public int? EtilizeProductId { get; set; }
         public int? EtilizeCategoryId { get; set; }
         public int? ProductListingStatusId { get; set; }
