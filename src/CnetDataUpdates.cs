@@ -106,12 +106,12 @@ namespace SyteFen
                     Calvino.EnterpriseLibrary.Email.SendErrorEmail(General.ProcessorName, "CnetDataUpdates", sbErrors.ToString());
 
                     // flag the task with status CompleteWithErrors if it is still running
-                    if (TaskStatus == TaskStatusEnum.Running)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
                 else
                 {
-                    if (this.TaskStatus == TaskStatusEnum.Running)
+                    if (this.TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
                 }
 

@@ -294,10 +294,17 @@ INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate
 
 -- issue 17: CnetLeadUpdates (processor MarketplaceProcessor): lead 17001 becomes a CNET customer through ChannelOnline
 -- (the stand-in's /channelonline).
+-- CnetGetDataUpdates: ChannelOnline's salesperson, quote, sales order, its purchase order and customer since the last
+-- run, and QuickBooks' new credit limit of customer C-17001, sent back to ChannelOnline. The sales channel CALVINO B2B.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
-  (17003, 'CnetLeadUpdates', 'CNET Lead Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01')
+  (17003, 'CnetLeadUpdates', 'CNET Lead Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (17006, 'CnetGetDataUpdates', 'CNET Get Data Updates', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-12-01 09:00')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), Active = VALUES(Active), LastRunDate = VALUES(LastRunDate);
 DELETE FROM CnetAccount WHERE MarketplaceOrderLeadsId = 17001;
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (17002, 'CALVINO B2B');
+DELETE FROM CnetPurchaseOrder WHERE CnetPurchaseOrderId = 17001;
+DELETE FROM CnetDocument WHERE CnetDocumentId IN (17001, 17002);
+REPLACE INTO QuickBooksCustomer (QuickBooksCustomerId, MarketplaceBuyerNo, CreditLimit, TotalBalance, ModifyDate) VALUES (17001, 'C-17001', 5000.00, 1250.00, NOW());
 REPLACE INTO MarketplaceOrderLeads (MarketplaceOrderLeadsId, CompanyName, FirstName, LastName, Email, Phone, AccountId, AddressId, ContactId, CnetCustomerNo) VALUES
   (17001, 'Reyes Dental', 'Dana', 'Reyes', 'dana@reyesdental.example', '512-555-0117', 17001, 17001, 17001, NULL);
 

@@ -1153,6 +1153,7 @@ CREATE TABLE IF NOT EXISTS MarketplaceOrderLeads (
 CREATE TABLE IF NOT EXISTS CnetAccount (
   CnetAccountId INT AUTO_INCREMENT PRIMARY KEY,
   CustomerNo VARCHAR(50) NOT NULL UNIQUE,
+  CompanyName VARCHAR(200) NULL,
   FirstName VARCHAR(100) NULL,
   LastName VARCHAR(100) NULL,
   AccountId INT NULL,
@@ -1206,4 +1207,34 @@ CREATE TABLE IF NOT EXISTS ProductParentAttribute (
   Active TINYINT(1) NOT NULL DEFAULT 1,
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL
+);
+-- ChannelOnline (CNET)'s salespersons and documents (quotes, sales orders), as CnetGetDataUpdates syncs them.
+CREATE TABLE IF NOT EXISTS CnetSalesperson (
+  CnetSalespersonId INT PRIMARY KEY,
+  Description VARCHAR(200) NOT NULL,
+  Email VARCHAR(200) NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS CnetDocument (
+  CnetDocumentId INT PRIMARY KEY,
+  DocumentNumber VARCHAR(50) NOT NULL,
+  DocumentType VARCHAR(20) NOT NULL,
+  CustomerNo VARCHAR(50) NULL,
+  CnetSalespersonId INT NULL,
+  SalesChannelId INT NULL,
+  Total DECIMAL(12,2) NOT NULL DEFAULT 0,
+  Invoiced TINYINT(1) NULL,
+  Deleted TINYINT(1) NOT NULL DEFAULT 0,
+  DocumentModifyDate DATETIME NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+-- QuickBooks' customers (by their CNET customer number): credit limit and balance.
+CREATE TABLE IF NOT EXISTS QuickBooksCustomer (
+  QuickBooksCustomerId INT AUTO_INCREMENT PRIMARY KEY,
+  MarketplaceBuyerNo VARCHAR(50) NOT NULL,
+  CreditLimit DECIMAL(12,2) NULL,
+  TotalBalance DECIMAL(12,2) NULL,
+  ModifyDate DATETIME NOT NULL
 );

@@ -33,7 +33,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("ChannelAdvisorGetOrders", typeof(ChannelAdvisorGetOrders));
             //pending _mapping.Add("ChannelAdvisorListingAllUpdates", typeof(ChannelAdvisorListingUpdates));
             //pending _mapping.Add("ChannelAdvisorTrackingUpdates", typeof(ChannelAdvisorTrackingUpdates));
-            //pending _mapping.Add("CnetGetDataUpdates", typeof(CnetDataUpdates));
+            _mapping.Add("CnetGetDataUpdates", typeof(CnetDataUpdates));
             _mapping.Add("CnetLeadUpdates", typeof(CnetLeadUpdates));
             //pending _mapping.Add("EbayAppEagleExport", typeof(AppEagleExport));
             //pending _mapping.Add("EbayTransactionUpdates", typeof(EbayTransactionUpdates));

@@ -53,6 +53,26 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void CnetGetDataUpdatesSyncsChannelOnlineAndSendsQuickBooksCredit()
+        {
+            db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (17002, 'CALVINO B2B'); DELETE FROM CnetPurchaseOrder; DELETE FROM CnetDocument; DELETE FROM CnetAccount; " +
+                      "DELETE FROM QuickBooksCustomer; INSERT INTO QuickBooksCustomer (MarketplaceBuyerNo, CreditLimit, TotalBalance, ModifyDate) VALUES ('C-17001', 5000, 1250, NOW()), ('C-OLD', 10, 0, '2020-01-01')");
+            var worker = db.CreateWorker("CnetGetDataUpdates", 0, false);
+            worker.TaskLastRunDate = DateTime.Now.AddDays(-1);
+
+            worker.Process();
+
+            AssertCompleted(worker);
+            Assert.Equal("Q-17001 QUOTE 17002|SO-17002 SALESORDER 17002", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', DocumentNumber, DocumentType, SalesChannelId) ORDER BY CnetDocumentId SEPARATOR '|') FROM CnetDocument"));
+            Assert.Equal("CPO-17001 17002", db.Scalar("SELECT CONCAT_WS(' ', PurchaseOrderNo, CnetDocumentId) FROM CnetPurchaseOrder"));
+            Assert.Equal("Reyes Dental", db.Scalar("SELECT CompanyName FROM CnetAccount WHERE CustomerNo = 'C-17001'"));
+            Assert.Equal("Morgan Lee", db.Scalar("SELECT Description FROM CnetSalesperson WHERE CnetSalespersonId = 17001"));
+            string credit = Assert.Single(standIn.Received("POST /channelonline/update_customer_credit"));
+            Assert.Contains("<customerNumber>C-17001</customerNumber>", credit);
+            Assert.Contains("<creditLimit>5000.00</creditLimit>", credit);
+        }
+
+        [Fact]
         public void MarketplaceScheduledExportsRunsTheScheduledExportAndTellsTheUser()
         {
             db.Scalar("DELETE FROM Cart3DOrder; DELETE FROM ScheduledExport; DELETE FROM Email; " +

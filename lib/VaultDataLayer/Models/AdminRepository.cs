@@ -33,5 +33,10 @@ namespace VaultDataLayer.Models
         {
             return Context.Users.FirstOrDefault(u => u.UserName == userName);
         }
+
+        public IQueryable<SalesChannel> GetSalesChannels()
+        {
+            return Context.SalesChannels;
+        }
     }
 }

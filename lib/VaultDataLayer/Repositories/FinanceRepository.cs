@@ -86,5 +86,15 @@ namespace VaultDataLayer.Repositories
                 "SET c.DroppedDate = d.UploadDate",
                 new MySqlParameter("@id", fileUploadId));
         }
+
+        /// <summary>
+        /// The QuickBooks customers whose credit limit or balance changed since the date.
+        /// </summary>
+        public List<spGetQuickBooksCustomerCreditUpdates_Result> GetQuickBooksCustomerCreditUpdates(DateTime since)
+        {
+            return Context.Database.SqlQuery<spGetQuickBooksCustomerCreditUpdates_Result>(
+                "SELECT MarketplaceBuyerNo, CreditLimit, TotalBalance FROM QuickBooksCustomer WHERE ModifyDate >= @since ORDER BY QuickBooksCustomerId",
+                new MySqlParameter("@since", since)).ToList();
+        }
     }
 }

@@ -90,6 +90,7 @@ namespace VaultDbModel
         public DbSet<ProductTestFreaksRating> ProductTestFreaksRatings { get; set; }
         public DbSet<ScheduledExport> ScheduledExports { get; set; }
         public DbSet<ProductParentAttribute> ProductParentAttributes { get; set; }
+        public DbSet<CnetDocument> CnetDocuments { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

@@ -1,0 +1,13 @@
+using System.Linq;
+using VaultDbModel;
+
+namespace VaultDataLayer.Repositories
+{
+    public class CnetDocumentRepository : RepositoryBase
+    {
+        public IQueryable<CnetDocument> All
+        {
+            get { return Context.CnetDocuments; }
+        }
+    }
+}
