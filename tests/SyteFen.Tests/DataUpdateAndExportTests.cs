@@ -166,6 +166,22 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void TestFreaksRatingFeedReportsACatalogIdTheStoreDoesNotKnow()
+        {
+            AddStoreListings();
+            string local = Folder("unknownratings");
+            File.WriteAllText(local + RATINGS, "CatalogId,ProductName,ProductUrl,Rating,ReviewCount,ExpertRating,ExpertReviewCount,UserRating,UserReviewCount\n17009,Gone,,2.00,1,,,2.00,1\n");
+            var worker = db.CreateWorker("TestFreaksRatingFeed", 0, false, "LocalFilePath", local, "LocalFileName", RATINGS, "SalesChannelId", "17001");
+            worker.TaskLastRunFileDate = DateTime.Now.AddDays(-1);
+
+            worker.Process();
+
+            Assert.Equal(TaskStatusEnum.CompletedWithErrors, worker.TaskStatus);
+            Assert.Contains("Not Found", Assert.Single(worker.TaskErrors));
+            Assert.Equal(DBNull.Value, db.Scalar("SELECT ProductParentId FROM ProductTestFreaksRating WHERE CatalogId = 17009"));
+        }
+
+        [Fact]
         public void TestFreaksReviewExportSendsTheDeliveredOrdersOnce()
         {
             db.Scalar("DELETE FROM Cart3DOrder; DELETE FROM Cart3DOrderItem; " +
