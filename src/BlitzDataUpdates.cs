@@ -7,6 +7,7 @@ using VaultDataLayer;
 using VaultDataLayer.Repositories;
 using SyteFen.BLL;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.IntegrationLibrary.Blitz;
 
 namespace SyteFen
@@ -24,13 +25,13 @@ namespace SyteFen
 
         public BlitzDataUpdates()
         {
-            _blitzBaseUrl = "https://tenant.blitzrocks.example";
-            PopulateProperties();
+            _blitzBaseUrl = System.Configuration.ConfigurationManager.AppSettings["BlitzApiUrl"];
         }
 
         public override void DoWork()
         {
             CurrentTaskRunDate = DateTime.Now;
+            PopulateProperties();
 
             if (_blitzWebServiceClient == null)
             {

@@ -339,6 +339,35 @@ DELETE l FROM ProductListing l JOIN Product p ON p.ProductParentId = l.ProductPa
 DELETE FROM VendorProduct WHERE VendorSku IN ('WH-17001', 'WH-17002');
 DELETE FROM Product WHERE MfgPartNo IN ('910-002225-R', 'A8346-R');
 
+-- BlitzDataUpdates (processor SyteFen): CNET sales order SO-17003 of QuickBooks customer 17001 (rep Morgan Lee), its two
+-- lines, its purchase order CPO-17003 with a line, the vendor's bill and the carrier's charge of that purchase order go
+-- to Blitz (the stand-in's /blitz); finance notifications go to FinanceNotificationEmail.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (17007, 'BlitzDataUpdates', 'Blitz Data Updates', 'SyteFen', 'Local', 'Interval', 60, 1, 1, '2026-12-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), Active = VALUES(Active), LastRunDate = VALUES(LastRunDate);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('FinanceNotificationEmail');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 17007, ParameterId, 'finance@company.example' FROM Parameter
+WHERE ParamName = 'FinanceNotificationEmail' ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+DELETE FROM BlitzIntegration;
+REPLACE INTO QuickBooksSalesRep (QuickBooksSalesRepId, FirstName, LastName, EmailAddress, Initials, Class, UserActive, ModifyDate) VALUES
+  (17001, 'Morgan', 'Lee', 'morgan.lee@company.example', 'ML', 'TraditionalSales:ML', 1, NOW());
+REPLACE INTO QuickBooksCustomer (QuickBooksCustomerId, MarketplaceBuyerNo, CustomerName, QuickBooksSalesRepId, CreditLimit, TotalBalance, ModifyDate) VALUES
+  (17003, 'C-17003', 'Austin Dental Group', 17001, 10000.00, 0, NOW());
+REPLACE INTO CnetDocument (CnetDocumentId, DocumentNumber, DocumentType, CustomerNo, Total, Status, Invoiced, Deleted, DocumentModifyDate, ModifyDate, ModifyUser) VALUES
+  (17003, 'SO-17003', 'SALESORDER', 'C-17003', 980.50, 'Open', 0, 0, NOW(), NOW(), 3);
+DELETE FROM CnetDocumentProduct WHERE CnetDocumentId = 17003;
+INSERT INTO CnetDocumentProduct (CnetDocumentId, LineNumber, MfgPartNo, Description, UnitPrice, Quantity, ModifyDate) VALUES
+  (17003, 1, 'M185', 'Logitech M185 Wireless Mouse', 14.50, 10, NOW()), (17003, 2, 'A8346', 'Anker USB-C Hub', 41.75, 20, NOW());
+REPLACE INTO CnetPurchaseOrder (CnetPurchaseOrderId, CnetDocumentId, PurchaseOrderNo, SupplierName, PurchaseOrderDate, Subtotal, Shipping, Tax, Status, ModifyDate) VALUES
+  (17003, 17003, 'CPO-17003', 'DAndH', NOW(), 700.00, 15.00, 0, 'Open', NOW());
+DELETE FROM CnetPurchaseOrderProduct WHERE CnetPurchaseOrderId = 17003;
+INSERT INTO CnetPurchaseOrderProduct (CnetPurchaseOrderId, LineNumber, MfgPartNo, Sku, Description, UnitCost, Quantity, ModifyDate) VALUES
+  (17003, 1, 'A8346', 'DH-A8346', 'Anker USB-C Hub', 35.00, 20, NOW());
+REPLACE INTO VendorInvoiceStatement (VendorInvoiceStatementId, VendorId, InvoiceNo, InvoiceType, InvoiceDate, DueDate, AmountDue, ReferencePoNo, Status, CreateDate, CreateUser, ModifyDate, ModifyUser) VALUES
+  (17001, 4, 'DH-INV-17003', 'INVOICE', NOW(), NOW() + INTERVAL 30 DAY, 715.00, 'CPO-17003', 'Open', NOW(), 3, NOW(), 3);
+REPLACE INTO CarrierInvoiceReconciliation (CarrierInvoiceReconciliationId, Carrier, InvoiceNo, TrackingNo, ShippingCost, FileUploadId, SourceType, CnetPurchaseOrderId, CnetDocumentId, CreateDate, CreateUser, ModifyDate, ModifyUser) VALUES
+  (17001, 'UPS', 'UPS-17003', '1Z999AA10000017003', 18.40, 0, 'CNET', 17003, 17003, NOW(), 3, NOW(), 3);
+
 -- TestFreaksRatingFeed and TestFreaksReviewExport (processor VendorProcessor): the ratings file
 -- testfreaks_ratings.csv on the FTP server's /testfreaks/ (start.sh puts it there), the web store (sales channel 17001,
 -- the stand-in's /cart3d) knowing catalog ids 17001 and 17002 as listings 17001 and 17002; order 17001 of the store,

@@ -1009,7 +1009,15 @@ CREATE TABLE IF NOT EXISTS CnetPurchaseOrder (
   CnetPurchaseOrderId INT PRIMARY KEY,
   CnetDocumentId INT NOT NULL,
   PurchaseOrderNo VARCHAR(50) NOT NULL,
-  TrackingNo VARCHAR(100) NULL
+  TrackingNo VARCHAR(100) NULL,
+  SupplierName VARCHAR(100) NULL,
+  PurchaseOrderDate DATETIME NULL,
+  Subtotal DECIMAL(12,2) NULL,
+  Shipping DECIMAL(12,2) NULL,
+  Tax DECIMAL(12,2) NULL,
+  Status VARCHAR(20) NULL,
+  Deleted TINYINT(1) NOT NULL DEFAULT 0,
+  ModifyDate DATETIME NULL
 );
 
 -- The company's orders: ship-to addresses, and the shipping cost the carriers invoiced.
@@ -1224,6 +1232,8 @@ CREATE TABLE IF NOT EXISTS CnetDocument (
   CnetSalespersonId INT NULL,
   SalesChannelId INT NULL,
   Total DECIMAL(12,2) NOT NULL DEFAULT 0,
+  Status VARCHAR(20) NULL,
+  InvoiceNo VARCHAR(50) NULL,
   Invoiced TINYINT(1) NULL,
   Deleted TINYINT(1) NOT NULL DEFAULT 0,
   DocumentModifyDate DATETIME NULL,
@@ -1234,7 +1244,61 @@ CREATE TABLE IF NOT EXISTS CnetDocument (
 CREATE TABLE IF NOT EXISTS QuickBooksCustomer (
   QuickBooksCustomerId INT AUTO_INCREMENT PRIMARY KEY,
   MarketplaceBuyerNo VARCHAR(50) NOT NULL,
+  CustomerName VARCHAR(200) NULL,
+  QuickBooksSalesRepId INT NULL,
+  InitialInvoiceDate DATETIME NULL,
   CreditLimit DECIMAL(12,2) NULL,
   TotalBalance DECIMAL(12,2) NULL,
   ModifyDate DATETIME NOT NULL
+);
+-- BlitzDataUpdates: QuickBooks' sales reps, the CNET documents' and purchase orders' lines, and what was sent to Blitz
+-- (each Vault record of a type with its Blitz id and Blitz's last answer); the CNET configuration problems found.
+CREATE TABLE IF NOT EXISTS QuickBooksSalesRep (
+  QuickBooksSalesRepId INT AUTO_INCREMENT PRIMARY KEY,
+  FirstName VARCHAR(100) NOT NULL,
+  LastName VARCHAR(100) NOT NULL,
+  EmailAddress VARCHAR(200) NULL,
+  Initials VARCHAR(10) NULL,
+  Class VARCHAR(100) NULL,
+  UserActive TINYINT(1) NOT NULL DEFAULT 1,
+  ModifyDate DATETIME NOT NULL
+);
+CREATE TABLE IF NOT EXISTS CnetDocumentProduct (
+  CnetDocumentProductId INT AUTO_INCREMENT PRIMARY KEY,
+  CnetDocumentId INT NOT NULL,
+  LineNumber INT NOT NULL,
+  MfgPartNo VARCHAR(100) NULL,
+  Description VARCHAR(500) NULL,
+  UnitPrice DECIMAL(12,2) NOT NULL,
+  Quantity INT NOT NULL,
+  Status VARCHAR(20) NULL,
+  ModifyDate DATETIME NOT NULL
+);
+CREATE TABLE IF NOT EXISTS CnetPurchaseOrderProduct (
+  CnetPurchaseOrderProductId INT AUTO_INCREMENT PRIMARY KEY,
+  CnetPurchaseOrderId INT NOT NULL,
+  LineNumber INT NOT NULL,
+  MfgPartNo VARCHAR(100) NULL,
+  Sku VARCHAR(100) NULL,
+  Description VARCHAR(500) NULL,
+  UnitCost DECIMAL(12,2) NOT NULL,
+  Quantity INT NOT NULL,
+  ModifyDate DATETIME NOT NULL
+);
+CREATE TABLE IF NOT EXISTS BlitzIntegration (
+  BlitzIntegrationId INT AUTO_INCREMENT PRIMARY KEY,
+  EntityType VARCHAR(30) NOT NULL,
+  CalvinoId VARCHAR(50) NOT NULL,
+  BlitzId VARCHAR(50) NULL,
+  Success TINYINT(1) NOT NULL,
+  ErrorCode VARCHAR(20) NULL,
+  Description VARCHAR(1000) NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL,
+  UNIQUE (EntityType, CalvinoId)
+);
+CREATE TABLE IF NOT EXISTS CnetConfigurationIssue (
+  CustomerNo VARCHAR(50) NOT NULL,
+  Issue VARCHAR(200) NOT NULL,
+  ReportDate DATETIME NOT NULL
 );

@@ -139,7 +139,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("CalvinoProductProcessor", typeof(ProductProcessor));
             //pending _mapping.Add("CALVINOEmailProcessor", typeof(CALVINOEmailProcessor));
             _mapping.Add("AutomatedReturnsProcessor", typeof(ReturnsProcessor));
-            //pending _mapping.Add("BlitzDataUpdates", typeof(BlitzDataUpdates));
+            _mapping.Add("BlitzDataUpdates", typeof(BlitzDataUpdates));
             _mapping.Add("EcommOrderProfitabilityTests", typeof(EcommProfitabilityTests));
             //pending _mapping.Add("ProcessZendeskTickets", typeof(ProcessZendeskTickets));
             _mapping.Add("AmazonTrackingExportRenroTix", typeof(AmazonTrackingUpdates));

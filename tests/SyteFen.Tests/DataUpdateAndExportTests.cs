@@ -53,6 +53,26 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void BlitzDataUpdatesSendsTheNewCnetOrderAndTellsFinanceOfItsCancellation()
+        {
+            db.Scalar("DELETE FROM BlitzIntegration; DELETE FROM Email; DELETE FROM CnetPurchaseOrder; DELETE FROM CnetDocument; DELETE FROM CnetDocumentProduct; DELETE FROM QuickBooksCustomer; " +
+                      "REPLACE INTO QuickBooksSalesRep (QuickBooksSalesRepId, FirstName, LastName, Initials, UserActive, ModifyDate) VALUES (17001, 'Morgan', 'Lee', 'ML', 1, NOW()); " +
+                      "INSERT INTO QuickBooksCustomer (QuickBooksCustomerId, MarketplaceBuyerNo, CustomerName, QuickBooksSalesRepId, ModifyDate) VALUES (17003, 'C-17003', 'Austin Dental', 17001, NOW()); " +
+                      "INSERT INTO CnetDocument (CnetDocumentId, DocumentNumber, DocumentType, CustomerNo, Total, Status, ModifyDate, ModifyUser) VALUES " +
+                      "(17003, 'SO-17003', 'SALESORDER', 'C-17003', 980.50, 'Cancelled', NOW(), 1)");
+            var worker = db.CreateWorker("BlitzDataUpdates", 0, false, "FinanceNotificationEmail", "finance.test@company.example");
+
+            worker.Process();
+
+            AssertCompleted(worker);
+            Assert.Equal("Customer BZ-customers-1|Order BZ-orders-1|SalesRep BZ-salesreps-1", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', EntityType, BlitzId) ORDER BY EntityType SEPARATOR '|') FROM BlitzIntegration"));
+            string order = standIn.Received("POST /blitz/api/orders")[0];
+            Assert.Contains("\"CustomerId\":\"BZ-customers-1\",\"OrderNumber\":\"SO-17003\"", order);
+            Assert.Equal("finance.test@company.example CNET Order SO-17003 Cancelled - Blitz Action Needed",
+                db.Scalar("SELECT CONCAT_WS(' ', EmailTo, Subject) FROM Email WHERE EmailType = 'BlitzActionNotification'"));
+        }
+
+        [Fact]
         public void CnetGetDataUpdatesSyncsChannelOnlineAndSendsQuickBooksCredit()
         {
             db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (17002, 'CALVINO B2B'); DELETE FROM CnetPurchaseOrder; DELETE FROM CnetDocument; DELETE FROM CnetAccount; " +
