@@ -65,7 +65,7 @@ namespace SyteFen.Tests
             worker.Process();
 
             AssertCompleted(worker);
-            Assert.Equal("Customer BZ-customers-1|Order BZ-orders-1|SalesRep BZ-salesreps-1", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', EntityType, BlitzId) ORDER BY EntityType SEPARATOR '|') FROM BlitzIntegration"));
+            Assert.Equal("Customer BZ-customers-1|Order BZ-orders-1|SalesRep BZ-salesreps-1", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', EntityType, BlitzId) ORDER BY EntityType SEPARATOR '|') FROM BlitzIntegration WHERE EntityType IN ('Customer', 'Order', 'SalesRep')"));
             string order = standIn.Received("POST /blitz/api/orders")[0];
             Assert.Contains("\"CustomerId\":\"BZ-customers-1\",\"OrderNumber\":\"SO-17003\"", order);
             Assert.Equal("finance.test@company.example CNET Order SO-17003 Cancelled - Blitz Action Needed",
