@@ -28,7 +28,7 @@ namespace Calvino.OrderLibrary
         public bool ProcessChannelOnlineSalesperson(COSalesPerson salesperson, out List<string> errors)
         {
             return Execute("INSERT INTO CnetSalesperson (CnetSalespersonId, Description, Email, ModifyDate, ModifyUser) VALUES (@id, @description, @email, NOW(), @userId) " +
-                "ON DUPLICATE KEY UPDATE Description = VALUES(Description), Email = VALUES(Email), ModifyDate = VALUES(ModifyDate), ModifyUser = VALUES(ModifyUser)",
+                "ON DUPLICATE KEY UPDATE Description = VALUES(Description), Email = VALUES(Email), ModifyDate = VALUES(ModifyDate), ModifyUser = VALUES(ModifyUser); SELECT CAST(@id AS SIGNED)",
                 out errors, new MySqlParameter("@id", salesperson.id), new MySqlParameter("@description", salesperson.description), new MySqlParameter("@email", salesperson.email)) != null;
         }
 
@@ -74,7 +74,7 @@ namespace Calvino.OrderLibrary
             return saved > 0;
         }
 
-        // runs the SQL (the user is @userId); its last statement's number, 0 when it has none, or null with the error
+        // runs the SQL (the user is @userId); the number its last statement selects, or null with the error
         private int? Execute(string sql, out List<string> errors, params MySqlParameter[] parameters)
         {
             errors = new List<string>();
@@ -83,11 +83,6 @@ namespace Calvino.OrderLibrary
             {
                 using (var context = new VaultDbContext())
                 {
-                    if (!sql.Contains("SELECT"))
-                    {
-                        context.Database.ExecuteSqlCommand(sql, all.ToArray());
-                        return 0;
-                    }
                     return Convert.ToInt32(context.Database.SqlQuery<long>(sql, all.ToArray()).FirstOrDefault());
                 }
             }
