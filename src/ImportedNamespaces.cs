@@ -15,6 +15,7 @@ namespace Calvino.EnterpriseLibrary.Directory { }
 namespace Calvino.EnterpriseLibrary.Enums { }
 namespace Calvino.EnterpriseLibrary.Extensions { }
 namespace Calvino.EnterpriseLibrary.SFtp { }
+namespace Calvino.EnterpriseLibrary.Web { }
 namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }

@@ -645,3 +645,111 @@ DELETE FROM ProductNote WHERE ProductId IN (16011, 16012);
 REPLACE INTO Product (ProductId, MfgName, MfgPartNo, ProductParentId, VendorId, ProductIdentifierTypeId, ProductIdentifierValue, ProductUnitOfMeasureId, LocaleId, Valid, CreateDate, CreateUser)
 VALUES (16011, 'Logitech', 'M185-W16', 1, 7, 1, '097855016001', 2, 1, 1, '2026-12-18', 1), (16012, 'Logitech', 'NEW-PART-16012', 1, 7, NULL, NULL, 2, 1, 1, '2026-12-18', 1);
 REPLACE INTO ProductDescription (ProductId, UnitOfMeasure) VALUES (16011, 'BX'), (16012, 'EA');
+
+-- issue 17: CnetLeadUpdates (processor MarketplaceProcessor): lead 17001 becomes a CNET customer through ChannelOnline
+-- (the stand-in's /channelonline).
+-- CnetGetDataUpdates: ChannelOnline's salesperson, quote, sales order, its purchase order and customer since the last
+-- run, and QuickBooks' new credit limit of customer C-17001, sent back to ChannelOnline. The sales channel CALVINO B2B.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (17003, 'CnetLeadUpdates', 'CNET Lead Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (17006, 'CnetGetDataUpdates', 'CNET Get Data Updates', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-12-01 09:00')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), Active = VALUES(Active), LastRunDate = VALUES(LastRunDate);
+DELETE FROM CnetAccount WHERE MarketplaceOrderLeadsId = 17001;
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (17002, 'CALVINO B2B');
+DELETE FROM CnetPurchaseOrder WHERE CnetPurchaseOrderId = 17001;
+DELETE FROM CnetDocument WHERE CnetDocumentId IN (17001, 17002);
+REPLACE INTO QuickBooksCustomer (QuickBooksCustomerId, MarketplaceBuyerNo, CreditLimit, TotalBalance, ModifyDate) VALUES (17001, 'C-17001', 5000.00, 1250.00, NOW());
+REPLACE INTO MarketplaceOrderLeads (MarketplaceOrderLeadsId, CompanyName, FirstName, LastName, Email, Phone, AccountId, AddressId, ContactId, CnetCustomerNo) VALUES
+  (17001, 'Reyes Dental', 'Dana', 'Reyes', 'dana@reyesdental.example', '512-555-0117', 17001, 17001, 17001, NULL);
+
+-- MarketplaceScheduledExports (processor MarketplaceProcessor): Sam (user 17001) scheduled a run of AmazonExportQtyUpdates
+-- (task 11) with zero quantities; the blank AppEagle.csv is made again in /tmp/sytefen-svc/amazon/repricing/ when older than 75 minutes.
+INSERT INTO `User` (UserId, UserName, FirstName, EmailAddress) VALUES (17001, 'sam@company.example', 'Sam', 'sam@company.example')
+ON DUPLICATE KEY UPDATE EmailAddress = VALUES(EmailAddress);
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (17004, 'MarketplaceScheduledExports', 'Marketplace Scheduled Exports', 'MarketplaceProcessor', 'Local', 'Interval', 5, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), Active = VALUES(Active), LastRunDate = VALUES(LastRunDate);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('AppEagleFilePath');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 17004, ParameterId, '/tmp/sytefen-svc/amazon/repricing/' FROM Parameter
+WHERE ParamName = 'AppEagleFilePath' ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+REPLACE INTO ScheduledExport (ScheduledExportId, ExportTaskId, ProcessorName, ZeroQty, Status, CreateDate, CreateUser) VALUES
+  (17001, 11, 'MARKETPLACEPROCESSOR', 1, 'SCHEDULED', NOW(), 17001);
+
+-- FinaleProductFeed (processor VendorProcessor): the warehouse's product feed from Finale (the stand-in's /finale), two
+-- refurbished products new to the catalog, listed on Amazon RenroTix (sales channel 2).
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, EntityName, LastRunDate, LastFileDate) VALUES
+  (17005, 'FinaleProductFeed', 'Finale Product Feed', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 0, 'Finale', '2026-01-01', '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), Active = VALUES(Active),
+  IsFtp = VALUES(IsFtp), EntityName = VALUES(EntityName), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('LocalFilePath'), ('LocalFileName');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT 17005, ParameterId, IF(ParamName = 'LocalFilePath', '/tmp/sytefen-svc/finale/', 'finale_products.csv') FROM Parameter
+WHERE ParamName IN ('LocalFilePath', 'LocalFileName') ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+DELETE x FROM MarketplaceProductListingXref x JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = x.ProductListingSalesChannelId
+  JOIN ProductListing l ON l.ProductListingId = c.ProductListingId JOIN Product p ON p.ProductParentId = l.ProductParentId WHERE p.MfgPartNo IN ('910-002225-R', 'A8346-R');
+DELETE c FROM ProductListingSalesChannel c JOIN ProductListing l ON l.ProductListingId = c.ProductListingId JOIN Product p ON p.ProductParentId = l.ProductParentId
+  WHERE p.MfgPartNo IN ('910-002225-R', 'A8346-R');
+DELETE l FROM ProductListing l JOIN Product p ON p.ProductParentId = l.ProductParentId WHERE p.MfgPartNo IN ('910-002225-R', 'A8346-R');
+DELETE FROM VendorProduct WHERE VendorSku IN ('WH-17001', 'WH-17002');
+DELETE FROM Product WHERE MfgPartNo IN ('910-002225-R', 'A8346-R');
+
+-- BlitzDataUpdates (processor SyteFen): CNET sales order SO-17003 of QuickBooks customer 17001 (rep Morgan Lee), its two
+-- lines, its purchase order CPO-17003 with a line, the vendor's bill and the carrier's charge of that purchase order go
+-- to Blitz (the stand-in's /blitz); finance notifications go to FinanceNotificationEmail.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (17007, 'BlitzDataUpdates', 'Blitz Data Updates', 'SyteFen', 'Local', 'Interval', 60, 1, 1, '2026-12-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor), Active = VALUES(Active), LastRunDate = VALUES(LastRunDate);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('FinanceNotificationEmail');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 17007, ParameterId, 'finance@company.example' FROM Parameter
+WHERE ParamName = 'FinanceNotificationEmail' ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+DELETE FROM BlitzIntegration;
+REPLACE INTO QuickBooksSalesRep (QuickBooksSalesRepId, FirstName, LastName, EmailAddress, Initials, Class, UserActive, ModifyDate) VALUES
+  (17001, 'Morgan', 'Lee', 'morgan.lee@company.example', 'ML', 'TraditionalSales:ML', 1, NOW());
+REPLACE INTO QuickBooksCustomer (QuickBooksCustomerId, MarketplaceBuyerNo, CustomerName, QuickBooksSalesRepId, CreditLimit, TotalBalance, ModifyDate) VALUES
+  (17003, 'C-17003', 'Austin Dental Group', 17001, 10000.00, 0, NOW());
+REPLACE INTO CnetDocument (CnetDocumentId, DocumentNumber, DocumentType, CustomerNo, Total, Status, Invoiced, Deleted, DocumentModifyDate, ModifyDate, ModifyUser) VALUES
+  (17003, 'SO-17003', 'SALESORDER', 'C-17003', 980.50, 'Open', 0, 0, NOW(), NOW(), 3);
+DELETE FROM CnetDocumentProduct WHERE CnetDocumentId = 17003;
+INSERT INTO CnetDocumentProduct (CnetDocumentId, LineNumber, MfgPartNo, Description, UnitPrice, Quantity, ModifyDate) VALUES
+  (17003, 1, 'M185', 'Logitech M185 Wireless Mouse', 14.50, 10, NOW()), (17003, 2, 'A8346', 'Anker USB-C Hub', 41.75, 20, NOW());
+REPLACE INTO CnetPurchaseOrder (CnetPurchaseOrderId, CnetDocumentId, PurchaseOrderNo, SupplierName, PurchaseOrderDate, Subtotal, Shipping, Tax, Status, ModifyDate) VALUES
+  (17003, 17003, 'CPO-17003', 'DAndH', NOW(), 700.00, 15.00, 0, 'Open', NOW());
+DELETE FROM CnetPurchaseOrderProduct WHERE CnetPurchaseOrderId = 17003;
+INSERT INTO CnetPurchaseOrderProduct (CnetPurchaseOrderId, LineNumber, MfgPartNo, Sku, Description, UnitCost, Quantity, ModifyDate) VALUES
+  (17003, 1, 'A8346', 'DH-A8346', 'Anker USB-C Hub', 35.00, 20, NOW());
+REPLACE INTO VendorInvoiceStatement (VendorInvoiceStatementId, VendorId, InvoiceNo, InvoiceType, InvoiceDate, DueDate, AmountDue, ReferencePoNo, Status, CreateDate, CreateUser, ModifyDate, ModifyUser) VALUES
+  (17001, 4, 'DH-INV-17003', 'INVOICE', NOW(), NOW() + INTERVAL 30 DAY, 715.00, 'CPO-17003', 'Open', NOW(), 3, NOW(), 3);
+REPLACE INTO CarrierInvoiceReconciliation (CarrierInvoiceReconciliationId, Carrier, InvoiceNo, TrackingNo, ShippingCost, FileUploadId, SourceType, CnetPurchaseOrderId, CnetDocumentId, CreateDate, CreateUser, ModifyDate, ModifyUser) VALUES
+  (17001, 'UPS', 'UPS-17003', '1Z999AA10000017003', 18.40, 0, 'CNET', 17003, 17003, NOW(), 3, NOW(), 3);
+
+-- TestFreaksRatingFeed and TestFreaksReviewExport (processor VendorProcessor): the ratings file
+-- testfreaks_ratings.csv on the FTP server's /testfreaks/ (start.sh puts it there), the web store (sales channel 17001,
+-- the stand-in's /cart3d) knowing catalog ids 17001 and 17002 as listings 17001 and 17002; order 17001 of the store,
+-- delivered yesterday, whose review request goes to /testfreaks/ on the FTP server.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
+  (17001, 'TestFreaksRatingFeed', 'TestFreaks Rating Feed', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', NULL),
+  (17002, 'TestFreaksReviewExport', 'TestFreaks Review Export', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', NULL)
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
+  LogTaskRun = VALUES(LogTaskRun), IsFtp = VALUES(IsFtp), LastRunDate = VALUES(LastRunDate), LastFileDate = NULL;
+CREATE TEMPORARY TABLE DemoParameter17 (TaskId INT, ParamName VARCHAR(100), ParamValue VARCHAR(1000));
+INSERT INTO DemoParameter17 VALUES (17001, 'FtpUrl', '127.0.0.1:2121'), (17001, 'FtpUserId', 'ftpuser'), (17001, 'FtpPassword', 'ftppass'),
+  (17001, 'FtpFilePath', '/testfreaks/'), (17001, 'FtpFileName', 'testfreaks_ratings.csv'), (17001, 'LocalFileName', 'testfreaks_ratings.csv'),
+  (17001, 'LocalFilePath', '/tmp/sytefen-svc/testfreaks/ratings/'), (17001, 'SalesChannelId', '17001'),
+  (17002, 'FtpUrl', '127.0.0.1:2121'), (17002, 'FtpUserId', 'ftpuser'), (17002, 'FtpPassword', 'ftppass'), (17002, 'FtpFilePath', '/testfreaks/'),
+  (17002, 'ExportFilePath', '/tmp/sytefen-svc/testfreaks/reviews/'), (17002, 'ExportFileName', 'TestFreaksReviewRequests'),
+  (17002, 'ExportNotification', 'reviews@company.example');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter17;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter17 d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (17001, 'BuyCALVINO Web Store');
+REPLACE INTO ProductListing (ProductListingId, ProductParentId, ModifyDate) VALUES (17001, 17001, '2026-12-01'), (17002, 17002, '2026-12-01');
+DELETE FROM ProductListingSalesChannel WHERE ProductListingId IN (17001, 17002);
+INSERT INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES
+  (17001, 17001, 'CALVINO17001', 14.99, 3), (17002, 17001, 'CALVINO17002', 39.99, 2);
+DELETE FROM ProductTestFreaksRating WHERE CatalogId IN (17001, 17002);
+REPLACE INTO Cart3DOrder (Cart3DOrderId, CustomerId, InvoiceNo, OrderDate, CustomerName, CustomerEmail, EstimatedDeliveryDate, ReviewRequestSubmitDate) VALUES
+  (17001, 17001, 117001, NOW() - INTERVAL 5 DAY, 'Dana Reyes, Jr.', 'dana@customer.example', NOW() - INTERVAL 1 DAY, NULL);
+DELETE FROM Cart3DOrderItem WHERE Cart3DOrderId = 17001;
+INSERT INTO Cart3DOrderItem (Cart3DOrderId, CatalogId, ItemName) VALUES (17001, 17001, 'Logitech M185 Wireless Mouse'), (17001, 17002, 'USB-C Hub 7-in-1');

@@ -15,7 +15,9 @@ mkdir -p "$SVC/ftproot/home/sftpuser/vendors" && cp -n tests/SyteFen.Tests/Vendo
 mkdir -p "$SVC/vendorfiles/SunrisePriceAvailability"
 mkdir -p "$SVC/standin" && cp -rn tests/SyteFen.Tests/StandInFiles/. "$SVC/standin/"
 sed -i "s/127.0.0.1:8091/127.0.0.1:8089/" "$SVC/standin/GET/zendesk/api/v2/search.json"   # Zendesk's next page, on this stand-in
-mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process" "$SVC/salesforce/outbound"
+mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process" "$SVC/salesforce/outbound" \
+  "$SVC/amazon/repricing" "$SVC/finale"
+mkdir -p "$SVC/ftproot/testfreaks" && cp -n tests/SyteFen.Tests/VendorFiles/testfreaks_ratings.csv "$SVC/ftproot/testfreaks/"
 cp -n tests/SyteFen.Tests/AmazonReports/* "$SVC/amazon/process/"
 mkdir -p "$SVC"/ftproot/rakuten/{orders,payments,inventory,tracking} "$SVC/ftproot/NewSku/Results"
 cp -n tests/SyteFen.Tests/RakutenFiles/RakutenOrders_* "$SVC/ftproot/rakuten/orders/"

@@ -5,7 +5,8 @@ CREATE TABLE IF NOT EXISTS `User` (
   UserId INT AUTO_INCREMENT PRIMARY KEY,
   UserName VARCHAR(256) NOT NULL UNIQUE,
   FirstName VARCHAR(100) NULL,
-  SalesRep TINYINT(1) NOT NULL DEFAULT 0          -- assigned the Salesforce leads in turn
+  SalesRep TINYINT(1) NOT NULL DEFAULT 0,         -- assigned the Salesforce leads in turn
+  EmailAddress VARCHAR(256) NULL
 );
 
 CREATE TABLE IF NOT EXISTS Task (
@@ -305,6 +306,8 @@ CREATE TABLE IF NOT EXISTS ProductListing (
   EtilizeCategoryId INT NULL,
   ProductListingStatusId INT NULL,
   MfgPartNo VARCHAR(255) NULL,
+  StarRating DECIMAL(3,2) NULL,
+  ReviewCount INT NULL,
   ListPrice DECIMAL(12,2) NOT NULL DEFAULT 0,
   Map DECIMAL(12,2) NULL,
   Msrp DECIMAL(12,2) NULL,
@@ -336,6 +339,7 @@ CREATE TABLE IF NOT EXISTS ProductListingSalesChannel (
   Map DECIMAL(12,2) NULL,
   Msrp DECIMAL(12,2) NULL,
   Quantity INT NOT NULL,
+  UnitCost DECIMAL(12,2) NULL,
   Active TINYINT(1) NOT NULL DEFAULT 1,
   ManualListing TINYINT(1) NOT NULL DEFAULT 0,
   AllowBackOrders TINYINT(1) NOT NULL DEFAULT 0,
@@ -676,7 +680,14 @@ CREATE TABLE IF NOT EXISTS Cart3DCustomer (
 );
 CREATE TABLE IF NOT EXISTS Cart3DOrder (
   Cart3DOrderId INT PRIMARY KEY,
-  CustomerId INT NOT NULL
+  CustomerId INT NOT NULL,
+  InvoiceNo INT NULL,
+  OrderDate DATETIME NULL,
+  CustomerName VARCHAR(200) NULL,
+  CustomerEmail VARCHAR(200) NULL,
+  EstimatedDeliveryDate DATETIME NULL,
+  ReviewRequestSubmitDate DATETIME NULL,
+  ModifyDate DATETIME NULL
 );
 
 -- ReturnsProcessor, EcommProfitabilityTests
@@ -1048,7 +1059,15 @@ CREATE TABLE IF NOT EXISTS CnetPurchaseOrder (
   CnetPurchaseOrderId INT PRIMARY KEY,
   CnetDocumentId INT NOT NULL,
   PurchaseOrderNo VARCHAR(50) NOT NULL,
-  TrackingNo VARCHAR(100) NULL
+  TrackingNo VARCHAR(100) NULL,
+  SupplierName VARCHAR(100) NULL,
+  PurchaseOrderDate DATETIME NULL,
+  Subtotal DECIMAL(12,2) NULL,
+  Shipping DECIMAL(12,2) NULL,
+  Tax DECIMAL(12,2) NULL,
+  Status VARCHAR(20) NULL,
+  Deleted TINYINT(1) NOT NULL DEFAULT 0,
+  ModifyDate DATETIME NULL
 );
 
 -- The company's orders: ship-to addresses, and the shipping cost the carriers invoiced.
@@ -1626,6 +1645,7 @@ CREATE TABLE IF NOT EXISTS TicketCommentLog (
 -- that unit is reviewed by hand when a parent of its part number and identifier has the company's unit).
 CREATE TABLE IF NOT EXISTS ProductParent (
   ProductParentId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorId INT NULL,
   MfgPartNo VARCHAR(50) NOT NULL,
   MfgPartNoStripped VARCHAR(50) NULL,
   ProductUnitOfMeasureId INT NULL,
@@ -1666,4 +1686,183 @@ CREATE TABLE IF NOT EXISTS VendorUnitOfMeasureRule (
   ProductUnitOfMeasureId INT NOT NULL,
   ManualReview TINYINT(1) NOT NULL DEFAULT 0,
   PRIMARY KEY (VendorId, VendorUnitOfMeasure, ProductUnitOfMeasureId)
+);
+
+-- issue 17
+-- The web store's order items: the store's catalog id of the product sold.
+CREATE TABLE IF NOT EXISTS Cart3DOrderItem (
+  Cart3DOrderItemId INT AUTO_INCREMENT PRIMARY KEY,
+  Cart3DOrderId INT NOT NULL,
+  CatalogId INT NOT NULL,
+  ItemName VARCHAR(500) NULL
+);
+
+-- The ratings file of TestFreaks (reviews of the web store's products, by the store's catalog id), staged as it comes.
+CREATE TABLE IF NOT EXISTS TestFreaksRatingImport (
+  CatalogId INT NULL,
+  ProductName VARCHAR(500) NULL,
+  ProductUrl VARCHAR(1000) NULL,
+  Rating DECIMAL(3,2) NULL,
+  ReviewCount INT NULL,
+  ExpertRating DECIMAL(3,2) NULL,
+  ExpertReviewCount INT NULL,
+  UserRating DECIMAL(3,2) NULL,
+  UserReviewCount INT NULL
+);
+-- The products' ratings, one per catalog id, with the product parent its store SKU (a product listing id) belongs to.
+CREATE TABLE IF NOT EXISTS ProductTestFreaksRating (
+  ProductTestFreaksRatingId INT AUTO_INCREMENT PRIMARY KEY,
+  CatalogId INT NOT NULL UNIQUE,
+  ProductParentId INT NULL,
+  Rating DECIMAL(3,2) NULL,
+  ReviewCount INT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+-- The sales leads (account, address and contact of the lead's company), and the CNET customers made of them.
+CREATE TABLE IF NOT EXISTS MarketplaceOrderLeads (
+  MarketplaceOrderLeadsId INT AUTO_INCREMENT PRIMARY KEY,
+  CompanyName VARCHAR(200) NULL,
+  FirstName VARCHAR(100) NOT NULL,
+  LastName VARCHAR(100) NOT NULL,
+  Email VARCHAR(200) NULL,
+  Phone VARCHAR(50) NULL,
+  AccountId INT NOT NULL,
+  AddressId INT NOT NULL,
+  ContactId INT NOT NULL,
+  CnetCustomerNo VARCHAR(50) NULL
+);
+CREATE TABLE IF NOT EXISTS CnetAccount (
+  CnetAccountId INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerNo VARCHAR(50) NOT NULL UNIQUE,
+  CompanyName VARCHAR(200) NULL,
+  FirstName VARCHAR(100) NULL,
+  LastName VARCHAR(100) NULL,
+  AccountId INT NULL,
+  AddressId INT NULL,
+  ContactId INT NULL,
+  MarketplaceOrderLeadsId INT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+-- The exports a user scheduled to run once (by the processor named, in capitals), with their status.
+CREATE TABLE IF NOT EXISTS ScheduledExport (
+  ScheduledExportId INT AUTO_INCREMENT PRIMARY KEY,
+  ExportTaskId INT NOT NULL,
+  ProcessorName VARCHAR(100) NOT NULL,
+  ZeroQty TINYINT(1) NULL,
+  Status VARCHAR(50) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+-- The company's warehouse (Finale Inventory) is the vendor Finale; its product feed, staged as it comes (tab-delimited).
+INSERT IGNORE INTO Vendor (VendorId, Name) VALUES (17001, 'Finale');
+CREATE TABLE IF NOT EXISTS FinaleProductImport (
+  VendorSku VARCHAR(100), Description VARCHAR(1000), MfgName VARCHAR(50), MfgPartNo VARCHAR(50), Upc VARCHAR(50), ProductCondition VARCHAR(50),
+  AmazonAsin VARCHAR(20), AmazonSellerSku VARCHAR(100), Cost DECIMAL(12,2), QtyAvailable INT, CreateDate DATETIME);
+-- The product parents (a product in one condition, which listings are of) and their attributes.
+CREATE TABLE IF NOT EXISTS ProductAttribute (
+  ProductAttributeId INT AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(100) NOT NULL UNIQUE
+);
+CREATE TABLE IF NOT EXISTS ProductParentAttribute (
+  ProductParentAttributeId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductParentId INT NOT NULL,
+  ProductAttributeId INT NOT NULL,
+  DisplayValue VARCHAR(500) NOT NULL,
+  SortOrder INT NOT NULL DEFAULT 0,
+  Active TINYINT(1) NOT NULL DEFAULT 1,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+-- ChannelOnline (CNET)'s salespersons and documents (quotes, sales orders), as CnetGetDataUpdates syncs them.
+CREATE TABLE IF NOT EXISTS CnetSalesperson (
+  CnetSalespersonId INT PRIMARY KEY,
+  Description VARCHAR(200) NOT NULL,
+  Email VARCHAR(200) NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS CnetDocument (
+  CnetDocumentId INT PRIMARY KEY,
+  DocumentNumber VARCHAR(50) NOT NULL,
+  DocumentType VARCHAR(20) NOT NULL,
+  CustomerNo VARCHAR(50) NULL,
+  CnetSalespersonId INT NULL,
+  SalesChannelId INT NULL,
+  Total DECIMAL(12,2) NOT NULL DEFAULT 0,
+  Status VARCHAR(20) NULL,
+  InvoiceNo VARCHAR(50) NULL,
+  Invoiced TINYINT(1) NULL,
+  Deleted TINYINT(1) NOT NULL DEFAULT 0,
+  DocumentModifyDate DATETIME NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+-- QuickBooks' customers (by their CNET customer number): credit limit and balance.
+CREATE TABLE IF NOT EXISTS QuickBooksCustomer (
+  QuickBooksCustomerId INT AUTO_INCREMENT PRIMARY KEY,
+  MarketplaceBuyerNo VARCHAR(50) NOT NULL,
+  CustomerName VARCHAR(200) NULL,
+  QuickBooksSalesRepId INT NULL,
+  InitialInvoiceDate DATETIME NULL,
+  CreditLimit DECIMAL(12,2) NULL,
+  TotalBalance DECIMAL(12,2) NULL,
+  ModifyDate DATETIME NOT NULL
+);
+-- BlitzDataUpdates: QuickBooks' sales reps, the CNET documents' and purchase orders' lines, and what was sent to Blitz
+-- (each Vault record of a type with its Blitz id and Blitz's last answer); the CNET configuration problems found.
+CREATE TABLE IF NOT EXISTS QuickBooksSalesRep (
+  QuickBooksSalesRepId INT AUTO_INCREMENT PRIMARY KEY,
+  FirstName VARCHAR(100) NOT NULL,
+  LastName VARCHAR(100) NOT NULL,
+  EmailAddress VARCHAR(200) NULL,
+  Initials VARCHAR(10) NULL,
+  Class VARCHAR(100) NULL,
+  UserActive TINYINT(1) NOT NULL DEFAULT 1,
+  ModifyDate DATETIME NOT NULL
+);
+CREATE TABLE IF NOT EXISTS CnetDocumentProduct (
+  CnetDocumentProductId INT AUTO_INCREMENT PRIMARY KEY,
+  CnetDocumentId INT NOT NULL,
+  LineNumber INT NOT NULL,
+  MfgPartNo VARCHAR(100) NULL,
+  Description VARCHAR(500) NULL,
+  UnitPrice DECIMAL(12,2) NOT NULL,
+  Quantity INT NOT NULL,
+  Status VARCHAR(20) NULL,
+  ModifyDate DATETIME NOT NULL
+);
+CREATE TABLE IF NOT EXISTS CnetPurchaseOrderProduct (
+  CnetPurchaseOrderProductId INT AUTO_INCREMENT PRIMARY KEY,
+  CnetPurchaseOrderId INT NOT NULL,
+  LineNumber INT NOT NULL,
+  MfgPartNo VARCHAR(100) NULL,
+  Sku VARCHAR(100) NULL,
+  Description VARCHAR(500) NULL,
+  UnitCost DECIMAL(12,2) NOT NULL,
+  Quantity INT NOT NULL,
+  ModifyDate DATETIME NOT NULL
+);
+CREATE TABLE IF NOT EXISTS BlitzIntegration (
+  BlitzIntegrationId INT AUTO_INCREMENT PRIMARY KEY,
+  EntityType VARCHAR(30) NOT NULL,
+  CalvinoId VARCHAR(50) NOT NULL,
+  BlitzId VARCHAR(50) NULL,
+  Success TINYINT(1) NOT NULL,
+  ErrorCode VARCHAR(20) NULL,
+  Description VARCHAR(1000) NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL,
+  UNIQUE (EntityType, CalvinoId)
+);
+CREATE TABLE IF NOT EXISTS CnetConfigurationIssue (
+  CustomerNo VARCHAR(50) NOT NULL,
+  Issue VARCHAR(200) NOT NULL,
+  ReportDate DATETIME NOT NULL
 );

@@ -33,11 +33,11 @@ namespace SyteFen.BLL
             //pending _mapping.Add("ChannelAdvisorGetOrders", typeof(ChannelAdvisorGetOrders));
             //pending _mapping.Add("ChannelAdvisorListingAllUpdates", typeof(ChannelAdvisorListingUpdates));
             //pending _mapping.Add("ChannelAdvisorTrackingUpdates", typeof(ChannelAdvisorTrackingUpdates));
-            //pending _mapping.Add("CnetGetDataUpdates", typeof(CnetDataUpdates));
-            //pending _mapping.Add("CnetLeadUpdates", typeof(CnetLeadUpdates));
+            _mapping.Add("CnetGetDataUpdates", typeof(CnetDataUpdates));
+            _mapping.Add("CnetLeadUpdates", typeof(CnetLeadUpdates));
             //pending _mapping.Add("EbayAppEagleExport", typeof(AppEagleExport));
             //pending _mapping.Add("EbayTransactionUpdates", typeof(EbayTransactionUpdates));
-            //pending _mapping.Add("MarketplaceScheduledExports", typeof(ScheduledExport));
+            _mapping.Add("MarketplaceScheduledExports", typeof(ScheduledExport));
             _mapping.Add("NeweggBusinessInventoryExport", typeof(NeweggInventoryExport));
             _mapping.Add("NeweggBusinessProcessInventoryReport", typeof(NeweggProcessReports));
             _mapping.Add("NeweggConsumerProcessInventoryReport", typeof(NeweggProcessReports));
@@ -119,8 +119,8 @@ namespace SyteFen.BLL
             _mapping.Add("TechDataAvailabilityFeed", typeof(TechDataAvailabilityFeed));
             _mapping.Add("TechDataPriceFeed", typeof(TechDataPriceFeed));
             _mapping.Add("TechDataProductFeed", typeof(TechDataProductFeed));
-            //pending _mapping.Add("TestFreaksRatingFeed", typeof(TestFreaksRatingFeed));
-            //pending _mapping.Add("TestFreaksReviewExport", typeof(TestFreakReviewRequestExport));
+            _mapping.Add("TestFreaksRatingFeed", typeof(TestFreaksRatingFeed));
+            _mapping.Add("TestFreaksReviewExport", typeof(TestFreakReviewRequestExport));
             _mapping.Add("TransamericanPriceAvailability", typeof(TransamericanPriceAvailability));
             _mapping.Add("TransamericanProductFeed", typeof(TransamericanProductFeed));
             _mapping.Add("TransamericanDimensionsFeed", typeof(TransamericanDimensionsFeed));
@@ -129,7 +129,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("WynitOrderUpdates", typeof(WynitOrderUpdates));
             //pending _mapping.Add("EssendantOrderSubmit", typeof(EssendantOrderSubmit));
             //pending _mapping.Add("EssendantOrderUpdates", typeof(EssendantOrderUpdates));
-            //pending _mapping.Add("FinaleProductFeed", typeof(FinaleProductFeed));
+            _mapping.Add("FinaleProductFeed", typeof(FinaleProductFeed));
             _mapping.Add("ProductCarrierShipWeightUpdate", typeof(ProductCarrierShipWeight));
             _mapping.Add("VendorOrderTrackingUpdate", typeof(VendorOrderTrackingUpdate));
             _mapping.Add("VendorOrdersStatusUpdate", typeof(VendorOrdersStatusUpdate));
@@ -139,7 +139,7 @@ namespace SyteFen.BLL
             _mapping.Add("CalvinoProductProcessor", typeof(ProductProcessor));
             _mapping.Add("CALVINOEmailProcessor", typeof(CALVINOEmailProcessor));
             _mapping.Add("AutomatedReturnsProcessor", typeof(ReturnsProcessor));
-            //pending _mapping.Add("BlitzDataUpdates", typeof(BlitzDataUpdates));
+            _mapping.Add("BlitzDataUpdates", typeof(BlitzDataUpdates));
             _mapping.Add("EcommOrderProfitabilityTests", typeof(EcommProfitabilityTests));
             _mapping.Add("ProcessZendeskTickets", typeof(ProcessZendeskTickets));
             _mapping.Add("AmazonTrackingExportRenroTix", typeof(AmazonTrackingUpdates));

@@ -15,5 +15,10 @@ namespace VaultDataLayer.Repositories
         {
             return Context.Database.SqlQuery<spGetSalesRepsForLeadAssignment_Result>("SELECT UserId, UserName FROM `User` WHERE SalesRep = 1 ORDER BY UserId").ToList();
         }
+
+        public User FindById(int userId)
+        {
+            return Context.Users.FirstOrDefault(u => u.UserId == userId);
+        }
     }
 }

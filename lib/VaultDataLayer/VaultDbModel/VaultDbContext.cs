@@ -103,6 +103,11 @@ namespace VaultDbModel
         public DbSet<Product> Products { get; set; }
         public DbSet<ProductParent> ProductParents { get; set; }
         public DbSet<ProductStatus> ProductStatuses { get; set; }
+        // issue 17
+        public DbSet<ProductTestFreaksRating> ProductTestFreaksRatings { get; set; }
+        public DbSet<ScheduledExport> ScheduledExports { get; set; }
+        public DbSet<ProductParentAttribute> ProductParentAttributes { get; set; }
+        public DbSet<CnetDocument> CnetDocuments { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
