@@ -9,6 +9,8 @@ using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Calvino.OrderLibrary;
 using SyteFen.BLL;
+using Email = Calvino.EnterpriseLibrary.Email;
+using OrderRepository = VaultDataLayer.Models.OrderRepository;
 
 namespace SyteFen
 {

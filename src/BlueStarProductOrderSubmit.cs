@@ -11,6 +11,8 @@ namespace SyteFen
     using System.Linq;
     using System.Collections.Generic;
     using VaultDbModel;
+    using Email = Calvino.EnterpriseLibrary.Email;
+    using OrderRepository = VaultDataLayer.Models.OrderRepository;
 
     #endregion
 

@@ -13,6 +13,8 @@ using RestSharp;
 using SyteFen.BLL;
 using VaultDataLayer.Repositories;
 using WinSCP;
+using Email = Calvino.EnterpriseLibrary.Email;
+using OrderRepository = VaultDataLayer.Models.OrderRepository;
 
 namespace SyteFen
 {
@@ -72,7 +74,7 @@ namespace SyteFen
                 ProcessFiles();
 
                 //Switch Status on file creation failure
-                _manualOrder.SwitchStatusOnStragglers(CURRENT_STATUS, _errorStatus.OrderStatusId);
+                _manualOrder.SwitchStatusOnStragglers(CURRENT_STATUS, _errorStatus.OrderStatusId, 60);
                 _manualOrder.SwitchStatusOnStragglers(TARGET_STATUS, _errorStatus.OrderStatusId, 120);
             }
             else

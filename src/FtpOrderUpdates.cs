@@ -13,6 +13,7 @@ using Calvino.EnterpriseLibrary;
 using VaultDataLayer.Models;
 using System.Data;
 using System.Reflection;
+using General = SyteFen.BLL.General;
 
 namespace SyteFen
 {

@@ -12,13 +12,17 @@ namespace Calvino.DataLayer.Web { }
 namespace Calvino.EmailLibrary { }
 namespace Calvino.EnterpriseLibrary.AppException { }
 namespace Calvino.EnterpriseLibrary.Enums { }
-namespace Calvino.EnterpriseLibrary.SFtp { }
+namespace Calvino.EnterpriseLibrary.FileSystem { }
 namespace Calvino.EnterpriseLibrary.Logging { }
+namespace Calvino.EnterpriseLibrary.ProductData.Services { }
+namespace Calvino.EnterpriseLibrary.ProductDataModel { }
+namespace Calvino.EnterpriseLibrary.SFtp { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
 namespace Calvino.IntegrationLibrary.GlobalFunctions { }
 namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Xml { }
+namespace Calvino.OrderLibrary.Wynit { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
 namespace Calvino.SearsApi { }
@@ -33,6 +37,7 @@ namespace CalvinoArchitect.DataAccess.EntityFramework.DataModel { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.Exceptions { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.Manager { }
 namespace CalvinoArchitect.Managers { }
+namespace CalvinoCommon { }
 namespace CalvinoDistributionIntegration { }
 namespace CalvinoDistributionIntegration.Product { }
 namespace CalvinoDistributionIntegration.Transactions { }
@@ -48,6 +53,8 @@ namespace CalvinoFirstData { }
 namespace CalvinoIntegrationManager { }
 namespace CalvinoTransactionIntegration { }
 namespace CalvinoTransactionIntegration.PayPal { }
+namespace CalvinoVendorIntegration.BLL { }
+namespace CalvinoVendorIntegration.WynitPurchaseOrder { }
 namespace SyteFen.Amazon { }
 namespace SyteFen.DAL { }
 namespace SyteFen.Ebay { }

@@ -17,6 +17,7 @@ using Calvino.ProductLibrary;
 using Newtonsoft.Json.Linq;
 using Calvino.EnterpriseLibrary.ProductData.Services;
 using Calvino.EnterpriseLibrary.ReadWriteCsv;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {

@@ -5,6 +5,8 @@ using System.Data;
 using System.Net.Mail;
 using VaultDataLayer.Models;
 using VaultDataLayer.Repositories;
+using Email = Calvino.EnterpriseLibrary.Email;
+using OrderRepository = VaultDataLayer.Models.OrderRepository;
 
 namespace SyteFen
 {

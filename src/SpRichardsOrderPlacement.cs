@@ -6,6 +6,7 @@ using VaultDataLayer.Models;
 using VaultDbModel;
 using SyteFen.BLL;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {
@@ -47,7 +48,7 @@ namespace SyteFen
             string statusInfoMessage = null;
             using (VaultDataLayer.Repositories.VendorRepository repo = new VaultDataLayer.Repositories.VendorRepository())
             {
-                processed = repo.VendorIsAvailable(TaskVendorId, DateTime.Now, ref statusInfoMessage);
+                processed = repo.VendorIsAvailable(TaskVendorId, DateTime.Now, out statusInfoMessage);
             }
 
             if (processed)

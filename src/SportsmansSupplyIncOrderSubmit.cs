@@ -9,6 +9,8 @@ using VaultDbModel;
 using VaultDataLayer.Repositories;
 using VaultDataLayer.Models;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
+using OrderRepository = VaultDataLayer.Models.OrderRepository;
 
 namespace SyteFen
 {

@@ -15,6 +15,8 @@ using CalvinoVendorIntegration.BLL;
 using CalvinoVendorIntegration.WynitPurchaseOrder;
 using Calvino.OrderLibrary;
 using Calvino.OrderLibrary.Wynit;
+using Email = Calvino.EnterpriseLibrary.Email;
+using OrderRepository = VaultDataLayer.Models.OrderRepository;
 
 #endregion
 

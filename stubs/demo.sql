@@ -291,3 +291,53 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 -- Walmart's payment of its order 1796277083023 (less a fee), and a payment of an order the company doesn't have
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
+
+-- issue 14: vendor order submission. VendorProcessor's order jobs, one purchase order (orders 14001-14007) awaiting
+-- submission for each vendor, its request uploaded to /orders/ on the FTP server (Essendant's by SFTP to sftpuser's home),
+-- and an ACD purchase order (14008) unconfirmed for five hours, which goes to Vendor Issue with a note.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate)
+SELECT t.TaskId, t.Name, t.Name, 'VendorProcessor', 'Local', 'Interval', 15, 1, 1, v.Name, 1, v.VendorId, '2026-01-01'
+FROM (SELECT 14001 TaskId, 'AcdDistributionOrderSubmit' Name, 'AcdDistribution' Vendor UNION ALL SELECT 14002, 'BlueStarProductOrderSubmit', 'BlueStar' UNION ALL
+  SELECT 14003, 'EssendantOrderSubmit', 'Essendant' UNION ALL SELECT 14004, 'NotionsMarketingOrderSubmit', 'NotionsMarketing' UNION ALL
+  SELECT 14005, 'SpRichardsOrderSubmit', 'SpRichards' UNION ALL SELECT 14006, 'SportsmansSupplyIncOrderSubmit', 'SportsmansSupplyInc' UNION ALL
+  SELECT 14007, 'WynitOrderSubmit', 'Wynit') t JOIN Vendor v ON v.Name = t.Vendor
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Processor = VALUES(Processor), Active = 1, IsFtp = 1, VendorId = VALUES(VendorId), LastRunDate = VALUES(LastRunDate);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('ExportFilePath'), ('ExportFileExtension'), ('FtpUrl'), ('FtpUserId'), ('FtpPassword'), ('FtpFilePath'), ('FtpPort');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT t.TaskId, p.ParameterId, CASE WHEN t.TaskId <> 14003 OR v.ParamName = 'ExportFilePath' THEN v.ParamValue
+  WHEN v.ParamName = 'FtpUrl' THEN '127.0.0.1' WHEN v.ParamName = 'FtpUserId' THEN 'sftpuser' WHEN v.ParamName = 'FtpPassword' THEN 'sftppass'
+  WHEN v.ParamName = 'FtpPort' THEN '22' ELSE '/home/sftpuser/' END
+FROM Task t JOIN (SELECT 'ExportFilePath' ParamName, '/tmp/sytefen-svc/vendororders/' ParamValue UNION ALL SELECT 'FtpUrl', '127.0.0.1:2121' UNION ALL
+  SELECT 'FtpUserId', 'ftpuser' UNION ALL SELECT 'FtpPassword', 'ftppass' UNION ALL SELECT 'FtpFilePath', '/orders/' UNION ALL SELECT 'FtpPort', '') v
+JOIN Parameter p ON p.ParamName = v.ParamName WHERE t.TaskId BETWEEN 14001 AND 14007
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 14002, ParameterId, '.850' FROM Parameter WHERE ParamName = 'ExportFileExtension'
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT INTO VendorAccount (VendorAccountId, VendorId, AccountNo, Active, IsXml)
+SELECT IF(Name = 'NotionsMarketing', 14001, 14002), VendorId, CONCAT('ACCT-', VendorId), 1, 1 FROM Vendor WHERE Name IN ('NotionsMarketing', 'SportsmansSupplyInc')
+ON DUPLICATE KEY UPDATE AccountNo = VALUES(AccountNo);
+DELETE FROM OrderNote WHERE OrderId BETWEEN 14001 AND 14008;
+DELETE l FROM VendorOrderLine l JOIN VendorOrder o ON o.VendorOrderId = l.VendorOrderId WHERE o.OrderId BETWEEN 14001 AND 14008;
+DELETE FROM VendorOrder WHERE OrderId BETWEEN 14001 AND 14008;
+DELETE FROM VendorPurchaseOrder WHERE OrderId BETWEEN 14001 AND 14008;
+INSERT INTO `Order` (OrderId, MarketplaceOrderId, SalesChannelId, Status, OrderDate, CreateDate, CreateUser)
+SELECT 14000 + n, CONCAT('DEMO-', 14000 + n), 1, 'Processing', NOW(), NOW(), 1
+FROM (SELECT 1 n UNION ALL SELECT 2 UNION ALL SELECT 3 UNION ALL SELECT 4 UNION ALL SELECT 5 UNION ALL SELECT 6 UNION ALL SELECT 7 UNION ALL SELECT 8) n
+ON DUPLICATE KEY UPDATE Status = 'Processing';
+INSERT INTO VendorPurchaseOrder (VendorPurchaseOrderId, OrderId, VendorId, PurchaseOrderNo, OrderStatusId, VendorAccountId, RequestXml, RequestXmlDate, CreateDate)
+SELECT r.Id, r.Id, v.VendorId, CONCAT('PO-', r.Id), IF(r.Id = 14008, 5, 1), a.VendorAccountId, r.Request,
+  IF(r.Id = 14008, NOW() - INTERVAL 5 HOUR, NOW()), NOW()
+FROM (SELECT 14001 Id, 'AcdDistribution' Vendor, 'PO-14001|VS-1001|2' Request UNION ALL
+  SELECT 14002, 'BlueStar', 'ISA*00*CALVINO~ST*850*0001~BEG*00*SA*PO-14002~PO1*1*2*EA*18.50**VP*BS-1001~SE*4*0001~' UNION ALL
+  SELECT 14003, 'Essendant', '<?xml version="1.0"?><ProcessPurchaseOrder><PurchaseOrderNumber>PO-14003</PurchaseOrderNumber><Line><Item>ES-1001</Item><Quantity>2</Quantity></Line></ProcessPurchaseOrder>' UNION ALL
+  SELECT 14004, 'NotionsMarketing', 'PO-14004\tNM-1001\t2' UNION ALL
+  SELECT 14005, 'SpRichards', 'H|PO-14005\nD|SP-1001|2' UNION ALL
+  SELECT 14006, 'SportsmansSupplyInc', 'PurchaseOrderNumber,VendorSku,Quantity\nPO-14006,SSI-1001,2' UNION ALL
+  SELECT 14007, 'Wynit', '<?xml version="1.0"?><PurchaseOrder><PONumber>PO-14007</PONumber><Item><Sku>WY-1001</Sku><Qty>2</Qty></Item></PurchaseOrder>' UNION ALL
+  SELECT 14008, 'AcdDistribution', 'PO-14008|VS-1002|1') r
+JOIN Vendor v ON v.Name = r.Vendor LEFT JOIN VendorAccount a ON a.VendorId = v.VendorId AND a.VendorAccountId IN (14001, 14002);
+INSERT INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchaseOrderId, Status, ModifyDate)
+SELECT VendorPurchaseOrderId, OrderId, VendorId, VendorPurchaseOrderId, NULL, NOW() FROM VendorPurchaseOrder WHERE OrderId BETWEEN 14001 AND 14008;
+INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, MfgPartNo, QtyOrdered, UnitPrice, InternalStatusId)
+SELECT VendorOrderId, '1', CONCAT('SKU-', VendorOrderId), CONCAT('MPN-', VendorOrderId), 2, 18.50, IF(VendorOrderId = 14008, 5, 1)
+FROM VendorOrder WHERE OrderId BETWEEN 14001 AND 14008;

@@ -8,7 +8,7 @@ cd "$(dirname "$0")/.."
 SVC=${SVC:-/tmp/sytefen-svc}
 bash stubs/services.sh
 mariadb -uroot vault < stubs/demo.sql
-mkdir -p "$SVC/ftproot/vendors" && cp -n tests/SyteFen.Tests/VendorFiles/* "$SVC/ftproot/vendors/"
+mkdir -p "$SVC/ftproot/orders" "$SVC/ftproot/vendors" && cp -n tests/SyteFen.Tests/VendorFiles/* "$SVC/ftproot/vendors/"
 mkdir -p "$SVC/standin" && cp -rn tests/SyteFen.Tests/StandInFiles/. "$SVC/standin/"
 mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process"
 cp -n tests/SyteFen.Tests/AmazonReports/* "$SVC/amazon/process/"

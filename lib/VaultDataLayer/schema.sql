@@ -190,6 +190,7 @@ CREATE TABLE IF NOT EXISTS `Order` (
   Status VARCHAR(50) NOT NULL DEFAULT 'New',      -- New, then Processing once automatic order processing took it
   AssignedUserId INT NULL,                        -- the purchaser
   ShippingCost DECIMAL(12,2) NULL,                -- what the carriers invoiced
+  CostEstimatedShippingTotal DECIMAL(12,2) NULL,  -- the shipping the vendors are expected to charge
   OrderDate DATETIME NOT NULL,
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL,
@@ -606,12 +607,15 @@ CREATE TABLE IF NOT EXISTS MarketplaceListingAttribute (
 
 -- Vendor orders: AutomaticOrderProcessing, VendorOrderSubmissionRetry, VendorOrdersStatusUpdate,
 -- VendorOrderTrackingUpdate (the company's integration service sends them to the vendors), ProductCarrierShipWeightUpdate.
+-- A purchase order takes the status of its vendor order lines that ranks first (PriorityRanking).
 CREATE TABLE IF NOT EXISTS OrderStatus (
   OrderStatusId INT PRIMARY KEY,
-  Description VARCHAR(50) NOT NULL UNIQUE
+  Description VARCHAR(50) NOT NULL UNIQUE,
+  PriorityRanking INT NULL
 );
-INSERT IGNORE INTO OrderStatus (OrderStatusId, Description) VALUES
-  (1, 'Awaiting Vendor Submission'), (2, 'Submitted to Vendor'), (3, 'Shipped'), (4, 'Cancelled');
+INSERT IGNORE INTO OrderStatus (OrderStatusId, Description, PriorityRanking) VALUES
+  (1, 'Awaiting Vendor Submission', 2), (2, 'Submitted to Vendor', 4), (3, 'Shipped', 5), (4, 'Cancelled', 6),
+  (5, 'Awaiting Vendor Confirmation', 3), (6, 'Vendor Issue', 1);
 
 -- The company's purchase order to a vendor for its order
 CREATE TABLE IF NOT EXISTS VendorPurchaseOrder (
@@ -620,6 +624,9 @@ CREATE TABLE IF NOT EXISTS VendorPurchaseOrder (
   VendorId INT NOT NULL,
   PurchaseOrderNo VARCHAR(50) NOT NULL,
   OrderStatusId INT NOT NULL,
+  VendorAccountId INT NULL,
+  RequestXml MEDIUMTEXT NULL,                     -- the request sent to the vendor (XML, CSV or text, as the vendor takes it)
+  RequestXmlDate DATETIME NULL,
   CreateDate DATETIME NOT NULL,
   ModifyDate DATETIME NULL,
   ModifyUser INT NULL
@@ -1091,3 +1098,39 @@ CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL
 );
+
+-- issue 14
+INSERT IGNORE INTO Vendor (VendorId, Name) VALUES (14001, 'NotionsMarketing'), (14002, 'SpRichards'), (14003, 'SportsmansSupplyInc'), (14004, 'Wynit'), (14005, 'NewWave');
+
+-- The lines of a vendor order, each in an OrderStatus of its own
+CREATE TABLE IF NOT EXISTS VendorOrderLine (
+  VendorOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorOrderId INT NOT NULL,
+  VendorOrderLineNo VARCHAR(20) NULL,
+  VendorSku VARCHAR(100) NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  QtyOrdered INT NULL,
+  UnitPrice DECIMAL(12,2) NULL,
+  InternalStatusId INT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+-- The company's accounts with a vendor
+CREATE TABLE IF NOT EXISTS VendorAccount (
+  VendorAccountId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorId INT NOT NULL,
+  AccountNo VARCHAR(50) NOT NULL,
+  Active TINYINT(1) NOT NULL DEFAULT 1,
+  IsXml TINYINT(1) NOT NULL DEFAULT 0              -- the account that orders by file
+);
+
+-- the bulk file of NewWavePriceAvailabilityFeed (NewWave.cs), and its rows in the columns of the other imports
+CREATE TABLE IF NOT EXISTS NewWavePriceAvailabilityImport (
+  Item VARCHAR(255), VendorSku VARCHAR(100), Description1 VARCHAR(1000), Description2 VARCHAR(1000), VendorName VARCHAR(255),
+  Category VARCHAR(255), Quantity INT, BackOrderQuantity INT, ListPrice DECIMAL(12,2), SellPrice DECIMAL(12,2), UnitOfMeasure VARCHAR(20),
+  Weight DECIMAL(12,4), Rebates VARCHAR(100), Length DECIMAL(12,4), Width DECIMAL(12,4), Height DECIMAL(12,4));
+CREATE OR REPLACE VIEW NewWavePriceAvailability AS
+SELECT VendorSku, VendorName AS MfgName, Item AS MfgPartNo, Description1 AS Description, NULL AS Upc, Category AS CategoryCode, Category,
+       SellPrice AS Cost, Quantity AS QtyAvailable
+FROM NewWavePriceAvailabilityImport;

@@ -541,7 +541,7 @@ namespace SyteFen.BLL
                         {
                             transferOptions.ResumeSupport.State = TransferResumeSupportState.Off;
                         }
-                        localFilePath = localFilePath.Replace(@"/", @"\");
+                        localFilePath = localFilePath.Replace(@"\", @"/");
                         RemoteDirectoryInfo remoteDirectory = session.ListDirectory(vendorServerRemoteFilePath);
                         TransferOperationResult transferResult = null;
                         if (remoteDirectory != null)

@@ -56,5 +56,13 @@ namespace Calvino.EnterpriseLibrary
             decimal number;
             return decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out number);
         }
+
+        /// <summary>
+        /// The value's digits only.
+        /// </summary>
+        public static string ToDigitsOnly(this string value)
+        {
+            return new string(value.Where(char.IsDigit).ToArray());
+        }
     }
 }

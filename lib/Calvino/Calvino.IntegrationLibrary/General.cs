@@ -19,13 +19,20 @@ namespace Calvino.IntegrationLibrary
         }
 
         /// <summary>
-        /// Brings the purchase order's status in line with its vendor orders': Cancelled when the vendor cancelled them
-        /// all, Shipped when all the others shipped, else Submitted to Vendor; unchanged while it has none.
+        /// Brings the purchase order's status in line with its vendor orders': the first-ranked status of their lines
+        /// where they have lines, else Cancelled when the vendor cancelled them all, Shipped when all the others
+        /// shipped, else Submitted to Vendor; unchanged while it has none.
         /// </summary>
         public static void ProcessVendorOrderStatusChanges(int vendorPurchaseOrderId)
         {
             using (var repository = new VendorPurchaseOrderRepository())
             {
+                string lineStatus = repository.GetVendorOrderLineStatus(vendorPurchaseOrderId);
+                if (lineStatus != null)
+                {
+                    repository.UpdateOrderStatus(vendorPurchaseOrderId, lineStatus, 0);
+                    return;
+                }
                 var vendorOrders = repository.GetVendorOrders(vendorPurchaseOrderId);
                 if (!vendorOrders.Any())
                 {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
@@ -32,6 +33,11 @@ namespace VaultDataLayer.Models
         public User GetUserByUserName(string userName)
         {
             return Context.Users.FirstOrDefault(u => u.UserName == userName);
+        }
+
+        public IEnumerable<Vendor> GetVendors()
+        {
+            return Context.Vendors.ToList();
         }
     }
 }

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
+using MySql.Data.MySqlClient;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 
@@ -33,5 +35,67 @@ namespace VaultDataLayer.Models
         {
             Save(transaction, transaction.ObjectState);
         }
+
+        #region Vendor purchase orders (issue 14)
+
+        /// <summary>
+        /// The purchase orders in the status (its description), with their vendor.
+        /// </summary>
+        public IEnumerable<VendorPurchaseOrder> GetVendorPurchaseOrderByStatus(string statusDescription)
+        {
+            return Context.VendorPurchaseOrders.Include(p => p.Vendor).Where(p => p.OrderStatus.Description == statusDescription).ToList();
+        }
+
+        public VendorPurchaseOrder GetVendorPurchaseOrderForVendorOrderChanges(int vendorPurchaseOrderId)
+        {
+            return Context.VendorPurchaseOrders.Include(p => p.VendorOrders.Select(o => o.VendorOrderLines))
+                .FirstOrDefault(p => p.VendorPurchaseOrderId == vendorPurchaseOrderId);
+        }
+
+        public void InsertOrUpdateVendorOrderLine(VendorOrderLine line)
+        {
+            Save(line, line.ObjectState);
+        }
+
+        public IEnumerable<OrderStatus> GetOrderStatuses()
+        {
+            return Context.OrderStatuses.ToList();
+        }
+
+        /// <summary>
+        /// The order with its marketplace (through its sales channel).
+        /// </summary>
+        public IEnumerable<spGetOrderSearchResults_Result> GetOrderSearchResults(int orderId, string marketplaceOrderId, int? marketplaceId)
+        {
+            return Context.Database.SqlQuery<spGetOrderSearchResults_Result>(
+                "SELECT o.OrderId, c.MarketplaceId, o.MarketplaceOrderId FROM `Order` o LEFT JOIN SalesChannel c ON c.SalesChannelId = o.SalesChannelId " +
+                "WHERE o.OrderId = @orderId AND (@marketplaceOrderId IS NULL OR o.MarketplaceOrderId = @marketplaceOrderId) AND (@marketplaceId IS NULL OR c.MarketplaceId = @marketplaceId)",
+                new MySqlParameter("@orderId", orderId), new MySqlParameter("@marketplaceOrderId", (object)marketplaceOrderId ?? DBNull.Value),
+                new MySqlParameter("@marketplaceId", (object)marketplaceId ?? DBNull.Value)).ToList();
+        }
+
+        /// <summary>
+        /// Saves the note on the orders of the marketplace's order id.
+        /// </summary>
+        public void InsertOrUpdateMarketplaceOrderNote(MarketplaceOrderNote note)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "INSERT INTO OrderNote (OrderId, NoteType, NoteText, CreateDate, CreateUser) SELECT o.OrderId, @noteType, @noteText, @createDate, @createUser " +
+                "FROM `Order` o LEFT JOIN SalesChannel c ON c.SalesChannelId = o.SalesChannelId WHERE o.MarketplaceOrderId = @marketplaceOrderId AND IFNULL(c.MarketplaceId, 0) = @marketplaceId",
+                new MySqlParameter("@noteType", note.NoteType), new MySqlParameter("@noteText", note.NoteText), new MySqlParameter("@createDate", note.CreateDate),
+                new MySqlParameter("@createUser", note.CreateUser), new MySqlParameter("@marketplaceOrderId", note.MarketplaceOrderId),
+                new MySqlParameter("@marketplaceId", note.MarketplaceId));
+        }
+
+        /// <summary>
+        /// The vendor's order of the purchase order number, with its lines and the company's order.
+        /// </summary>
+        public VendorOrder GetVendorOrderByPo(int vendorId, string purchaseOrderNo)
+        {
+            return Context.VendorOrders.Include(o => o.VendorOrderLines).Include(o => o.Order)
+                .FirstOrDefault(o => o.VendorId == vendorId && o.VendorPurchaseOrder.PurchaseOrderNo == purchaseOrderNo);
+        }
+
+        #endregion
     }
 }

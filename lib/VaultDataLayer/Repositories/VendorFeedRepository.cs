@@ -23,6 +23,7 @@ namespace VaultDataLayer.Repositories
         private const string ESSENDANT = "Essendant";
         private const string INGRAM_MICRO = "IngramMicro";
         private const string KEYSTONE = "Keystone";
+        private const string NEW_WAVE = "NewWave";
 
         private const string VENDOR_ID = "(SELECT VendorId FROM Vendor WHERE Name = @vendor)";
         // the vendor products not in the catalog yet, as spGetNewVendorProducts_Result gives them
@@ -273,6 +274,30 @@ namespace VaultDataLayer.Repositories
         public int PerformKeystoneAutoProductUpdates(DateTime runDate)
         {
             return UpdateVendorProducts(KEYSTONE, "KeystonePriceAvailabilityImport", runDate, true, ALL_COLUMNS);
+        }
+
+        #endregion
+
+        #region NewWave (the feed of NewWave.cs, which holds the vendor order jobs)
+
+        public int BulkInsertNewWavePriceAvailability(string path)
+        {
+            return BulkInsert("NewWavePriceAvailabilityImport", path);
+        }
+
+        public int PerformNewWaveProductCategoryUpdates(DateTime runDate)
+        {
+            return UpdateCategories(NEW_WAVE, StagedCategories("NewWavePriceAvailability"), runDate, true);
+        }
+
+        public int PerformNewWaveProductUpdates(DateTime runDate)
+        {
+            return UpdateVendorProducts(NEW_WAVE, "NewWavePriceAvailability", runDate, true, ALL_COLUMNS);
+        }
+
+        public List<spGetNewNewWaveProducts_Result> GetNewNewWaveProducts
+        {
+            get { return GetNewProducts<spGetNewNewWaveProducts_Result>(NEW_WAVE); }
         }
 
         #endregion

@@ -45,6 +45,16 @@ namespace VaultDataLayer.Repositories
                 VendorOrderNo = vendorOrderNo, Status = "Submitted", ModifyDate = DateTime.Now }, ObjectState.Added);
         }
 
+        /// <summary>
+        /// The status of the purchase order's vendor order lines that ranks first, or null while it has none.
+        /// </summary>
+        public string GetVendorOrderLineStatus(int vendorPurchaseOrderId)
+        {
+            return Context.Database.SqlQuery<string>(
+                "SELECT s.Description FROM VendorOrderLine l JOIN VendorOrder o ON o.VendorOrderId = l.VendorOrderId JOIN OrderStatus s ON s.OrderStatusId = l.InternalStatusId " +
+                "WHERE o.VendorPurchaseOrderId = @id ORDER BY s.PriorityRanking LIMIT 1", new MySqlParameter("@id", vendorPurchaseOrderId)).FirstOrDefault();
+        }
+
         public void UpdateOrderStatus(int vendorPurchaseOrderId, string statusDescription, int userId)
         {
             Context.Database.ExecuteSqlCommand(

@@ -17,6 +17,7 @@ namespace VaultDbModel
         public DateTime OrderDate { get; set; }
         public DateTime CreateDate { get; set; }
         public int CreateUser { get; set; }
+        public decimal? CostEstimatedShippingTotal { get; set; }
 
         public virtual ICollection<VendorOrder> VendorOrders { get; set; }
     }

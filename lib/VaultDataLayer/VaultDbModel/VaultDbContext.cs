@@ -86,6 +86,10 @@ namespace VaultDbModel
         public DbSet<AmazonSettlementTransactionNew> AmazonSettlementTransactions { get; set; }
         public DbSet<OrderAddress> OrderAddresses { get; set; }
         public DbSet<OrderAdjustmentShipment> OrderAdjustmentShipments { get; set; }
+        // issue 14
+        public DbSet<VendorOrderLine> VendorOrderLines { get; set; }
+        public DbSet<VendorAccount> VendorAccounts { get; set; }
+        public DbSet<OrderStatus> OrderStatuses { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

@@ -19,6 +19,7 @@ namespace VaultDbModel
         public DateTime DueDate { get; set; }
         public decimal AmountDue { get; set; }
         public string ReferencePoNo { get; set; }
+        public int? VendorPurchaseOrderId { get; set; }
         public int? SourceFileUploadId { get; set; }
         public string Status { get; set; }
         public DateTime CreateDate { get; set; }

@@ -35,6 +35,10 @@ namespace VaultDbModel
         public virtual VendorPurchaseOrder VendorPurchaseOrder { get; set; }
 
         public virtual ICollection<VendorOrderPackage> VendorOrderPackages { get; set; }
+
+        public virtual ICollection<VendorOrderLine> VendorOrderLines { get; set; }
+
+        public virtual Order Order { get; set; }
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -16,11 +17,16 @@ namespace VaultDbModel
         public int VendorId { get; set; }
         public string PurchaseOrderNo { get; set; }
         public int OrderStatusId { get; set; }
+        public int? VendorAccountId { get; set; }
+        public string RequestXml { get; set; }
+        public DateTime? RequestXmlDate { get; set; }
         public DateTime CreateDate { get; set; }
         public DateTime? ModifyDate { get; set; }
         public int? ModifyUser { get; set; }
 
         public virtual OrderStatus OrderStatus { get; set; }
+        public virtual Vendor Vendor { get; set; }
+        public virtual ICollection<VendorOrder> VendorOrders { get; set; }
     }
 
     [Table("OrderStatus")]
@@ -29,6 +35,63 @@ namespace VaultDbModel
         [Key]
         public int OrderStatusId { get; set; }
         public string Description { get; set; }
+        public int? PriorityRanking { get; set; }
+    }
+
+    /// <summary>
+    /// A line of a vendor order, in an OrderStatus of its own (InternalStatusId).
+    /// </summary>
+    [Table("VendorOrderLine")]
+    public class VendorOrderLine
+    {
+        [Key]
+        public int VendorOrderLineId { get; set; }
+        public int VendorOrderId { get; set; }
+        public string VendorOrderLineNo { get; set; }
+        public string VendorSku { get; set; }
+        public string MfgPartNo { get; set; }
+        public int? QtyOrdered { get; set; }
+        public decimal? UnitPrice { get; set; }
+        public int? InternalStatusId { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        public int? ModifyUser { get; set; }
+
+        [NotMapped]
+        public ObjectState ObjectState { get; set; }
+    }
+
+    [Table("VendorAccount")]
+    public class VendorAccount
+    {
+        [Key]
+        public int VendorAccountId { get; set; }
+        public int VendorId { get; set; }
+        public string AccountNo { get; set; }
+        public bool Active { get; set; }
+        public bool IsXml { get; set; }
+    }
+
+    /// <summary>
+    /// A note on an order, found by its marketplace's order id (saved as an OrderNote).
+    /// </summary>
+    public class MarketplaceOrderNote
+    {
+        public int MarketplaceId { get; set; }
+        public string MarketplaceOrderId { get; set; }
+        public string NoteType { get; set; }
+        public string NoteText { get; set; }
+        public DateTime CreateDate { get; set; }
+        public int CreateUser { get; set; }
+        public DateTime ModifyDate { get; set; }
+        public int ModifyUser { get; set; }
+        public ObjectState ObjectState { get; set; }
+    }
+
+    public class spGetOrderSearchResults_Result
+    {
+        public int OrderId { get; set; }
+        public int? MarketplaceId { get; set; }
+        public string MarketplaceOrderId { get; set; }
     }
 
     [Table("Cart3DOrder")]

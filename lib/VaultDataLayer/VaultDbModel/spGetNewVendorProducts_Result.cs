@@ -22,4 +22,5 @@ namespace VaultDbModel
     public class spGetNewDouglasStewartProducts_Result : spGetNewVendorProducts_Result { }
     public class spGetNewEssendantProducts_Result : spGetNewVendorProducts_Result { }
     public class spGetNewIngramMicroProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewNewWaveProducts_Result : spGetNewVendorProducts_Result { }
 }
