@@ -10,6 +10,7 @@ namespace SyteFen
     using VaultDbModel;
     using VaultDataLayer.Repositories;
     using System.Text;
+    using Email = Calvino.EnterpriseLibrary.Email;
 
     public class BlueStarOrderUpdates : BaseFileTransferWorker
     {
@@ -156,11 +157,11 @@ namespace SyteFen
 
                 if (CurrentFileNameToProcess.Contains(".ASN"))
                 {
-                    ArchiveFile(LocalFilePathASN, LocalFilePathASN + "Archive\\\\", CurrentFileNameToProcess.Replace(LocalFilePathASN, ""));
+                    ArchiveFile(LocalFilePathASN, LocalFilePathASN + "Archive/", CurrentFileNameToProcess.Replace(LocalFilePathASN, ""));
                 }
                 else
                 {
-                    ArchiveFile(LocalFilePathSOR, LocalFilePathSOR + "Archive\\\\", CurrentFileNameToProcess.Replace(LocalFilePathSOR, ""));
+                    ArchiveFile(LocalFilePathSOR, LocalFilePathSOR + "Archive/", CurrentFileNameToProcess.Replace(LocalFilePathSOR, ""));
                 }
 
                 filesToRemove.Add(CurrentFileNameToProcess);

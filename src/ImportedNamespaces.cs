@@ -54,6 +54,8 @@ namespace CalvinoIntegrationManager { }
 namespace CalvinoTransactionIntegration { }
 namespace CalvinoTransactionIntegration.PayPal { }
 namespace CalvinoVendorIntegration.BLL { }
+namespace CalvinoVendorIntegration.WynitOrderConfirmation { }
+namespace CalvinoVendorIntegration.WynitOrderUpdate { }
 namespace CalvinoVendorIntegration.WynitPurchaseOrder { }
 namespace SyteFen.Amazon { }
 namespace SyteFen.DAL { }
@@ -69,4 +71,5 @@ namespace SyteFen.Shared { }
 namespace SyteFen.Walmart { }
 namespace SyteFen.Winsoft { }
 namespace SyteFen.Wynit { }
+namespace VaultDbModel.Models { }
 namespace WinSCPnet { }

@@ -31,7 +31,7 @@ namespace SyteFen
                         LocalFileImportPath + fileName, IdentifyFile);
                     feedHelper.Process();
                     filesToRemove.Add(fileName);
-                    ArchiveFile();
+                    ArchiveFile(fileName);
                 }
                 CleanUpProcessedFiles();
             }

@@ -10,6 +10,7 @@ using VaultDbModel.Models;
 using Calvino.ProductLibrary;
 using Calvino.EnterpriseLibrary;
 using Calvino.OrderLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 namespace SyteFen
 {
@@ -43,7 +44,7 @@ namespace SyteFen
                     filesToRemove.Add(fileName);
 
                     //Archive files
-                    ArchiveFile();
+                    ArchiveFile(fileName);
                 }
 
                 CleanUpProcessedFiles();

@@ -341,3 +341,56 @@ SELECT VendorPurchaseOrderId, OrderId, VendorId, VendorPurchaseOrderId, NULL, NO
 INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, MfgPartNo, QtyOrdered, UnitPrice, InternalStatusId)
 SELECT VendorOrderId, '1', CONCAT('SKU-', VendorOrderId), CONCAT('MPN-', VendorOrderId), 2, 18.50, IF(VendorOrderId = 14008, 5, 1)
 FROM VendorOrder WHERE OrderId BETWEEN 14001 AND 14008;
+
+-- issue 15: vendor order updates. VendorProcessor's jobs reading the vendors' answers to purchase orders 14011-14017
+-- (awaiting confirmation): the files of tests/SyteFen.Tests/VendorOrderFiles, which start.sh puts in /orderupdates/ on
+-- the FTP server, in sftpuser's essendant/ (Essendant) and in $SVC/bluestar/asn/ and sor/ (BlueStar's, dropped there).
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate)
+SELECT t.TaskId, t.Name, t.Name, 'VendorProcessor', 'Local', 'Interval', 15, 1, 1, v.Name, t.IsFtp, v.VendorId, '2026-01-01'
+FROM (SELECT 14011 TaskId, 'AcdDistributionOrderUpdates' Name, 'AcdDistribution' Vendor, 1 IsFtp, 'ACD_' Partial UNION ALL
+  SELECT 14012, 'BlueStarOrderUpdates', 'BlueStar', 0, '.ASN' UNION ALL SELECT 14013, 'EssendantOrderUpdates', 'Essendant', 1, '_14013' UNION ALL
+  SELECT 14014, 'SpRichardsOrderUpdates', 'SpRichards', 1, 'Export_' UNION ALL SELECT 14015, 'WynitOrderUpdates', 'Wynit', 1, '_85' UNION ALL
+  SELECT 14016, 'NotionsMarketingOrderStatus', 'NotionsMarketing', 1, 'NMSTATUS' UNION ALL
+  SELECT 14017, 'SportsmansSupplyIncOrderStatus', 'SportsmansSupplyInc', 1, 'SSISTATUS' UNION ALL
+  SELECT 14018, 'NotionsMarketingInvoiceFeed', 'NotionsMarketing', 1, 'NMINVOICE' UNION ALL
+  SELECT 14019, 'SportsmansSupplyIncInvoiceFeed', 'SportsmansSupplyInc', 1, 'SSIINVOICE') t JOIN Vendor v ON v.Name = t.Vendor
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Processor = VALUES(Processor), Active = 1, IsFtp = VALUES(IsFtp), VendorId = VALUES(VendorId),
+  LastRunDate = VALUES(LastRunDate), LastFileDate = NULL;
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('FtpPartialFileName'), ('FtpFileName'), ('LocalFilePath'), ('LocalFileImportPath'), ('LocalFileName'),
+  ('LocalFileNameSOR'), ('FtpPartialFileNameSOR'), ('OrderFee');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT t.TaskId, p.ParameterId, CASE v.ParamName
+  WHEN 'FtpPartialFileName' THEN ELT(t.TaskId - 14010, 'ACD_', '.ASN', '_14013', 'Export_', '_85', 'NMSTATUS', 'SSISTATUS', 'NMINVOICE', 'SSIINVOICE')
+  WHEN 'FtpUrl' THEN IF(t.TaskId = 14013, '127.0.0.1', v.ParamValue) WHEN 'FtpUserId' THEN IF(t.TaskId = 14013, 'sftpuser', v.ParamValue)
+  WHEN 'FtpPassword' THEN IF(t.TaskId = 14013, 'sftppass', v.ParamValue) WHEN 'FtpFilePath' THEN IF(t.TaskId = 14013, '/home/sftpuser/essendant/', v.ParamValue)
+  WHEN 'LocalFileName' THEN IF(t.TaskId = 14012, '/tmp/sytefen-svc/bluestar/asn/', 'none') ELSE REPLACE(v.ParamValue, '{task}', t.Name) END
+FROM Task t JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL
+  SELECT 'FtpPassword', 'ftppass' UNION ALL SELECT 'FtpFilePath', '/orderupdates/' UNION ALL SELECT 'FtpPort', '22' UNION ALL
+  SELECT 'FtpPartialFileName', '' UNION ALL SELECT 'FtpFileName', 'none' UNION ALL SELECT 'LocalFileName', '' UNION ALL
+  SELECT 'LocalFilePath', '/tmp/sytefen-svc/vendorupdates/{task}/' UNION ALL SELECT 'LocalFileImportPath', '/tmp/sytefen-svc/vendorupdates/{task}/') v
+JOIN Parameter p ON p.ParamName = v.ParamName WHERE t.TaskId BETWEEN 14011 AND 14019
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT t.TaskId, p.ParameterId, t.Value FROM (SELECT 14012 TaskId, 'LocalFileNameSOR' ParamName, '/tmp/sytefen-svc/bluestar/sor/' Value UNION ALL
+  SELECT 14012, 'FtpPartialFileNameSOR', '.SOR' UNION ALL SELECT 14016, 'OrderFee', '2.00' UNION ALL SELECT 14018, 'OrderFee', '2.00') t
+JOIN Parameter p ON p.ParamName = t.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+DELETE FROM VendorOrderPackageItem WHERE VendorOrderPackageId IN (SELECT VendorOrderPackageId FROM VendorOrderPackage WHERE VendorOrderId BETWEEN 14011 AND 14017);
+DELETE FROM VendorOrderPackage WHERE VendorOrderId BETWEEN 14011 AND 14017;
+DELETE FROM VendorOrderLine WHERE VendorOrderId BETWEEN 14011 AND 14017;
+DELETE FROM VendorOrder WHERE OrderId BETWEEN 14011 AND 14017;
+DELETE FROM VendorPurchaseOrder WHERE OrderId BETWEEN 14011 AND 14017;
+DELETE FROM VendorInvoiceStatement WHERE ReferencePoNo IN ('PO-14013', 'PO-14016', 'PO-14017');
+INSERT INTO `Order` (OrderId, MarketplaceOrderId, SalesChannelId, Status, OrderDate, CreateDate, CreateUser, CostEstimatedShippingTotal)
+SELECT n, CONCAT('DEMO-', n), 1, 'Processing', NOW(), NOW(), 1, 7.95
+FROM (SELECT 14011 n UNION ALL SELECT 14012 UNION ALL SELECT 14013 UNION ALL SELECT 14014 UNION ALL SELECT 14015 UNION ALL SELECT 14016 UNION ALL SELECT 14017) n
+ON DUPLICATE KEY UPDATE Status = 'Processing';
+INSERT INTO VendorPurchaseOrder (VendorPurchaseOrderId, OrderId, VendorId, PurchaseOrderNo, OrderStatusId, RequestXml, RequestXmlDate, CreateDate)
+SELECT r.Id, r.Id, v.VendorId, CONCAT('PO-', r.Id), 5, 'sent', NOW(), NOW()
+FROM (SELECT 14011 Id, 'AcdDistribution' Vendor UNION ALL SELECT 14012, 'BlueStar' UNION ALL SELECT 14013, 'Essendant' UNION ALL
+  SELECT 14014, 'SpRichards' UNION ALL SELECT 14015, 'Wynit' UNION ALL SELECT 14016, 'NotionsMarketing' UNION ALL SELECT 14017, 'SportsmansSupplyInc') r
+JOIN Vendor v ON v.Name = r.Vendor;
+INSERT INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchaseOrderId, Status, ModifyDate)
+SELECT VendorPurchaseOrderId, OrderId, VendorId, VendorPurchaseOrderId, 'Submitted', NOW() FROM VendorPurchaseOrder WHERE OrderId BETWEEN 14011 AND 14017;
+INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, MfgPartNo, QtyOrdered, UnitPrice, InternalStatusId)
+SELECT VendorOrderId, '1', CONCAT('SKU-', VendorOrderId), CONCAT('MPN-', VendorOrderId), 2, 18.50, 5 FROM VendorOrder WHERE OrderId BETWEEN 14011 AND 14017;

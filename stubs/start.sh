@@ -9,6 +9,8 @@ SVC=${SVC:-/tmp/sytefen-svc}
 bash stubs/services.sh
 mariadb -uroot vault < stubs/demo.sql
 mkdir -p "$SVC/ftproot/orders" "$SVC/ftproot/vendors" && cp -n tests/SyteFen.Tests/VendorFiles/* "$SVC/ftproot/vendors/"
+mkdir -p "$SVC/ftproot/orderupdates" "$SVC/bluestar/asn" "$SVC/bluestar/sor" "$SVC"/vendorupdates/{SpRichards,Essendant}OrderUpdates /home/sftpuser/essendant && cp tests/SyteFen.Tests/VendorOrderFiles/* "$SVC/ftproot/orderupdates/"
+mv "$SVC"/ftproot/orderupdates/*_14013.xml /home/sftpuser/essendant/; mv "$SVC"/ftproot/orderupdates/CALVINO_14012.ASN "$SVC/bluestar/asn/"; mv "$SVC"/ftproot/orderupdates/CALVINO_14012.SOR "$SVC/bluestar/sor/"
 mkdir -p "$SVC/standin" && cp -rn tests/SyteFen.Tests/StandInFiles/. "$SVC/standin/"
 mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process"
 cp -n tests/SyteFen.Tests/AmazonReports/* "$SVC/amazon/process/"

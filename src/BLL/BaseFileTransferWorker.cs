@@ -383,7 +383,7 @@ namespace SyteFen.BLL
                                 else
                                     hasNewerDate = true;
 
-                                string local = LocalFilePath.Replace("/", "\\");
+                                string local = LocalFilePath.Replace("\\", "/");
                                 
                                 if (hasNewerDate)
                                 {
@@ -801,6 +801,7 @@ namespace SyteFen.BLL
                                                 case "WynitOrderUpdates":
                                                 case "AcdDistributionOrderUpdates":
                                                 case "SportsmansSupplyIncOrderStatus":
+                                                case "SportsmansSupplyIncInvoiceFeed":
                                                 case "RakutenGetOrders":
                                                 case "RakutenGetPayments":
                                                 case "NotionsMarketingOrderStatus":

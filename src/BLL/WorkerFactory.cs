@@ -80,11 +80,11 @@ namespace SyteFen.BLL
             // New Supplier Feeds
             _mapping.Add("AcdDistributionOrderSubmit", typeof(AcdToysOrderPlacement));
             _mapping.Add("AcdDistributionPriceAvailability", typeof(AcdToysPriceAvailabilityFeed));
-            //pending _mapping.Add("AcdDistributionOrderUpdates", typeof(AcdToysOrderUpdates));
+            _mapping.Add("AcdDistributionOrderUpdates", typeof(AcdToysOrderUpdates));
             _mapping.Add("ArbitechPriceAvailabilityFeed", typeof(ArbitechPriceAvailabilityFeed));
             _mapping.Add("AsiPriceAvailabilityFeed", typeof(AsiPriceAvailabilityFeed));
             _mapping.Add("BlueStarPriceAvailabilityFeed", typeof(BlueStarPriceAvailabilityFeed));
-            //pending _mapping.Add("BlueStarOrderUpdates", typeof(BlueStarOrderUpdates));
+            _mapping.Add("BlueStarOrderUpdates", typeof(BlueStarOrderUpdates));
             _mapping.Add("BlueStarProductOrderSubmit", typeof(BlueStarProductOrderSubmit));
             _mapping.Add("DAndHCategoryFeed", typeof(DAndHCategoryFeed));
             _mapping.Add("DAndHPriceAvailabilityFeed", typeof(DAndHPriceAvailabilityFeed));
@@ -95,8 +95,8 @@ namespace SyteFen.BLL
             _mapping.Add("IngramMicroPriceFeed", typeof(IngramMicroPriceFeed));
             _mapping.Add("KeystonePriceAvailability", typeof(KeystonePriceAvailability));
             //pending _mapping.Add("NewWavePriceAvailability", typeof(NewWavePriceAvailabilityFeed));
-            //pending _mapping.Add("NotionsMarketingInvoiceFeed", typeof(NotionsMarketingInvoiceFeed));
-            //pending _mapping.Add("NotionsMarketingOrderStatus", typeof(NotionsMarketingOrderStatus));
+            _mapping.Add("NotionsMarketingInvoiceFeed", typeof(NotionsMarketingInvoiceFeed));
+            _mapping.Add("NotionsMarketingOrderStatus", typeof(NotionsMarketingOrderStatus));
             //pending _mapping.Add("NotionsMarketingPriceAvailabilityFeed", typeof(NotionsMarketingPriceAvailabilityFeed));
             //pending _mapping.Add("NotionsMarketingProductFeed", typeof(NotionsMarketingProductFeed));
             _mapping.Add("NotionsMarketingOrderSubmit", typeof(NotionsMarketingOrderSubmit));
@@ -105,11 +105,11 @@ namespace SyteFen.BLL
             //pending _mapping.Add("SportsmansSupplyIncPriceFeed", typeof(SportsmansSupplyIncPriceFeed));
             //pending _mapping.Add("SportsmansSupplyIncAvailabilityFeed", typeof(SportsmansSupplyIncAvailabilityFeed));
             _mapping.Add("SportsmansSupplyIncOrderSubmit", typeof(SportsmansSupplyIncOrderSubmit));
-            //pending _mapping.Add("SportsmansSupplyIncOrderStatus", typeof(SportsmansSupplyIncOrderStatus));
-            //pending _mapping.Add("SportsmansSupplyIncInvoiceFeed", typeof(SportsmansSupplyIncInvoiceFeed));
+            _mapping.Add("SportsmansSupplyIncOrderStatus", typeof(SportsmansSupplyIncOrderStatus));
+            _mapping.Add("SportsmansSupplyIncInvoiceFeed", typeof(SportsmansSupplyIncInvoiceFeed));
             //pending _mapping.Add("SpRichardsAvail", typeof(SpRichardsAvailabilityFile));
             _mapping.Add("SpRichardsOrderSubmit", typeof(SpRichardsOrderPlacement));
-            //pending _mapping.Add("SpRichardsOrderUpdates", typeof(SpRichardsOrderUpdates));
+            _mapping.Add("SpRichardsOrderUpdates", typeof(SpRichardsOrderUpdates));
             //pending _mapping.Add("SpRichardsProductPriceFeed", typeof(SpRichardsProductPriceFeed));
             //pending _mapping.Add("SunrisePriceAvailability", typeof(SunRisePriceAvailabilityFeed));
             //pending _mapping.Add("SuppliesNetworkPriceAvailabilityFeed", typeof(SuppliesNetworkPriceAvailabilityFeed));
@@ -126,9 +126,9 @@ namespace SyteFen.BLL
             //pending _mapping.Add("TransamericanDimensionsFeed", typeof(TransamericanDimensionsFeed));
             _mapping.Add("WynitOrderSubmit", typeof(WynitOrderPlacement));
             //pending _mapping.Add("WynitPriceAvail", typeof(WynitPriceAvailability));
-            //pending _mapping.Add("WynitOrderUpdates", typeof(WynitOrderUpdates));
+            _mapping.Add("WynitOrderUpdates", typeof(WynitOrderUpdates));
             _mapping.Add("EssendantOrderSubmit", typeof(EssendantOrderSubmit));
-            //pending _mapping.Add("EssendantOrderUpdates", typeof(EssendantOrderUpdates));
+            _mapping.Add("EssendantOrderUpdates", typeof(EssendantOrderUpdates));
             //pending _mapping.Add("FinaleProductFeed", typeof(FinaleProductFeed));
             _mapping.Add("ProductCarrierShipWeightUpdate", typeof(ProductCarrierShipWeight));
             _mapping.Add("VendorOrderTrackingUpdate", typeof(VendorOrderTrackingUpdate));

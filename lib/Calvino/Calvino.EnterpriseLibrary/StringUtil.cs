@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace Calvino.EnterpriseLibrary
 {
@@ -63,6 +64,15 @@ namespace Calvino.EnterpriseLibrary
         public static string ToDigitsOnly(this string value)
         {
             return new string(value.Where(char.IsDigit).ToArray());
+        }
+
+        /// <summary>
+        /// The XML without its namespace declarations and prefixes.
+        /// </summary>
+        public static string StripXMLNamespaces(string xml)
+        {
+            xml = Regex.Replace(xml, @"\s+xmlns(:\w+)?\s*=\s*(""[^""]*""|'[^']*')", "");
+            return Regex.Replace(xml, @"<(/?)\w+:", "<$1");
         }
     }
 }

@@ -79,8 +79,13 @@ namespace Calvino.IntegrationLibrary.SSI.ASN
         public string TrackingNumber { get; set; }
     }
 
-    public class BatchASNShipDetail : AcdDistribution.ASN.BatchASNShipDetail
+    public class BatchASNShipDetail
     {
+        public string CustomerPartNo { get; set; }
+        public string LineNumber { get; set; }
+        public string QuantityShipped { get; set; }
+        public string UnitCost { get; set; }
+        public string VendorPartNo { get; set; }
     }
 }
 
@@ -136,8 +141,13 @@ namespace Calvino.IntegrationLibrary.NotionsMarketing.ASN
         public string OrderFee { get; set; }
     }
 
-    public class BatchASNShipDetail : AcdDistribution.ASN.BatchASNShipDetail
+    public class BatchASNShipDetail
     {
+        public string CustomerPartNo { get; set; }
+        public string LineNumber { get; set; }
+        public string QuantityShipped { get; set; }
+        public string UnitCost { get; set; }
+        public string VendorPartNo { get; set; }
     }
 }
 
@@ -161,8 +171,13 @@ namespace Calvino.IntegrationLibrary.NotionsMarketing.POAck
         public string ShippingCost { get; set; }
     }
 
-    public class BatchOrderAckOrderDetail : AcdDistribution.POAck.BatchOrderAckOrderDetail
+    public class BatchOrderAckOrderDetail
     {
+        public string VendorPartNo { get; set; }
+        public string LineNumber { get; set; }
+        public string QuantityOrdered { get; set; }
+        public string ItemRejected { get; set; }
+        public string UnitCost { get; set; }
     }
 }
 

@@ -77,6 +77,15 @@ namespace Calvino.IntegrationLibrary
             line.ModifyUser = UserId;
         }
 
+        /// <summary>
+        /// The vendor order is cancelled when all its lines are, shipped when all the others shipped, else submitted.
+        /// </summary>
+        protected static void SetStatus(VendorOrder vendorOrder, Dictionary<string, int> statuses)
+        {
+            var open = vendorOrder.VendorOrderLines.Where(l => l.InternalStatusId != statuses["Cancelled"]).ToList();
+            vendorOrder.Status = !open.Any() ? "Cancelled" : open.All(l => l.InternalStatusId == statuses["Shipped"]) ? "Shipped" : "Submitted";
+        }
+
         protected static int VendorId(string vendorName)
         {
             using (var repository = new VendorRepository())
@@ -113,7 +122,7 @@ namespace Calvino.IntegrationLibrary
 
     /// <summary>
     /// A purchase order acknowledgement: each line the vendor rejected (ItemRejected Y) is cancelled, the others are
-    /// submitted to the vendor; the vendor's order number (OrderNumber) is kept.
+    /// submitted to the vendor, unless they shipped already; the vendor's order number (OrderNumber) is kept.
     /// </summary>
     public class ProcessVendorOrderResponseDelayed : VendorOrderResponseDelayed
     {
@@ -125,20 +134,19 @@ namespace Calvino.IntegrationLibrary
         {
             Apply(vendorName, userId, xml, (document, vendorOrder, statuses) =>
             {
-                foreach (var line in Lines(document, vendorOrder))
+                foreach (var line in Lines(document, vendorOrder).Where(l => l.Item2.InternalStatusId != statuses["Shipped"]))
                 {
                     SetStatus(line.Item2, statuses[Value(line.Item1, "ItemRejected") == "Y" ? "Cancelled" : "Submitted to Vendor"]);
                 }
                 vendorOrder.VendorOrderNo = Value(document, "OrderNumber") ?? vendorOrder.VendorOrderNo;
-                vendorOrder.Status = vendorOrder.VendorOrderLines.All(l => l.InternalStatusId == statuses["Cancelled"]) ? "Cancelled" : "Submitted";
+                SetStatus(vendorOrder, statuses);
                 return new VendorOrderPackage[0];
             });
         }
     }
 
     /// <summary>
-    /// A shipment notice: a package of the tracking number with the lines it holds, which are shipped; the vendor order
-    /// is shipped once all its lines are shipped or cancelled.
+    /// A shipment notice: a package of the tracking number with the lines it holds, which are shipped.
     /// </summary>
     public class ProcessVendorOrderTrackingResponseDelayed : VendorOrderResponseDelayed
     {
@@ -167,8 +175,7 @@ namespace Calvino.IntegrationLibrary
                         QtyShipped = int.TryParse(Value(line.Item1, "QuantityShipped"), out quantity) ? quantity : (int?)null
                     });
                 }
-                if (vendorOrder.VendorOrderLines.All(l => l.InternalStatusId == statuses["Shipped"] || l.InternalStatusId == statuses["Cancelled"]))
-                    vendorOrder.Status = "Shipped";
+                SetStatus(vendorOrder, statuses);
                 return package.TrackingNo == null ? new VendorOrderPackage[0] : new[] { package };
             });
         }
