@@ -21,32 +21,59 @@ namespace SyteFen.Tests
         public VendorOrderPlacementTests(VaultDatabase db)
         {
             this.db = db;
-            db.Scalar("DELETE FROM VendorOrderLine; DELETE FROM VendorOrderPackageItem; DELETE FROM VendorOrderPackage; DELETE FROM VendorOrder; DELETE FROM VendorPurchaseOrder; " +
-                      "DELETE FROM OrderNote; DELETE FROM `Order` WHERE MarketplaceOrderId LIKE 'PO-14%'; DELETE FROM VendorAccount; DELETE FROM Email; UPDATE Vendor SET Active = 1, UnavailableFrom = NULL, UnavailableTo = NULL; " +
-                      "INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (1, 'Walmart RenroTix', 3)");
+            ClearVendorOrders(db);
         }
 
-        private int VendorId(string vendor)
+        /// <summary>
+        /// No vendor orders, notes, accounts, invoice statements or queued mails; the vendors available.
+        /// </summary>
+        internal static void ClearVendorOrders(VaultDatabase db)
+        {
+            db.Scalar("DELETE FROM VendorOrderLine; DELETE FROM VendorOrderPackageItem; DELETE FROM VendorOrderPackage; DELETE FROM VendorOrder; DELETE FROM VendorPurchaseOrder; " +
+                      "DELETE FROM OrderNote; DELETE FROM `Order` WHERE MarketplaceOrderId LIKE 'PO-14%'; DELETE FROM VendorAccount; DELETE FROM Email; DELETE FROM VendorInvoiceStatement; " +
+                      "UPDATE Vendor SET Active = 1, UnavailableFrom = NULL, UnavailableTo = NULL; INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (1, 'Walmart RenroTix', 3)");
+        }
+
+        internal static int VendorId(VaultDatabase db, string vendor)
         {
             return Convert.ToInt32(db.Scalar("SELECT VendorId FROM Vendor WHERE Name = @name", new MySqlParameter("@name", vendor)));
         }
 
-        /// <summary>
-        /// A purchase order of the vendor in the status, its request made minutesAgo, with a vendor order of one line.
-        /// </summary>
+        private int VendorId(string vendor)
+        {
+            return VendorId(db, vendor);
+        }
+
         private void AddPurchaseOrder(string vendor, string purchaseOrderNo, string status, int minutesAgo = 0, int? vendorAccountId = null)
+        {
+            AddPurchaseOrder(db, vendor, purchaseOrderNo, status, minutesAgo, vendorAccountId);
+        }
+
+        /// <summary>
+        /// A purchase order of the vendor in the status, its request made minutesAgo, with a vendor order of one line (line 1,
+        /// the purchase order's digits in its vendor SKU-n and part MPN-n).
+        /// </summary>
+        internal static void AddPurchaseOrder(VaultDatabase db, string vendor, string purchaseOrderNo, string status, int minutesAgo = 0, int? vendorAccountId = null)
         {
             db.Scalar("INSERT INTO `Order` (MarketplaceOrderId, SalesChannelId, Status, OrderDate, CreateDate, CreateUser) VALUES (@po, 1, 'Processing', NOW(), NOW(), 1); " +
                       "INSERT INTO VendorPurchaseOrder (OrderId, VendorId, PurchaseOrderNo, OrderStatusId, VendorAccountId, RequestXml, RequestXmlDate, CreateDate) " +
                       "SELECT LAST_INSERT_ID(), @vendorId, @po, OrderStatusId, @account, CONCAT('request of ', @po), NOW() - INTERVAL @minutes MINUTE, NOW() FROM OrderStatus WHERE Description = @status; " +
                       "INSERT INTO VendorOrder (OrderId, VendorId, VendorPurchaseOrderId) SELECT OrderId, VendorId, VendorPurchaseOrderId FROM VendorPurchaseOrder WHERE VendorPurchaseOrderId = LAST_INSERT_ID(); " +
-                      "INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, QtyOrdered, UnitPrice, InternalStatusId) " +
-                      "SELECT LAST_INSERT_ID(), '1', 'SKU-1', 2, 9.50, OrderStatusId FROM OrderStatus WHERE Description = @status",
-                new MySqlParameter("@po", purchaseOrderNo), new MySqlParameter("@vendorId", VendorId(vendor)), new MySqlParameter("@status", status),
+                      "INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, MfgPartNo, QtyOrdered, UnitPrice, InternalStatusId) " +
+                      "SELECT LAST_INSERT_ID(), '1', REPLACE(@po, 'PO-', 'SKU-'), REPLACE(@po, 'PO-', 'MPN-'), 2, 9.50, OrderStatusId FROM OrderStatus WHERE Description = @status",
+                new MySqlParameter("@po", purchaseOrderNo), new MySqlParameter("@vendorId", VendorId(db, vendor)), new MySqlParameter("@status", status),
                 new MySqlParameter("@minutes", minutesAgo), new MySqlParameter("@account", (object)vendorAccountId ?? DBNull.Value));
         }
 
         private string Status(string purchaseOrderNo)
+        {
+            return Status(db, purchaseOrderNo);
+        }
+
+        /// <summary>
+        /// The purchase order's status / its line's status.
+        /// </summary>
+        internal static string Status(VaultDatabase db, string purchaseOrderNo)
         {
             return (string)db.Scalar("SELECT CONCAT(s.Description, '/', ls.Description) FROM VendorPurchaseOrder p JOIN OrderStatus s ON s.OrderStatusId = p.OrderStatusId " +
                                      "JOIN VendorOrder o ON o.VendorPurchaseOrderId = p.VendorPurchaseOrderId JOIN VendorOrderLine l ON l.VendorOrderId = o.VendorOrderId " +
@@ -75,13 +102,23 @@ namespace SyteFen.Tests
             string exportFolder = Path.Combine(Path.GetTempPath(), "sytefen-ordertests", taskName) + "/";
             if (Directory.Exists(exportFolder))
                 Directory.Delete(exportFolder, true);
-            var all = new[] { "ExportFilePath", exportFolder, "FtpUrl", "127.0.0.1:2121", "FtpUserId", "ftpuser", "FtpPassword", "ftppass", "FtpFilePath", ftpFolder }.Concat(parameters).ToArray();
+            var worker = Run(db, taskName, vendor, true, new[] { "ExportFilePath", exportFolder, "FtpFilePath", ftpFolder }.Concat(parameters).ToArray());
+            return Tuple.Create(worker, exportFolder);
+        }
+
+        /// <summary>
+        /// Runs the job of a task of the vendor with this machine's FTP account and the parameters (a later value of a name
+        /// replacing an earlier one).
+        /// </summary>
+        internal static BaseWorker Run(VaultDatabase db, string taskName, string vendor, bool isFtp, params string[] parameters)
+        {
+            var all = new[] { "FtpUrl", "127.0.0.1:2121", "FtpUserId", "ftpuser", "FtpPassword", "ftppass" }.Concat(parameters).ToArray();
             var settings = new System.Collections.Generic.Dictionary<string, string>();
             for (int i = 0; i < all.Length; i += 2)
                 settings[all[i]] = all[i + 1];
-            var worker = db.CreateWorker(taskName, VendorId(vendor), true, settings.SelectMany(p => new[] { p.Key, p.Value }).ToArray());
+            var worker = db.CreateWorker(taskName, VendorId(db, vendor), isFtp, settings.SelectMany(p => new[] { p.Key, p.Value }).ToArray());
             worker.Process();
-            return Tuple.Create(worker, exportFolder);
+            return worker;
         }
 
         /// <summary>
