@@ -198,6 +198,24 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void APartialShipmentLeavesThePurchaseOrderInTheStatusOfItsLineThatRanksFirst()
+        {
+            Placement.AddPurchaseOrder(db, "Wynit", "PO-14015", "Awaiting Vendor Confirmation");
+            db.Scalar("INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, QtyOrdered, InternalStatusId) SELECT VendorOrderId, '2', 'SKU-2', 1, 5 FROM VendorOrder");
+            Folder(FtpRoot + "/updatetests/WynitOrderUpdates/", "20261218_856_14015_2.xml");
+            string local = LocalFolder("WynitOrderUpdates");
+
+            var worker = Placement.Run(db, "WynitOrderUpdates", "Wynit", true, "FtpFilePath", "/updatetests/WynitOrderUpdates/", "FtpPartialFileName", "_85",
+                "FtpFileName", "none", "LocalFilePath", local, "LocalFileImportPath", local);
+
+            AssertCompleted(worker);
+            Assert.Equal("Awaiting Vendor Confirmation", db.Scalar("SELECT s.Description FROM VendorPurchaseOrder p JOIN OrderStatus s ON s.OrderStatusId = p.OrderStatusId"));
+            Assert.Equal("Shipped,Awaiting Vendor Confirmation", db.Scalar(
+                "SELECT GROUP_CONCAT(s.Description ORDER BY l.VendorOrderLineNo) FROM VendorOrderLine l JOIN OrderStatus s ON s.OrderStatusId = l.InternalStatusId"));
+            Assert.Equal("Submitted 9400100000000000014015 USPS 2026-12-18 MPN-14015 2", VendorOrder("PO-14015"));
+        }
+
+        [Fact]
         public void AFileOfAnUnknownPurchaseOrderOrKindIsReportedAsAnError()
         {
             Placement.AddPurchaseOrder(db, "Wynit", "PO-14019", "Awaiting Vendor Confirmation");
