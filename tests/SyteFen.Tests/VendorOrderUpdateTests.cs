@@ -117,16 +117,16 @@ namespace SyteFen.Tests
         }
 
         [Fact]
-        public void EssendantOrderUpdatesTakesItsXmlFilesBySftp()
+        public void EssendantOrderUpdatesTakesItsXmlFilesBySftpAndKnowsAnAcknowledgementByItsContent()
         {
             Placement.AddPurchaseOrder(db, "Essendant", "PO-14013", "Awaiting Vendor Confirmation");
-            string remote = Folder(FtpRoot + "/updatetests/EssendantOrderUpdates/", "AcknowledgementPO_14013.xml", "ShowShipment_14013.xml", "ShowInvoice_14013.xml");
+            string remote = Folder(FtpRoot + "/updatetests/EssendantOrderUpdates/", "POResponse_14013.xml", "ShowShipment_14013.xml", "ShowInvoice_14013.xml");
             string local = LocalFolder("EssendantOrderUpdates");
 
             var worker = Placement.Run(db, "EssendantOrderUpdates", "Essendant", true, "FtpUrl", "127.0.0.1", "FtpUserId", "sftpuser", "FtpPassword", "sftppass",
                 "FtpPort", "22", "FtpFilePath", remote, "FtpPartialFileName", "_14013", "LocalFilePath", local);
 
-            AssertCompleted(worker, "AcknowledgementPO_14013.xml", "ShowShipment_14013.xml", "ShowInvoice_14013.xml");
+            AssertCompleted(worker, "POResponse_14013.xml", "ShowShipment_14013.xml", "ShowInvoice_14013.xml");
             Assert.Equal("Shipped/Shipped", Status("PO-14013"));
             Assert.Equal("ES-7713 Shipped 794600014013 FEDEX 2026-12-18 MPN-14013 2", VendorOrder("PO-14013"));
             Assert.Equal("ES-INV-14013 2026-12-18 41.25 Pending PO-14013", Invoices("PO-14013"));
