@@ -14,9 +14,12 @@ namespace Calvino.EnterpriseLibrary.AppException { }
 namespace Calvino.EnterpriseLibrary.Directory { }
 namespace Calvino.EnterpriseLibrary.Enums { }
 namespace Calvino.EnterpriseLibrary.Extensions { }
+namespace Calvino.EnterpriseLibrary.FileSystem { }
+namespace Calvino.EnterpriseLibrary.Logging { }
+namespace Calvino.EnterpriseLibrary.ProductData.Services { }
+namespace Calvino.EnterpriseLibrary.ProductDataModel { }
 namespace Calvino.EnterpriseLibrary.SFtp { }
 namespace Calvino.EnterpriseLibrary.Web { }
-namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
 namespace Calvino.IntegrationLibrary.Amazon.Reports { }
@@ -28,6 +31,7 @@ namespace Calvino.IntegrationLibrary.MessageFactories { }
 namespace Calvino.IntegrationLibrary.Messages { }
 namespace Calvino.IntegrationLibrary.Xml { }
 namespace Calvino.OrderLibrary.Efficeo { }
+namespace Calvino.OrderLibrary.Wynit { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
 namespace Calvino.ProductLibrary.ProductFeed { }
@@ -42,6 +46,7 @@ namespace CalvinoArchitect.DataAccess.EntityFramework.DataModel { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.Exceptions { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.Manager { }
 namespace CalvinoArchitect.Managers { }
+namespace CalvinoCommon { }
 namespace CalvinoDistributionIntegration { }
 namespace CalvinoDistributionIntegration.Product { }
 namespace CalvinoDistributionIntegration.Transactions { }
@@ -59,7 +64,10 @@ namespace CalvinoFirstData { }
 namespace CalvinoIntegrationManager { }
 namespace CalvinoTransactionIntegration { }
 namespace CalvinoTransactionIntegration.PayPal { }
-namespace VaultDbModel.Models { }
+namespace CalvinoVendorIntegration.BLL { }
+namespace CalvinoVendorIntegration.WynitOrderConfirmation { }
+namespace CalvinoVendorIntegration.WynitOrderUpdate { }
+namespace CalvinoVendorIntegration.WynitPurchaseOrder { }
 namespace SyteFen.Amazon { }
 namespace SyteFen.DAL { }
 namespace SyteFen.Ebay { }
@@ -76,4 +84,5 @@ namespace SyteFen.Winsoft { }
 namespace SyteFen.Wynit { }
 namespace VaultDataLayer.Entities { }
 namespace VaultDataLayer.Enums { }
+namespace VaultDbModel.Models { }
 namespace WinSCPnet { }

@@ -753,3 +753,106 @@ REPLACE INTO Cart3DOrder (Cart3DOrderId, CustomerId, InvoiceNo, OrderDate, Custo
   (17001, 17001, 117001, NOW() - INTERVAL 5 DAY, 'Dana Reyes, Jr.', 'dana@customer.example', NOW() - INTERVAL 1 DAY, NULL);
 DELETE FROM Cart3DOrderItem WHERE Cart3DOrderId = 17001;
 INSERT INTO Cart3DOrderItem (Cart3DOrderId, CatalogId, ItemName) VALUES (17001, 17001, 'Logitech M185 Wireless Mouse'), (17001, 17002, 'USB-C Hub 7-in-1');
+
+-- issue 14: vendor order submission. VendorProcessor's order jobs, one purchase order (orders 14001-14007) awaiting
+-- submission for each vendor, its request uploaded to /orders/ on the FTP server (Essendant's by SFTP to sftpuser's home),
+-- and an ACD purchase order (14008) unconfirmed for five hours, which goes to Vendor Issue with a note.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate)
+SELECT t.TaskId, t.Name, t.Name, 'VendorProcessor', 'Local', 'Interval', 15, 1, 1, v.Name, 1, v.VendorId, '2026-01-01'
+FROM (SELECT 14001 TaskId, 'AcdDistributionOrderSubmit' Name, 'AcdDistribution' Vendor UNION ALL SELECT 14002, 'BlueStarProductOrderSubmit', 'BlueStar' UNION ALL
+  SELECT 14003, 'EssendantOrderSubmit', 'Essendant' UNION ALL SELECT 14004, 'NotionsMarketingOrderSubmit', 'NotionsMarketing' UNION ALL
+  SELECT 14005, 'SpRichardsOrderSubmit', 'SpRichards' UNION ALL SELECT 14006, 'SportsmansSupplyIncOrderSubmit', 'SportsmansSupplyInc' UNION ALL
+  SELECT 14007, 'WynitOrderSubmit', 'Wynit') t JOIN Vendor v ON v.Name = t.Vendor
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Processor = VALUES(Processor), Active = 1, IsFtp = 1, VendorId = VALUES(VendorId), LastRunDate = VALUES(LastRunDate);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('ExportFilePath'), ('ExportFileExtension'), ('FtpUrl'), ('FtpUserId'), ('FtpPassword'), ('FtpFilePath'), ('FtpPort');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT t.TaskId, p.ParameterId, CASE WHEN t.TaskId <> 14003 OR v.ParamName = 'ExportFilePath' THEN v.ParamValue
+  WHEN v.ParamName = 'FtpUrl' THEN '127.0.0.1' WHEN v.ParamName = 'FtpUserId' THEN 'sftpuser' WHEN v.ParamName = 'FtpPassword' THEN 'sftppass'
+  WHEN v.ParamName = 'FtpPort' THEN '22' ELSE '/home/sftpuser/' END
+FROM Task t JOIN (SELECT 'ExportFilePath' ParamName, '/tmp/sytefen-svc/vendororders/' ParamValue UNION ALL SELECT 'FtpUrl', '127.0.0.1:2121' UNION ALL
+  SELECT 'FtpUserId', 'ftpuser' UNION ALL SELECT 'FtpPassword', 'ftppass' UNION ALL SELECT 'FtpFilePath', '/orders/' UNION ALL SELECT 'FtpPort', '') v
+JOIN Parameter p ON p.ParamName = v.ParamName WHERE t.TaskId BETWEEN 14001 AND 14007
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 14002, ParameterId, '.850' FROM Parameter WHERE ParamName = 'ExportFileExtension'
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT INTO VendorAccount (VendorAccountId, VendorId, AccountNo, Active, IsXml)
+SELECT IF(Name = 'NotionsMarketing', 14001, 14002), VendorId, CONCAT('ACCT-', VendorId), 1, 1 FROM Vendor WHERE Name IN ('NotionsMarketing', 'SportsmansSupplyInc')
+ON DUPLICATE KEY UPDATE AccountNo = VALUES(AccountNo);
+DELETE FROM OrderNote WHERE OrderId BETWEEN 14001 AND 14008;
+DELETE l FROM VendorOrderLine l JOIN VendorOrder o ON o.VendorOrderId = l.VendorOrderId WHERE o.OrderId BETWEEN 14001 AND 14008;
+DELETE FROM VendorOrder WHERE OrderId BETWEEN 14001 AND 14008;
+DELETE FROM VendorPurchaseOrder WHERE OrderId BETWEEN 14001 AND 14008;
+INSERT INTO `Order` (OrderId, MarketplaceOrderId, SalesChannelId, Status, OrderDate, CreateDate, CreateUser)
+SELECT 14000 + n, CONCAT('DEMO-', 14000 + n), 1, 'Processing', NOW(), NOW(), 1
+FROM (SELECT 1 n UNION ALL SELECT 2 UNION ALL SELECT 3 UNION ALL SELECT 4 UNION ALL SELECT 5 UNION ALL SELECT 6 UNION ALL SELECT 7 UNION ALL SELECT 8) n
+ON DUPLICATE KEY UPDATE Status = 'Processing';
+INSERT INTO VendorPurchaseOrder (VendorPurchaseOrderId, OrderId, VendorId, PurchaseOrderNo, OrderStatusId, VendorAccountId, RequestXml, RequestXmlDate, CreateDate)
+SELECT r.Id, r.Id, v.VendorId, CONCAT('PO-', r.Id), IF(r.Id = 14008, 5, 1), a.VendorAccountId, r.Request,
+  IF(r.Id = 14008, NOW() - INTERVAL 5 HOUR, NOW()), NOW()
+FROM (SELECT 14001 Id, 'AcdDistribution' Vendor, 'PO-14001|VS-1001|2' Request UNION ALL
+  SELECT 14002, 'BlueStar', 'ISA*00*CALVINO~ST*850*0001~BEG*00*SA*PO-14002~PO1*1*2*EA*18.50**VP*BS-1001~SE*4*0001~' UNION ALL
+  SELECT 14003, 'Essendant', '<?xml version="1.0"?><ProcessPurchaseOrder><PurchaseOrderNumber>PO-14003</PurchaseOrderNumber><Line><Item>ES-1001</Item><Quantity>2</Quantity></Line></ProcessPurchaseOrder>' UNION ALL
+  SELECT 14004, 'NotionsMarketing', 'PO-14004\tNM-1001\t2' UNION ALL
+  SELECT 14005, 'SpRichards', 'H|PO-14005\nD|SP-1001|2' UNION ALL
+  SELECT 14006, 'SportsmansSupplyInc', 'PurchaseOrderNumber,VendorSku,Quantity\nPO-14006,SSI-1001,2' UNION ALL
+  SELECT 14007, 'Wynit', '<?xml version="1.0"?><PurchaseOrder><PONumber>PO-14007</PONumber><Item><Sku>WY-1001</Sku><Qty>2</Qty></Item></PurchaseOrder>' UNION ALL
+  SELECT 14008, 'AcdDistribution', 'PO-14008|VS-1002|1') r
+JOIN Vendor v ON v.Name = r.Vendor LEFT JOIN VendorAccount a ON a.VendorId = v.VendorId AND a.VendorAccountId IN (14001, 14002);
+INSERT INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchaseOrderId, Status, ModifyDate)
+SELECT VendorPurchaseOrderId, OrderId, VendorId, VendorPurchaseOrderId, NULL, NOW() FROM VendorPurchaseOrder WHERE OrderId BETWEEN 14001 AND 14008;
+INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, MfgPartNo, QtyOrdered, UnitPrice, InternalStatusId)
+SELECT VendorOrderId, '1', CONCAT('SKU-', VendorOrderId), CONCAT('MPN-', VendorOrderId), 2, 18.50, IF(VendorOrderId = 14008, 5, 1)
+FROM VendorOrder WHERE OrderId BETWEEN 14001 AND 14008;
+
+-- issue 15: vendor order updates. VendorProcessor's jobs reading the vendors' answers to purchase orders 14011-14017
+-- (awaiting confirmation): the files of tests/SyteFen.Tests/VendorOrderFiles, which start.sh puts in /orderupdates/ on
+-- the FTP server, in sftpuser's essendant/ (Essendant) and in $SVC/bluestar/asn/ and sor/ (BlueStar's, dropped there).
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate)
+SELECT t.TaskId, t.Name, t.Name, 'VendorProcessor', 'Local', 'Interval', 15, 1, 1, v.Name, t.IsFtp, v.VendorId, '2026-01-01'
+FROM (SELECT 14011 TaskId, 'AcdDistributionOrderUpdates' Name, 'AcdDistribution' Vendor, 1 IsFtp, 'ACD_' Partial UNION ALL
+  SELECT 14012, 'BlueStarOrderUpdates', 'BlueStar', 0, '.ASN' UNION ALL SELECT 14013, 'EssendantOrderUpdates', 'Essendant', 1, '_14013' UNION ALL
+  SELECT 14014, 'SpRichardsOrderUpdates', 'SpRichards', 1, 'Export_' UNION ALL SELECT 14015, 'WynitOrderUpdates', 'Wynit', 1, '_85' UNION ALL
+  SELECT 14016, 'NotionsMarketingOrderStatus', 'NotionsMarketing', 1, 'NMSTATUS' UNION ALL
+  SELECT 14017, 'SportsmansSupplyIncOrderStatus', 'SportsmansSupplyInc', 1, 'SSISTATUS' UNION ALL
+  SELECT 14018, 'NotionsMarketingInvoiceFeed', 'NotionsMarketing', 1, 'NMINVOICE' UNION ALL
+  SELECT 14019, 'SportsmansSupplyIncInvoiceFeed', 'SportsmansSupplyInc', 1, 'SSIINVOICE') t JOIN Vendor v ON v.Name = t.Vendor
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Processor = VALUES(Processor), Active = 1, IsFtp = VALUES(IsFtp), VendorId = VALUES(VendorId),
+  LastRunDate = VALUES(LastRunDate), LastFileDate = NULL;
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('FtpPartialFileName'), ('FtpFileName'), ('LocalFilePath'), ('LocalFileImportPath'), ('LocalFileName'),
+  ('LocalFileNameSOR'), ('FtpPartialFileNameSOR'), ('OrderFee');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT t.TaskId, p.ParameterId, CASE v.ParamName
+  WHEN 'FtpPartialFileName' THEN ELT(t.TaskId - 14010, 'ACD_', '.ASN', '_14013', 'Export_', '_85', 'NMSTATUS', 'SSISTATUS', 'NMINVOICE', 'SSIINVOICE')
+  WHEN 'FtpUrl' THEN IF(t.TaskId = 14013, '127.0.0.1', v.ParamValue) WHEN 'FtpUserId' THEN IF(t.TaskId = 14013, 'sftpuser', v.ParamValue)
+  WHEN 'FtpPassword' THEN IF(t.TaskId = 14013, 'sftppass', v.ParamValue) WHEN 'FtpFilePath' THEN IF(t.TaskId = 14013, '/home/sftpuser/essendant/', v.ParamValue)
+  WHEN 'LocalFileName' THEN IF(t.TaskId = 14012, '/tmp/sytefen-svc/bluestar/asn/', 'none') ELSE REPLACE(v.ParamValue, '{task}', t.Name) END
+FROM Task t JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL
+  SELECT 'FtpPassword', 'ftppass' UNION ALL SELECT 'FtpFilePath', '/orderupdates/' UNION ALL SELECT 'FtpPort', '22' UNION ALL
+  SELECT 'FtpPartialFileName', '' UNION ALL SELECT 'FtpFileName', 'none' UNION ALL SELECT 'LocalFileName', '' UNION ALL
+  SELECT 'LocalFilePath', '/tmp/sytefen-svc/vendorupdates/{task}/' UNION ALL SELECT 'LocalFileImportPath', '/tmp/sytefen-svc/vendorupdates/{task}/') v
+JOIN Parameter p ON p.ParamName = v.ParamName WHERE t.TaskId BETWEEN 14011 AND 14019
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT t.TaskId, p.ParameterId, t.Value FROM (SELECT 14012 TaskId, 'LocalFileNameSOR' ParamName, '/tmp/sytefen-svc/bluestar/sor/' Value UNION ALL
+  SELECT 14012, 'FtpPartialFileNameSOR', '.SOR' UNION ALL SELECT 14016, 'OrderFee', '2.00' UNION ALL SELECT 14018, 'OrderFee', '2.00') t
+JOIN Parameter p ON p.ParamName = t.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+DELETE FROM VendorOrderPackageItem WHERE VendorOrderPackageId IN (SELECT VendorOrderPackageId FROM VendorOrderPackage WHERE VendorOrderId BETWEEN 14011 AND 14017);
+DELETE FROM VendorOrderPackage WHERE VendorOrderId BETWEEN 14011 AND 14017;
+DELETE FROM VendorOrderLine WHERE VendorOrderId BETWEEN 14011 AND 14017;
+DELETE FROM VendorOrder WHERE OrderId BETWEEN 14011 AND 14017;
+DELETE FROM VendorPurchaseOrder WHERE OrderId BETWEEN 14011 AND 14017;
+DELETE FROM VendorInvoiceStatement WHERE ReferencePoNo IN ('PO-14013', 'PO-14016', 'PO-14017');
+INSERT INTO `Order` (OrderId, MarketplaceOrderId, SalesChannelId, Status, OrderDate, CreateDate, CreateUser, CostEstimatedShippingTotal)
+SELECT n, CONCAT('DEMO-', n), 1, 'Processing', NOW(), NOW(), 1, 7.95
+FROM (SELECT 14011 n UNION ALL SELECT 14012 UNION ALL SELECT 14013 UNION ALL SELECT 14014 UNION ALL SELECT 14015 UNION ALL SELECT 14016 UNION ALL SELECT 14017) n
+ON DUPLICATE KEY UPDATE Status = 'Processing';
+INSERT INTO VendorPurchaseOrder (VendorPurchaseOrderId, OrderId, VendorId, PurchaseOrderNo, OrderStatusId, RequestXml, RequestXmlDate, CreateDate)
+SELECT r.Id, r.Id, v.VendorId, CONCAT('PO-', r.Id), 5, 'sent', NOW(), NOW()
+FROM (SELECT 14011 Id, 'AcdDistribution' Vendor UNION ALL SELECT 14012, 'BlueStar' UNION ALL SELECT 14013, 'Essendant' UNION ALL
+  SELECT 14014, 'SpRichards' UNION ALL SELECT 14015, 'Wynit' UNION ALL SELECT 14016, 'NotionsMarketing' UNION ALL SELECT 14017, 'SportsmansSupplyInc') r
+JOIN Vendor v ON v.Name = r.Vendor;
+INSERT INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchaseOrderId, Status, ModifyDate)
+SELECT VendorPurchaseOrderId, OrderId, VendorId, VendorPurchaseOrderId, 'Submitted', NOW() FROM VendorPurchaseOrder WHERE OrderId BETWEEN 14011 AND 14017;
+INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, MfgPartNo, QtyOrdered, UnitPrice, InternalStatusId)
+SELECT VendorOrderId, '1', CONCAT('SKU-', VendorOrderId), CONCAT('MPN-', VendorOrderId), 2, 18.50, 5 FROM VendorOrder WHERE OrderId BETWEEN 14011 AND 14017;

@@ -205,6 +205,7 @@ CREATE TABLE IF NOT EXISTS `Order` (
   IsBusinessOrder TINYINT(1) NOT NULL DEFAULT 0,
   OrderContactName VARCHAR(255) NULL,
   OrderContactPhone VARCHAR(50) NULL,
+  CostEstimatedShippingTotal DECIMAL(12,2) NULL,  -- the shipping the vendors are expected to charge
   OrderDate DATETIME NOT NULL,
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL,
@@ -635,13 +636,16 @@ CREATE TABLE IF NOT EXISTS MarketplaceListingAttribute (
 
 -- Vendor orders: AutomaticOrderProcessing, VendorOrderSubmissionRetry, VendorOrdersStatusUpdate,
 -- VendorOrderTrackingUpdate (the company's integration service sends them to the vendors), ProductCarrierShipWeightUpdate.
+-- A purchase order takes the status of its vendor order lines that ranks first (PriorityRanking).
 CREATE TABLE IF NOT EXISTS OrderStatus (
   OrderStatusId INT PRIMARY KEY,
   Description VARCHAR(50) NOT NULL UNIQUE,
-  IncludeInAnalytics TINYINT(1) NOT NULL DEFAULT 1
+  IncludeInAnalytics TINYINT(1) NOT NULL DEFAULT 1,
+  PriorityRanking INT NULL
 );
-INSERT IGNORE INTO OrderStatus (OrderStatusId, Description, IncludeInAnalytics) VALUES
-  (1, 'Awaiting Vendor Submission', 1), (2, 'Submitted to Vendor', 1), (3, 'Shipped', 1), (4, 'Cancelled', 0);
+INSERT IGNORE INTO OrderStatus (OrderStatusId, Description, IncludeInAnalytics, PriorityRanking) VALUES
+  (1, 'Awaiting Vendor Submission', 1, 2), (2, 'Submitted to Vendor', 1, 4), (3, 'Shipped', 1, 5), (4, 'Cancelled', 0, 6),
+  (5, 'Awaiting Vendor Confirmation', 1, 3), (6, 'Vendor Issue', 1, 1);
 
 -- The company's purchase order to a vendor for its order
 CREATE TABLE IF NOT EXISTS VendorPurchaseOrder (
@@ -650,6 +654,9 @@ CREATE TABLE IF NOT EXISTS VendorPurchaseOrder (
   VendorId INT NOT NULL,
   PurchaseOrderNo VARCHAR(50) NOT NULL,
   OrderStatusId INT NOT NULL,
+  VendorAccountId INT NULL,
+  RequestXml MEDIUMTEXT NULL,                     -- the request sent to the vendor (XML, CSV or text, as the vendor takes it)
+  RequestXmlDate DATETIME NULL,
   CreateDate DATETIME NOT NULL,
   ModifyDate DATETIME NULL,
   ModifyUser INT NULL
@@ -1577,14 +1584,6 @@ CREATE TABLE IF NOT EXISTS EtilizeBusinessRuleCategory (
 );
 INSERT IGNORE INTO EtilizeBusinessRuleCategory (EtilizeCategoryId) VALUES (140), (4830);
 
--- The items the company ordered from the vendor.
-CREATE TABLE IF NOT EXISTS VendorOrderLine (
-  VendorOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
-  VendorOrderId INT NOT NULL,
-  MfgPartNo VARCHAR(255) NULL,
-  QtyOrdered INT NOT NULL
-);
-
 -- Zendesk: each run stages the tickets updated lately with their custom fields, merges them into Ticket (linking the
 -- order a ticket names), and queues the field values to send back (TicketFieldUpdate, by the Zendesk fields' titles);
 -- the agents, and the comments queued on tickets (e.g. out of office) with their log.
@@ -1866,3 +1865,39 @@ CREATE TABLE IF NOT EXISTS CnetConfigurationIssue (
   Issue VARCHAR(200) NOT NULL,
   ReportDate DATETIME NOT NULL
 );
+
+-- issue 14
+INSERT IGNORE INTO Vendor (VendorId, Name) VALUES (14005, 'NewWave');
+
+-- The lines of a vendor order, each in an OrderStatus of its own
+CREATE TABLE IF NOT EXISTS VendorOrderLine (
+  VendorOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorOrderId INT NOT NULL,
+  VendorOrderLineNo VARCHAR(20) NULL,
+  VendorSku VARCHAR(100) NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  QtyOrdered INT NULL,
+  UnitPrice DECIMAL(12,2) NULL,
+  InternalStatusId INT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+-- The company's accounts with a vendor
+CREATE TABLE IF NOT EXISTS VendorAccount (
+  VendorAccountId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorId INT NOT NULL,
+  AccountNo VARCHAR(50) NOT NULL,
+  Active TINYINT(1) NOT NULL DEFAULT 1,
+  IsXml TINYINT(1) NOT NULL DEFAULT 0              -- the account that orders by file
+);
+
+-- the bulk file of NewWavePriceAvailabilityFeed (NewWave.cs), and its rows in the columns of the other imports
+CREATE TABLE IF NOT EXISTS NewWavePriceAvailabilityImport (
+  Item VARCHAR(255), VendorSku VARCHAR(100), Description1 VARCHAR(1000), Description2 VARCHAR(1000), VendorName VARCHAR(255),
+  Category VARCHAR(255), Quantity INT, BackOrderQuantity INT, ListPrice DECIMAL(12,2), SellPrice DECIMAL(12,2), UnitOfMeasure VARCHAR(20),
+  Weight DECIMAL(12,4), Rebates VARCHAR(100), Length DECIMAL(12,4), Width DECIMAL(12,4), Height DECIMAL(12,4));
+CREATE OR REPLACE VIEW NewWavePriceAvailability AS
+SELECT VendorSku, VendorName AS MfgName, Item AS MfgPartNo, Description1 AS Description, NULL AS Upc, Category AS CategoryCode, Category,
+       SellPrice AS Cost, Quantity AS QtyAvailable
+FROM NewWavePriceAvailabilityImport;

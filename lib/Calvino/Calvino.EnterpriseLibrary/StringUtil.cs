@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Text.RegularExpressions;
 
 namespace Calvino.EnterpriseLibrary
 {
@@ -75,6 +76,23 @@ namespace Calvino.EnterpriseLibrary
         public static string StripDotCom(this string value)
         {
             return value == null ? null : Regex.Replace(value, @"\.com\b", "", RegexOptions.IgnoreCase);
+        }
+
+        /// <summary>
+        /// The value's digits only.
+        /// </summary>
+        public static string ToDigitsOnly(this string value)
+        {
+            return new string(value.Where(char.IsDigit).ToArray());
+        }
+
+        /// <summary>
+        /// The XML without its namespace declarations and prefixes.
+        /// </summary>
+        public static string StripXMLNamespaces(string xml)
+        {
+            xml = Regex.Replace(xml, @"\s+xmlns(:\w+)?\s*=\s*(""[^""]*""|'[^']*')", "");
+            return Regex.Replace(xml, @"<(/?)\w+:", "<$1");
         }
     }
 }

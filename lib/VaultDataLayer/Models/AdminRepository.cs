@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.Generic;
 using System.Linq;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
@@ -43,6 +44,11 @@ namespace VaultDataLayer.Models
         public IEnumerable<FlxpointFeedSetting> GetFlxpointFeedSettings()
         {
             return Context.FlxpointFeedSettings.ToList();
+        }
+
+        public IEnumerable<Vendor> GetVendors()
+        {
+            return Context.Vendors.ToList();
         }
     }
 }

@@ -20,6 +20,7 @@ namespace VaultDbModel
         public bool IsBusinessOrder { get; set; }
         public string OrderContactName { get; set; }
         public string OrderContactPhone { get; set; }
+        public decimal? CostEstimatedShippingTotal { get; set; }
 
         public virtual ICollection<VendorOrder> VendorOrders { get; set; }
         public virtual ICollection<OrderLine> OrderLines { get; set; }

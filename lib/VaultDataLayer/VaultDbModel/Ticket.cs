@@ -4,16 +4,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 
 namespace VaultDbModel
 {
-    [Table("VendorOrderLine")]
-    public class VendorOrderLine
-    {
-        [Key]
-        public int VendorOrderLineId { get; set; }
-        public int VendorOrderId { get; set; }
-        public string MfgPartNo { get; set; }
-        public int QtyOrdered { get; set; }
-    }
-
     /// <summary>
     /// A customer service agent's Zendesk user.
     /// </summary>

@@ -108,6 +108,9 @@ namespace VaultDbModel
         public DbSet<ScheduledExport> ScheduledExports { get; set; }
         public DbSet<ProductParentAttribute> ProductParentAttributes { get; set; }
         public DbSet<CnetDocument> CnetDocuments { get; set; }
+        // issue 14
+        public DbSet<VendorAccount> VendorAccounts { get; set; }
+        public DbSet<OrderStatus> OrderStatuses { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

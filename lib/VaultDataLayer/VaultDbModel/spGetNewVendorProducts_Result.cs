@@ -29,4 +29,5 @@ namespace VaultDbModel
     public class spGetNewSynnexProducts_Result : spGetNewVendorProducts_Result { }
     public class spGetNewTechDataProducts_Result : spGetNewVendorProducts_Result { }
     public class spGetNewWynitProducts_Result : spGetNewVendorProducts_Result { }
+    public class spGetNewNewWaveProducts_Result : spGetNewVendorProducts_Result { }
 }
