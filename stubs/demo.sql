@@ -292,6 +292,7 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
 
+
 -- issue 22: Rakuten (sales channel 6, which RakutenListingsUpdates names) on this machine's FTP server under /rakuten/
 -- (start.sh puts the files of tests/SyteFen.Tests/RakutenFiles there), new products to /NewSku/. Loading this again
 -- takes away what the last run made.
@@ -388,6 +389,7 @@ INSERT INTO EtilizeProductFeature VALUES (22011, 1, 'Spill-resistant design');
 DELETE FROM EtilizeProductImage WHERE productid = 22011;
 INSERT INTO EtilizeProductImage VALUES (22011, 75, 'http://images.example/22011-75.jpg'), (22011, 110, 'http://images.example/22011-110.jpg');
 
+
 -- issue 12: the vendor feeds of part 2 (VendorProcessor). The FTP feeds fetch their file from /vendors/ on the FTP server
 -- (start.sh puts the sample files of tests/SyteFen.Tests/VendorFiles there); the Notions Marketing feeds fetch theirs by
 -- SFTP from /home/sftpuser/vendors/ (start.sh links it to the FTP server's /home/sftpuser/vendors/) and delete it by FTP.
@@ -421,6 +423,17 @@ UPDATE DemoParameter SET ParamValue = CASE ParamName WHEN 'FtpUrl' THEN '127.0.0
 WHERE TaskId IN (12001, 12002) AND ParamName IN ('FtpUrl', 'FtpUserId', 'FtpPassword', 'FtpFilePath');
 INSERT INTO DemoParameter VALUES (12001, 'FtpPartialFileName', 'price_qty'), (12002, 'FtpPartialFileName', 'product_map'),
   (12001, 'FtpPort', '2121'), (12002, 'FtpPort', '2121'), (12005, 'FtpPartialFileName', 'sprichards_price');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+-- products that the Notions Marketing and SP Richards stock files find: Notions' file leaves VS-0001 out
+INSERT INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, InventoryDate)
+SELECT v.VendorId, p.VendorSku, p.MfgName, p.MfgPartNo, 9, '2026-01-01' FROM Vendor v
+JOIN (SELECT 'VS-1001' VendorSku, 'Hasbro' MfgName, 'C1009' MfgPartNo UNION ALL SELECT 'VS-0001', 'Acme', 'A-0001') p
+WHERE v.Name IN ('NotionsMarketing', 'SpRichards')
+ON DUPLICATE KEY UPDATE QtyAvailable = 9, InventoryDate = '2026-01-01';
+
 
 -- issue 19: the Newegg jobs on the consumer (201, RenroTix) and business (19002) sales channels, their API the stand-in's
 -- /newegg (tests/SyteFen.Tests/StandInFiles/*/newegg; the business orders under /newegg/b2b). Orders 19000002 (voided
@@ -471,13 +484,6 @@ INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoPara
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
 SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
--- products that the Notions Marketing and SP Richards stock files find: Notions' file leaves VS-0001 out
-INSERT INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, InventoryDate)
-SELECT v.VendorId, p.VendorSku, p.MfgName, p.MfgPartNo, 9, '2026-01-01' FROM Vendor v
-JOIN (SELECT 'VS-1001' VendorSku, 'Hasbro' MfgName, 'C1009' MfgPartNo UNION ALL SELECT 'VS-0001', 'Acme', 'A-0001') p
-WHERE v.Name IN ('NotionsMarketing', 'SpRichards')
-ON DUPLICATE KEY UPDATE QtyAvailable = 9, InventoryDate = '2026-01-01';
-
 
 INSERT INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (19002, 'Newegg Business', 201) ON DUPLICATE KEY UPDATE MarketplaceId = VALUES(MarketplaceId);
 INSERT INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES (19001, 'Logitech', 'M19-1001', 'Wireless mouse', '097855019001', NOW(), 1),
@@ -513,6 +519,8 @@ INSERT IGNORE INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, Trac
   (19003, 19003, '1Z1919000003', 'UPSG', NOW()), (19004, 19004, '1Z1919000004', 'UPSG', NOW());
 INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (19003, 19003, 'M19-1001', 1), (19004, 19004, 'M19-1001', 1);
 INSERT IGNORE INTO MarketplaceVendorCarrierXref VALUES ('Newegg', 19, 'UPSG', 'UPS Ground', 'UPS');
+
+
 -- issue 13: the vendor feeds of part 3 (VendorProcessor). The FTP feeds fetch their file from /vendors/ on the FTP server
 -- (start.sh puts the sample files of tests/SyteFen.Tests/VendorFiles there); SunrisePriceAvailability downloads its CSV from
 -- the stand-in, and TechDataProductFeed, finding no file in its folder, downloads its zip from the stand-in.
@@ -561,6 +569,7 @@ SELECT v.VendorId, p.VendorSku, p.MfgName, p.MfgPartNo, 9, '2026-01-01' FROM Ven
 JOIN (SELECT 'VS-1001' VendorSku, 'Hasbro' MfgName, 'C1009' MfgPartNo UNION ALL SELECT 'VS-0001', 'Acme', 'A-0001') p
 WHERE v.Name IN ('Synnex', 'TechData', 'Transamerican')
 ON DUPLICATE KEY UPDATE QtyAvailable = 9, InventoryDate = '2026-01-01';
+
 
 -- issue 16: the processor 'SyteFen' mails the queued mails that are due (16001; 16002 is due tomorrow), moves
 -- workflow request 16001 (product parent 16001) from its initial state to its review, doing IT's activity, scores the
@@ -645,6 +654,7 @@ DELETE FROM ProductNote WHERE ProductId IN (16011, 16012);
 REPLACE INTO Product (ProductId, MfgName, MfgPartNo, ProductParentId, VendorId, ProductIdentifierTypeId, ProductIdentifierValue, ProductUnitOfMeasureId, LocaleId, Valid, CreateDate, CreateUser)
 VALUES (16011, 'Logitech', 'M185-W16', 1, 7, 1, '097855016001', 2, 1, 1, '2026-12-18', 1), (16012, 'Logitech', 'NEW-PART-16012', 1, 7, NULL, NULL, 2, 1, 1, '2026-12-18', 1);
 REPLACE INTO ProductDescription (ProductId, UnitOfMeasure) VALUES (16011, 'BX'), (16012, 'EA');
+
 
 -- issue 17: CnetLeadUpdates (processor MarketplaceProcessor): lead 17001 becomes a CNET customer through ChannelOnline
 -- (the stand-in's /channelonline).
@@ -753,6 +763,7 @@ REPLACE INTO Cart3DOrder (Cart3DOrderId, CustomerId, InvoiceNo, OrderDate, Custo
   (17001, 17001, 117001, NOW() - INTERVAL 5 DAY, 'Dana Reyes, Jr.', 'dana@customer.example', NOW() - INTERVAL 1 DAY, NULL);
 DELETE FROM Cart3DOrderItem WHERE Cart3DOrderId = 17001;
 INSERT INTO Cart3DOrderItem (Cart3DOrderId, CatalogId, ItemName) VALUES (17001, 17001, 'Logitech M185 Wireless Mouse'), (17001, 17002, 'USB-C Hub 7-in-1');
+
 
 -- issue 14: vendor order submission. VendorProcessor's order jobs, one purchase order (orders 14001-14007) awaiting
 -- submission for each vendor, its request uploaded to /orders/ on the FTP server (Essendant's by SFTP to sftpuser's home),
