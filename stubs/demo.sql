@@ -867,3 +867,17 @@ INSERT INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorPurchaseOrderId
 SELECT VendorPurchaseOrderId, OrderId, VendorId, VendorPurchaseOrderId, 'Submitted', NOW() FROM VendorPurchaseOrder WHERE OrderId BETWEEN 14011 AND 14017;
 INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, MfgPartNo, QtyOrdered, UnitPrice, InternalStatusId)
 SELECT VendorOrderId, '1', CONCAT('SKU-', VendorOrderId), CONCAT('MPN-', VendorOrderId), 2, 18.50, 5 FROM VendorOrder WHERE OrderId BETWEEN 14011 AND 14017;
+
+-- issue 12: NewWavePriceAvailability (NewWave.cs) fetches /vendors/newwave.csv, the vendor's CSV, which it rewrites to a bulk file.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate, LastFileDate)
+SELECT 12009, 'NewWavePriceAvailability', 'New Wave Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'NewWave', 1, VendorId, '2026-01-01', '2026-01-01'
+FROM Vendor WHERE Name = 'NewWave'
+ON DUPLICATE KEY UPDATE Processor = VALUES(Processor), Active = VALUES(Active), IsFtp = VALUES(IsFtp), VendorId = VALUES(VendorId),
+  LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+DELETE FROM DemoParameter;
+INSERT INTO DemoParameter VALUES (12009, 'FtpUrl', '127.0.0.1:2121'), (12009, 'FtpUserId', 'ftpuser'), (12009, 'FtpPassword', 'ftppass'),
+  (12009, 'FtpFilePath', '/vendors/'), (12009, 'FtpFileName', 'newwave.csv'), (12009, 'LocalFileName', 'newwave.csv'),
+  (12009, 'LocalFilePath', '/tmp/sytefen-svc/vendorfiles/NewWavePriceAvailability/');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);

@@ -94,7 +94,7 @@ namespace SyteFen.BLL
             _mapping.Add("IngramMicroAvailabilityFeed", typeof(IngramMicroAvailabilityFeed));
             _mapping.Add("IngramMicroPriceFeed", typeof(IngramMicroPriceFeed));
             _mapping.Add("KeystonePriceAvailability", typeof(KeystonePriceAvailability));
-            //pending _mapping.Add("NewWavePriceAvailability", typeof(NewWavePriceAvailabilityFeed));
+            _mapping.Add("NewWavePriceAvailability", typeof(NewWavePriceAvailabilityFeed));
             _mapping.Add("NotionsMarketingInvoiceFeed", typeof(NotionsMarketingInvoiceFeed));
             _mapping.Add("NotionsMarketingOrderStatus", typeof(NotionsMarketingOrderStatus));
             _mapping.Add("NotionsMarketingPriceAvailabilityFeed", typeof(NotionsMarketingPriceAvailabilityFeed));

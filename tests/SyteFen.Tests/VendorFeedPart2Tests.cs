@@ -141,6 +141,17 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void NewWavePriceAvailabilityLoadsItsBulkFileIntoNewWaveProducts()
+        {
+            var worker = Feed("NewWavePriceAvailability", "NewWave", "newwave.csv");
+            worker.Process();
+
+            AssertCompleted(worker);
+            Assert.Equal("18.50 40 Toys Hasbro C1009", Product("NewWave", "NW-1001"));
+            Assert.Equal("21.75 0 Mice Logitech 910-005565", Product("NewWave", "NW-1002"));
+        }
+
+        [Fact]
         public void ScanSourcePriceAvailabilityLoadsItsBulkFileIntoScanSourceProducts()
         {
             var worker = Feed("ScanSourcePriceAvailability", "ScanSource", "scansource.csv");
