@@ -8,6 +8,7 @@ using SyteFen.BLL;
 using FTPProcessor;
 using System.IO;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using SyteFen.MarketplaceProcessor.AppEagle;
 
 namespace SyteFen

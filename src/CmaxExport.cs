@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.EnterpriseLibrary.Logging;
 using SyteFen.BLL;
 using SyteFen.MarketplaceProcessor.CMAX;
@@ -144,7 +145,7 @@ namespace SyteFen
                         commaDelimitedData.Append(record.RepricingModelId.ToString() + CmaxFileDefinition.FileDelimiter);
                         commaDelimitedData.Append(record.Quantity.ToString());
 
-                        fileExport.WriteRowToFile(commaDelimitedData.ToString(), count.ToString());
+                        fileExport.WriteRowToTempFile(commaDelimitedData.ToString(), count.ToString());
                     }
                     catch (Exception ex)
                     {

@@ -7,6 +7,7 @@ using Renci.SshNet;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using SyteFen.BLL;
 using SyteFen.MarketplaceProcessor.Feedvisor;
 

@@ -48,6 +48,7 @@ namespace CalvinoFirstData { }
 namespace CalvinoIntegrationManager { }
 namespace CalvinoTransactionIntegration { }
 namespace CalvinoTransactionIntegration.PayPal { }
+namespace FTPProcessor { }
 namespace SyteFen.Amazon { }
 namespace SyteFen.DAL { }
 namespace SyteFen.Ebay { }

@@ -291,3 +291,36 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 -- Walmart's payment of its order 1796277083023 (less a fee), and a payment of an order the company doesn't have
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
+
+-- issue 18: the repricer exports (AppEagle, CMAX, Feedvisor) write their files under /tmp/sytefen-svc/repricer/<task>/;
+-- Feedvisor's goes to /feedvisor/ on this machine's FTP server. The repricers' settings of the Amazon listings 7001,
+-- 6101 and 6104, and of listing 18001 (a keyboard) on eBay (sales channel 10) and Rakuten.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate) VALUES
+  (18001, 'AmazonExportCmax', 'Amazon Export CMAX', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01'),
+  (18002, 'AmazonRenroTixAppEagle', 'Amazon RenroTix AppEagle', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01'),
+  (18003, 'EbayAppEagleExport', 'eBay AppEagle Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01'),
+  (18004, 'RakutenAppEagleExport', 'Rakuten AppEagle Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01'),
+  (18005, 'AmazonRenroTixFeedvisorExport', 'Amazon RenroTix Feedvisor Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
+  LogTaskRun = VALUES(LogTaskRun), IsFtp = VALUES(IsFtp), LastRunDate = VALUES(LastRunDate);
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (10, 'eBay'), (18001, 'Rakuten');
+INSERT IGNORE INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES (18001, 'Logitech', 'K120', 'Keyboard K120', '097855070001', '2026-12-01', 1);
+REPLACE INTO ProductListing (ProductListingId, ProductId, ListPrice, ModifyDate) VALUES (18001, 18001, 14.99, '2026-12-01');
+INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES
+  (18001, 10, 'CALVINO18001', 14.99, 7), (18001, 18001, 'CALVINO18001', 15.49, 7);
+REPLACE INTO ProductListingRepricer (ProductListingSalesChannelId, MinPrice, MaxPrice, ManualPrice, StrategyId, Managed)
+SELECT ProductListingSalesChannelId, ListPrice - 1, ListPrice + 5, NULL, 3, 1 FROM ProductListingSalesChannel
+WHERE (SalesChannelId = 2 AND ProductListingId IN (7001, 6101, 6104)) OR ProductListingId = 18001;
+DELETE FROM DemoParameter;
+INSERT INTO DemoParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
+JOIN (SELECT 'ExportFilePath' ParamName, '/tmp/sytefen-svc/repricer/{task}/' ParamValue UNION ALL SELECT 'ExportFileName', '{task}' UNION ALL
+      SELECT 'ExportNotification', 'pricing.team@company.example') p WHERE t.TaskId BETWEEN 18001 AND 18005;
+INSERT INTO DemoParameter VALUES (18001, 'SalesChannelId', '2'), (18002, 'SalesChannelId', '2'), (18003, 'SalesChannelId', '10'),
+  (18004, 'SalesChannelId', '18001'), (18005, 'SalesChannelId', '2'), (18002, 'AppEagleMarketplaceId', '1'),
+  (18003, 'AppEagleMarketplaceId', '3'), (18004, 'AppEagleMarketplaceId', '4'), (18005, 'FtpUrl', '127.0.0.1:2121'),
+  (18005, 'FtpUserId', 'ftpuser'), (18005, 'FtpPassword', 'ftppass'), (18005, 'FtpFilePath', '/feedvisor/');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);

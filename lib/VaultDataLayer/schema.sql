@@ -1091,3 +1091,15 @@ CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL
 );
+
+-- issue 18
+-- The repricers' settings of a sales channel's listing (AppEagle, CMAX, Feedvisor): its floor and ceiling prices, the
+-- price set by hand, the repricer's strategy (CMAX: repricing model) and whether the repricer manages it.
+CREATE TABLE IF NOT EXISTS ProductListingRepricer (
+  ProductListingSalesChannelId INT PRIMARY KEY,
+  MinPrice DECIMAL(12,2) NOT NULL,
+  MaxPrice DECIMAL(12,2) NOT NULL,
+  ManualPrice DECIMAL(12,2) NULL,
+  StrategyId INT NOT NULL DEFAULT 0,
+  Managed INT NOT NULL DEFAULT 1
+);

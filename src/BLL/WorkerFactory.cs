@@ -20,7 +20,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("SignifydPerformCaseUpdates", typeof(Cart3DSignifydUpdates));
             //pending _mapping.Add("3dCartTrackingUpdates", typeof(Cart3DTrackingUpdates));
             _mapping.Add("AmazonGetOrders", typeof(AmazonGetOrders));
-            //pending _mapping.Add("AmazonExportCmax", typeof(CmaxExport));
+            _mapping.Add("AmazonExportCmax", typeof(CmaxExport));
             _mapping.Add("AmazonExportMain", typeof(AmazonInventoryExport));
             _mapping.Add("AmazonExportQtyUpdates", typeof(AmazonInventoryExport));
             _mapping.Add("AmazonRenewedInventoryExport", typeof(AmazonInventoryExport));
@@ -29,13 +29,14 @@ namespace SyteFen.BLL
             _mapping.Add("AmazonReferralFeeUpdates", typeof(AmazonProcessReports));
             _mapping.Add("AmazonUnshippedOrdersReport", typeof(AmazonProcessReports));
             _mapping.Add("AmazonReportPickup", typeof(AmazonReportPickup));
-            //pending _mapping.Add("AmazonRenroTixAppEagle", typeof(AppEagleExport));
+            _mapping.Add("AmazonRenroTixAppEagle", typeof(AppEagleExport));
+            _mapping.Add("AmazonRenroTixFeedvisorExport", typeof(FeedvisorExport));
             //pending _mapping.Add("ChannelAdvisorGetOrders", typeof(ChannelAdvisorGetOrders));
             //pending _mapping.Add("ChannelAdvisorListingAllUpdates", typeof(ChannelAdvisorListingUpdates));
             //pending _mapping.Add("ChannelAdvisorTrackingUpdates", typeof(ChannelAdvisorTrackingUpdates));
             //pending _mapping.Add("CnetGetDataUpdates", typeof(CnetDataUpdates));
             //pending _mapping.Add("CnetLeadUpdates", typeof(CnetLeadUpdates));
-            //pending _mapping.Add("EbayAppEagleExport", typeof(AppEagleExport));
+            _mapping.Add("EbayAppEagleExport", typeof(AppEagleExport));
             //pending _mapping.Add("EbayTransactionUpdates", typeof(EbayTransactionUpdates));
             //pending _mapping.Add("MarketplaceScheduledExports", typeof(ScheduledExport));
             //pending _mapping.Add("NeweggBusinessInventoryExport", typeof(NeweggInventoryExport));
@@ -50,7 +51,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("NeweggBusinessGetOrderStatusesService2", typeof(NeweggGetOrderStatus));
             //pending _mapping.Add("PayPalTransactionUpdates", typeof(PayPalTransactionUpdates));
             //pending _mapping.Add("RakutenRenroTixTrackingExport", typeof(RakutenTrackingUpdates));
-            //pending _mapping.Add("RakutenAppEagleExport", typeof(AppEagleExport));
+            _mapping.Add("RakutenAppEagleExport", typeof(AppEagleExport));
             //pending _mapping.Add("RakutenRenroTixInventoryExport", typeof(RakutenListingsUpdates));
             //pending _mapping.Add("RakutenGetOrders", typeof(RakutenGetOrders));
             //pending _mapping.Add("RakutenGetPayments", typeof(RakutenGetPayments));

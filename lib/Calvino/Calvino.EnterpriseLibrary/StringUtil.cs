@@ -56,5 +56,15 @@ namespace Calvino.EnterpriseLibrary
             decimal number;
             return decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out number);
         }
+
+        /// <summary>
+        /// The value as a CSV field: quoted, with its quotes doubled, when it holds a comma, quote or line break; empty when null.
+        /// </summary>
+        public static string ToStringForCsvFile(this string value)
+        {
+            if (value == null)
+                return "";
+            return value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? value : "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
     }
 }

@@ -78,6 +78,38 @@ namespace VaultDataLayer.Repositories
             });
         }
 
+        #region Repricer exports
+
+        // the active listings with a seller SKU of the task's sales channel (its parameter SalesChannelId), with their repricer settings
+        internal const string REPRICER_LISTINGS = " FROM ProductListingSalesChannel c JOIN vIntegrationParameter t ON t.TaskId = @taskId AND t.ParamName = 'SalesChannelId' " +
+            "AND t.ParamValue = CAST(c.SalesChannelId AS CHAR) JOIN ProductListingRepricer r ON r.ProductListingSalesChannelId = c.ProductListingSalesChannelId " +
+            "LEFT JOIN ProductListing pl ON pl.ProductListingId = c.ProductListingId LEFT JOIN Product p ON p.ProductId = pl.ProductId ";
+        internal const string REPRICER_ORDER = "WHERE c.Active AND c.SellerSku IS NOT NULL ORDER BY c.SellerSku";
+
+        /// <summary>
+        /// AppEagle's rows: the listings in US dollars, for the AppEagle marketplace of the task (its parameter AppEagleMarketplaceId).
+        /// </summary>
+        public IEnumerable<spGetAppEagleExportData_Result> GetAppEagleExportData(int taskId)
+        {
+            return Context.Database.SqlQuery<spGetAppEagleExportData_Result>(
+                "SELECT c.SellerSku AS Sku, c.Quantity AS Inventory, CAST(m.ParamValue AS SIGNED) AS AppEagleMarketplaceId, 'USD' AS Currency, r.MinPrice, " +
+                "r.MaxPrice, r.ManualPrice, c.Map AS MapPrice, r.Managed, r.StrategyId" + REPRICER_LISTINGS +
+                "LEFT JOIN vIntegrationParameter m ON m.TaskId = @taskId AND m.ParamName = 'AppEagleMarketplaceId' " + REPRICER_ORDER,
+                new MySqlParameter("@taskId", taskId)).ToList();
+        }
+
+        /// <summary>
+        /// CMAX's rows: the listings with their UPC and ASIN, the floor price as the lowest selling price and the strategy as the repricing model.
+        /// </summary>
+        public IEnumerable<spGetCmaxExportData_Result> GetCmaxExportData(int taskId)
+        {
+            return Context.Database.SqlQuery<spGetCmaxExportData_Result>(
+                "SELECT c.SellerSku AS Sku, p.Upc, c.MarketplaceSku AS Asin, r.MinPrice AS Cost, r.MaxPrice, c.Map AS MAP, r.StrategyId AS RepricingModelId, " +
+                "c.Quantity" + REPRICER_LISTINGS + REPRICER_ORDER, new MySqlParameter("@taskId", taskId)).ToList();
+        }
+
+        #endregion
+
         private static string Try(Func<int> perform)
         {
             try

@@ -168,5 +168,20 @@ namespace VaultDataLayer.Repositories
                 "AND NOT EXISTS (SELECT 1 FROM OrderAdjustment a WHERE a.OrderId = t.InternalOrderId AND a.MarketplaceReferenceId <> '' " +
                 "AND INSTR(t.Description, TRIM(a.MarketplaceReferenceId)) > 0) ORDER BY t.TicketId").ToList();
         }
+
+        /// <summary>
+        /// Feedvisor's rows: the task's Amazon listings (listing id as SKU) with their cheapest vendor cost, Amazon's fee
+        /// in percent, their floor and ceiling prices and whether Feedvisor reprices them.
+        /// </summary>
+        public IEnumerable<spGetAmazonFeedvisorExportData_Result> GetAmazonFeedvisorExportData(int taskId, int amazonFeePercent)
+        {
+            return Context.Database.SqlQuery<spGetAmazonFeedvisorExportData_Result>(
+                "SELECT CAST(c.ProductListingId AS CHAR) AS Sku, c.SellerSku AS AmazonSellerSku, c.MarketplaceSku AS Asin, " +
+                "(SELECT MIN(vp.Cost) FROM VendorProduct vp WHERE vp.ProductId = pl.ProductId) AS Cost, CAST(@fee AS DECIMAL(12,2)) AS AmazonFee, " +
+                "CAST(0 AS DECIMAL(12,2)) AS ShippingCost, r.MinPrice AS FloorPrice, r.MaxPrice AS CeilingPrice, r.Managed AS Reprice, NULL AS BuyBoxShare, " +
+                "c.Quantity AS AvailableQuantity, c.ListPrice AS ListedPriceOnAmazon, NULL AS ShippingPriceOnAmazon" +
+                IntegrationRepository.REPRICER_LISTINGS + IntegrationRepository.REPRICER_ORDER,
+                new MySqlParameter("@taskId", taskId), new MySqlParameter("@fee", amazonFeePercent)).ToList();
+        }
     }
 }

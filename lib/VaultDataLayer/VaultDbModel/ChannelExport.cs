@@ -1,0 +1,54 @@
+namespace VaultDbModel
+{
+    /// <summary>
+    /// A listing of the task's sales channel as AppEagle's repricer file gives it (IntegrationRepository.GetAppEagleExportData).
+    /// </summary>
+    public class spGetAppEagleExportData_Result
+    {
+        public string Sku { get; set; }
+        public int? Inventory { get; set; }
+        public long? AppEagleMarketplaceId { get; set; }
+        public string Currency { get; set; }
+        public decimal? MinPrice { get; set; }
+        public decimal? MaxPrice { get; set; }
+        public decimal? ManualPrice { get; set; }
+        public decimal? MapPrice { get; set; }
+        public int Managed { get; set; }
+        public int StrategyId { get; set; }
+    }
+
+    /// <summary>
+    /// A listing of the task's sales channel as CMAX's repricer file gives it (IntegrationRepository.GetCmaxExportData).
+    /// </summary>
+    public class spGetCmaxExportData_Result
+    {
+        public string Sku { get; set; }
+        public string Upc { get; set; }
+        public string Asin { get; set; }
+        public decimal? Cost { get; set; }
+        public decimal? MaxPrice { get; set; }
+        public decimal? MAP { get; set; }
+        public int RepricingModelId { get; set; }
+        public int Quantity { get; set; }
+    }
+
+    /// <summary>
+    /// A listing of the task's Amazon sales channel as Feedvisor's pricing file gives it (MarketplaceRepository.GetAmazonFeedvisorExportData).
+    /// </summary>
+    public class spGetAmazonFeedvisorExportData_Result
+    {
+        public string Sku { get; set; }
+        public string AmazonSellerSku { get; set; }
+        public string Asin { get; set; }
+        public decimal? Cost { get; set; }
+        public decimal? AmazonFee { get; set; }
+        public decimal? ShippingCost { get; set; }
+        public decimal FloorPrice { get; set; }
+        public decimal CeilingPrice { get; set; }
+        public int Reprice { get; set; }
+        public string BuyBoxShare { get; set; }
+        public int AvailableQuantity { get; set; }
+        public decimal? ListedPriceOnAmazon { get; set; }
+        public decimal? ShippingPriceOnAmazon { get; set; }
+    }
+}

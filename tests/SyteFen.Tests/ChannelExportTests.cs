@@ -1,0 +1,93 @@
+using System;
+using System.IO;
+using System.Linq;
+using MySql.Data.MySqlClient;
+using SyteFen.BLL;
+using Xunit;
+
+namespace SyteFen.Tests
+{
+    [Collection("Vault")]
+    public class ChannelExportTests
+    {
+        private static readonly string Svc = Environment.GetEnvironmentVariable("SVC") ?? "/tmp/sytefen-svc";
+        private readonly VaultDatabase db;
+
+        public ChannelExportTests(VaultDatabase db)
+        {
+            this.db = db;
+        }
+
+        /// <summary>
+        /// Sales channel 18101 with two listings under the repricer, one inactive, and an export folder emptied.
+        /// </summary>
+        private string RepricerListings(string folder)
+        {
+            db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (18101, 'Repricer test', 1); " +
+                      "INSERT IGNORE INTO Product (ProductId, MfgName, MfgPartNo, Upc, CreateDate, CreateUser) VALUES (18101, 'Logitech', 'K120-T', '097855070001', NOW(), 1); " +
+                      "REPLACE INTO ProductListing (ProductListingId, ProductId, ListPrice, ModifyDate) VALUES (18101, 18101, 14.99, NOW()), (18102, NULL, 5.00, NOW()); " +
+                      "REPLACE INTO VendorProduct (VendorProductId, VendorId, VendorSku, ProductId, Cost) VALUES (18101, 1, 'T-18101', 18101, 9.10); " +
+                      "REPLACE INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, SellerSku, MarketplaceSku, ListPrice, Map, Quantity, Active) VALUES " +
+                      "(18101, 18101, 18101, 'KB,120', 'B00ASIN001', 14.99, 13.00, 7, 1), (18102, 18102, 18101, 'OFF-1', NULL, 5.00, NULL, 2, 0); " +
+                      "REPLACE INTO ProductListingRepricer (ProductListingSalesChannelId, MinPrice, MaxPrice, ManualPrice, StrategyId, Managed) VALUES " +
+                      "(18101, 12.5, 19.99, NULL, 4, 1), (18102, 4, 6, NULL, 4, 1)");
+            string path = Path.Combine(Svc, "tests", folder) + "/";
+            if (Directory.Exists(path))
+                Directory.Delete(path, true);
+            Directory.CreateDirectory(path);
+            return path;
+        }
+
+        private BaseWorker Run(string taskName, bool isFtp, string path, params string[] parameters)
+        {
+            var worker = db.CreateWorker(taskName, 0, isFtp, new[] { "SalesChannelId", "18101", "ExportFilePath", path, "ExportFileName", taskName }.Concat(parameters).ToArray());
+            worker.Process();
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            return worker;
+        }
+
+        [Fact]
+        public void CmaxExportWritesItsHeaderAndRowsToTheDatedFile()
+        {
+            string path = RepricerListings("cmax");
+
+            Run("AmazonExportCmax", false, path);
+
+            string file = Assert.Single(Directory.GetFiles(path));
+            Assert.StartsWith("AmazonExportCmax_", Path.GetFileName(file));
+            Assert.Equal(new[] { "SKU\tSellingVenue\tUPC\tASIN\tMinSellingPrice\tMaxSellingPrice\tMAP\tRepricingModelId\tQuantity",
+                "\"KB,120\"\tAmazonUS\t097855070001\tB00ASIN001\t12.50\t19.99\t13.00\t4\t7" }, File.ReadAllLines(file));
+        }
+
+        [Fact]
+        public void AppEagleExportArchivesTheLastFileAndWritesTheFileTheRepricerPicksUp()
+        {
+            string path = RepricerListings("appeagle");
+            File.WriteAllText(path + "EbayAppEagleExport_20261201_0900.csv", "old");
+
+            var worker = Run("EbayAppEagleExport", false, path, "AppEagleMarketplaceId", "3");
+
+            Assert.True(File.Exists(path + "Archive/EbayAppEagleExport_20261201_0900.csv"));
+            string[] expected = { "SKU,INVENTORY,MARKETPLACE_ID,CURRENCY,MIN_PRICE,MAX_PRICE,MANUAL_PRICE,MAP_PRICE,MANAGED,STRATEGY_ID",
+                "\"KB,120\",7,3,USD,12.50,19.99,,13.00,1,4" };
+            Assert.Equal(expected, File.ReadAllLines(path + worker.LastFileName));
+            Assert.Equal(expected, File.ReadAllLines(path + "AppEagle.csv"));
+        }
+
+        [Fact]
+        public void FeedvisorExportUploadsThePricingFileByFtpAndArchivesIt()
+        {
+            string path = RepricerListings("feedvisor");
+            string ftpFile = Path.Combine(Svc, "ftproot", "tests-feedvisor", "PricingFBM.csv");
+            Directory.CreateDirectory(Path.GetDirectoryName(ftpFile));
+            File.Delete(ftpFile);
+
+            Run("AmazonRenroTixFeedvisorExport", true, path, "FtpUrl", "127.0.0.1:2121", "FtpUserId", "ftpuser", "FtpPassword", "ftppass", "FtpFilePath", "/tests-feedvisor/");
+
+            Assert.Equal(new[] { "SKU,Amazon Seller SKU,ASIN,Cost ($),Amazon Fee (%),Shipping Cost ($),Floor Price,Ceiling Price,Reprice (0/1),Buy Box Share,Available Quantity,Listed Price on Amazon,Shipping Price on Amazon",
+                "18101,\"KB,120\",B00ASIN001,9.10,10.00,0.00,12.50,19.99,1,,7,14.99," }, File.ReadAllLines(ftpFile));
+            Assert.Single(Directory.GetFiles(path + "Archive/"));
+        }
+    }
+}
