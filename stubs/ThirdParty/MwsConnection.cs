@@ -1,6 +1,6 @@
 // Part of the small working replacement of the Amazon MWS client libraries (which can't be had): the request every
 // MWS call makes. A POST of the form fields to ServiceURL + path, signed with Signature Version 2 (HmacSHA256 over
-// the method, host, path and the sorted, encoded fields); an MWS <ErrorResponse> becomes an exception.
+// the method, host, path and the sorted, encoded fields); an MWS <ErrorResponse> becomes an exception that carries it.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -14,6 +14,17 @@ using System.Xml.Serialization;
 
 namespace AmazonMws
 {
+    /// <summary>
+    /// An exception that carries MWS's error answer: its HTTP status, error type, request id and XML.
+    /// </summary>
+    internal interface IMwsException
+    {
+        int StatusCode { get; set; }
+        string ErrorType { get; set; }
+        string RequestId { get; set; }
+        string XML { get; set; }
+    }
+
     internal class MwsConnection
     {
         private readonly string accessKeyId;
@@ -77,17 +88,30 @@ namespace AmazonMws
                 if ((int)response.StatusCode < 300)
                     return answer.ToArray();
 
-                string code = null, message = (int)response.StatusCode + " " + response.StatusDescription;
+                string xml = Encoding.UTF8.GetString(answer.ToArray());
+                string code = null, type = null, requestId = null, message = (int)response.StatusCode + " " + response.StatusDescription;
                 try
                 {
-                    var error = XDocument.Parse(Encoding.UTF8.GetString(answer.ToArray())).Descendants().First(e => e.Name.LocalName == "Error");
+                    var document = XDocument.Parse(xml);
+                    var error = document.Descendants().First(e => e.Name.LocalName == "Error");
                     code = error.Elements().Where(e => e.Name.LocalName == "Code").Select(e => e.Value).FirstOrDefault();
+                    type = error.Elements().Where(e => e.Name.LocalName == "Type").Select(e => e.Value).FirstOrDefault();
                     message = error.Elements().Where(e => e.Name.LocalName == "Message").Select(e => e.Value).FirstOrDefault() ?? message;
+                    requestId = document.Descendants().Where(e => e.Name.LocalName == "RequestId").Select(e => e.Value).FirstOrDefault();
                 }
                 catch (Exception)
                 {
                 }
-                throw newException(message, code);
+                Exception exception = newException(message, code);
+                var details = exception as IMwsException;
+                if (details != null)
+                {
+                    details.StatusCode = (int)response.StatusCode;
+                    details.ErrorType = type;
+                    details.RequestId = requestId;
+                    details.XML = xml;
+                }
+                throw exception;
             }
         }
 

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading.Tasks;
 using MySql.Data.MySqlClient;
 using SyteFen.BLL;
 using Xunit;
@@ -88,6 +91,39 @@ namespace SyteFen.Tests
             Assert.Equal(new[] { "SKU,Amazon Seller SKU,ASIN,Cost ($),Amazon Fee (%),Shipping Cost ($),Floor Price,Ceiling Price,Reprice (0/1),Buy Box Share,Available Quantity,Listed Price on Amazon,Shipping Price on Amazon",
                 "18101,\"KB,120\",B00ASIN001,9.10,10.00,0.00,12.50,19.99,1,,7,14.99," }, File.ReadAllLines(ftpFile));
             Assert.Single(Directory.GetFiles(path + "Archive/"));
+        }
+
+        [Fact]
+        public void AmazonReportPickupLogsMwsErrorAnswerWithItsStatusTypeRequestIdAndXml()
+        {
+            const string ERROR = "<ErrorResponse><Error><Type>Sender</Type><Code>AccessDenied</Code><Message>Access denied</Message></Error><RequestId>7a9f-mws</RequestId></ErrorResponse>";
+            db.Scalar("DELETE FROM MarketplaceReportRequest; DELETE FROM AmazonFeed; INSERT INTO AmazonFeed (FeedId, FeedType, FeedProcessingStatus, CreateDate, ModifyUser) " +
+                      "VALUES ('18001', '_POST_FLAT_FILE_FULFILLMENT_DATA_', '_SUBMITTED_', NOW(), 1)");
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:8093/");
+            listener.Start();
+            Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                context.Request.InputStream.CopyTo(Stream.Null);
+                context.Response.StatusCode = 401;
+                byte[] body = Encoding.UTF8.GetBytes(ERROR);
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            });
+            try
+            {
+                var worker = db.CreateWorker("AmazonReportPickup", 0, false, "AccessKeyId", "AKIAIOSFODNN7EXAMPLE", "SecretAccessKey", "wJalrXUtnFEMI/K7MDENG",
+                    "ServiceUrl", "http://127.0.0.1:8093/amazon", "MarketplaceId", "ATVPDKIKX0DER", "MerchantId", "A2SELLER", "ReportFilePath", "/tmp/");
+                worker.Process();
+
+                Assert.Contains("Caught Exception Retrieving Feed: Access denied Response Status Code: 401 Error Code: AccessDeniedError Type: Sender Request ID: 7a9f-mws\nXML: " + ERROR,
+                    Assert.Single(worker.TaskErrors));
+            }
+            finally
+            {
+                listener.Close();
+            }
         }
     }
 }

@@ -32,7 +32,7 @@ namespace MarketplaceWebService
         }
     }
 
-    public class MarketplaceWebServiceException : Exception
+    public class MarketplaceWebServiceException : Exception, IMwsException
     {
         public MarketplaceWebServiceException(string message, string errorCode)
             : base(message)

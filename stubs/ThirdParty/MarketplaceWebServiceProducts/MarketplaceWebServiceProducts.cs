@@ -26,7 +26,7 @@ namespace MarketplaceWebServiceProducts
         }
     }
 
-    public class MarketplaceWebServiceProductsException : Exception
+    public class MarketplaceWebServiceProductsException : Exception, IMwsException
     {
         public MarketplaceWebServiceProductsException(string message, string errorCode)
             : base(message)
