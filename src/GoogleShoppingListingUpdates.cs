@@ -9,6 +9,7 @@ using VaultDataLayer;
 using VaultDataLayer.Repositories;
 
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 
 using Calvino.IntegrationLibrary.Google;
 
@@ -91,12 +92,12 @@ namespace SyteFen
 
                     Email.SendErrorEmail(General.ProcessorName, TaskName, sb.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.Running)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Running)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
                 }
 

@@ -300,7 +300,8 @@ INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequenc
   (18002, 'AmazonRenroTixAppEagle', 'Amazon RenroTix AppEagle', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01'),
   (18003, 'EbayAppEagleExport', 'eBay AppEagle Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01'),
   (18004, 'RakutenAppEagleExport', 'Rakuten AppEagle Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01'),
-  (18005, 'AmazonRenroTixFeedvisorExport', 'Amazon RenroTix Feedvisor Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01')
+  (18005, 'AmazonRenroTixFeedvisorExport', 'Amazon RenroTix Feedvisor Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01'),
+  (18006, 'GoogleShoppingListingUpdates', 'Google Shopping Listing Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
   LogTaskRun = VALUES(LogTaskRun), IsFtp = VALUES(IsFtp), LastRunDate = VALUES(LastRunDate);
@@ -311,7 +312,13 @@ INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId,
   (18001, 10, 'CALVINO18001', 14.99, 7), (18001, 18001, 'CALVINO18001', 15.49, 7);
 REPLACE INTO ProductListingRepricer (ProductListingSalesChannelId, MinPrice, MaxPrice, ManualPrice, StrategyId, Managed)
 SELECT ProductListingSalesChannelId, ListPrice - 1, ListPrice + 5, NULL, 3, 1 FROM ProductListingSalesChannel
-WHERE (SalesChannelId = 2 AND ProductListingId IN (7001, 6101, 6104)) OR ProductListingId = 18001;
+WHERE (SalesChannelId = 2 AND ProductListingId IN (7001, 6101, 6104)) OR (ProductListingId = 18001 AND SalesChannelId <> 18002);
+-- GoogleShoppingListingUpdates: the keyboard on the web store's Google Shopping feed 1, written to /tmp/sytefen-svc/google/
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (18002, 'BuyCALVINO');
+INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (18001, 18002, 'CALVINO18001', 13.99, 7);
+REPLACE INTO ProductListingShoppingFeed (ProductListingShoppingFeedId, ShoppingFeedId, ProductListingSalesChannelId, GoogleProductCategory, GoogleProductType, Link, ImageLink)
+SELECT 18001, 1, ProductListingSalesChannelId, 'Electronics > Electronics Accessories > Computer Components > Input Devices > Keyboards', 'Keyboards',
+  'https://www.buycalvino.example/p/18001', 'https://www.buycalvino.example/img/18001.jpg' FROM ProductListingSalesChannel WHERE ProductListingId = 18001 AND SalesChannelId = 18002;
 DELETE FROM DemoParameter;
 INSERT INTO DemoParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
 JOIN (SELECT 'ExportFilePath' ParamName, '/tmp/sytefen-svc/repricer/{task}/' ParamValue UNION ALL SELECT 'ExportFileName', '{task}' UNION ALL
@@ -319,7 +326,8 @@ JOIN (SELECT 'ExportFilePath' ParamName, '/tmp/sytefen-svc/repricer/{task}/' Par
 INSERT INTO DemoParameter VALUES (18001, 'SalesChannelId', '2'), (18002, 'SalesChannelId', '2'), (18003, 'SalesChannelId', '10'),
   (18004, 'SalesChannelId', '18001'), (18005, 'SalesChannelId', '2'), (18002, 'AppEagleMarketplaceId', '1'),
   (18003, 'AppEagleMarketplaceId', '3'), (18004, 'AppEagleMarketplaceId', '4'), (18005, 'FtpUrl', '127.0.0.1:2121'),
-  (18005, 'FtpUserId', 'ftpuser'), (18005, 'FtpPassword', 'ftppass'), (18005, 'FtpFilePath', '/feedvisor/');
+  (18005, 'FtpUserId', 'ftpuser'), (18005, 'FtpPassword', 'ftppass'), (18005, 'FtpFilePath', '/feedvisor/'),
+  (18006, 'ShoppingFeedId', '1'), (18006, 'ExportFilePath', '/tmp/sytefen-svc/google/'), (18006, 'ExportFileName', 'GoogleShopping');
 INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
 SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName

@@ -1103,3 +1103,16 @@ CREATE TABLE IF NOT EXISTS ProductListingRepricer (
   StrategyId INT NOT NULL DEFAULT 0,
   Managed INT NOT NULL DEFAULT 1
 );
+
+-- The listings sent to the shopping feeds (Google Shopping): a sales channel's listing, with Google's category and the
+-- company's product type for it, and its page and image on the company's web store.
+CREATE TABLE IF NOT EXISTS ProductListingShoppingFeed (
+  ProductListingShoppingFeedId INT AUTO_INCREMENT PRIMARY KEY,
+  ShoppingFeedId INT NOT NULL,
+  ProductListingSalesChannelId INT NOT NULL,
+  GoogleProductCategory VARCHAR(255) NULL,
+  GoogleProductType VARCHAR(255) NULL,
+  Link VARCHAR(1000) NULL,
+  ImageLink VARCHAR(1000) NULL,
+  Active TINYINT(1) NOT NULL DEFAULT 1
+);

@@ -31,6 +31,7 @@ namespace SyteFen.BLL
             _mapping.Add("AmazonReportPickup", typeof(AmazonReportPickup));
             _mapping.Add("AmazonRenroTixAppEagle", typeof(AppEagleExport));
             _mapping.Add("AmazonRenroTixFeedvisorExport", typeof(FeedvisorExport));
+            _mapping.Add("GoogleShoppingListingUpdates", typeof(GoogleShoppingListingUpdates));
             //pending _mapping.Add("ChannelAdvisorGetOrders", typeof(ChannelAdvisorGetOrders));
             //pending _mapping.Add("ChannelAdvisorListingAllUpdates", typeof(ChannelAdvisorListingUpdates));
             //pending _mapping.Add("ChannelAdvisorTrackingUpdates", typeof(ChannelAdvisorTrackingUpdates));

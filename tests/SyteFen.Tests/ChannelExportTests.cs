@@ -27,7 +27,7 @@ namespace SyteFen.Tests
         private string RepricerListings(string folder)
         {
             db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (18101, 'Repricer test', 1); " +
-                      "INSERT IGNORE INTO Product (ProductId, MfgName, MfgPartNo, Upc, CreateDate, CreateUser) VALUES (18101, 'Logitech', 'K120-T', '097855070001', NOW(), 1); " +
+                      "REPLACE INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES (18101, 'Logitech', 'K120-T', 'Keyboard', '097855070001', NOW(), 1); " +
                       "REPLACE INTO ProductListing (ProductListingId, ProductId, ListPrice, ModifyDate) VALUES (18101, 18101, 14.99, NOW()), (18102, NULL, 5.00, NOW()); " +
                       "REPLACE INTO VendorProduct (VendorProductId, VendorId, VendorSku, ProductId, Cost) VALUES (18101, 1, 'T-18101', 18101, 9.10); " +
                       "REPLACE INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, SellerSku, MarketplaceSku, ListPrice, Map, Quantity, Active) VALUES " +
@@ -91,6 +91,24 @@ namespace SyteFen.Tests
             Assert.Equal(new[] { "SKU,Amazon Seller SKU,ASIN,Cost ($),Amazon Fee (%),Shipping Cost ($),Floor Price,Ceiling Price,Reprice (0/1),Buy Box Share,Available Quantity,Listed Price on Amazon,Shipping Price on Amazon",
                 "18101,\"KB,120\",B00ASIN001,9.10,10.00,0.00,12.50,19.99,1,,7,14.99," }, File.ReadAllLines(ftpFile));
             Assert.Single(Directory.GetFiles(path + "Archive/"));
+        }
+
+        [Fact]
+        public void GoogleShoppingListingUpdatesWritesTheFeedsListingsAndReportsThoseWithoutPage()
+        {
+            string path = RepricerListings("google");
+            db.Scalar("DELETE FROM ProductListingShoppingFeed WHERE ShoppingFeedId = 18101; " +
+                      "INSERT INTO ProductListingShoppingFeed (ShoppingFeedId, ProductListingSalesChannelId, GoogleProductCategory, GoogleProductType, Link, ImageLink, Active) VALUES " +
+                      "(18101, 18101, 'Keyboards', 'Input', 'https://shop.example/p/18101', NULL, 1), (18101, 18102, NULL, NULL, NULL, NULL, 1), (18101, 18102, NULL, NULL, 'https://shop.example/p/18102', NULL, 0)");
+            var worker = db.CreateWorker("GoogleShoppingListingUpdates", 0, false, "ShoppingFeedId", "18101", "ExportFilePath", path, "ExportFileName", "Google");
+
+            worker.Process();
+
+            Assert.Equal(TaskStatusEnum.CompletedWithErrors, worker.TaskStatus);
+            Assert.StartsWith("An error occured while trying to initialize Google Listing", Assert.Single(worker.TaskErrors));
+            string[] lines = File.ReadAllLines(Assert.Single(Directory.GetFiles(path, "Google_*.txt"))).Where(l => l != "").ToArray();
+            Assert.Equal(2, lines.Length);
+            Assert.Equal("18101\tLogitech Keyboard\tKeyboard\tKeyboards\tInput\thttps://shop.example/p/18101\t\tnew\tin stock\t14.99 USD\t\tLogitech\t097855070001\tK120-T\t" + new string('\t', 11), lines[1]);
         }
 
         [Fact]

@@ -1,5 +1,39 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+
 namespace VaultDbModel
 {
+    /// <summary>
+    /// A sales channel's listing on a shopping feed (Google Shopping).
+    /// </summary>
+    [Table("ProductListingShoppingFeed")]
+    public class ProductListingShoppingFeed
+    {
+        [Key]
+        public int ProductListingShoppingFeedId { get; set; }
+        public int ShoppingFeedId { get; set; }
+        public int ProductListingSalesChannelId { get; set; }
+        public string GoogleProductCategory { get; set; }
+        public string GoogleProductType { get; set; }
+        public string Link { get; set; }
+        public string ImageLink { get; set; }
+        public bool Active { get; set; }
+
+        public virtual ProductListingSalesChannel ProductListingSalesChannel { get; set; }
+    }
+
+    /// <summary>
+    /// The catalog product of a listing as the shopping feeds give it (ProductListingShoppingFeedRepository.GetShoppingFeedProduct).
+    /// </summary>
+    public class spGetShoppingFeedProduct_Result
+    {
+        public string MfgName { get; set; }
+        public string MfgPartNo { get; set; }
+        public string Description { get; set; }
+        public string Upc { get; set; }
+        public decimal? CarrierShipWeight { get; set; }
+    }
+
     /// <summary>
     /// A listing of the task's sales channel as AppEagle's repricer file gives it (IntegrationRepository.GetAppEagleExportData).
     /// </summary>

@@ -86,6 +86,8 @@ namespace VaultDbModel
         public DbSet<AmazonSettlementTransactionNew> AmazonSettlementTransactions { get; set; }
         public DbSet<OrderAddress> OrderAddresses { get; set; }
         public DbSet<OrderAdjustmentShipment> OrderAdjustmentShipments { get; set; }
+        // issue 18
+        public DbSet<ProductListingShoppingFeed> ProductListingShoppingFeeds { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
