@@ -8,6 +8,7 @@ using SyteFen.BLL;
 using Calvino.IntegrationLibrary.ChannelAdvisor;
 using Calvino.IntegrationLibrary.ChannelAdvisorApi.AuthAndRepService;
 using Calvino.IntegrationLibrary.ChannelAdvisorApi.OrderService;
+using ResultStatus = Calvino.IntegrationLibrary.ChannelAdvisorApi.OrderService.ResultStatus;
 using Calvino.EnterpriseLibrary;
 using VaultDataLayer;
 using VaultDataLayer.Repositories;

@@ -10,6 +10,8 @@ using Calvino.EnterpriseLibrary;
 using System.Text;
 using System.IO;
 using Calvino.IntegrationLibrary.ChannelAdvisorApi.FulfillmentService;
+using ResultStatus = Calvino.IntegrationLibrary.ChannelAdvisorApi.FulfillmentService.ResultStatus;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.IntegrationLibrary.ChannelAdvisor;
 
 namespace SyteFen
@@ -53,9 +55,9 @@ namespace SyteFen
                 if (unshippedWithTrackingInfo.Any())
                 {
                     this.fileExport = new FileExport(this.TaskName, this.CurrentTaskRunDate, this.exportFilePath, "TrackingNumbers_ChannelAdvisorTracking" , ".txt");
-                    this.fileExport.FtpUrl = "ftp.channeladvisor.com";
-                    this.fileExport.FtpUserId = "ExportAccount:ftpuser@mail.example";
-                    this.fileExport.FtpPassword = "FTP_PASSWORD";
+                    this.fileExport.FtpUrl = System.Configuration.ConfigurationManager.AppSettings["ChannelAdvisorFtpUrl"];
+                    this.fileExport.FtpUserId = System.Configuration.ConfigurationManager.AppSettings["ChannelAdvisorFtpUserId"];
+                    this.fileExport.FtpPassword = System.Configuration.ConfigurationManager.AppSettings["ChannelAdvisorFtpPassword"];
                     this.fileExport.FtpFilePath = "/Orders/";
 
                     CreateExportFile();
@@ -108,12 +110,12 @@ namespace SyteFen
                     taskErrors.Append("</ul>");
                     Email.SendErrorEmail(General.ProcessorName, this.TaskName, taskErrors.ToString());
 
-                    if (this.TaskStatus == TaskStatusEnum.Working)
+                    if (this.TaskStatus == TaskStatusEnum.Unkown)
                         this.TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
                 else
                 {
-                    if (this.TaskStatus == TaskStatusEnum.Working)
+                    if (this.TaskStatus == TaskStatusEnum.Unkown)
                         this.TaskStatus = TaskStatusEnum.Completed;
                 }
 

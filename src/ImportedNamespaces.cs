@@ -16,6 +16,7 @@ namespace Calvino.EnterpriseLibrary.SFtp { }
 namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
+namespace Calvino.IntegrationLibrary.ChannelAdvisorApi.AuthAndRepService { }
 namespace Calvino.IntegrationLibrary.GlobalFunctions { }
 namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Xml { }

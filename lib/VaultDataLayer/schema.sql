@@ -244,6 +244,7 @@ CREATE TABLE IF NOT EXISTS VendorOrderPackage (
   VendorOrderId INT NOT NULL,
   TrackingNo VARCHAR(100) NULL,
   CarrierCode VARCHAR(50) NULL,
+  CarrierDescription VARCHAR(100) NULL,
   ShipDate DATETIME NULL,
   FOREIGN KEY (VendorOrderId) REFERENCES VendorOrder (VendorOrderId)
 );
@@ -1115,4 +1116,38 @@ CREATE TABLE IF NOT EXISTS ProductListingShoppingFeed (
   Link VARCHAR(1000) NULL,
   ImageLink VARCHAR(1000) NULL,
   Active TINYINT(1) NOT NULL DEFAULT 1
+);
+
+-- ChannelAdvisor's orders (ChannelAdvisorOrderId: its order id) and their lines as its order service last gave them:
+-- the sales channel they were sold on, their status, refund status and shipping class, the internal order, and each
+-- line's estimated earnings (its amount times the channel's earnings multiplier).
+CREATE TABLE IF NOT EXISTS ChannelAdvisorOrder (
+  ChannelAdvisorOrderId INT PRIMARY KEY,
+  ClientOrderIdentifier VARCHAR(100) NULL,
+  SalesChannelId INT NULL,
+  ItemSaleSource VARCHAR(50) NULL,
+  OrderStatus VARCHAR(50) NULL,                   -- its payment status: Pending, Cleared, ...
+  ShippingStatus VARCHAR(50) NULL,                -- Unshipped, PartiallyShipped, Shipped
+  OrderRefundStatus VARCHAR(50) NULL,
+  ShippingClass VARCHAR(50) NULL,
+  OrderTotal DECIMAL(12,2) NULL,
+  OrderDate DATETIME NULL,
+  InternalOrderId INT NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS ChannelAdvisorOrderLine (
+  ChannelAdvisorOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  ChannelAdvisorOrderId INT NOT NULL,
+  LineItemId INT NOT NULL,
+  Sku VARCHAR(100) NULL,
+  MfgPartNo VARCHAR(100) NULL,
+  Title VARCHAR(500) NULL,
+  Quantity INT NULL,
+  UnitPrice DECIMAL(12,2) NULL,
+  EstimatedEarnings DECIMAL(12,2) NULL,
+  UNIQUE (ChannelAdvisorOrderId, LineItemId),
+  FOREIGN KEY (ChannelAdvisorOrderId) REFERENCES ChannelAdvisorOrder (ChannelAdvisorOrderId)
 );

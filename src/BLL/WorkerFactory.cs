@@ -32,9 +32,9 @@ namespace SyteFen.BLL
             _mapping.Add("AmazonRenroTixAppEagle", typeof(AppEagleExport));
             _mapping.Add("AmazonRenroTixFeedvisorExport", typeof(FeedvisorExport));
             _mapping.Add("GoogleShoppingListingUpdates", typeof(GoogleShoppingListingUpdates));
-            //pending _mapping.Add("ChannelAdvisorGetOrders", typeof(ChannelAdvisorGetOrders));
+            _mapping.Add("ChannelAdvisorGetOrders", typeof(ChannelAdvisorGetOrders));
             //pending _mapping.Add("ChannelAdvisorListingAllUpdates", typeof(ChannelAdvisorListingUpdates));
-            //pending _mapping.Add("ChannelAdvisorTrackingUpdates", typeof(ChannelAdvisorTrackingUpdates));
+            _mapping.Add("ChannelAdvisorTrackingUpdates", typeof(ChannelAdvisorTrackingUpdates));
             //pending _mapping.Add("CnetGetDataUpdates", typeof(CnetDataUpdates));
             //pending _mapping.Add("CnetLeadUpdates", typeof(CnetLeadUpdates));
             _mapping.Add("EbayAppEagleExport", typeof(AppEagleExport));

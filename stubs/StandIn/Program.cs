@@ -2,13 +2,17 @@
 // GET /walmart/v3/orders?limit=5 is answered with the body of <data>/GET/walmart/v3/orders?limit=5 if that file
 // exists, else of <data>/GET/walmart/v3/orders (of its file "index" when that is a folder), else 404; a request with
 // an Action field (in its query or form post) is answered first from <path>/<Action> (<data>/POST/Orders/2013-09-01/
-// ListOrders). Every request
+// ListOrders), as is a SOAP request from <path>/<operation> (its SOAPAction's last part); an answer folder gives the
+// answer of its file named element=value whose element the request's body holds with that value, else its "index".
+// Every request
 // is recorded as a file under <data>/received/ (first line "METHOD path?query", then the body).
 // Usage: mono StandIn.exe <port> <data folder>
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace StandIn
@@ -56,9 +60,13 @@ namespace StandIn
                 string file = Path.Combine(folder, path + Uri.UnescapeDataString(query));
                 string action = System.Web.HttpUtility.ParseQueryString(query)["Action"] ??
                                 ((request.ContentType ?? "").StartsWith("application/x-www-form-urlencoded") ? System.Web.HttpUtility.ParseQueryString(body)["Action"] : null);
+                string soapAction = request.Headers["SOAPAction"];
+                if (action == null && soapAction != null) action = soapAction.Trim('"').TrimEnd('/').Split('/').Last();
                 if (!File.Exists(file) && action != null) file = Path.Combine(folder, path, action);
-                if (!File.Exists(file)) file = Path.Combine(folder, path);
-                if (Directory.Exists(file)) file = Path.Combine(file, "index");
+                if (!File.Exists(file) && !Directory.Exists(file)) file = Path.Combine(folder, path);
+                if (Directory.Exists(file))
+                    file = Directory.GetFiles(file).FirstOrDefault(f => Path.GetFileName(f).Contains("=") && Regex.IsMatch(body,
+                        "<(\\w+:)?" + Regex.Escape(Path.GetFileName(f).Split('=')[0]) + ">" + Regex.Escape(Path.GetFileName(f).Split('=')[1]) + "</")) ?? Path.Combine(file, "index");
                 if (!Path.GetFullPath(file).StartsWith(folder + Path.DirectorySeparatorChar) || !File.Exists(file))
                 {
                     response.StatusCode = 404;

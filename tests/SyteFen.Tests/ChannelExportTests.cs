@@ -11,14 +11,16 @@ using Xunit;
 namespace SyteFen.Tests
 {
     [Collection("Vault")]
-    public class ChannelExportTests
+    public class ChannelExportTests : IClassFixture<StandInServer>
     {
         private static readonly string Svc = Environment.GetEnvironmentVariable("SVC") ?? "/tmp/sytefen-svc";
         private readonly VaultDatabase db;
+        private readonly StandInServer standIn;
 
-        public ChannelExportTests(VaultDatabase db)
+        public ChannelExportTests(VaultDatabase db, StandInServer standIn)
         {
             this.db = db;
+            this.standIn = standIn;
         }
 
         /// <summary>
@@ -109,6 +111,79 @@ namespace SyteFen.Tests
             string[] lines = File.ReadAllLines(Assert.Single(Directory.GetFiles(path, "Google_*.txt"))).Where(l => l != "").ToArray();
             Assert.Equal(2, lines.Length);
             Assert.Equal("18101\tLogitech Keyboard\tKeyboard\tKeyboards\tInput\thttps://shop.example/p/18101\t\tnew\tin stock\t14.99 USD\t\tLogitech\t097855070001\tK120-T\t" + new string('\t', 11), lines[1]);
+        }
+
+        private const string CHANNEL_ADVISOR_ORDERS = "DELETE FROM ChannelAdvisorOrderLine WHERE ChannelAdvisorOrderId BETWEEN 18301 AND 18303; DELETE FROM ChannelAdvisorOrder WHERE ChannelAdvisorOrderId BETWEEN 18301 AND 18303; " +
+            "INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (10, 'eBay'); REPLACE INTO ProductListing (ProductListingId, ProductId, ListPrice, ModifyDate) VALUES (18001, 18101, 14.99, NOW()); ";
+
+        [Fact]
+        public void ChannelAdvisorGetOrdersStoresTheOrdersOfEachPageWithTheirLinesEarningsAndInternalOrder()
+        {
+            RepricerListings("ca-orders");
+            db.Scalar(CHANNEL_ADVISOR_ORDERS);
+            var worker = db.CreateWorker("ChannelAdvisorGetOrders", 0, false, "DeveloperKey", "key-18", "Password", "pw-18", "AccountId", "acct-18",
+                "EbayEstimatedEarningsMultiplier", "0.88", "EbayPayPalMarkup", "0.03");
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal("10 Cleared Unshipped Ground 34.98 1 1830101 18001 K120-T 2 26.38", db.Scalar(
+                "SELECT CONCAT_WS(' ', o.SalesChannelId, o.OrderStatus, o.ShippingStatus, o.ShippingClass, o.OrderTotal, i.MarketplaceOrderId = '18301', l.LineItemId, l.Sku, l.MfgPartNo, l.Quantity, l.EstimatedEarnings) " +
+                "FROM ChannelAdvisorOrder o JOIN ChannelAdvisorOrderLine l ON l.ChannelAdvisorOrderId = o.ChannelAdvisorOrderId JOIN `Order` i ON i.OrderId = o.InternalOrderId WHERE o.ChannelAdvisorOrderId = 18301"));
+            string[] requests = standIn.Received("POST /channeladvisor/OrderService.asmx").Where(r => r.Contains("<DeveloperKey>key-18<")).ToArray();
+            Assert.Equal(2, requests.Length);
+            Assert.Contains("<PageNumberFilter>2</PageNumberFilter>", requests[1]);
+        }
+
+        /// <summary>
+        /// CA orders 18302 (one UPS package) and 18303 (two FedEx packages, ordered quantity 2, of which shippedOf18303 shipped).
+        /// </summary>
+        private BaseWorker RunTrackingUpdates(int shippedOf18303)
+        {
+            RepricerListings("ca-tracking");
+            string orders = Path.Combine(Svc, "ftproot", "Orders");
+            Directory.CreateDirectory(orders);
+            foreach (string file in Directory.GetFiles(orders, "TrackingNumbers_ChannelAdvisorTracking_*"))
+                File.Delete(file);
+            db.Scalar(CHANNEL_ADVISOR_ORDERS +
+                      "DELETE FROM VendorOrderPackageItem WHERE VendorOrderPackageId BETWEEN 18302 AND 18304; DELETE FROM VendorOrderPackage WHERE VendorOrderPackageId BETWEEN 18302 AND 18304; " +
+                      "REPLACE INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES (18302, '18302', NOW(), NOW(), 1), (18303, '18303', NOW(), NOW(), 1); " +
+                      "REPLACE INTO VendorOrder (VendorOrderId, OrderId, VendorId) VALUES (18302, 18302, 1), (18303, 18303, 1); " +
+                      "INSERT INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, CarrierDescription, ShipDate) VALUES " +
+                      "(18302, 18302, '1ZT18', 'UPSG', 'UPS Ground', '2026-12-16'), (18303, 18303, '7700A', 'FDXG', 'FedEx Ground', '2026-12-16'), (18304, 18303, '7700B', 'FDXG', 'FedEx Ground', '2026-12-16'); " +
+                      "INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (18302, 'K120', 1), (18303, 'K120', 1), (18304, 'K-120', @shipped - 1); " +
+                      "INSERT INTO ChannelAdvisorOrder (ChannelAdvisorOrderId, SalesChannelId, ShippingStatus, ShippingClass, InternalOrderId, CreateDate) VALUES " +
+                      "(18302, 10, 'Unshipped', 'Ground', 18302, NOW()), (18303, 10, 'PartiallyShipped', 'Standard', 18303, NOW()); " +
+                      "INSERT INTO ChannelAdvisorOrderLine (ChannelAdvisorOrderId, LineItemId, Sku, MfgPartNo, Quantity) VALUES (18302, 1, '18001', 'K120', 1), (18303, 1, '18001', 'K120', 2)",
+                new MySqlParameter("@shipped", shippedOf18303));
+            var worker = db.CreateWorker("ChannelAdvisorTrackingUpdates", 0, false, "DeveloperKey", "key-shipped-" + shippedOf18303, "Password", "pw-18", "AccountId", "acct-18",
+                "ExportFilePath", Path.Combine(Svc, "tests", "ca-tracking") + "/");
+            worker.Process();
+            return worker;
+        }
+
+        [Fact]
+        public void ChannelAdvisorTrackingUpdatesShipsASinglePackageByTheServiceAndSeveralByTheFtpFile()
+        {
+            var worker = RunTrackingUpdates(2);
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            string update = Assert.Single(standIn.Received("POST /channeladvisor/FulfillmentService.asmx"), r => r.Contains("<UpdateOrderFulfillments") && r.Contains("<DeveloperKey>key-shipped-2<"));
+            Assert.Contains("<orderID>18302</orderID><fulfillmentUpdateList><FulfillmentUpdateSubmit><FulfillmentID>183021</FulfillmentID><FulfillmentType>Ship</FulfillmentType>" +
+                "<FulfillmentStatus>Complete</FulfillmentStatus><CarrierCode>UPS</CarrierCode><ClassCode>Ground</ClassCode><TrackingNumber>1ZT18</TrackingNumber>", update);
+            string file = Assert.Single(Directory.GetFiles(Path.Combine(Svc, "ftproot", "Orders"), "TrackingNumbers_ChannelAdvisorTracking_*"));
+            Assert.Equal(new[] { "18303\t18001\t7700A\t12/16/2026\tFedEx\tGround\t1\t\t\t\t", "18303\t18001\t7700B\t12/16/2026\tFedEx\tGround\t1\t\t\t\t" },
+                File.ReadAllLines(file).Skip(1));
+        }
+
+        [Fact]
+        public void ChannelAdvisorTrackingUpdatesReportsAnOrderShippedInPartAndSendsNothingForIt()
+        {
+            var worker = RunTrackingUpdates(1);
+
+            Assert.Equal("ChannelAdvisorOrderId 18303: Qty Ordered Items (2) <> Qty Shipped Items (1)", Assert.Single(worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.CompletedWithErrors, worker.TaskStatus);
+            Assert.Empty(Directory.GetFiles(Path.Combine(Svc, "ftproot", "Orders"), "TrackingNumbers_ChannelAdvisorTracking_*"));
         }
 
         [Fact]

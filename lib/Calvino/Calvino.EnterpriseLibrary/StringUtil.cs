@@ -33,6 +33,14 @@ namespace Calvino.EnterpriseLibrary
         }
 
         /// <summary>
+        /// The value's letters and digits only.
+        /// </summary>
+        public static string StripNonAlphaNumericCharacters(this string value)
+        {
+            return value.ToStringAlphaNumericOnly();
+        }
+
+        /// <summary>
         /// The value as it is stored: trimmed, and null when it is empty.
         /// </summary>
         public static string ToStringForDatabase(this string value)

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -84,5 +86,47 @@ namespace VaultDbModel
         public int AvailableQuantity { get; set; }
         public decimal? ListedPriceOnAmazon { get; set; }
         public decimal? ShippingPriceOnAmazon { get; set; }
+    }
+
+    /// <summary>
+    /// An order as ChannelAdvisor's order service last gave it, with its internal order (InternalOrderId).
+    /// </summary>
+    [Table("ChannelAdvisorOrder")]
+    public class ChannelAdvisorOrder
+    {
+        [Key, DatabaseGenerated(DatabaseGeneratedOption.None)]
+        public int ChannelAdvisorOrderId { get; set; }
+        public string ClientOrderIdentifier { get; set; }
+        public int? SalesChannelId { get; set; }
+        public string ItemSaleSource { get; set; }
+        public string OrderStatus { get; set; }
+        public string ShippingStatus { get; set; }
+        public string OrderRefundStatus { get; set; }
+        public string ShippingClass { get; set; }
+        public decimal? OrderTotal { get; set; }
+        public DateTime? OrderDate { get; set; }
+        public int? InternalOrderId { get; set; }
+        public DateTime CreateDate { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        public int? ModifyUser { get; set; }
+
+        [ForeignKey("InternalOrderId")]
+        public virtual Order Order { get; set; }
+        public virtual ICollection<ChannelAdvisorOrderLine> ChannelAdvisorOrderLines { get; set; }
+    }
+
+    [Table("ChannelAdvisorOrderLine")]
+    public class ChannelAdvisorOrderLine
+    {
+        [Key]
+        public int ChannelAdvisorOrderLineId { get; set; }
+        public int ChannelAdvisorOrderId { get; set; }
+        public int LineItemId { get; set; }
+        public string Sku { get; set; }
+        public string MfgPartNo { get; set; }
+        public string Title { get; set; }
+        public int? Quantity { get; set; }
+        public decimal? UnitPrice { get; set; }
+        public decimal? EstimatedEarnings { get; set; }
     }
 }

@@ -88,6 +88,7 @@ namespace VaultDbModel
         public DbSet<OrderAdjustmentShipment> OrderAdjustmentShipments { get; set; }
         // issue 18
         public DbSet<ProductListingShoppingFeed> ProductListingShoppingFeeds { get; set; }
+        public DbSet<ChannelAdvisorOrder> ChannelAdvisorOrders { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

@@ -48,6 +48,7 @@ namespace VaultDbModel
         public int VendorOrderId { get; set; }
         public string TrackingNo { get; set; }
         public string CarrierCode { get; set; }
+        public string CarrierDescription { get; set; }
         public DateTime? ShipDate { get; set; }
 
         public virtual VendorOrder VendorOrder { get; set; }
