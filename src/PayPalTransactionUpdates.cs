@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Diagnostics;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using SyteFen.BLL;
 using Calvino.EnterpriseLibrary.ReadWriteCsv;
 using Calvino.OrderLibrary;
@@ -95,7 +96,7 @@ namespace SyteFen
         /// <summary>
         /// Process files to be imported from data files
         /// </summary>
-        /// <returns>FileTranferResultEnum: Success, Failed, None</returns>
+        /// <returns>FileTranferResultEnum: Success, Error, None</returns>
         public override FileTranferResultEnum ProcessFile()
         {
             ReportStatus(0, "Processing " + CurrentFileToProcess);
@@ -104,7 +105,7 @@ namespace SyteFen
 
             var fileDataArray = CurrentFileNameToProcess.Split('.');
 
-            fileExport = new FileExport(TaskName, DateTime.Now, "F:/MarketplaceFiles/PayPal/Inbound/Reports/", "BULK_" + fileDataArray[0], ".csv");
+            fileExport = new FileExport(TaskName, DateTime.Now, StringUtil.GetDictionaryValueByKey(TaskParams, "LocalFilePath"), "BULK_" + fileDataArray[0], ".csv");
 
             bool errorFound = false;
 
@@ -131,7 +132,7 @@ namespace SyteFen
             finally
             {
 
-                processFileResults = errorFound ? FileTranferResultEnum.Failed : FileTranferResultEnum.Success;
+                processFileResults = errorFound ? FileTranferResultEnum.Error : FileTranferResultEnum.Success;
 
                 fileExport = null;
             }
@@ -228,7 +229,7 @@ namespace SyteFen
 
                 if (sbRecordsWithError.Length > 0)
                 {
-                    var errorFile = new FileExport(TaskName, CurrentTaskRunDate, @"C:/ImportFiles/PayPal/Reports/Errors/", "Errors_" + CurrentFileNameToProcess, ".csv");
+                    var errorFile = new FileExport(TaskName, CurrentTaskRunDate, StringUtil.GetDictionaryValueByKey(TaskParams, "ErrorFilePath"), "Errors_" + CurrentFileNameToProcess, ".csv");
 
                     var headerLine = new StringBuilder();
                     headerLine.Append("TransactionId,InvoiceId,TransactionCompletionDate,TransactionEventCode,Description,TransactionCreditDebit,GrossTransactionAmount,FeeCreditDebit,FormattedFeeAmount,Errors");

@@ -336,24 +336,30 @@ ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
 -- issue 18: ChannelAdvisorGetOrders and ChannelAdvisorTrackingUpdates call the stand-in's /channeladvisor (the files of
 -- StandInFiles/POST/channeladvisor: order 18301, sold on eBay). For the tracking updates: CA order 18302, whose vendor
 -- shipped its keyboard in one UPS package, and CA order 18303, shipped in two FedEx packages (its rows go to
--- ChannelAdvisor's order FTP folder, /Orders/ on this machine).
+-- ChannelAdvisor's order FTP folder, /Orders/ on this machine). PayPalTransactionUpdates: PayPal's settlement report
+-- (VendorFiles/STL-20261217.01.009.CSV, in /home/sftpuser/paypal/ on the SFTP server) pays order 18302 and refunds 18303.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
   (18007, 'ChannelAdvisorGetOrders', 'ChannelAdvisor Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
-  (18008, 'ChannelAdvisorTrackingUpdates', 'ChannelAdvisor Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01')
+  (18008, 'ChannelAdvisorTrackingUpdates', 'ChannelAdvisor Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (18009, 'PayPalTransactionUpdates', 'PayPal Transaction Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
   LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
+UPDATE Task SET LastFileDate = '2026-01-01', IsFtp = 1 WHERE TaskId = 18009;
 DELETE FROM DemoParameter;
 INSERT INTO DemoParameter SELECT t.TaskId, p.ParamName, p.ParamValue FROM Task t
 JOIN (SELECT 'DeveloperKey' ParamName, 'demo-developer-key' ParamValue UNION ALL SELECT 'Password', 'demo-password' UNION ALL
       SELECT 'AccountId', 'a1b2c3d4-0000-4000-8000-000000018000') p WHERE t.TaskId IN (18007, 18008);
 INSERT INTO DemoParameter VALUES (18007, 'EbayEstimatedEarningsMultiplier', '0.88'), (18007, 'EbayPayPalMarkup', '0.03'),
-  (18008, 'ExportFilePath', '/tmp/sytefen-svc/channeladvisor/tracking/');
+  (18008, 'ExportFilePath', '/tmp/sytefen-svc/channeladvisor/tracking/'), (18009, 'FtpUrl', '127.0.0.1'), (18009, 'FtpUserId', 'sftpuser'),
+  (18009, 'FtpPassword', 'sftppass'), (18009, 'FtpFilePath', '/home/sftpuser/paypal/'), (18009, 'FtpPartialFileName', 'STL-'),
+  (18009, 'LocalFilePath', '/tmp/sytefen-svc/paypal/'), (18009, 'ErrorFilePath', '/tmp/sytefen-svc/paypal/errors/');
 INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
 SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
 DELETE l FROM ChannelAdvisorOrderLine l WHERE l.ChannelAdvisorOrderId IN (18301, 18302, 18303);
+DELETE FROM EbayTransaction WHERE ChannelAdvisorOrderId IN (18301, 18302, 18303);
 DELETE FROM ChannelAdvisorOrder WHERE ChannelAdvisorOrderId IN (18301, 18302, 18303);
 DELETE i FROM VendorOrderPackageItem i WHERE i.VendorOrderPackageId IN (18302, 18303, 18304);
 DELETE FROM VendorOrderPackage WHERE VendorOrderPackageId IN (18302, 18303, 18304);
@@ -364,8 +370,8 @@ INSERT INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo,
   (18302, 18302, '1ZW18A000000000001', 'UPSG', 'UPS Ground', '2026-12-16'),
   (18303, 18303, '770018000001', 'FDXG', 'FedEx Ground', '2026-12-16'), (18304, 18303, '770018000002', 'FDXG', 'FedEx Ground', '2026-12-16');
 INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (18302, 'K120', 1), (18303, 'K120', 1), (18304, 'K-120', 1);
-INSERT INTO ChannelAdvisorOrder (ChannelAdvisorOrderId, SalesChannelId, ItemSaleSource, OrderStatus, ShippingStatus, OrderRefundStatus, ShippingClass, OrderTotal, OrderDate, InternalOrderId, CreateDate) VALUES
-  (18302, 10, 'EBAY_FIXEDPRICE', 'Cleared', 'Unshipped', 'NoRefunds', 'Ground', 14.99, '2026-12-15', 18302, NOW()),
-  (18303, 10, 'EBAY_FIXEDPRICE', 'Cleared', 'Unshipped', 'NoRefunds', 'Standard', 29.98, '2026-12-15', 18303, NOW());
+INSERT INTO ChannelAdvisorOrder (ChannelAdvisorOrderId, ClientOrderIdentifier, SalesChannelId, ItemSaleSource, OrderStatus, ShippingStatus, OrderRefundStatus, ShippingClass, OrderTotal, OrderDate, InternalOrderId, CreateDate) VALUES
+  (18302, '18302-EBAY', 10, 'EBAY_FIXEDPRICE', 'Cleared', 'Unshipped', 'NoRefunds', 'Ground', 14.99, '2026-12-15', 18302, NOW()),
+  (18303, '18303-EBAY', 10, 'EBAY_FIXEDPRICE', 'Cleared', 'Unshipped', 'NoRefunds', 'Standard', 29.98, '2026-12-15', 18303, NOW());
 INSERT INTO ChannelAdvisorOrderLine (ChannelAdvisorOrderId, LineItemId, Sku, MfgPartNo, Title, Quantity, UnitPrice) VALUES
   (18302, 1830201, '18001', 'K120', 'Logitech Keyboard K120', 1, 14.99), (18303, 1830301, '18001', 'K120', 'Logitech Keyboard K120', 2, 14.99);

@@ -1151,3 +1151,24 @@ CREATE TABLE IF NOT EXISTS ChannelAdvisorOrderLine (
   UNIQUE (ChannelAdvisorOrderId, LineItemId),
   FOREIGN KEY (ChannelAdvisorOrderId) REFERENCES ChannelAdvisorOrder (ChannelAdvisorOrderId)
 );
+
+-- PayPal's settlement report rows (its "SB" lines) as PayPalTransactionUpdates stages them (amounts in cents), and the
+-- PayPal payments (CR) and refunds (DR) of the eBay orders sold through ChannelAdvisor (PayPal's invoice id: the
+-- order's client order identifier).
+CREATE TABLE IF NOT EXISTS PayPalSettlementTransaction (
+  TransactionId VARCHAR(50), InvoiceId VARCHAR(100), PayPalReferenceId VARCHAR(50), PayPalReferenceIdType VARCHAR(10),
+  TransactionEventCode VARCHAR(10), TransactionInitiationDate VARCHAR(30), TransactionCompletionDate VARCHAR(30),
+  TransactionCreditDebit VARCHAR(5), GrossTransactionAmount BIGINT, GrossTransactionCurrency VARCHAR(5), FeeCreditDebit VARCHAR(5),
+  FeeAmount BIGINT, FeeCurrency VARCHAR(5), CustomField VARCHAR(255));
+
+CREATE TABLE IF NOT EXISTS EbayTransaction (
+  EbayTransactionId INT AUTO_INCREMENT PRIMARY KEY,
+  ChannelAdvisorOrderId INT NOT NULL,
+  TransactionId VARCHAR(50) NOT NULL UNIQUE,
+  TransactionType VARCHAR(50) NOT NULL,           -- Payment or Refund
+  Amount DECIMAL(12,2) NOT NULL,
+  FeeAmount DECIMAL(12,2) NULL,
+  TransactionDate DATETIME NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);

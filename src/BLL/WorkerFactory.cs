@@ -50,7 +50,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("NeweggTrackingExportRenroTix", typeof(NeweggTrackingUpdates));
             //pending _mapping.Add("NeweggGetOrderStatusesServiceRenroTix2", typeof(NeweggGetOrderStatus));
             //pending _mapping.Add("NeweggBusinessGetOrderStatusesService2", typeof(NeweggGetOrderStatus));
-            //pending _mapping.Add("PayPalTransactionUpdates", typeof(PayPalTransactionUpdates));
+            _mapping.Add("PayPalTransactionUpdates", typeof(PayPalTransactionUpdates));
             //pending _mapping.Add("RakutenRenroTixTrackingExport", typeof(RakutenTrackingUpdates));
             _mapping.Add("RakutenAppEagleExport", typeof(AppEagleExport));
             //pending _mapping.Add("RakutenRenroTixInventoryExport", typeof(RakutenListingsUpdates));

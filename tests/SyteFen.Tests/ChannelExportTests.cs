@@ -186,6 +186,50 @@ namespace SyteFen.Tests
             Assert.Empty(Directory.GetFiles(Path.Combine(Svc, "ftproot", "Orders"), "TrackingNumbers_ChannelAdvisorTracking_*"));
         }
 
+        /// <summary>
+        /// Runs the PayPal updates on the settlement report in an SFTP folder of its own, CA orders 18302 and 18303 having the invoice ids given.
+        /// </summary>
+        private BaseWorker RunPayPalUpdates(string invoiceOf18303)
+        {
+            string paypal = Path.Combine(Svc, "tests", "paypal") + "/";
+            if (Directory.Exists(paypal))
+                Directory.Delete(paypal, true);
+            Directory.CreateDirectory(paypal + "errors");
+            Directory.CreateDirectory("/home/sftpuser/paypal-tests");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VendorFiles", "STL-20261217.01.009.CSV"), "/home/sftpuser/paypal-tests/STL-20261217.01.009.CSV", true);
+            db.Scalar(CHANNEL_ADVISOR_ORDERS + "DELETE FROM EbayTransaction WHERE TransactionId LIKE '5TY1830%'; " +
+                      "INSERT INTO ChannelAdvisorOrder (ChannelAdvisorOrderId, ClientOrderIdentifier, CreateDate) VALUES (18302, '18302-EBAY', NOW()), (18303, @invoice, NOW())",
+                new MySqlParameter("@invoice", invoiceOf18303));
+            var worker = db.CreateWorker("PayPalTransactionUpdates", 0, true, "FtpUrl", "127.0.0.1", "FtpUserId", "sftpuser", "FtpPassword", "sftppass",
+                "FtpFilePath", "/home/sftpuser/paypal-tests/", "FtpPartialFileName", "STL-", "LocalFilePath", paypal, "ErrorFilePath", paypal + "errors/");
+            worker.TaskLastRunFileDate = new DateTime(2026, 1, 1);
+            worker.Process();
+            return worker;
+        }
+
+        [Fact]
+        public void PayPalTransactionUpdatesRecordsTheSettlementsPaymentsAndRefundsOfTheOrders()
+        {
+            var worker = RunPayPalUpdates("18303-EBAY");
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.Equal("18302 Payment 14.99 -0.74 2026-12-17 10:15:05|18303 Refund -29.98 0.87 2026-12-17 16:40:02", db.Scalar(
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', ChannelAdvisorOrderId, TransactionType, Amount, FeeAmount, TransactionDate) ORDER BY TransactionId SEPARATOR '|') FROM EbayTransaction WHERE TransactionId LIKE '5TY1830%'"));
+            Assert.Equal(new[] { "STL-20261217.01.009.CSV" }, Directory.GetFiles(Path.Combine(Svc, "tests", "paypal", "Archive")).Select(Path.GetFileName));
+        }
+
+        [Fact]
+        public void PayPalTransactionUpdatesWritesTheRowsOfNoKnownOrderToTheErrorFile()
+        {
+            var worker = RunPayPalUpdates("OTHER");
+
+            Assert.Equal(TaskStatusEnum.CompletedWithErrors, worker.TaskStatus);
+            Assert.Contains("No ChannelAdvisor order has the invoice id 18303-EBAY.", Assert.Single(worker.TaskErrors));
+            string errors = Assert.Single(Directory.GetFiles(Path.Combine(Svc, "tests", "paypal", "errors")));
+            Assert.StartsWith("5TY18303RF0000002,18303-EBAY,", File.ReadAllLines(errors)[1]);
+        }
+
         [Fact]
         public void AmazonReportPickupLogsMwsErrorAnswerWithItsStatusTypeRequestIdAndXml()
         {

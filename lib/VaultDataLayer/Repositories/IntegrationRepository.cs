@@ -110,6 +110,33 @@ namespace VaultDataLayer.Repositories
 
         #endregion
 
+        #region PayPal settlements
+
+        // a staged settlement date as PayPalTransactionUpdates writes it (the culture's date and time)
+        private const string SETTLEMENT_DATE = "COALESCE(STR_TO_DATE(s.TransactionCompletionDate, '%m/%d/%Y %r'), STR_TO_DATE(s.TransactionCompletionDate, '%m/%d/%Y %H:%i:%s'))";
+
+        /// <summary>
+        /// Stages the PayPal settlement rows of the bulk file (comma-delimited, header first); returns their number.
+        /// </summary>
+        public int BulkInsertPayPalSettlementTransactions(string filePath)
+        {
+            return BulkInsert("PayPalSettlementTransaction", filePath, ',');
+        }
+
+        /// <summary>
+        /// The staged settlement rows not recorded as eBay transactions yet, their amounts in dollars.
+        /// </summary>
+        public List<spGetPayPalTransactionUpdates_Result> GetPayPalTransactionUpdates()
+        {
+            return Context.Database.SqlQuery<spGetPayPalTransactionUpdates_Result>(
+                "SELECT s.TransactionId, s.InvoiceId, " + SETTLEMENT_DATE + " AS TransactionCompletionDate, s.TransactionEventCode AS TransactionEventcode, " +
+                "s.CustomField AS Description, s.TransactionCreditDebit, CAST(s.GrossTransactionAmount / 100 AS DECIMAL(12,2)) AS GrossTransactionAmount, s.FeeCreditDebit, " +
+                "CAST(s.FeeAmount / 100 AS DECIMAL(12,2)) AS FormattedFeeAmount FROM PayPalSettlementTransaction s " +
+                "WHERE NOT EXISTS (SELECT 1 FROM EbayTransaction t WHERE t.TransactionId = s.TransactionId) ORDER BY s.TransactionId").ToList();
+        }
+
+        #endregion
+
         private static string Try(Func<int> perform)
         {
             try

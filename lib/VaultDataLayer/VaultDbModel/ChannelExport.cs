@@ -113,6 +113,7 @@ namespace VaultDbModel
         [ForeignKey("InternalOrderId")]
         public virtual Order Order { get; set; }
         public virtual ICollection<ChannelAdvisorOrderLine> ChannelAdvisorOrderLines { get; set; }
+        public virtual ICollection<EbayTransaction> EbayTransactions { get; set; }
     }
 
     [Table("ChannelAdvisorOrderLine")]
@@ -128,5 +129,39 @@ namespace VaultDbModel
         public int? Quantity { get; set; }
         public decimal? UnitPrice { get; set; }
         public decimal? EstimatedEarnings { get; set; }
+    }
+
+    /// <summary>
+    /// A PayPal payment or refund of an eBay order sold through ChannelAdvisor.
+    /// </summary>
+    [Table("EbayTransaction")]
+    public class EbayTransaction
+    {
+        [Key]
+        public int EbayTransactionId { get; set; }
+        public int ChannelAdvisorOrderId { get; set; }
+        public string TransactionId { get; set; }
+        public string TransactionType { get; set; }
+        public decimal Amount { get; set; }
+        public decimal? FeeAmount { get; set; }
+        public DateTime? TransactionDate { get; set; }
+        public DateTime CreateDate { get; set; }
+        public int CreateUser { get; set; }
+    }
+
+    /// <summary>
+    /// A staged PayPal settlement row not recorded yet (IntegrationRepository.GetPayPalTransactionUpdates), its amounts in dollars.
+    /// </summary>
+    public class spGetPayPalTransactionUpdates_Result
+    {
+        public string TransactionId { get; set; }
+        public string InvoiceId { get; set; }
+        public DateTime? TransactionCompletionDate { get; set; }
+        public string TransactionEventcode { get; set; }
+        public string Description { get; set; }
+        public string TransactionCreditDebit { get; set; }
+        public decimal? GrossTransactionAmount { get; set; }
+        public string FeeCreditDebit { get; set; }
+        public decimal? FormattedFeeAmount { get; set; }
     }
 }

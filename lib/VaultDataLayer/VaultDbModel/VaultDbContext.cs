@@ -89,6 +89,7 @@ namespace VaultDbModel
         // issue 18
         public DbSet<ProductListingShoppingFeed> ProductListingShoppingFeeds { get; set; }
         public DbSet<ChannelAdvisorOrder> ChannelAdvisorOrders { get; set; }
+        public DbSet<EbayTransaction> EbayTransactions { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.
