@@ -7,6 +7,7 @@ using Calvino.IntegrationLibrary.ChannelAdvisor;
 using Calvino.OrderLibrary;
 using Calvino.ProductLibrary;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.EnterpriseLibrary.ReadWriteCsv;
 using System.IO;
 
@@ -58,14 +59,14 @@ namespace SyteFen
 
                     Email.SendErrorEmail(General.ProcessorName, TaskName, errorContent.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.Ready)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Ready)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.Completed;
                     }

@@ -375,3 +375,24 @@ INSERT INTO ChannelAdvisorOrder (ChannelAdvisorOrderId, ClientOrderIdentifier, S
   (18303, '18303-EBAY', 10, 'EBAY_FIXEDPRICE', 'Cleared', 'Unshipped', 'NoRefunds', 'Standard', 29.98, '2026-12-15', 18303, NOW());
 INSERT INTO ChannelAdvisorOrderLine (ChannelAdvisorOrderId, LineItemId, Sku, MfgPartNo, Title, Quantity, UnitPrice) VALUES
   (18302, 1830201, '18001', 'K120', 'Logitech Keyboard K120', 1, 14.99), (18303, 1830301, '18001', 'K120', 'Logitech Keyboard K120', 2, 14.99);
+
+-- issue 18: WalmartTransactionUpdates and WalmartProductTypeUpdates download ChannelAdvisor's Walmart reports from /vendors/
+-- on this machine's FTP server (start.sh puts VendorFiles/CA_Walmart_* there): the sale and commission of Walmart order
+-- 1796277083023, and Walmart's product types of listings 6001 and 5004 on the Walmart sales channel.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
+  (18010, 'WalmartTransactionUpdates', 'Walmart Transaction Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01'),
+  (18011, 'WalmartProductTypeUpdates', 'Walmart Product Type Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
+  LogTaskRun = VALUES(LogTaskRun), IsFtp = VALUES(IsFtp), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+DELETE t FROM WalmartOrderTransaction t JOIN WalmartOrderLine l ON l.WalmartOrderLineId = t.WalmartOrderLineId WHERE l.WalmartOrderId = 9001;
+DELETE FROM DemoParameter;
+INSERT INTO DemoParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
+JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL SELECT 'FtpPassword', 'ftppass' UNION ALL
+      SELECT 'FtpFilePath', '/vendors/' UNION ALL SELECT 'LocalFilePath', '/tmp/sytefen-svc/channeladvisor/{task}/' UNION ALL
+      SELECT 'SalesChannelId', '1' UNION ALL SELECT 'MarketplaceId', '3') p WHERE t.TaskId IN (18010, 18011);
+INSERT INTO DemoParameter VALUES (18010, 'FtpPartialFileName', 'CA_Walmart_Transactions_'), (18011, 'FtpPartialFileName', 'CA_Walmart_Product_Type_Report_');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);

@@ -1172,3 +1172,17 @@ CREATE TABLE IF NOT EXISTS EbayTransaction (
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL
 );
+
+-- ChannelAdvisor's Walmart transaction report: each Walmart order line's sales, refunds and fees as Walmart settled them
+-- (the order's PaymentAmount and PaymentDate sum them up).
+CREATE TABLE IF NOT EXISTS WalmartOrderTransaction (
+  WalmartOrderTransactionId INT AUTO_INCREMENT PRIMARY KEY,
+  WalmartOrderLineId INT NOT NULL,
+  TransactionType VARCHAR(50) NOT NULL,
+  TransactionDate DATETIME NOT NULL,
+  Amount DECIMAL(12,2) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  UNIQUE (WalmartOrderLineId, TransactionType, TransactionDate),
+  FOREIGN KEY (WalmartOrderLineId) REFERENCES WalmartOrderLine (WalmartOrderLineId)
+);

@@ -67,6 +67,8 @@ namespace SyteFen.BLL
             _mapping.Add("WalmartFeedAndItemStatus", typeof(WalmartFeedAndItemStatus));
             _mapping.Add("WalmartProcessReports", typeof(WalmartProcessReports));
             _mapping.Add("WalmartTrackingUpdates", typeof(WalmartTrackingUpdate));
+            _mapping.Add("WalmartTransactionUpdates", typeof(ChannelAdvisorReportDownload));
+            _mapping.Add("WalmartProductTypeUpdates", typeof(ChannelAdvisorReportDownload));
             //pending _mapping.Add("NeweggConsumerReportPickup", typeof(NewEggReportPickup));
             //pending _mapping.Add("NeweggBusinessReportPickup", typeof(NewEggReportPickup));
             //pending _mapping.Add("NeweggInventoryExportUpdates", typeof(NeweggInventoryExport));

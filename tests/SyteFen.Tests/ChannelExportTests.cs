@@ -230,6 +230,54 @@ namespace SyteFen.Tests
             Assert.StartsWith("5TY18303RF0000002,18303-EBAY,", File.ReadAllLines(errors)[1]);
         }
 
+        /// <summary>
+        /// Runs the ChannelAdvisor report task on the report put in an FTP folder of its own.
+        /// </summary>
+        private BaseWorker RunReportDownload(string taskName, string fileName, string content)
+        {
+            string ftp = Path.Combine(Svc, "ftproot", "tests-ca-reports");
+            string local = Path.Combine(Svc, "tests", "ca-reports") + "/";
+            foreach (string folder in new[] { ftp, local })
+            {
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+                Directory.CreateDirectory(folder);
+            }
+            File.WriteAllText(Path.Combine(ftp, fileName), content);
+            var worker = db.CreateWorker(taskName, 0, true, "FtpUrl", "127.0.0.1:2121", "FtpUserId", "ftpuser", "FtpPassword", "ftppass", "FtpFilePath", "/tests-ca-reports/",
+                "FtpPartialFileName", fileName.Substring(0, fileName.LastIndexOf('_') + 1), "LocalFilePath", local, "SalesChannelId", "18101", "MarketplaceId", "3");
+            worker.Process();
+            return worker;
+        }
+
+        [Fact]
+        public void WalmartTransactionUpdatesRecordsTheLinesTransactionsAsTheOrdersPaymentAndReportsUnknownLines()
+        {
+            db.Scalar("DELETE t FROM WalmartOrderTransaction t JOIN WalmartOrderLine l ON l.WalmartOrderLineId = t.WalmartOrderLineId WHERE l.WalmartOrderId = 18401; " +
+                      "INSERT IGNORE INTO WalmartOrder (WalmartOrderId, PurchaseOrderId, OrderDate, Status, CreateDate, ModifyDate, ModifyUser) VALUES (18401, 'W18-PO-1', NOW(), 'Shipped', NOW(), NOW(), 1); " +
+                      "INSERT IGNORE INTO WalmartOrderLine (WalmartOrderLineId, WalmartOrderId, LineNumber, Status, QtyAmount, ProductAmount, EstimatedEarnings) VALUES (18401, 18401, 1, 'Shipped', 1, 24.99, 21.99)");
+
+            var worker = RunReportDownload("WalmartTransactionUpdates", "CA_Walmart_Transactions_12182026.csv", "PurchaseOrderId,LineNumber,TransactionType,TransactionDate,Amount\n" +
+                "W18-PO-1,1,Sale,2026-12-18 09:00:00,24.99\nW18-PO-1,1,Commission,2026-12-18 09:00:00,-3.24\nW18-PO-1,2,Sale,2026-12-18 09:00:00,5.00\n");
+
+            Assert.Equal("Walmart order W18-PO-1 has no line 2.", Assert.Single(worker.TaskErrors));
+            Assert.Equal("21.75 2026-12-18 09:00:00", db.Scalar("SELECT CONCAT_WS(' ', PaymentAmount, PaymentDate) FROM WalmartOrder WHERE WalmartOrderId = 18401"));
+        }
+
+        [Fact]
+        public void WalmartProductTypeUpdatesGivesTheChannelsListingsTheirPreferredOrSuggestedProductType()
+        {
+            RepricerListings("ca-product-types");
+
+            var worker = RunReportDownload("WalmartProductTypeUpdates", "CA_Walmart_Product_Type_Report_20261218.txt",
+                "Walmart SKU\tProduct Listing ID\tItem ID\tItem Title\tSuggested Product Type\tSuggested Product Type ID\tPreferred Product Type\tPreferred Product Type ID\n" +
+                "A\t18101\t1\tKeyboard\tKeyboards\t1\tComputer Keyboards\t2\nB\t18102\t2\tOff\tCables\t3\t\t\nC\t18999\t3\tNone\tMice\t4\t\t\n");
+
+            Assert.StartsWith("No listing 18999 (None) on sales channel 18101", Assert.Single(worker.TaskErrors));
+            Assert.Equal("18101 Computer Keyboards|18102 Cables", db.Scalar(
+                "SELECT GROUP_CONCAT(CONCAT_WS(' ', ProductListingId, MarketplaceClassificationCode) ORDER BY ProductListingId SEPARATOR '|') FROM ProductListingSalesChannel WHERE SalesChannelId = 18101"));
+        }
+
         [Fact]
         public void AmazonReportPickupLogsMwsErrorAnswerWithItsStatusTypeRequestIdAndXml()
         {

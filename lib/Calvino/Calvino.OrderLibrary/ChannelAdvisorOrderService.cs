@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
+using Calvino.IntegrationLibrary.ChannelAdvisor;
 using Calvino.IntegrationLibrary.ChannelAdvisorApi.OrderService;
 using MySql.Data.MySqlClient;
 using VaultDbModel;
@@ -83,6 +84,34 @@ namespace Calvino.OrderLibrary
                 context.SaveChanges();
             }
             return order.OrderID.ToString();
+        }
+
+        /// <summary>
+        /// Records the Walmart order line's transaction (once per type and date) and sums the order's transactions up
+        /// as its payment amount and date. A transaction of no known Walmart order line is an error.
+        /// </summary>
+        public void ProcessWalmartTransactionChanges(ChannelAdvisorWalmartTransaction transaction, DateTime runDate, ref List<string> errors)
+        {
+            using (var context = new VaultDbContext())
+            {
+                int added = context.Database.ExecuteSqlCommand(
+                    "INSERT INTO WalmartOrderTransaction (WalmartOrderLineId, TransactionType, TransactionDate, Amount, CreateDate, CreateUser) " +
+                    "SELECT l.WalmartOrderLineId, @type, @date, @amount, @runDate, @userId FROM WalmartOrderLine l JOIN WalmartOrder o ON o.WalmartOrderId = l.WalmartOrderId " +
+                    "WHERE o.PurchaseOrderId = @po AND l.LineNumber = @line ON DUPLICATE KEY UPDATE Amount = VALUES(Amount)",
+                    new MySqlParameter("@type", transaction.TransactionType), new MySqlParameter("@date", transaction.TransactionDate), new MySqlParameter("@amount", transaction.Amount),
+                    new MySqlParameter("@runDate", runDate), new MySqlParameter("@userId", userId), new MySqlParameter("@po", transaction.WalmartOrderNo),
+                    new MySqlParameter("@line", transaction.WalmartOrderLineNo));
+                if (added == 0)
+                {
+                    errors.Add("Walmart order " + transaction.WalmartOrderNo + " has no line " + transaction.WalmartOrderLineNo + ".");
+                    return;
+                }
+                context.Database.ExecuteSqlCommand(
+                    "UPDATE WalmartOrder o JOIN (SELECT l.WalmartOrderId, SUM(t.Amount) AS Amount, MAX(t.TransactionDate) AS TransactionDate FROM WalmartOrderTransaction t " +
+                    "JOIN WalmartOrderLine l ON l.WalmartOrderLineId = t.WalmartOrderLineId GROUP BY l.WalmartOrderId) t ON t.WalmartOrderId = o.WalmartOrderId " +
+                    "SET o.PaymentAmount = t.Amount, o.PaymentDate = t.TransactionDate, o.ModifyDate = @runDate, o.ModifyUser = @userId WHERE o.PurchaseOrderId = @po",
+                    new MySqlParameter("@runDate", runDate), new MySqlParameter("@userId", userId), new MySqlParameter("@po", transaction.WalmartOrderNo));
+            }
         }
     }
 }
