@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.OrderLibrary;
 using SyteFen.BLL;
 using SyteFen.MarketplaceProcessor.Amazon;

@@ -337,11 +337,13 @@ ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
 -- StandInFiles/POST/channeladvisor: order 18301, sold on eBay). For the tracking updates: CA order 18302, whose vendor
 -- shipped its keyboard in one UPS package, and CA order 18303, shipped in two FedEx packages (its rows go to
 -- ChannelAdvisor's order FTP folder, /Orders/ on this machine). PayPalTransactionUpdates: PayPal's settlement report
--- (VendorFiles/STL-20261217.01.009.CSV, in /home/sftpuser/paypal/ on the SFTP server) pays order 18302 and refunds 18303.
+-- (VendorFiles/STL-20261217.01.009.CSV, in /home/sftpuser/paypal/ on the SFTP server) pays order 18302 and refunds 18303. EbayTransactionUpdates: eBay's Trading API (the stand-in's
+-- /ebay/ws/api.dll) gives the payment and a partial refund of order 18303, changed today.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
   (18007, 'ChannelAdvisorGetOrders', 'ChannelAdvisor Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
   (18008, 'ChannelAdvisorTrackingUpdates', 'ChannelAdvisor Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
-  (18009, 'PayPalTransactionUpdates', 'PayPal Transaction Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01')
+  (18009, 'PayPalTransactionUpdates', 'PayPal Transaction Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (18012, 'EbayTransactionUpdates', 'eBay Transaction Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
   LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
@@ -373,6 +375,7 @@ INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped)
 INSERT INTO ChannelAdvisorOrder (ChannelAdvisorOrderId, ClientOrderIdentifier, SalesChannelId, ItemSaleSource, OrderStatus, ShippingStatus, OrderRefundStatus, ShippingClass, OrderTotal, OrderDate, InternalOrderId, CreateDate) VALUES
   (18302, '18302-EBAY', 10, 'EBAY_FIXEDPRICE', 'Cleared', 'Unshipped', 'NoRefunds', 'Ground', 14.99, '2026-12-15', 18302, NOW()),
   (18303, '18303-EBAY', 10, 'EBAY_FIXEDPRICE', 'Cleared', 'Unshipped', 'NoRefunds', 'Standard', 29.98, '2026-12-15', 18303, NOW());
+UPDATE ChannelAdvisorOrder SET ModifyDate = NOW() WHERE ChannelAdvisorOrderId = 18303;
 INSERT INTO ChannelAdvisorOrderLine (ChannelAdvisorOrderId, LineItemId, Sku, MfgPartNo, Title, Quantity, UnitPrice) VALUES
   (18302, 1830201, '18001', 'K120', 'Logitech Keyboard K120', 1, 14.99), (18303, 1830301, '18001', 'K120', 'Logitech Keyboard K120', 2, 14.99);
 

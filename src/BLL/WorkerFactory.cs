@@ -38,7 +38,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("CnetGetDataUpdates", typeof(CnetDataUpdates));
             //pending _mapping.Add("CnetLeadUpdates", typeof(CnetLeadUpdates));
             _mapping.Add("EbayAppEagleExport", typeof(AppEagleExport));
-            //pending _mapping.Add("EbayTransactionUpdates", typeof(EbayTransactionUpdates));
+            _mapping.Add("EbayTransactionUpdates", typeof(EbayTransactionUpdates));
             //pending _mapping.Add("MarketplaceScheduledExports", typeof(ScheduledExport));
             //pending _mapping.Add("NeweggBusinessInventoryExport", typeof(NeweggInventoryExport));
             //pending _mapping.Add("NeweggBusinessProcessInventoryReport", typeof(NeweggProcessReports));

@@ -279,6 +279,24 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void EbayTransactionUpdatesAddsTheChangedEbayOrdersPaymentsAndRefundsNotRecordedYet()
+        {
+            db.Scalar(CHANNEL_ADVISOR_ORDERS + "DELETE FROM EbayTransaction WHERE TransactionId LIKE '5TY1830%'; " +
+                      "INSERT INTO ChannelAdvisorOrder (ChannelAdvisorOrderId, ClientOrderIdentifier, SalesChannelId, OrderStatus, ModifyDate, CreateDate) VALUES " +
+                      "(18303, '18303-EBAY', 10, 'Cleared', NOW(), NOW()), (18302, '18302-EBAY', 10, 'Pending', NOW(), NOW()); " +
+                      "INSERT INTO EbayTransaction (ChannelAdvisorOrderId, TransactionId, TransactionType, Amount, CreateDate, CreateUser) VALUES (18303, '5TY18303AA0000001', 'Payment', 29.98, NOW(), 1)");
+            var worker = db.CreateWorker("EbayTransactionUpdates", 0, false);
+            worker.TaskLastRunDate = DateTime.Now;
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal("Payment 29.98 |Refund -5.00 2026-12-17 16:40:02", db.Scalar(
+                "SELECT GROUP_CONCAT(CONCAT(TransactionType, ' ', Amount, ' ', IFNULL(TransactionDate, '')) ORDER BY TransactionId SEPARATOR '|') FROM EbayTransaction WHERE ChannelAdvisorOrderId = 18303"));
+            Assert.Contains("<OrderID>18303-EBAY</OrderID>", Assert.Single(standIn.Received("POST /ebay/ws/api.dll")));
+        }
+
+        [Fact]
         public void AmazonReportPickupLogsMwsErrorAnswerWithItsStatusTypeRequestIdAndXml()
         {
             const string ERROR = "<ErrorResponse><Error><Type>Sender</Type><Code>AccessDenied</Code><Message>Access denied</Message></Error><RequestId>7a9f-mws</RequestId></ErrorResponse>";
