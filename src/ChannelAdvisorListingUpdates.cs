@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using SyteFen.BLL;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Calvino.IntegrationLibrary.Ftp;
@@ -123,10 +124,10 @@ namespace SyteFen
                     }
                     emailMsg.Append("</ul>");
                     Email.SendErrorEmail(General.ProcessorName, this.TaskName, emailMsg.ToString());
-                    if (this.TaskStatus == TaskStatusEnum.InProcess)
+                    if (this.TaskStatus == TaskStatusEnum.Unkown)
                         this.TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
-                else if (this.TaskStatus == TaskStatusEnum.InProcess)
+                else if (this.TaskStatus == TaskStatusEnum.Unkown)
                 {
                     this.TaskStatus = TaskStatusEnum.Completed;
                 }

@@ -14,9 +14,11 @@ namespace Calvino.EnterpriseLibrary.AppException { }
 namespace Calvino.EnterpriseLibrary.Enums { }
 namespace Calvino.EnterpriseLibrary.SFtp { }
 namespace Calvino.EnterpriseLibrary.Logging { }
+namespace Calvino.EnterpriseLibrary.Xml { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
 namespace Calvino.IntegrationLibrary.ChannelAdvisorApi.AuthAndRepService { }
+namespace Calvino.IntegrationLibrary.Ftp { }
 namespace Calvino.IntegrationLibrary.GlobalFunctions { }
 namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Xml { }
@@ -51,6 +53,7 @@ namespace CalvinoTransactionIntegration { }
 namespace CalvinoTransactionIntegration.PayPal { }
 namespace FTPProcessor { }
 namespace SyteFen.Amazon { }
+namespace SyteFen.ChannelAdvisorApi { }
 namespace SyteFen.DAL { }
 namespace SyteFen.Ebay { }
 namespace SyteFen.EnterpriseLibrary { }

@@ -399,3 +399,25 @@ INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoPara
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
 SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+
+-- issue 18: ChannelAdvisorListingAllUpdates writes the eBay listings (sales channel 10, listed through ChannelAdvisor)
+-- changed since its last file date into its listing file and sends it to /Inventory/ on this machine's FTP server: the
+-- keyboard 18001, whose eBay category comes from its Etilize category.
+INSERT INTO Marketplace (MarketplaceId, Name) SELECT 18001, 'eBay' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Marketplace WHERE Name = 'eBay');
+UPDATE SalesChannel SET ChannelAdvisor = 1, MarketplaceId = (SELECT MarketplaceId FROM Marketplace WHERE Name = 'eBay') WHERE SalesChannelId = 10;
+UPDATE ProductListing SET EtilizeCategoryId = 18001 WHERE ProductListingId = 18001;
+UPDATE ProductListingSalesChannel SET SourceProductId = 18001, MarketplaceClassificationCode = NULL, Active = 1 WHERE ProductListingId = 18001 AND SalesChannelId = 10;
+INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) SELECT MarketplaceId, 18001, '33963' FROM Marketplace WHERE Name = 'eBay';
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
+  (18013, 'ChannelAdvisorListingAllUpdates', 'ChannelAdvisor Listing All Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
+  LogTaskRun = VALUES(LogTaskRun), IsFtp = VALUES(IsFtp), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+DELETE FROM DemoParameter;
+INSERT INTO DemoParameter VALUES (18013, 'EbaySalesChannelId', '10'), (18013, 'WalmartSalesChannelId', '1'), (18013, 'ExportFileName', 'ChannelAdvisorListings'),
+  (18013, 'ExportFilePath', '/tmp/sytefen-svc/channeladvisor/listings/'), (18013, 'ExportNotification', 'listings.team@company.example'),
+  (18013, 'FtpUrl', '127.0.0.1:2121'), (18013, 'FtpUserId', 'ftpuser'), (18013, 'FtpPassword', 'ftppass'), (18013, 'FtpFilePath', '/Inventory/');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);

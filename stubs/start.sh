@@ -12,7 +12,7 @@ mkdir -p "$SVC/ftproot/vendors" && cp -n tests/SyteFen.Tests/VendorFiles/* "$SVC
 mkdir -p "$SVC/standin" && cp -rn tests/SyteFen.Tests/StandInFiles/. "$SVC/standin/"
 mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process"
 cp -n tests/SyteFen.Tests/AmazonReports/* "$SVC/amazon/process/"
-mkdir -p "$SVC/repricer/AmazonExportCmax" "$SVC/ftproot/feedvisor" "$SVC/channeladvisor/tracking" "$SVC/ftproot/Orders" "$SVC/paypal/errors" "$SVC/channeladvisor/WalmartTransactionUpdates" "$SVC/channeladvisor/WalmartProductTypeUpdates"
+mkdir -p "$SVC/repricer/AmazonExportCmax" "$SVC/ftproot/feedvisor" "$SVC/channeladvisor/tracking" "$SVC/ftproot/Orders" "$SVC/ftproot/Inventory" "$SVC/paypal/errors" "$SVC/channeladvisor/WalmartTransactionUpdates" "$SVC/channeladvisor/WalmartProductTypeUpdates"
 mkdir -p /home/sftpuser/paypal && cp -n tests/SyteFen.Tests/VendorFiles/STL-*.CSV /home/sftpuser/paypal/
 dotnet build SyteFen.slnx -c Release -nologo -v q
 out=src/bin/Release/net48

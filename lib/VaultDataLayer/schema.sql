@@ -381,7 +381,8 @@ CREATE TABLE IF NOT EXISTS SalesChannel (
   SalesChannelId INT PRIMARY KEY,
   Name VARCHAR(100) NOT NULL UNIQUE,
   MarketplaceId INT NULL,
-  Active TINYINT(1) NOT NULL DEFAULT 1
+  Active TINYINT(1) NOT NULL DEFAULT 1,
+  ChannelAdvisor TINYINT(1) NOT NULL DEFAULT 0    -- listed through ChannelAdvisor
 );
 
 CREATE TABLE IF NOT EXISTS ProductListingStatusReason (
@@ -1186,3 +1187,7 @@ CREATE TABLE IF NOT EXISTS WalmartOrderTransaction (
   UNIQUE (WalmartOrderLineId, TransactionType, TransactionDate),
   FOREIGN KEY (WalmartOrderLineId) REFERENCES WalmartOrderLine (WalmartOrderLineId)
 );
+
+-- The reason ChannelAdvisorListingAllUpdates gives a listing that eBay took off.
+INSERT INTO ProductListingStatusReason (Description) SELECT 'Excluded – Marketplace Removed Listing' FROM DUAL
+WHERE NOT EXISTS (SELECT 1 FROM ProductListingStatusReason WHERE Description = 'Excluded – Marketplace Removed Listing');

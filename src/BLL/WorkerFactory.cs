@@ -33,7 +33,7 @@ namespace SyteFen.BLL
             _mapping.Add("AmazonRenroTixFeedvisorExport", typeof(FeedvisorExport));
             _mapping.Add("GoogleShoppingListingUpdates", typeof(GoogleShoppingListingUpdates));
             _mapping.Add("ChannelAdvisorGetOrders", typeof(ChannelAdvisorGetOrders));
-            //pending _mapping.Add("ChannelAdvisorListingAllUpdates", typeof(ChannelAdvisorListingUpdates));
+            _mapping.Add("ChannelAdvisorListingAllUpdates", typeof(ChannelAdvisorListingUpdates));
             _mapping.Add("ChannelAdvisorTrackingUpdates", typeof(ChannelAdvisorTrackingUpdates));
             //pending _mapping.Add("CnetGetDataUpdates", typeof(CnetDataUpdates));
             //pending _mapping.Add("CnetLeadUpdates", typeof(CnetLeadUpdates));

@@ -74,5 +74,13 @@ namespace Calvino.EnterpriseLibrary
                 return "";
             return value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? value : "\"" + value.Replace("\"", "\"\"") + "\"";
         }
+
+        /// <summary>
+        /// The date's short date, or empty when it has none (for the dates that the database may leave empty).
+        /// </summary>
+        public static string ToShortDateString(this System.DateTime? value)
+        {
+            return value.HasValue ? value.Value.ToShortDateString() : "";
+        }
     }
 }

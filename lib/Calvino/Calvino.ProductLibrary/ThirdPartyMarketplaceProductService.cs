@@ -30,5 +30,23 @@ namespace Calvino.ProductLibrary
                 return classification;
             }
         }
+
+        /// <summary>
+        /// eBay's category for the listing, found as Walmart's is (debug gets the reason when there is none).
+        /// </summary>
+        public MarketplaceProductClassification GetEbayMarketplaceClassification(int productListingId, int marketplaceId, int? productParentId, int? etilizeProductId,
+            int? etilizeCategoryId, int sourceProductId, ref string debug)
+        {
+            return GetTargetMarketplaceClassification(productListingId, marketplaceId, productParentId, etilizeProductId, etilizeCategoryId, sourceProductId, ref debug);
+        }
+
+        /// <summary>
+        /// Target's item type for the listing, found as Walmart's category is.
+        /// </summary>
+        public MarketplaceProductClassification GetTargetMarketplaceClassification(int productListingId, int marketplaceId, int? productParentId, int? etilizeProductId,
+            int? etilizeCategoryId, int? sourceProductId, ref string debug)
+        {
+            return GetWalmartMarketplaceClassification(productListingId, marketplaceId, productParentId, etilizeProductId, etilizeCategoryId, sourceProductId ?? 0, out debug);
+        }
     }
 }

@@ -78,5 +78,25 @@ namespace VaultDataLayer.Repositories
                 "JOIN ProductListing pl ON pl.ProductListingId = c.ProductListingId LEFT JOIN Product p ON p.ProductId = pl.ProductId",
                 new MySqlParameter("@taskId", taskId)).ToList();
         }
+
+        /// <summary>
+        /// Brings the sales channel's eBay listings up to date as CreateWalmartInventoryListings does; with
+        /// getAllClassifications their eBay categories are cleared, to be assigned again.
+        /// </summary>
+        public void CreateEbayInventoryListings(int taskId, int salesChannelId, bool getAllClassifications, DateTime runDate, int userId)
+        {
+            if (getAllClassifications)
+                Context.Database.ExecuteSqlCommand("UPDATE ProductListingSalesChannel SET MarketplaceClassificationCode = NULL WHERE SalesChannelId = @salesChannelId",
+                    new MySqlParameter("@salesChannelId", salesChannelId));
+            CreateWalmartInventoryListings(taskId, salesChannelId, false, runDate, userId);
+        }
+
+        /// <summary>
+        /// Brings the sales channel's Target listings up to date as the eBay ones.
+        /// </summary>
+        public void CreateTargetInventoryListings(int taskId, int salesChannelId, bool getAllClassifications, DateTime runDate, int userId)
+        {
+            CreateEbayInventoryListings(taskId, salesChannelId, getAllClassifications, runDate, userId);
+        }
     }
 }

@@ -14,6 +14,7 @@ namespace VaultDbModel
         public string Name { get; set; }
         public int? MarketplaceId { get; set; }
         public bool Active { get; set; }
+        public bool ChannelAdvisor { get; set; }
     }
 
     /// <summary>

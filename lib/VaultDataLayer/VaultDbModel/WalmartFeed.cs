@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -69,6 +70,8 @@ namespace VaultDbModel
         public int? CreateUser { get; set; }
         public DateTime? ModifyDate { get; set; }
         public int? ModifyUser { get; set; }
+        public DateTime? ProductModifyDate { get; set; }
+        public int? ProductListingStatusReasonId { get; set; }
 
         [NotMapped]
         public ObjectState ObjectState { get; set; }
@@ -98,6 +101,8 @@ namespace VaultDbModel
 
         [NotMapped]
         public ObjectState ObjectState { get; set; }
+
+        public virtual ICollection<ProductListingSalesChannel> ProductListingSalesChannels { get; set; }
     }
 
     [Table("ProductListingStatus")]
