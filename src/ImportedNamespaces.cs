@@ -20,9 +20,12 @@ namespace Calvino.EnterpriseLibrary.ProductData.Services { }
 namespace Calvino.EnterpriseLibrary.ProductDataModel { }
 namespace Calvino.EnterpriseLibrary.SFtp { }
 namespace Calvino.EnterpriseLibrary.Web { }
+namespace Calvino.EnterpriseLibrary.Xml { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
 namespace Calvino.IntegrationLibrary.Amazon.Reports { }
+namespace Calvino.IntegrationLibrary.ChannelAdvisorApi.AuthAndRepService { }
+namespace Calvino.IntegrationLibrary.Ftp { }
 namespace Calvino.IntegrationLibrary.GlobalFunctions { }
 namespace Calvino.IntegrationLibrary.JetMarketplace { }
 namespace Calvino.IntegrationLibrary.Json { }
@@ -68,7 +71,9 @@ namespace CalvinoVendorIntegration.BLL { }
 namespace CalvinoVendorIntegration.WynitOrderConfirmation { }
 namespace CalvinoVendorIntegration.WynitOrderUpdate { }
 namespace CalvinoVendorIntegration.WynitPurchaseOrder { }
+namespace FTPProcessor { }
 namespace SyteFen.Amazon { }
+namespace SyteFen.ChannelAdvisorApi { }
 namespace SyteFen.DAL { }
 namespace SyteFen.Ebay { }
 namespace SyteFen.EnterpriseLibrary { }

@@ -881,3 +881,134 @@ INSERT INTO DemoParameter VALUES (12009, 'FtpUrl', '127.0.0.1:2121'), (12009, 'F
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
 SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+
+
+-- issue 18: the repricer exports (AppEagle, CMAX, Feedvisor) write their files under /tmp/sytefen-svc/repricer/<task>/;
+-- Feedvisor's goes to /feedvisor/ on this machine's FTP server. The repricers' settings of the Amazon listings 7001,
+-- 6101 and 6104, and of listing 18001 (a keyboard) on eBay (sales channel 10) and Rakuten.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate) VALUES
+  (18001, 'AmazonExportCmax', 'Amazon Export CMAX', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01'),
+  (18002, 'AmazonRenroTixAppEagle', 'Amazon RenroTix AppEagle', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01'),
+  (18003, 'EbayAppEagleExport', 'eBay AppEagle Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01'),
+  (18004, 'RakutenAppEagleExport', 'Rakuten AppEagle Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01'),
+  (18005, 'AmazonRenroTixFeedvisorExport', 'Amazon RenroTix Feedvisor Export', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01'),
+  (18006, 'GoogleShoppingListingUpdates', 'Google Shopping Listing Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 0, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
+  LogTaskRun = VALUES(LogTaskRun), IsFtp = VALUES(IsFtp), LastRunDate = VALUES(LastRunDate);
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (10, 'eBay'), (18001, 'Rakuten');
+INSERT IGNORE INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES (18001, 'Logitech', 'K120', 'Keyboard K120', '097855070001', '2026-12-01', 1);
+REPLACE INTO ProductListing (ProductListingId, ProductId, ListPrice, ModifyDate) VALUES (18001, 18001, 14.99, '2026-12-01');
+INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES
+  (18001, 10, 'CALVINO18001', 14.99, 7), (18001, 18001, 'CALVINO18001', 15.49, 7);
+REPLACE INTO ProductListingRepricer (ProductListingSalesChannelId, MinPrice, MaxPrice, ManualPrice, StrategyId, Managed)
+SELECT ProductListingSalesChannelId, ListPrice - 1, ListPrice + 5, NULL, 3, 1 FROM ProductListingSalesChannel
+WHERE (SalesChannelId = 2 AND ProductListingId IN (7001, 6101, 6104)) OR (ProductListingId = 18001 AND SalesChannelId <> 18002);
+-- GoogleShoppingListingUpdates: the keyboard on the web store's Google Shopping feed 1, written to /tmp/sytefen-svc/google/
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (18002, 'BuyCALVINO');
+INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (18001, 18002, 'CALVINO18001', 13.99, 7);
+REPLACE INTO ProductListingShoppingFeed (ProductListingShoppingFeedId, ShoppingFeedId, ProductListingSalesChannelId, GoogleProductCategory, GoogleProductType, Link, ImageLink)
+SELECT 18001, 1, ProductListingSalesChannelId, 'Electronics > Electronics Accessories > Computer Components > Input Devices > Keyboards', 'Keyboards',
+  'https://www.buycalvino.example/p/18001', 'https://www.buycalvino.example/img/18001.jpg' FROM ProductListingSalesChannel WHERE ProductListingId = 18001 AND SalesChannelId = 18002;
+DELETE FROM DemoParameter;
+INSERT INTO DemoParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
+JOIN (SELECT 'ExportFilePath' ParamName, '/tmp/sytefen-svc/repricer/{task}/' ParamValue UNION ALL SELECT 'ExportFileName', '{task}' UNION ALL
+      SELECT 'ExportNotification', 'pricing.team@company.example') p WHERE t.TaskId BETWEEN 18001 AND 18005;
+INSERT INTO DemoParameter VALUES (18001, 'SalesChannelId', '2'), (18002, 'SalesChannelId', '2'), (18003, 'SalesChannelId', '10'),
+  (18004, 'SalesChannelId', '18001'), (18005, 'SalesChannelId', '2'), (18002, 'AppEagleMarketplaceId', '1'),
+  (18003, 'AppEagleMarketplaceId', '3'), (18004, 'AppEagleMarketplaceId', '4'), (18005, 'FtpUrl', '127.0.0.1:2121'),
+  (18005, 'FtpUserId', 'ftpuser'), (18005, 'FtpPassword', 'ftppass'), (18005, 'FtpFilePath', '/feedvisor/'),
+  (18006, 'ShoppingFeedId', '1'), (18006, 'ExportFilePath', '/tmp/sytefen-svc/google/'), (18006, 'ExportFileName', 'GoogleShopping');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+
+-- issue 18: ChannelAdvisorGetOrders and ChannelAdvisorTrackingUpdates call the stand-in's /channeladvisor (the files of
+-- StandInFiles/POST/channeladvisor: order 18301, sold on eBay). For the tracking updates: CA order 18302, whose vendor
+-- shipped its keyboard in one UPS package, and CA order 18303, shipped in two FedEx packages (its rows go to
+-- ChannelAdvisor's order FTP folder, /Orders/ on this machine). PayPalTransactionUpdates: PayPal's settlement report
+-- (VendorFiles/STL-20261217.01.009.CSV, in /home/sftpuser/paypal/ on the SFTP server) pays order 18302 and refunds 18303. EbayTransactionUpdates: eBay's Trading API (the stand-in's
+-- /ebay/ws/api.dll) gives the payment and a partial refund of order 18303, changed today.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (18007, 'ChannelAdvisorGetOrders', 'ChannelAdvisor Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01'),
+  (18008, 'ChannelAdvisorTrackingUpdates', 'ChannelAdvisor Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (18009, 'PayPalTransactionUpdates', 'PayPal Transaction Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (18012, 'EbayTransactionUpdates', 'eBay Transaction Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
+  LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
+UPDATE Task SET LastFileDate = '2026-01-01', IsFtp = 1 WHERE TaskId = 18009;
+DELETE FROM DemoParameter;
+INSERT INTO DemoParameter SELECT t.TaskId, p.ParamName, p.ParamValue FROM Task t
+JOIN (SELECT 'DeveloperKey' ParamName, 'demo-developer-key' ParamValue UNION ALL SELECT 'Password', 'demo-password' UNION ALL
+      SELECT 'AccountId', 'a1b2c3d4-0000-4000-8000-000000018000') p WHERE t.TaskId IN (18007, 18008);
+INSERT INTO DemoParameter VALUES (18007, 'EbayEstimatedEarningsMultiplier', '0.88'), (18007, 'EbayPayPalMarkup', '0.03'),
+  (18008, 'ExportFilePath', '/tmp/sytefen-svc/channeladvisor/tracking/'), (18009, 'FtpUrl', '127.0.0.1'), (18009, 'FtpUserId', 'sftpuser'),
+  (18009, 'FtpPassword', 'sftppass'), (18009, 'FtpFilePath', '/home/sftpuser/paypal/'), (18009, 'FtpPartialFileName', 'STL-'),
+  (18009, 'LocalFilePath', '/tmp/sytefen-svc/paypal/'), (18009, 'ErrorFilePath', '/tmp/sytefen-svc/paypal/errors/');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+DELETE l FROM ChannelAdvisorOrderLine l WHERE l.ChannelAdvisorOrderId IN (18301, 18302, 18303);
+DELETE FROM EbayTransaction WHERE ChannelAdvisorOrderId IN (18301, 18302, 18303);
+DELETE FROM ChannelAdvisorOrder WHERE ChannelAdvisorOrderId IN (18301, 18302, 18303);
+DELETE i FROM VendorOrderPackageItem i WHERE i.VendorOrderPackageId IN (18302, 18303, 18304);
+DELETE FROM VendorOrderPackage WHERE VendorOrderPackageId IN (18302, 18303, 18304);
+REPLACE INTO `Order` (OrderId, MarketplaceOrderId, SalesChannelId, OrderDate, CreateDate, CreateUser) VALUES
+  (18302, '18302', 10, '2026-12-15', NOW(), 1), (18303, '18303', 10, '2026-12-15', NOW(), 1);
+REPLACE INTO VendorOrder (VendorOrderId, OrderId, VendorId, VendorOrderNo, Status) VALUES (18302, 18302, 1, 'W18-VO-1', 'Shipped'), (18303, 18303, 1, 'W18-VO-2', 'Shipped');
+INSERT INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, CarrierDescription, ShipDate) VALUES
+  (18302, 18302, '1ZW18A000000000001', 'UPSG', 'UPS Ground', '2026-12-16'),
+  (18303, 18303, '770018000001', 'FDXG', 'FedEx Ground', '2026-12-16'), (18304, 18303, '770018000002', 'FDXG', 'FedEx Ground', '2026-12-16');
+INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (18302, 'K120', 1), (18303, 'K120', 1), (18304, 'K-120', 1);
+INSERT INTO ChannelAdvisorOrder (ChannelAdvisorOrderId, ClientOrderIdentifier, SalesChannelId, ItemSaleSource, OrderStatus, ShippingStatus, OrderRefundStatus, ShippingClass, OrderTotal, OrderDate, InternalOrderId, CreateDate) VALUES
+  (18302, '18302-EBAY', 10, 'EBAY_FIXEDPRICE', 'Cleared', 'Unshipped', 'NoRefunds', 'Ground', 14.99, '2026-12-15', 18302, NOW()),
+  (18303, '18303-EBAY', 10, 'EBAY_FIXEDPRICE', 'Cleared', 'Unshipped', 'NoRefunds', 'Standard', 29.98, '2026-12-15', 18303, NOW());
+UPDATE ChannelAdvisorOrder SET ModifyDate = NOW() WHERE ChannelAdvisorOrderId = 18303;
+INSERT INTO ChannelAdvisorOrderLine (ChannelAdvisorOrderId, LineItemId, Sku, MfgPartNo, Title, Quantity, UnitPrice) VALUES
+  (18302, 1830201, '18001', 'K120', 'Logitech Keyboard K120', 1, 14.99), (18303, 1830301, '18001', 'K120', 'Logitech Keyboard K120', 2, 14.99);
+
+-- issue 18: WalmartTransactionUpdates and WalmartProductTypeUpdates download ChannelAdvisor's Walmart reports from /vendors/
+-- on this machine's FTP server (start.sh puts VendorFiles/CA_Walmart_* there): the sale and commission of Walmart order
+-- 1796277083023, and Walmart's product types of listings 6001 and 5004 on the Walmart sales channel.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
+  (18010, 'WalmartTransactionUpdates', 'Walmart Transaction Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01'),
+  (18011, 'WalmartProductTypeUpdates', 'Walmart Product Type Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
+  LogTaskRun = VALUES(LogTaskRun), IsFtp = VALUES(IsFtp), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+DELETE t FROM WalmartOrderTransaction t JOIN WalmartOrderLine l ON l.WalmartOrderLineId = t.WalmartOrderLineId WHERE l.WalmartOrderId = 9001;
+DELETE FROM DemoParameter;
+INSERT INTO DemoParameter SELECT t.TaskId, p.ParamName, REPLACE(p.ParamValue, '{task}', t.Name) FROM Task t
+JOIN (SELECT 'FtpUrl' ParamName, '127.0.0.1:2121' ParamValue UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL SELECT 'FtpPassword', 'ftppass' UNION ALL
+      SELECT 'FtpFilePath', '/vendors/' UNION ALL SELECT 'LocalFilePath', '/tmp/sytefen-svc/channeladvisor/{task}/' UNION ALL
+      SELECT 'SalesChannelId', '1' UNION ALL SELECT 'MarketplaceId', '3') p WHERE t.TaskId IN (18010, 18011);
+INSERT INTO DemoParameter VALUES (18010, 'FtpPartialFileName', 'CA_Walmart_Transactions_'), (18011, 'FtpPartialFileName', 'CA_Walmart_Product_Type_Report_');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+
+-- issue 18: ChannelAdvisorListingAllUpdates writes the eBay listings (sales channel 10, listed through ChannelAdvisor)
+-- changed since its last file date into its listing file and sends it to /Inventory/ on this machine's FTP server: the
+-- keyboard 18001, whose eBay category comes from its Etilize category.
+INSERT INTO Marketplace (MarketplaceId, Name) SELECT 18001, 'eBay' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Marketplace WHERE Name = 'eBay');
+UPDATE SalesChannel SET ChannelAdvisor = 1, MarketplaceId = (SELECT MarketplaceId FROM Marketplace WHERE Name = 'eBay') WHERE SalesChannelId = 10;
+UPDATE ProductListing SET EtilizeCategoryId = 18001 WHERE ProductListingId = 18001;
+UPDATE ProductListingSalesChannel SET SourceProductId = 18001, MarketplaceClassificationCode = NULL, Active = 1 WHERE ProductListingId = 18001 AND SalesChannelId = 10;
+INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) SELECT MarketplaceId, 18001, '33963' FROM Marketplace WHERE Name = 'eBay';
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
+  (18013, 'ChannelAdvisorListingAllUpdates', 'ChannelAdvisor Listing All Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes), Active = VALUES(Active),
+  LogTaskRun = VALUES(LogTaskRun), IsFtp = VALUES(IsFtp), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+DELETE FROM DemoParameter;
+INSERT INTO DemoParameter VALUES (18013, 'EbaySalesChannelId', '10'), (18013, 'WalmartSalesChannelId', '1'), (18013, 'ExportFileName', 'ChannelAdvisorListings'),
+  (18013, 'ExportFilePath', '/tmp/sytefen-svc/channeladvisor/listings/'), (18013, 'ExportNotification', 'listings.team@company.example'),
+  (18013, 'FtpUrl', '127.0.0.1:2121'), (18013, 'FtpUserId', 'ftpuser'), (18013, 'FtpPassword', 'ftppass'), (18013, 'FtpFilePath', '/Inventory/');
+INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
+SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);

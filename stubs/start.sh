@@ -28,6 +28,8 @@ cp -n tests/SyteFen.Tests/RakutenFiles/NewProducts_* "$SVC/ftproot/NewSku/Result
   (cd tests/SyteFen.Tests/RakutenFiles && python3 -m zipfile -c "$SVC/ftproot/rakuten/payments/Payments_20261217.zip" PaymentReport.txt)
 mkdir -p "$SVC/ftproot/flxpoint/orders" "$SVC/flxpoint/orders" && cp -n tests/SyteFen.Tests/FlxpointFiles/* "$SVC/ftproot/flxpoint/orders/"
 mkdir -p "$SVC/ftproot/newegg" "$SVC/newegg/exports" && cp -n tests/SyteFen.Tests/NeweggReports/* "$SVC/ftproot/newegg/"
+mkdir -p "$SVC/repricer/AmazonExportCmax" "$SVC/ftproot/feedvisor" "$SVC/channeladvisor/tracking" "$SVC/ftproot/Orders" "$SVC/ftproot/Inventory" "$SVC/paypal/errors" "$SVC/channeladvisor/WalmartTransactionUpdates" "$SVC/channeladvisor/WalmartProductTypeUpdates"
+mkdir -p /home/sftpuser/paypal && cp -n tests/SyteFen.Tests/VendorFiles/STL-*.CSV /home/sftpuser/paypal/
 dotnet build SyteFen.slnx -c Release -nologo -v q
 out=src/bin/Release/net48
 cp src/Processor.config.xml $out/

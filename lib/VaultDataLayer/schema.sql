@@ -410,7 +410,8 @@ CREATE TABLE IF NOT EXISTS SalesChannel (
   SalesChannelId INT PRIMARY KEY,
   Name VARCHAR(100) NOT NULL UNIQUE,
   MarketplaceId INT NULL,
-  Active TINYINT(1) NOT NULL DEFAULT 1
+  Active TINYINT(1) NOT NULL DEFAULT 1,
+  ChannelAdvisor TINYINT(1) NOT NULL DEFAULT 0    -- listed through ChannelAdvisor
 );
 
 CREATE TABLE IF NOT EXISTS ProductListingStatusReason (
@@ -1901,3 +1902,101 @@ CREATE OR REPLACE VIEW NewWavePriceAvailability AS
 SELECT VendorSku, VendorName AS MfgName, Item AS MfgPartNo, Description1 AS Description, NULL AS Upc, Category AS CategoryCode, Category,
        SellPrice AS Cost, Quantity AS QtyAvailable
 FROM NewWavePriceAvailabilityImport;
+
+-- issue 18
+-- The repricers' settings of a sales channel's listing (AppEagle, CMAX, Feedvisor): its floor and ceiling prices, the
+-- price set by hand, the repricer's strategy (CMAX: repricing model) and whether the repricer manages it.
+CREATE TABLE IF NOT EXISTS ProductListingRepricer (
+  ProductListingSalesChannelId INT PRIMARY KEY,
+  MinPrice DECIMAL(12,2) NOT NULL,
+  MaxPrice DECIMAL(12,2) NOT NULL,
+  ManualPrice DECIMAL(12,2) NULL,
+  StrategyId INT NOT NULL DEFAULT 0,
+  Managed INT NOT NULL DEFAULT 1
+);
+
+-- The listings sent to the shopping feeds (Google Shopping): a sales channel's listing, with Google's category and the
+-- company's product type for it, and its page and image on the company's web store.
+CREATE TABLE IF NOT EXISTS ProductListingShoppingFeed (
+  ProductListingShoppingFeedId INT AUTO_INCREMENT PRIMARY KEY,
+  ShoppingFeedId INT NOT NULL,
+  ProductListingSalesChannelId INT NOT NULL,
+  GoogleProductCategory VARCHAR(255) NULL,
+  GoogleProductType VARCHAR(255) NULL,
+  Link VARCHAR(1000) NULL,
+  ImageLink VARCHAR(1000) NULL,
+  Active TINYINT(1) NOT NULL DEFAULT 1
+);
+
+-- ChannelAdvisor's orders (ChannelAdvisorOrderId: its order id) and their lines as its order service last gave them:
+-- the sales channel they were sold on, their status, refund status and shipping class, the internal order, and each
+-- line's estimated earnings (its amount times the channel's earnings multiplier).
+CREATE TABLE IF NOT EXISTS ChannelAdvisorOrder (
+  ChannelAdvisorOrderId INT PRIMARY KEY,
+  ClientOrderIdentifier VARCHAR(100) NULL,
+  SalesChannelId INT NULL,
+  ItemSaleSource VARCHAR(50) NULL,
+  OrderStatus VARCHAR(50) NULL,                   -- its payment status: Pending, Cleared, ...
+  ShippingStatus VARCHAR(50) NULL,                -- Unshipped, PartiallyShipped, Shipped
+  OrderRefundStatus VARCHAR(50) NULL,
+  ShippingClass VARCHAR(50) NULL,
+  OrderTotal DECIMAL(12,2) NULL,
+  OrderDate DATETIME NULL,
+  InternalOrderId INT NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+
+CREATE TABLE IF NOT EXISTS ChannelAdvisorOrderLine (
+  ChannelAdvisorOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  ChannelAdvisorOrderId INT NOT NULL,
+  LineItemId INT NOT NULL,
+  Sku VARCHAR(100) NULL,
+  MfgPartNo VARCHAR(100) NULL,
+  Title VARCHAR(500) NULL,
+  Quantity INT NULL,
+  UnitPrice DECIMAL(12,2) NULL,
+  EstimatedEarnings DECIMAL(12,2) NULL,
+  UNIQUE (ChannelAdvisorOrderId, LineItemId),
+  FOREIGN KEY (ChannelAdvisorOrderId) REFERENCES ChannelAdvisorOrder (ChannelAdvisorOrderId)
+);
+
+-- PayPal's settlement report rows (its "SB" lines) as PayPalTransactionUpdates stages them (amounts in cents), and the
+-- PayPal payments (CR) and refunds (DR) of the eBay orders sold through ChannelAdvisor (PayPal's invoice id: the
+-- order's client order identifier).
+CREATE TABLE IF NOT EXISTS PayPalSettlementTransaction (
+  TransactionId VARCHAR(50), InvoiceId VARCHAR(100), PayPalReferenceId VARCHAR(50), PayPalReferenceIdType VARCHAR(10),
+  TransactionEventCode VARCHAR(10), TransactionInitiationDate VARCHAR(30), TransactionCompletionDate VARCHAR(30),
+  TransactionCreditDebit VARCHAR(5), GrossTransactionAmount BIGINT, GrossTransactionCurrency VARCHAR(5), FeeCreditDebit VARCHAR(5),
+  FeeAmount BIGINT, FeeCurrency VARCHAR(5), CustomField VARCHAR(255));
+
+CREATE TABLE IF NOT EXISTS EbayTransaction (
+  EbayTransactionId INT AUTO_INCREMENT PRIMARY KEY,
+  ChannelAdvisorOrderId INT NOT NULL,
+  TransactionId VARCHAR(50) NOT NULL UNIQUE,
+  TransactionType VARCHAR(50) NOT NULL,           -- Payment or Refund
+  Amount DECIMAL(12,2) NOT NULL,
+  FeeAmount DECIMAL(12,2) NULL,
+  TransactionDate DATETIME NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL
+);
+
+-- ChannelAdvisor's Walmart transaction report: each Walmart order line's sales, refunds and fees as Walmart settled them
+-- (the order's PaymentAmount and PaymentDate sum them up).
+CREATE TABLE IF NOT EXISTS WalmartOrderTransaction (
+  WalmartOrderTransactionId INT AUTO_INCREMENT PRIMARY KEY,
+  WalmartOrderLineId INT NOT NULL,
+  TransactionType VARCHAR(50) NOT NULL,
+  TransactionDate DATETIME NOT NULL,
+  Amount DECIMAL(12,2) NOT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  UNIQUE (WalmartOrderLineId, TransactionType, TransactionDate),
+  FOREIGN KEY (WalmartOrderLineId) REFERENCES WalmartOrderLine (WalmartOrderLineId)
+);
+
+-- The reason ChannelAdvisorListingAllUpdates gives a listing that eBay took off.
+INSERT INTO ProductListingStatusReason (Description) SELECT 'Excluded – Marketplace Removed Listing' FROM DUAL
+WHERE NOT EXISTS (SELECT 1 FROM ProductListingStatusReason WHERE Description = 'Excluded – Marketplace Removed Listing');

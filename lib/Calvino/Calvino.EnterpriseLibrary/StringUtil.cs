@@ -35,6 +35,14 @@ namespace Calvino.EnterpriseLibrary
         }
 
         /// <summary>
+        /// The value's letters and digits only.
+        /// </summary>
+        public static string StripNonAlphaNumericCharacters(this string value)
+        {
+            return value.ToStringAlphaNumericOnly();
+        }
+
+        /// <summary>
         /// The value as it is stored: trimmed, and null when it is empty.
         /// </summary>
         public static string ToStringForDatabase(this string value)
@@ -93,6 +101,14 @@ namespace Calvino.EnterpriseLibrary
         {
             xml = Regex.Replace(xml, @"\s+xmlns(:\w+)?\s*=\s*(""[^""]*""|'[^']*')", "");
             return Regex.Replace(xml, @"<(/?)\w+:", "<$1");
+        }
+
+        /// <summary>
+        /// The date's short date, or empty when it has none (for the dates that the database may leave empty).
+        /// </summary>
+        public static string ToShortDateString(this System.DateTime? value)
+        {
+            return value.HasValue ? value.Value.ToShortDateString() : "";
         }
     }
 }

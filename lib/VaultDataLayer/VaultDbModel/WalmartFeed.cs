@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -73,6 +74,7 @@ namespace VaultDbModel
         public int? CreateUser { get; set; }
         public DateTime? ModifyDate { get; set; }
         public int? ModifyUser { get; set; }
+        public int? ProductListingStatusReasonId { get; set; }
 
         [NotMapped]
         public ObjectState ObjectState { get; set; }
@@ -104,6 +106,8 @@ namespace VaultDbModel
 
         [NotMapped]
         public ObjectState ObjectState { get; set; }
+
+        public virtual ICollection<ProductListingSalesChannel> ProductListingSalesChannels { get; set; }
     }
 
     [Table("ProductListingStatus")]
