@@ -11,12 +11,16 @@ namespace Calvino.DataLayer.Managers { }
 namespace Calvino.DataLayer.Web { }
 namespace Calvino.EmailLibrary { }
 namespace Calvino.EnterpriseLibrary.AppException { }
+namespace Calvino.EnterpriseLibrary.Configuration { }
 namespace Calvino.EnterpriseLibrary.Enums { }
+namespace Calvino.EnterpriseLibrary.Integration { }
 namespace Calvino.EnterpriseLibrary.SFtp { }
 namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
 namespace Calvino.IntegrationLibrary.GlobalFunctions { }
+namespace Calvino.Order.BLL { }
+namespace Calvino.Order.Entities { }
 namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Xml { }
 namespace Calvino.ProductLibrary.Essendant { }
@@ -61,5 +65,6 @@ namespace SyteFen.Rakutan { }
 namespace SyteFen.Shared { }
 namespace SyteFen.Walmart { }
 namespace SyteFen.Winsoft { }
+namespace VaultDataLayer.HelperClasses { }
 namespace SyteFen.Wynit { }
 namespace WinSCPnet { }

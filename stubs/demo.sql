@@ -291,3 +291,55 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 -- Walmart's payment of its order 1796277083023 (less a fee), and a payment of an order the company doesn't have
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
+
+-- issue 20: the Jet jobs (MarketplaceProcessor). Jet's API is the stand-in's /jet (src/3P.Config; its answers in
+-- tests/SyteFen.Tests/StandInFiles/*/jet). The Jet sales channel; a mouse (listing 20505, with vendor stock and a UPC)
+-- that JetListingAllUpdates lists on Jet, and a listing 20506 on Jet that Jet's status report says is archived;
+-- Jet order JET-20504 (internal order 20504) whose vendor shipped it by UPS; return RET20502 and the refund of order
+-- JET-20503 that the company completed. Loading this again sets them back.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate, LastFileDate) VALUES
+  (20001, 'JetGetOrders', 'Jet Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', '2026-01-01'),
+  (20002, 'JetListingAllUpdates', 'Jet Listing All Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
+  (20003, 'JetProductSync', 'Jet Product Sync', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
+  (20004, 'JetProcessTrackingUpdates', 'Jet Process Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', '2026-01-01'),
+  (20005, 'JetGetReturns', 'Jet Get Returns', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
+  (20006, 'JetGetRefunds', 'Jet Get Refunds', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+INSERT INTO SalesChannel (SalesChannelId, Name) VALUES (20501, 'Jet') ON DUPLICATE KEY UPDATE Name = VALUES(Name);
+INSERT IGNORE INTO ProductListingStatusReason (ProductListingStatusReasonId, Description) VALUES
+  (20501, 'Archived/Unavailable for Purchase'), (20502, 'Not Authorized for Marketplace/SalesChannel');
+DELETE FROM ProductListingSalesChannelReject WHERE ProductListingSalesChannelId IN (SELECT ProductListingSalesChannelId FROM ProductListingSalesChannel WHERE ProductListingId IN (20505, 20506));
+DELETE FROM ProductListingSalesChannel WHERE ProductListingId IN (20505, 20506);
+REPLACE INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CreateDate, CreateUser) VALUES
+  (20505, 'Logitech', '910-JET20505', 'Logitech wireless mouse', '097855205050', NOW(), 1), (20506, 'Logitech', '920-JET20506', 'Logitech keyboard', '097855205067', NOW(), 1);
+REPLACE INTO ProductListing (ProductListingId, ProductId, ProductParentId, ProductListingStatusId, MfgPartNo, ListPrice, ModifyDate) VALUES
+  (20505, 20505, 20505, 2, '910-JET20505', 19.99, NOW()), (20506, 20506, 20506, 4, '920-JET20506', 29.99, NOW());
+REPLACE INTO VendorProduct (VendorProductId, VendorId, VendorSku, MfgPartNo, QtyAvailable, ProductId) VALUES (20505, 1, 'JET20505', '910-JET20505', 7, 20505);
+INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, ListPrice, Quantity, ProductListingStatusId)
+  VALUES (20506, 20506, 20501, 29.99, 0, 3);
+DELETE i FROM JetOrderItem i JOIN JetOrder o ON o.JetOrderId = i.JetOrderId WHERE o.merchant_order_id IN ('JET-20501', 'JET-20504');
+DELETE FROM JetOrder WHERE merchant_order_id IN ('JET-20501', 'JET-20504');
+REPLACE INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES (20504, 'JET-20504', '2026-12-15', NOW(), 1);
+INSERT INTO JetOrder (JetOrderId, merchant_order_id, status, order_placed_date, InternalOrderId, CreatedDate, ModifiedDate)
+  VALUES (20504, 'JET-20504', 'inprogress', '2026-12-15 10:00', 20504, NOW(), NOW());
+INSERT INTO JetOrderItem (JetOrderId, order_item_id, merchant_sku, request_order_quantity, base_price) VALUES (20504, 'OI-20504-1', '20505', 1, 19.99);
+DELETE FROM VendorOrderPackageItem WHERE VendorOrderPackageId = 20504;
+DELETE FROM VendorOrderPackage WHERE VendorOrderPackageId = 20504;
+REPLACE INTO VendorOrder (VendorOrderId, OrderId, VendorId, Status) VALUES (20504, 20504, 1, 'Shipped');
+INSERT INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (20504, 20504, '1Z999AA10000020504', 'UPSG', NOW());
+INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (20504, '910-JET20505', 1);
+INSERT IGNORE INTO MarketplaceVendorCarrierXref VALUES ('Jet', 1, 'UPSG', 'UPS Ground', 'UPS');
+DELETE i FROM JetReturnItemRequest i JOIN JetReturn r ON r.JetReturnId = i.JetReturnId WHERE r.jet_return_id IN ('RET20501', 'RET20502');
+DELETE i FROM JetReturnItemResponse i JOIN JetReturn r ON r.JetReturnId = i.JetReturnId WHERE r.jet_return_id IN ('RET20501', 'RET20502');
+DELETE FROM JetReturn WHERE jet_return_id IN ('RET20501', 'RET20502');
+INSERT INTO JetReturn (JetReturnId, jet_return_id, merchant_return_authorization_id, merchant_order_id, alt_order_id, return_status, agree_to_return_charge, CreatedDate, ModifiedDate)
+  VALUES (20502, 'RET20502', 'MRA20502', 'JET-20502', '20502', 'complete', 0, NOW(), NOW());
+INSERT INTO JetReturnItemResponse (JetReturnId, alt_order_item_id, total_quantity_returned, order_return_refund_qty, return_refund_feedback, principal, tax, shipping_cost, shipping_tax, CreatedDate, ModifiedDate)
+  VALUES (20502, '20502', 1, 1, 'item returned', 19.99, 0, 0, 0, NOW(), NOW()), (20502, '20503', 1, 1, 'item returned', 9.5, 0, 0, 0, NOW(), NOW());
+DELETE i FROM JetRefundItem i JOIN JetRefund f ON f.JetRefundId = i.JetRefundId WHERE f.merchant_order_id IN ('JET-20501', 'JET-20503');
+DELETE FROM JetRefund WHERE merchant_order_id IN ('JET-20501', 'JET-20503');
+INSERT INTO JetRefund (JetRefundId, merchant_order_id, alt_refund_id, refund_status, CreatedDate, ModifiedDate) VALUES (20503, 'JET-20503', 'ALT20503', 'complete', NOW(), NOW());
+INSERT INTO JetRefundItem (JetRefundId, order_item_id, alt_order_item_id, order_return_refund_qty, refund_reason, refund_feedback, principal, tax, shipping_cost, shipping_tax, CreatedDate, ModifiedDate)
+  VALUES (20503, 'OI-20503-1', '20503', 1, 'damaged', 'item damaged', 12.5, 1, 0, 0, NOW(), NOW());

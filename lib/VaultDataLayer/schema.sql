@@ -1091,3 +1091,129 @@ CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL
 );
+
+-- issue 20
+-- Jet: the orders and their items as Jet's API gives them (merchant_sku: the product listing's id), with the company's
+-- order and order lines; the returns (the items asked back, and the merchant's answer), the refunds; and the reasons a
+-- sales channel gave for refusing a listing.
+INSERT IGNORE INTO ProductListingStatus (ProductListingStatusId, Description) VALUES (3, 'PENDING'), (4, 'INACTIVE');
+
+CREATE TABLE IF NOT EXISTS JetOrder (
+  JetOrderId INT AUTO_INCREMENT PRIMARY KEY,
+  merchant_order_id VARCHAR(50) NOT NULL UNIQUE,
+  reference_order_id VARCHAR(50) NULL,
+  status VARCHAR(30) NOT NULL,
+  order_placed_date DATETIME NULL,
+  InternalOrderId INT NULL,
+  CreatedDate DATETIME NOT NULL,
+  ModifiedDate DATETIME NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS JetOrderItem (
+  JetOrderItemId INT AUTO_INCREMENT PRIMARY KEY,
+  JetOrderId INT NOT NULL,
+  order_item_id VARCHAR(50) NOT NULL,
+  merchant_sku VARCHAR(50) NOT NULL,
+  request_order_quantity INT NOT NULL,
+  base_price DECIMAL(12,2) NOT NULL,
+  OrderLineId INT NULL,
+  UNIQUE (JetOrderId, order_item_id),
+  FOREIGN KEY (JetOrderId) REFERENCES JetOrder (JetOrderId)
+);
+
+CREATE TABLE IF NOT EXISTS JetReturn (
+  JetReturnId INT AUTO_INCREMENT PRIMARY KEY,
+  jet_return_id VARCHAR(50) NOT NULL,
+  merchant_return_authorization_id VARCHAR(50) NULL,
+  reference_return_authorization_id VARCHAR(50) NULL,
+  alt_return_authorization_id VARCHAR(50) NULL,
+  merchant_order_id VARCHAR(50) NOT NULL,
+  reference_order_id VARCHAR(50) NULL,
+  alt_order_id VARCHAR(50) NULL,
+  return_status VARCHAR(30) NULL,
+  return_date VARCHAR(40) NULL,
+  completed_date VARCHAR(40) NULL,
+  agree_to_return_charge TINYINT(1) NULL,
+  merchant_return_charge DOUBLE NULL,
+  return_charge_feedback VARCHAR(255) NULL,
+  refund_without_return VARCHAR(10) NULL,
+  shipping_carrier VARCHAR(50) NULL,
+  tracking_number VARCHAR(100) NULL,
+  CreatedDate DATETIME NOT NULL,
+  ModifiedDate DATETIME NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS JetReturnItemRequest (
+  JetReturnItemRequestId INT AUTO_INCREMENT PRIMARY KEY,
+  JetReturnId INT NOT NULL,
+  order_item_id VARCHAR(50) NULL,
+  alt_order_item_id VARCHAR(50) NULL,
+  merchant_sku VARCHAR(50) NULL,
+  merchant_sku_title VARCHAR(255) NULL,
+  return_quantity INT NULL,
+  reason VARCHAR(255) NULL,
+  principal DOUBLE NULL,
+  tax DOUBLE NULL,
+  shipping_cost DOUBLE NULL,
+  shipping_tax DOUBLE NULL,
+  CreatedDate DATETIME NOT NULL,
+  ModifiedDate DATETIME NOT NULL,
+  FOREIGN KEY (JetReturnId) REFERENCES JetReturn (JetReturnId)
+);
+
+CREATE TABLE IF NOT EXISTS JetReturnItemResponse (
+  JetReturnItemResponseId INT AUTO_INCREMENT PRIMARY KEY,
+  JetReturnId INT NOT NULL,
+  alt_order_item_id VARCHAR(50) NULL,
+  total_quantity_returned INT NULL,
+  order_return_refund_qty INT NULL,
+  return_refund_feedback VARCHAR(255) NULL,
+  notes VARCHAR(255) NULL,
+  principal DOUBLE NULL,
+  tax DOUBLE NULL,
+  shipping_cost DOUBLE NULL,
+  shipping_tax DOUBLE NULL,
+  CreatedDate DATETIME NOT NULL,
+  ModifiedDate DATETIME NOT NULL,
+  FOREIGN KEY (JetReturnId) REFERENCES JetReturn (JetReturnId)
+);
+
+CREATE TABLE IF NOT EXISTS JetRefund (
+  JetRefundId INT AUTO_INCREMENT PRIMARY KEY,
+  refund_authorization_id VARCHAR(50) NULL,
+  reference_merchant_order_id VARCHAR(50) NULL,
+  merchant_order_id VARCHAR(50) NOT NULL,
+  reference_order_id VARCHAR(50) NULL,
+  alt_order_id VARCHAR(50) NULL,
+  alt_refund_id VARCHAR(50) NULL,
+  refund_status VARCHAR(30) NULL,
+  CreatedDate DATETIME NOT NULL,
+  ModifiedDate DATETIME NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS JetRefundItem (
+  JetRefundItemId INT AUTO_INCREMENT PRIMARY KEY,
+  JetRefundId INT NOT NULL,
+  order_item_id VARCHAR(50) NULL,
+  alt_order_item_id VARCHAR(50) NULL,
+  total_quantity_returned INT NULL,
+  order_return_refund_qty INT NULL,
+  refund_reason VARCHAR(255) NULL,
+  refund_feedback VARCHAR(255) NULL,
+  notes VARCHAR(255) NULL,
+  principal DOUBLE NULL,
+  tax DOUBLE NULL,
+  shipping_cost DOUBLE NULL,
+  shipping_tax DOUBLE NULL,
+  CreatedDate DATETIME NOT NULL,
+  ModifiedDate DATETIME NOT NULL,
+  FOREIGN KEY (JetRefundId) REFERENCES JetRefund (JetRefundId)
+);
+
+CREATE TABLE IF NOT EXISTS ProductListingSalesChannelReject (
+  ProductListingSalesChannelRejectId INT AUTO_INCREMENT PRIMARY KEY,
+  ProductListingSalesChannelId INT NOT NULL,
+  ReasonDescription VARCHAR(255) NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyUser INT NOT NULL
+);

@@ -69,12 +69,12 @@ namespace SyteFen.BLL
             //pending _mapping.Add("NeweggBusinessReportPickup", typeof(NewEggReportPickup));
             //pending _mapping.Add("NeweggInventoryExportUpdates", typeof(NeweggInventoryExport));
             //pending _mapping.Add("NeweggBusinessInventoryExportUpdates", typeof(NeweggInventoryExport));
-            //pending _mapping.Add("JetGetOrders", typeof(JetGetOrders));
-            //pending _mapping.Add("JetListingAllUpdates", typeof(JetListingUpdates));
-            //pending _mapping.Add("JetProductSync", typeof(JetProductSync));
-            //pending _mapping.Add("JetProcessTrackingUpdates", typeof(JetProcessTrackingUpdates));
-            //pending _mapping.Add("JetGetReturns", typeof(JetGetReturns));
-            //pending _mapping.Add("JetGetRefunds", typeof(JetProcessRefunds));
+            _mapping.Add("JetGetOrders", typeof(JetGetOrders));
+            _mapping.Add("JetListingAllUpdates", typeof(JetListingUpdates));
+            _mapping.Add("JetProductSync", typeof(JetProductSync));
+            _mapping.Add("JetProcessTrackingUpdates", typeof(JetProcessTrackingUpdates));
+            _mapping.Add("JetGetReturns", typeof(JetGetReturns));
+            _mapping.Add("JetGetRefunds", typeof(JetProcessRefunds));
             //pending _mapping.Add("FlxpointInventoryExport", typeof(FlxpointInventoryExport));
             //pending _mapping.Add("FlxpointGetOrders", typeof(FlxpointGetOrders));
             // New Supplier Feeds

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -55,6 +56,22 @@ namespace Calvino.EnterpriseLibrary
         {
             decimal number;
             return decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out number);
+        }
+
+        /// <summary>
+        /// The date as Jet's API writes dates (ISO 8601 with the offset), or null.
+        /// </summary>
+        public static string FormatJetDateTime(DateTime? date)
+        {
+            return date.HasValue ? date.Value.ToString("yyyy-MM-ddTHH:mm:ss.fffffffzzz", CultureInfo.InvariantCulture) : null;
+        }
+
+        /// <summary>
+        /// The number, or null when there is none.
+        /// </summary>
+        public static int? NullableInt(object value)
+        {
+            return value == null || value is DBNull ? (int?)null : Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
     }
 }

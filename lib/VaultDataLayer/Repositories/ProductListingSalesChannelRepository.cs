@@ -59,5 +59,13 @@ namespace VaultDataLayer.Repositories
                 "WHERE c.SalesChannelId = @salesChannelId AND c.SellerSku = @sellerSku LIMIT 1",
                 new MySqlParameter("@salesChannelId", salesChannelId), new MySqlParameter("@sellerSku", sellerSku)).FirstOrDefault();
         }
+
+        /// <summary>
+        /// The sales channel's listings whose price or stock changed since the date.
+        /// </summary>
+        public IEnumerable<ProductListingSalesChannel> AllProductListingPriceAndQtyUpdatesForSalesChannel(DateTime since, int salesChannelId)
+        {
+            return Context.ProductListingSalesChannels.Where(c => c.SalesChannelId == salesChannelId && (c.QuantityModifyDate > since || c.ListPriceModifyDate > since)).ToList();
+        }
     }
 }

@@ -31,5 +31,7 @@ namespace VaultDbModel
         public int OrderLineId { get; set; }
         public int OrderId { get; set; }
         public int? ProductParentId { get; set; }
+        public int Quantity { get; set; }
+        public decimal UnitPrice { get; set; }
     }
 }

@@ -69,6 +69,9 @@ namespace VaultDbModel
         public int? CreateUser { get; set; }
         public DateTime? ModifyDate { get; set; }
         public int? ModifyUser { get; set; }
+        public int? ProductListingStatusReasonId { get; set; }
+        public DateTime? ListPriceModifyDate { get; set; }
+        public DateTime? QuantityModifyDate { get; set; }
 
         [NotMapped]
         public ObjectState ObjectState { get; set; }

@@ -6,6 +6,7 @@ using System.Text;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.IntegrationLibrary.Jet;
 using Calvino.OrderLibrary;
 

@@ -70,12 +70,12 @@ namespace SyteFen.MarketplaceProcessor.Jet
                     sb.Append("</ul>");
                     Calvino.EnterpriseLibrary.Email.SendErrorEmail(SyteFen.BLL.General.ProcessorName, "JetGetReturns", sb.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.Unknown)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Unknown)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
                 }
 
@@ -343,7 +343,7 @@ namespace SyteFen.MarketplaceProcessor.Jet
                 Return.return_charge_feedback = DistinctReturn.return_charge_feedback;
                 Return.jet_return_id = DistinctReturn.jet_return_id;
 
-                List<spGetJetReturnsByStatus_Result> MerchantOrderReturnItemList = db_JetReturnList.GroupBy(p => p.order_item_id).Select(s => s.FirstOrDefault()).Where(w => w.alt_order_item_id == DistinctReturn.alt_order_item_id).ToList<spGetJetReturnsByStatus_Result>();
+                List<spGetJetReturnsByStatus_Result> MerchantOrderReturnItemList = db_JetReturnList.GroupBy(p => p.order_item_id).Select(s => s.FirstOrDefault()).Where(w => w.merchant_order_id == DistinctReturn.merchant_order_id).ToList<spGetJetReturnsByStatus_Result>();
                 List<JetApiReturnItems> merchantOrderitems = new List<JetApiReturnItems>();
                 foreach (spGetJetReturnsByStatus_Result MerchantOrderItem in MerchantOrderReturnItemList)
                 {

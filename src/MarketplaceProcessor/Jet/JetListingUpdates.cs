@@ -9,6 +9,7 @@ using SyteFen.BLL.Models;
 using VaultDataLayer;
 using Calvino.IntegrationLibrary.Jet;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using System.Configuration;
 using System.Text;
 using Newtonsoft.Json;
@@ -158,14 +159,14 @@ namespace SyteFen.MarketplaceProcessor.Jet
                     }
                     body.Append("</ul>");
                     Email.SendErrorEmail(General.ProcessorName, TaskName, body.ToString());
-                    if (TaskStatus == TaskStatusEnum.Unknown)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Unknown)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.Completed;
                     }
@@ -411,7 +412,7 @@ namespace SyteFen.MarketplaceProcessor.Jet
         public void CreateBulkUploadFile(string FileContents, string FilePath)
         {
             LogHelper.LogEnter();
-            string NewLinesAdded = FileContents.Replace("}\r\n}{", "},");
+            string NewLinesAdded = FileContents.Replace("}}{", "},");
             System.IO.File.WriteAllText(FilePath, NewLinesAdded);
             LogHelper.LogExit();
         }

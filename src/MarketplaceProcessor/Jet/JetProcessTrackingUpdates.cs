@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.EnterpriseLibrary.Logging;
 using Calvino.IntegrationLibrary.Jet;
 using Calvino.OrderLibrary;
@@ -100,12 +101,12 @@ namespace SyteFen.MarketplaceProcessor.Jet
 
                     Email.SendErrorEmail(General.ProcessorName, "JetTrackingUpdates", body.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.Undefined)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Undefined)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
                 }
 

@@ -80,11 +80,11 @@ namespace SyteFen.MarketplaceProcessor.Jet
 					Calvino.EnterpriseLibrary.Email.SendErrorEmail(General.ProcessorName, TaskName, sbBody.ToString());
 
 					// If we didn't Fail, set task status to CompletedWithErrors
-					if (TaskStatus == TaskStatusEnum.NotStarted) {
+					if (TaskStatus == TaskStatusEnum.Unkown) {
 						TaskStatus  = TaskStatusEnum.CompletedWithErrors;
 					}
 				}
-				else if (TaskStatus == TaskStatusEnum.NotStarted) {
+				else if (TaskStatus == TaskStatusEnum.Unkown) {
 					TaskStatus  = TaskStatusEnum.Completed;
 				}
 
