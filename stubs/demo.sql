@@ -338,6 +338,8 @@ INSERT INTO JetReturn (JetReturnId, jet_return_id, merchant_return_authorization
   VALUES (20502, 'RET20502', 'MRA20502', 'JET-20502', '20502', 'complete', 0, NOW(), NOW());
 INSERT INTO JetReturnItemResponse (JetReturnId, alt_order_item_id, total_quantity_returned, order_return_refund_qty, return_refund_feedback, principal, tax, shipping_cost, shipping_tax, CreatedDate, ModifiedDate)
   VALUES (20502, '20502', 1, 1, 'item returned', 19.99, 0, 0, 0, NOW(), NOW()), (20502, '20503', 1, 1, 'item returned', 9.5, 0, 0, 0, NOW(), NOW());
+INSERT INTO JetReturnItemRequest (JetReturnId, order_item_id, alt_order_item_id, merchant_sku, return_quantity, reason, principal, CreatedDate, ModifiedDate)
+  VALUES (20502, 'OI-20502-1', '20502', '20505', 1, 'not wanted', 19.99, NOW(), NOW()), (20502, 'OI-20502-2', '20503', '20506', 1, 'not wanted', 9.5, NOW(), NOW());
 DELETE i FROM JetRefundItem i JOIN JetRefund f ON f.JetRefundId = i.JetRefundId WHERE f.merchant_order_id IN ('JET-20501', 'JET-20503');
 DELETE FROM JetRefund WHERE merchant_order_id IN ('JET-20501', 'JET-20503');
 INSERT INTO JetRefund (JetRefundId, merchant_order_id, alt_refund_id, refund_status, CreatedDate, ModifiedDate) VALUES (20503, 'JET-20503', 'ALT20503', 'complete', NOW(), NOW());
