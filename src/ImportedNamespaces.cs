@@ -23,6 +23,7 @@ namespace Calvino.Order.BLL { }
 namespace Calvino.Order.Entities { }
 namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Xml { }
+namespace Calvino.OrderLibrary.Entities.Sears { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
 namespace Calvino.SearsApi { }
@@ -32,6 +33,7 @@ namespace Calvino.Walmart.PriceCA { }
 namespace Calvino.Workflow.DataModel { }
 namespace Calvino.Workflow.DataModel.ExecutionTypes { }
 namespace Calvino.Workflow.Entities { }
+namespace Calvino.Workflow.Entities.Config { }
 namespace CalvinoArchitect { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.DataModel { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.Exceptions { }

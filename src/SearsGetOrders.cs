@@ -83,10 +83,10 @@ namespace SyteFen
                     strBuilder.Append("</ul>");
 
                     Calvino.EnterpriseLibrary.Email.SendErrorEmail(SyteFen.BLL.General.ProcessorName, "SearsGetOrders", strBuilder.ToString());
-                    if (TaskStatus == TaskStatusEnum.NotSet)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
-                else if (TaskStatus == TaskStatusEnum.NotSet)
+                else if (TaskStatus == TaskStatusEnum.Unkown)
                 {
                     TaskStatus = TaskStatusEnum.Completed;
                 }

@@ -6,6 +6,7 @@ using VaultDbModel;
 using VaultDataLayer.Repositories;
 using SyteFen.BLL;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.IntegrationLibrary.Sears;
 using Calvino.IntegrationLibrary.Sears.SearsAsn;
 
@@ -72,12 +73,12 @@ namespace SyteFen
                     sb.Append("</ul>");
 
                     Email.SendErrorEmail(General.ProcessorName, this.TaskName, sb.ToString());
-                    if (TaskStatus == TaskStatusEnum.Completed)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
-                else if (TaskStatus == TaskStatusEnum.Completed)
+                else if (TaskStatus == TaskStatusEnum.Unkown)
                 {
                     TaskStatus = TaskStatusEnum.Completed;
                 }
@@ -343,7 +344,7 @@ namespace SyteFen
 
             string exportFileName = string.Format("{0}_{1:yyyyMMdd_HHmmss}", feedName, this.CurrentTaskRunDate);
             FileExport fileExport = new FileExport(this.TaskName, this.CurrentTaskRunDate,
-                "E:/MarketplaceFiles/Sears/Outbound/Tracking/",
+                TaskParams.GetDictionaryValueByKey("ExportFilePath"),
                 exportFileName,
                 ".xml");
             try

@@ -345,3 +345,29 @@ DELETE FROM JetRefund WHERE merchant_order_id IN ('JET-20501', 'JET-20503');
 INSERT INTO JetRefund (JetRefundId, merchant_order_id, alt_refund_id, refund_status, CreatedDate, ModifiedDate) VALUES (20503, 'JET-20503', 'ALT20503', 'complete', NOW(), NOW());
 INSERT INTO JetRefundItem (JetRefundId, order_item_id, alt_order_item_id, order_return_refund_qty, refund_reason, refund_feedback, principal, tax, shipping_cost, shipping_tax, CreatedDate, ModifiedDate)
   VALUES (20503, 'OI-20503-1', '20503', 1, 'damaged', 'item damaged', 12.5, 1, 0, 0, NOW(), NOW());
+
+-- issue 21: the Sears jobs (MarketplaceProcessor). Sears' seller API is the stand-in's /sears (src/3P.Config; its
+-- answers in tests/SyteFen.Tests/StandInFiles/*/sears). The marketplace Sears; PO 20512 (internal order 20512) of the
+-- mouse of listing 20505, whose vendor shipped it by UPS. Loading this again sets them back.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate, LastFileDate) VALUES
+  (20011, 'SearsGetOrders', 'Sears Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', '2026-01-01'),
+  (20014, 'SearsTrackingUpdate', 'Sears Tracking Update', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('ExportFilePath');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 20014, ParameterId, '/tmp/sytefen-svc/sears/tracking/' FROM Parameter WHERE ParamName = 'ExportFilePath'
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT INTO Marketplace (MarketplaceId, Name) VALUES (20501, 'Sears') ON DUPLICATE KEY UPDATE Name = VALUES(Name);
+INSERT IGNORE INTO MarketplaceCarrierXref (MarketplaceId, VendorCarrierCode, MarketplaceCarrierCode, MarketplaceCarrierName, MarketplaceShipMethod) VALUES (20501, 'UPSG', 'UPS', 'UPS', 'Ground');
+DELETE l FROM SearsOrderLine l JOIN SearsOrder o ON o.SearsOrderId = l.SearsOrderId WHERE o.PoNo IN ('20511', '20512');
+DELETE FROM SearsOrder WHERE PoNo IN ('20511', '20512');
+REPLACE INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES (20512, '20512', '2026-12-15', NOW(), 1);
+INSERT INTO SearsOrder (SearsOrderId, PoNo, PoNoWithDate, PoStatus, PoOrderDate, PoOrderTime, InternalOrderId, CreateDate, ModifyDate, ModifyUser)
+  VALUES (20512, '20512', '2051220261215', 'Open', '2026-12-15', '10:00:00', 20512, NOW(), NOW(), 1);
+INSERT INTO SearsOrderLine (SearsOrderId, LineNo, ItemId, MfgPartNo, OrderQty, UnitPrice) VALUES (20512, 1, '20505', '910-JET20505', 1, 21.49);
+DELETE FROM VendorOrderPackageItem WHERE VendorOrderPackageId = 20512;
+DELETE FROM VendorOrderPackage WHERE VendorOrderPackageId = 20512;
+REPLACE INTO VendorOrder (VendorOrderId, OrderId, VendorId, Status) VALUES (20512, 20512, 1, 'Shipped');
+INSERT INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (20512, 20512, '1Z999AA10000020512', 'UPSG', NOW());
+INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (20512, '910-JET20505', 1);

@@ -1217,3 +1217,45 @@ CREATE TABLE IF NOT EXISTS ProductListingSalesChannelReject (
   CreateUser INT NOT NULL,
   ModifyUser INT NOT NULL
 );
+
+-- issue 21
+-- Sears: the purchase orders and their lines as Sears gives them (a line's ItemId: the product listing), with the
+-- company's order; the feeds sent to Sears and what its processing reports said of them.
+CREATE TABLE IF NOT EXISTS SearsOrder (
+  SearsOrderId INT AUTO_INCREMENT PRIMARY KEY,
+  PoNo VARCHAR(50) NOT NULL,
+  PoNoWithDate VARCHAR(60) NOT NULL UNIQUE,
+  PoStatus VARCHAR(30) NOT NULL,
+  PoOrderDate DATETIME NOT NULL,
+  PoOrderTime VARCHAR(20) NULL,
+  InternalOrderId INT NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+
+CREATE TABLE IF NOT EXISTS SearsOrderLine (
+  SearsOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  SearsOrderId INT NOT NULL,
+  LineNo INT NOT NULL,
+  ItemId VARCHAR(50) NOT NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  OrderQty INT NOT NULL,
+  UnitPrice DECIMAL(12,2) NOT NULL,
+  UNIQUE (SearsOrderId, LineNo),
+  FOREIGN KEY (SearsOrderId) REFERENCES SearsOrder (SearsOrderId)
+);
+
+CREATE TABLE IF NOT EXISTS SearsFeed (
+  SearsFeedId INT AUTO_INCREMENT PRIMARY KEY,
+  FeedType VARCHAR(30) NOT NULL,
+  DocumentId VARCHAR(100) NOT NULL,
+  Status VARCHAR(50) NOT NULL,
+  SubmissionDate DATETIME NOT NULL,
+  RecordCount INT NULL,
+  RecordWarningCount INT NULL,
+  RecordErrorCount INT NULL,
+  RecordAcceptedCount INT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);

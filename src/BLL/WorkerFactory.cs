@@ -57,9 +57,9 @@ namespace SyteFen.BLL
             //pending _mapping.Add("RakutenProcessNewSkuResponse", typeof(RakutenProcessReports));
             //pending _mapping.Add("SearsContentMatchingReport", typeof(SearsProcessReports));
             //pending _mapping.Add("SearsFeedProcessingReport", typeof(SearsProcessReports));
-            //pending _mapping.Add("SearsGetOrders", typeof(SearsGetOrders));
+            _mapping.Add("SearsGetOrders", typeof(SearsGetOrders));
             //pending _mapping.Add("SearsProductListingUpdates", typeof(SearsListingUpdates));
-            //pending _mapping.Add("SearsTrackingUpdate", typeof(SearsTrackingUpdates));
+            _mapping.Add("SearsTrackingUpdate", typeof(SearsTrackingUpdates));
             _mapping.Add("WalmartGetOrders", typeof(WalmartGetOrders));
             _mapping.Add("WalmartListingUpdates", typeof(WalmartListingUpdates));
             _mapping.Add("WalmartFeedAndItemStatus", typeof(WalmartFeedAndItemStatus));

@@ -9,7 +9,12 @@ namespace Calvino.EnterpriseLibrary
         {
             using (var writer = new Utf8StringWriter())
             {
-                new XmlSerializer(typeof(T)).Serialize(writer, value);
+                // a root of no namespace is written bare, without xsi/xsd declarations (the Sears callers add theirs to it)
+                var root = (XmlRootAttribute)System.Attribute.GetCustomAttribute(typeof(T), typeof(XmlRootAttribute));
+                var namespaces = new XmlSerializerNamespaces();
+                if (root != null && string.IsNullOrEmpty(root.Namespace))
+                    namespaces.Add("", "");
+                new XmlSerializer(typeof(T)).Serialize(writer, value, namespaces);
                 return writer.ToString();
             }
         }

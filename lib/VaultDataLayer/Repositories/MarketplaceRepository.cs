@@ -114,6 +114,16 @@ namespace VaultDataLayer.Repositories
             return Context.vMarketplaceVendorCarrierXrefs.Where(x => x.MarketplaceName == marketplaceName && x.VendorId == vendorId && x.VendorCarrierCode == vendorCarrierCode).ToList();
         }
 
+        /// <summary>
+        /// The marketplace's carrier code and ship method for the vendor's carrier code.
+        /// </summary>
+        public List<spGetMarketplaceCarrierByVendorCode_Result> FindMarketplaceCarriersByVendorCarrier(int marketplaceId, int vendorId, string carrierCode)
+        {
+            return Context.Database.SqlQuery<spGetMarketplaceCarrierByVendorCode_Result>(
+                "SELECT MarketplaceCarrierCode, MarketplaceShipMethod AS MarketplaceCarrierService FROM MarketplaceCarrierXref WHERE MarketplaceId = @marketplaceId AND VendorCarrierCode = @carrierCode",
+                new MySqlParameter("@marketplaceId", marketplaceId), new MySqlParameter("@carrierCode", carrierCode)).ToList();
+        }
+
         #region Walmart item report
 
         // the sales channel whose listings the item report shows

@@ -97,6 +97,9 @@ namespace VaultDbModel
         public DbSet<JetRefund> JetRefunds { get; set; }
         public DbSet<JetRefundItem> JetRefundItems { get; set; }
         public DbSet<ProductListingSalesChannelReject> ProductListingSalesChannelRejects { get; set; }
+        // issue 21
+        public DbSet<SearsOrder> SearsOrders { get; set; }
+        public DbSet<SearsFeed> SearsFeeds { get; set; }
         // the Jet jobs' name of ProductListingStatuses
         public IQueryable<ProductListingStatus> ProductListingStatus { get { return ProductListingStatuses; } }
 

@@ -1,0 +1,96 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Xml.Linq;
+using Calvino.EnterpriseLibrary;
+using Calvino.IntegrationLibrary.Sears.PurchaseOrder;
+
+namespace Calvino.IntegrationLibrary.Sears
+{
+    /// <summary>
+    /// The Sears seller portal API (XML): the seller's e-mail and password in each request's query, at SearsApiUrl; the
+    /// three read from the appSettings of 3P.Config beside the program. A refused request gives its answer as the error.
+    /// </summary>
+    public class SearsWebServiceClient
+    {
+        private const string ConfigFileName = "3P.Config";
+        private readonly string apiUrl;
+        private readonly string credentials;
+
+        public SearsWebServiceClient()
+        {
+            var settings = ConfigUtil.GetConfigFileSection(ConfigFileName, "appSettings").Settings;
+            apiUrl = settings["SearsApiUrl"].Value.TrimEnd('/');
+            credentials = "email=" + Uri.EscapeDataString(settings["SearsEmail"].Value) + "&password=" + Uri.EscapeDataString(settings["SearsPassword"].Value);
+        }
+
+        #region Orders
+
+        public purchaseorders GetPurchaseOrdersByStatus(string status, ref string error)
+        {
+            return GetPurchaseOrders("/oms/purchaseorder/v11/status/" + Uri.EscapeDataString(status) + "?", ref error);
+        }
+
+        public purchaseorders GetPurchaseOrder(string poNumber, ref string error)
+        {
+            return GetPurchaseOrders("/oms/purchaseorder/v11/po/" + Uri.EscapeDataString(poNumber) + "?", ref error);
+        }
+
+        public purchaseorders GetPurchaseOrdersByDateRange(DateTime fromDate, DateTime toDate, ref string error)
+        {
+            return GetPurchaseOrders("/oms/purchaseorder/v11?fromdate=" + fromDate.ToString("yyyy-MM-dd") + "&todate=" + toDate.ToString("yyyy-MM-dd") + "&", ref error);
+        }
+
+        /// <summary>
+        /// Sends the ASN feed; Sears' document id, or null with the error.
+        /// </summary>
+        public string SendAsnFeed(string xml, out string error, out string warning)
+        {
+            warning = null;
+            return SendFeed("/oms/asn/v5?", xml, out error);
+        }
+
+        #endregion
+
+        private purchaseorders GetPurchaseOrders(string pathAndQuery, ref string error)
+        {
+            string response = Send("GET", pathAndQuery, null, out error);
+            return error == null ? SerializationUtil.XmlDeserialize<purchaseorders>(response) : null;
+        }
+
+        private string SendFeed(string pathAndQuery, string xml, out string error)
+        {
+            string response = Send("PUT", pathAndQuery, xml, out error);
+            return error == null ? XDocument.Parse(response).Root.Value.Trim() : null;
+        }
+
+        private string Send(string method, string pathAndQuery, string body, out string error)
+        {
+            error = null;
+            var request = (HttpWebRequest)WebRequest.Create(apiUrl + pathAndQuery + credentials);
+            request.Method = method;
+            if (body != null)
+            {
+                byte[] content = Encoding.UTF8.GetBytes(body);
+                request.ContentType = "application/xml";
+                using (Stream stream = request.GetRequestStream())
+                    stream.Write(content, 0, content.Length);
+            }
+            try
+            {
+                using (var response = (HttpWebResponse)request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                    return reader.ReadToEnd();
+            }
+            catch (WebException ex)
+            {
+                error = ex.Message;
+                if (ex.Response != null)
+                    using (var reader = new StreamReader(ex.Response.GetResponseStream()))
+                        error += ": " + reader.ReadToEnd();
+                return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using SyteFen.BLL;
+using Xunit;
+
+namespace SyteFen.Tests
+{
+    [Collection("Vault")]
+    public class SearsTests : IClassFixture<StandInServer>
+    {
+        private readonly VaultDatabase db;
+        private readonly StandInServer standIn;
+
+        public SearsTests(VaultDatabase db, StandInServer standIn)
+        {
+            this.db = db;
+            this.standIn = standIn;
+
+            // the program's 3P.Config, pointed at the tests' stand-in
+            string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "3P.Config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("127.0.0.1:8089/", "127.0.0.1:8091/"));
+            db.Scalar("INSERT INTO Marketplace (MarketplaceId, Name) VALUES (20501, 'Sears') ON DUPLICATE KEY UPDATE Name = VALUES(Name)");
+        }
+
+        private BaseWorker Run(string taskName, params string[] parameterNamesAndValues)
+        {
+            var worker = db.CreateWorker(taskName, 0, false, parameterNamesAndValues);
+            worker.TaskLastRunDate = DateTime.Now.AddHours(-1);
+            worker.Process();
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            return worker;
+        }
+
+        /// <summary>
+        /// Sears PO 20512 (internal order 20512) of one mouse (listing 20505, part 910-JET20505), open.
+        /// </summary>
+        private void AddOpenOrder()
+        {
+            db.Scalar("DELETE l FROM SearsOrderLine l JOIN SearsOrder o ON o.SearsOrderId = l.SearsOrderId WHERE o.PoNo IN ('20511', '20512'); " +
+                      "DELETE FROM SearsOrder WHERE PoNo IN ('20511', '20512'); " +
+                      "REPLACE INTO ProductListing (ProductListingId, ProductId, ProductParentId, ProductListingStatusId, MfgPartNo, ListPrice, ModifyDate) VALUES (20505, 20505, 20505, 2, '910-JET20505', 19.99, NOW()); " +
+                      "REPLACE INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES (20512, '20512', NOW(), NOW(), 1); " +
+                      "INSERT INTO SearsOrder (SearsOrderId, PoNo, PoNoWithDate, PoStatus, PoOrderDate, PoOrderTime, InternalOrderId, CreateDate, ModifyDate, ModifyUser) " +
+                      "VALUES (20512, '20512', '2051220261215', 'Open', '2026-12-15', '10:00:00', 20512, NOW(), NOW(), 1); " +
+                      "INSERT INTO SearsOrderLine (SearsOrderId, LineNo, ItemId, MfgPartNo, OrderQty, UnitPrice) VALUES (20512, 1, '20505', '910-JET20505', 1, 21.49)");
+        }
+
+        [Fact]
+        public void SearsGetOrdersStoresNewOrdersAndUpdatesOpenOnes()
+        {
+            AddOpenOrder();
+
+            Run("SearsGetOrders");
+
+            Assert.Equal("New 2026-12-18 08:30:00 1 1 20505 910-JET20505 2 21.49", db.Scalar(
+                "SELECT CONCAT_WS(' ', o.PoStatus, DATE(o.PoOrderDate), o.PoOrderTime, o.InternalOrderId IS NOT NULL, l.LineNo, l.ItemId, l.MfgPartNo, l.OrderQty, l.UnitPrice) " +
+                "FROM SearsOrder o JOIN SearsOrderLine l ON l.SearsOrderId = o.SearsOrderId WHERE o.PoNoWithDate = '2051120261218'"));
+            Assert.Single(standIn.Received("GET /sears/oms/purchaseorder/v11/status/New?email="));
+            Assert.Single(standIn.Received("GET /sears/oms/purchaseorder/v11/po/20512?"));
+        }
+
+        [Fact]
+        public void SearsTrackingUpdateSendsTheShippedOrdersAsnAndCompletes()
+        {
+            AddOpenOrder();
+            db.Scalar("DELETE FROM VendorOrderPackageItem WHERE VendorOrderPackageId = 20512; DELETE FROM VendorOrderPackage WHERE VendorOrderPackageId = 20512; " +
+                      "REPLACE INTO VendorOrder (VendorOrderId, OrderId, VendorId) VALUES (20512, 20512, 1); " +
+                      "INSERT INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (20512, 20512, '1Z999AA10000020512', 'UPSG', NOW()); " +
+                      "INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (20512, '910-JET20505', 1); " +
+                      "INSERT IGNORE INTO MarketplaceCarrierXref (MarketplaceId, VendorCarrierCode, MarketplaceCarrierCode, MarketplaceCarrierName, MarketplaceShipMethod) VALUES (20501, 'UPSG', 'UPS', 'UPS', 'Ground'); " +
+                      "DELETE FROM SearsFeed WHERE DocumentId = 'ASN-20513'");
+            string outbound = Path.Combine(Path.GetTempPath(), "sytefen-sears-tracking") + "/";
+            if (Directory.Exists(outbound))
+                Directory.Delete(outbound, true);
+            Directory.CreateDirectory(outbound);
+
+            Run("SearsTrackingUpdate", "ExportFilePath", outbound);
+
+            string asn = Assert.Single(standIn.Received("PUT /sears/oms/asn/v5?"));
+            Assert.Contains("<shipment-feed xmlns=\"http://seller.marketplace.sears.com/oms/v5\">", asn);
+            Assert.Contains("<po-number>20512</po-number>", asn);
+            Assert.Contains("<tracking-number>1Z999AA10000020512</tracking-number>", asn);
+            Assert.Contains("<shipping-carrier>UPS</shipping-carrier>", asn);
+            Assert.Contains("<line-number>1</line-number>", asn);
+            Assert.Equal("Asn Submitted", db.Scalar("SELECT CONCAT_WS(' ', FeedType, Status) FROM SearsFeed WHERE DocumentId = 'ASN-20513'"));
+            Assert.Single(Directory.GetFiles(outbound, "AsnFeed_*.xml"));
+        }
+    }
+}
