@@ -24,6 +24,7 @@ namespace Calvino.Order.Entities { }
 namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Xml { }
 namespace Calvino.OrderLibrary.Entities.Sears { }
+namespace Calvino.ProductLibrary.BLL { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
 namespace Calvino.SearsApi { }
@@ -67,6 +68,7 @@ namespace SyteFen.Rakutan { }
 namespace SyteFen.Shared { }
 namespace SyteFen.Walmart { }
 namespace SyteFen.Winsoft { }
+namespace VaultDataLayer.Enums { }
 namespace VaultDataLayer.HelperClasses { }
 namespace SyteFen.Wynit { }
 namespace WinSCPnet { }

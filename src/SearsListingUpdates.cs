@@ -113,12 +113,12 @@ namespace SyteFen
                     }
                     errorList.Append("</ul>");
                     Calvino.EnterpriseLibrary.Email.SendErrorEmail(SyteFen.BLL.General.ProcessorName, TaskName, errorList.ToString());
-                    if (TaskStatus == TaskStatusEnum.Running)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Running)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
                 }
 
@@ -136,7 +136,7 @@ namespace SyteFen
         {
             bool response = false;
             string xmlFileName = string.Format("{0}_{1:yyyyMMdd_HHmmss}", feedName, CurrentTaskRunDate);
-            FileExport xmlFile = new FileExport(TaskName, CurrentTaskRunDate, "E:/MarketplaceFiles/Sears/Outbound/Listings/", xmlFileName, ".xml"); 
+            FileExport xmlFile = new FileExport(TaskName, CurrentTaskRunDate, fileExport.ExportFilePath, xmlFileName, ".xml"); 
             try
             {
                 if (!xmlFile.CreateFile(xmlString))

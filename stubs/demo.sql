@@ -347,16 +347,19 @@ INSERT INTO JetRefundItem (JetRefundId, order_item_id, alt_order_item_id, order_
   VALUES (20503, 'OI-20503-1', '20503', 1, 'damaged', 'item damaged', 12.5, 1, 0, 0, NOW(), NOW());
 
 -- issue 21: the Sears jobs (MarketplaceProcessor). Sears' seller API is the stand-in's /sears (src/3P.Config; its
--- answers in tests/SyteFen.Tests/StandInFiles/*/sears). The marketplace Sears; PO 20512 (internal order 20512) of the
--- mouse of listing 20505, whose vendor shipped it by UPS. Loading this again sets them back.
+-- answers in tests/SyteFen.Tests/StandInFiles/*/sears). The marketplace Sears and its sales channel, where the mouse of
+-- listing 20505 is new and the keyboard of listing 20506 has a price and stock to update; PO 20512 (internal order 20512)
+-- of the mouse, whose vendor shipped it by UPS. Loading this again sets them back.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate, LastFileDate) VALUES
   (20011, 'SearsGetOrders', 'Sears Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', '2026-01-01'),
+  (20012, 'SearsProductListingUpdates', 'Sears Product Listing Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
   (20014, 'SearsTrackingUpdate', 'Sears Tracking Update', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
   Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate), LastFileDate = VALUES(LastFileDate);
 INSERT IGNORE INTO Parameter (ParamName) VALUES ('ExportFilePath');
-INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 20014, ParameterId, '/tmp/sytefen-svc/sears/tracking/' FROM Parameter WHERE ParamName = 'ExportFilePath'
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT t.TaskId, p.ParameterId, t.Folder FROM Parameter p
+JOIN (SELECT 20012 TaskId, '/tmp/sytefen-svc/sears/listings/' Folder UNION ALL SELECT 20014, '/tmp/sytefen-svc/sears/tracking/') t WHERE p.ParamName = 'ExportFilePath'
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
 INSERT INTO Marketplace (MarketplaceId, Name) VALUES (20501, 'Sears') ON DUPLICATE KEY UPDATE Name = VALUES(Name);
 INSERT IGNORE INTO MarketplaceCarrierXref (MarketplaceId, VendorCarrierCode, MarketplaceCarrierCode, MarketplaceCarrierName, MarketplaceShipMethod) VALUES (20501, 'UPSG', 'UPS', 'UPS', 'Ground');
@@ -371,3 +374,7 @@ DELETE FROM VendorOrderPackage WHERE VendorOrderPackageId = 20512;
 REPLACE INTO VendorOrder (VendorOrderId, OrderId, VendorId, Status) VALUES (20512, 20512, 1, 'Shipped');
 INSERT INTO VendorOrderPackage (VendorOrderPackageId, VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (20512, 20512, '1Z999AA10000020512', 'UPSG', NOW());
 INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (20512, '910-JET20505', 1);
+INSERT INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (20511, 'Sears', 20501) ON DUPLICATE KEY UPDATE Name = VALUES(Name);
+DELETE FROM ProductListingSalesChannel WHERE SalesChannelId = 20511 AND ProductListingId IN (20505, 20506);
+INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, ListPrice, Quantity, ProductListingStatusId, CreateDate)
+  VALUES (20516, 20506, 20511, 27.99, 3, 2, '2026-12-01');

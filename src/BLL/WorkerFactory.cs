@@ -58,7 +58,7 @@ namespace SyteFen.BLL
             //pending _mapping.Add("SearsContentMatchingReport", typeof(SearsProcessReports));
             //pending _mapping.Add("SearsFeedProcessingReport", typeof(SearsProcessReports));
             _mapping.Add("SearsGetOrders", typeof(SearsGetOrders));
-            //pending _mapping.Add("SearsProductListingUpdates", typeof(SearsListingUpdates));
+            _mapping.Add("SearsProductListingUpdates", typeof(SearsListingUpdates));
             _mapping.Add("SearsTrackingUpdate", typeof(SearsTrackingUpdates));
             _mapping.Add("WalmartGetOrders", typeof(WalmartGetOrders));
             _mapping.Add("WalmartListingUpdates", typeof(WalmartListingUpdates));

@@ -87,5 +87,37 @@ namespace SyteFen.Tests
             Assert.Equal("Asn Submitted", db.Scalar("SELECT CONCAT_WS(' ', FeedType, Status) FROM SearsFeed WHERE DocumentId = 'ASN-20513'"));
             Assert.Single(Directory.GetFiles(outbound, "AsnFeed_*.xml"));
         }
+
+        [Fact]
+        public void SearsProductListingUpdatesSendsPriceAndStockChangesAndNewListingsToContentMatching()
+        {
+            // the keyboard (listing 20506) listed on Sears since December at 27.99 with 3, now 29.99 with no stock; the mouse
+            // (listing 20505, UPC 097855205050) with stock and not yet on Sears
+            db.Scalar("INSERT INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (20511, 'Sears', 20501) ON DUPLICATE KEY UPDATE Name = VALUES(Name); " +
+                      "DELETE FROM ProductListingSalesChannel WHERE SalesChannelId = 20511; " +
+                      "REPLACE INTO Product (ProductId, MfgName, MfgPartNo, Upc, CreateDate, CreateUser) VALUES (20505, 'Logitech', '910-JET20505', '097855205050', NOW(), 1), (20506, 'Logitech', '920-JET20506', '097855205067', NOW(), 1); " +
+                      "REPLACE INTO ProductListing (ProductListingId, ProductId, ProductParentId, ProductListingStatusId, MfgPartNo, ListPrice, ModifyDate) VALUES " +
+                      "(20505, 20505, 20505, 2, '910-JET20505', 19.99, NOW()), (20506, 20506, 20506, 4, '920-JET20506', 29.99, NOW()); " +
+                      "REPLACE INTO VendorProduct (VendorProductId, VendorId, VendorSku, QtyAvailable, ProductId) VALUES (20505, 1, 'JET20505', 7, 20505); " +
+                      "INSERT INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, ListPrice, Quantity, ProductListingStatusId, CreateDate) VALUES (20506, 20511, 27.99, 3, 2, '2026-12-01'); " +
+                      "DELETE FROM SearsFeed WHERE DocumentId IN ('PRC-20521', 'INV-20522', 'CM-20523')");
+            string outbound = Path.Combine(Path.GetTempPath(), "sytefen-sears-listings") + "/";
+            if (Directory.Exists(outbound))
+                Directory.Delete(outbound, true);
+            Directory.CreateDirectory(outbound);
+
+            Run("SearsProductListingUpdates", "ExportFilePath", outbound);
+
+            Assert.Contains("<item item-id=\"20506\">\n      <standard-price>29.99</standard-price>", Assert.Single(standIn.Received("PUT /sears/pricing/fbm/v5?")).Replace("\r", ""));
+            string inventory = Assert.Single(standIn.Received("PUT /sears/catalog/store-inventory/v7?"));
+            Assert.Contains("<store-inventory xmlns=\"http://seller.marketplace.sears.com/catalog/v7\">", inventory);
+            Assert.Contains("<quantity>0</quantity>", inventory);
+            string catalog = Assert.Single(standIn.Received("PUT /sears/catalog/fbm/v1?"));
+            Assert.Contains("<item item-id=\"20505\">", catalog);
+            Assert.Contains("<upc>097855205050</upc>", catalog);
+            Assert.DoesNotContain("item-id=\"20506\"", catalog);
+            Assert.Equal("ContentMatching Inventory Pricing", db.Scalar("SELECT GROUP_CONCAT(FeedType ORDER BY FeedType SEPARATOR ' ') FROM SearsFeed WHERE DocumentId IN ('PRC-20521', 'INV-20522', 'CM-20523')"));
+            Assert.Equal(3, Directory.GetFiles(outbound, "*.xml").Length);
+        }
     }
 }

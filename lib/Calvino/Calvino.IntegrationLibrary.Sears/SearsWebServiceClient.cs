@@ -53,6 +53,28 @@ namespace Calvino.IntegrationLibrary.Sears
 
         #endregion
 
+        #region Listing feeds
+
+        /// <summary>
+        /// Sends the feed; Sears' document id, or null with Sears' answer in feedStatus.
+        /// </summary>
+        public string SendPricingFeed(string xml, ref string feedStatus, ref string contentMatchResult)
+        {
+            return SendFeed("/pricing/fbm/v5?", xml, out feedStatus);
+        }
+
+        public string SendInventoryFeed(string xml, ref string feedStatus, ref string contentMatchResult)
+        {
+            return SendFeed("/catalog/store-inventory/v7?", xml, out feedStatus);
+        }
+
+        public string SendContentMatchingFeed(string xml, ref string feedStatus, ref string contentMatchResult)
+        {
+            return SendFeed("/catalog/fbm/v1?", xml, out feedStatus);
+        }
+
+        #endregion
+
         private purchaseorders GetPurchaseOrders(string pathAndQuery, ref string error)
         {
             string response = Send("GET", pathAndQuery, null, out error);

@@ -67,5 +67,13 @@ namespace VaultDataLayer.Repositories
         {
             return Context.ProductListingSalesChannels.Where(c => c.SalesChannelId == salesChannelId && (c.QuantityModifyDate > since || c.ListPriceModifyDate > since)).ToList();
         }
+
+        /// <summary>
+        /// The sales channel's listings whose product changed since the date.
+        /// </summary>
+        public IEnumerable<ProductListingSalesChannel> AllProductListingProductUpdatesForSalesChannel(DateTime since, int salesChannelId)
+        {
+            return Context.ProductListingSalesChannels.Where(c => c.SalesChannelId == salesChannelId && c.ProductModifyDate > since).ToList();
+        }
     }
 }

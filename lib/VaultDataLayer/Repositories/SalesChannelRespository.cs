@@ -39,6 +39,27 @@ namespace VaultDataLayer.Repositories
         }
 
         /// <summary>
+        /// Lists the active product listings with a UPC on the Sears sales channel as the Jet channel's are, and brings
+        /// its listings' prices and stock up to date.
+        /// </summary>
+        public void CreateSearsInventoryListings(int taskId, int salesChannelId, bool zeroQtyExport, DateTime runDate, int userId)
+        {
+            Context.spCreateJetProductListings(taskId, salesChannelId, zeroQtyExport, runDate, userId);
+        }
+
+        /// <summary>
+        /// The Sears sales channel's listings added since the date, with their products.
+        /// </summary>
+        public List<spGetNewSearsProductListings_Result> GetNewSearsProductListings(DateTime since)
+        {
+            return Context.Database.SqlQuery<spGetNewSearsProductListings_Result>(
+                "SELECT c.ProductListingId, c.MarketplaceSku, p.Upc, p.MfgName AS BrandName, pl.MfgPartNo, c.Quantity, c.ListPrice, c.Map, c.Msrp " +
+                "FROM ProductListingSalesChannel c JOIN SalesChannel sc ON sc.SalesChannelId = c.SalesChannelId AND sc.Name = 'Sears' " +
+                "JOIN ProductListing pl ON pl.ProductListingId = c.ProductListingId LEFT JOIN Product p ON p.ProductId = pl.ProductId " +
+                "WHERE c.CreateDate >= @since ORDER BY c.ProductListingId", new MySqlParameter("@since", since)).ToList();
+        }
+
+        /// <summary>
         /// The Amazon orders that have no internal order yet.
         /// </summary>
         public List<spGetNewAmazonRenewedOrders_Result> GetNewAmazonRenewedOrders()

@@ -74,4 +74,21 @@ namespace VaultDbModel
         public string MarketplaceCarrierCode { get; set; }
         public string MarketplaceCarrierService { get; set; }
     }
+
+    /// <summary>
+    /// A listing of the Sears sales channel new since a date, with its product (SalesChannelRespository.GetNewSearsProductListings).
+    /// </summary>
+    public class spGetNewSearsProductListings_Result
+    {
+        public int ProductListingId { get; set; }
+        public string MarketplaceSku { get; set; }
+        public string Upc { get; set; }
+        public string BrandName { get; set; }
+        public string MfgPartNo { get; set; }
+        public int? PackageQty { get; set; }
+        public int Quantity { get; set; }
+        public decimal ListPrice { get; set; }
+        public decimal? Map { get; set; }
+        public decimal? Msrp { get; set; }
+    }
 }

@@ -72,6 +72,7 @@ namespace VaultDbModel
         public int? ProductListingStatusReasonId { get; set; }
         public DateTime? ListPriceModifyDate { get; set; }
         public DateTime? QuantityModifyDate { get; set; }
+        public DateTime? ProductModifyDate { get; set; }
 
         [NotMapped]
         public ObjectState ObjectState { get; set; }
