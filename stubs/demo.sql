@@ -349,10 +349,14 @@ INSERT INTO JetRefundItem (JetRefundId, order_item_id, alt_order_item_id, order_
 -- issue 21: the Sears jobs (MarketplaceProcessor). Sears' seller API is the stand-in's /sears (src/3P.Config; its
 -- answers in tests/SyteFen.Tests/StandInFiles/*/sears). The marketplace Sears and its sales channel, where the mouse of
 -- listing 20505 is new and the keyboard of listing 20506 has a price and stock to update; PO 20512 (internal order 20512)
--- of the mouse, whose vendor shipped it by UPS. Loading this again sets them back.
+-- of the mouse, whose vendor shipped it by UPS; a pricing feed PRC-20531 that Sears' processing report says refused
+-- the keyboard, and the content-matching feed CM-20533 whose report matched the mouse (inactive as no match was found
+-- yet) and not the keyboard. Loading this again sets them back.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate, LastFileDate) VALUES
   (20011, 'SearsGetOrders', 'Sears Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', '2026-01-01'),
   (20012, 'SearsProductListingUpdates', 'Sears Product Listing Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
+  (20013, 'SearsFeedProcessingReport', 'Sears Feed Processing Report', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
+  (20015, 'SearsContentMatchingReport', 'Sears Content Matching Report', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01', '2026-01-01'),
   (20014, 'SearsTrackingUpdate', 'Sears Tracking Update', 'MarketplaceProcessor', 'Local', 'Interval', 30, 1, 1, '2026-01-01', '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
   ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
@@ -378,3 +382,9 @@ INSERT INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (20511, 'S
 DELETE FROM ProductListingSalesChannel WHERE SalesChannelId = 20511 AND ProductListingId IN (20505, 20506);
 INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, ListPrice, Quantity, ProductListingStatusId, CreateDate)
   VALUES (20516, 20506, 20511, 27.99, 3, 2, '2026-12-01');
+INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, ListPrice, Quantity, Active, ProductListingStatusId, ProductListingStatusReasonId, CreateDate)
+  VALUES (20515, 20505, 20511, 19.99, 0, 0, 1, 1, NOW());
+DELETE e FROM SearsFeedError e JOIN SearsFeed f ON f.SearsFeedId = e.SearsFeedId WHERE f.DocumentId IN ('PRC-20531', 'CM-20533');
+DELETE FROM SearsFeed WHERE DocumentId IN ('PRC-20531', 'CM-20533');
+INSERT INTO SearsFeed (FeedType, DocumentId, Status, SubmissionDate, RecordAcceptedCount, ModifyDate, ModifyUser) VALUES
+  ('Pricing', 'PRC-20531', 'Submitted', NOW(), NULL, NOW(), 1), ('ContentMatching', 'CM-20533', 'Processed', NOW(), 2, NOW(), 1);

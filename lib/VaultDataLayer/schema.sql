@@ -1259,3 +1259,15 @@ CREATE TABLE IF NOT EXISTS SearsFeed (
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL
 );
+
+CREATE TABLE IF NOT EXISTS SearsFeedError (
+  SearsFeedErrorId INT AUTO_INCREMENT PRIMARY KEY,
+  SearsFeedId INT NOT NULL,
+  RecordId VARCHAR(100) NULL,
+  ProductListingId INT NULL,
+  ErrorType VARCHAR(20) NOT NULL,
+  Message TEXT NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  FOREIGN KEY (SearsFeedId) REFERENCES SearsFeed (SearsFeedId)
+);

@@ -55,8 +55,8 @@ namespace SyteFen.BLL
             //pending _mapping.Add("RakutenGetOrders", typeof(RakutenGetOrders));
             //pending _mapping.Add("RakutenGetPayments", typeof(RakutenGetPayments));
             //pending _mapping.Add("RakutenProcessNewSkuResponse", typeof(RakutenProcessReports));
-            //pending _mapping.Add("SearsContentMatchingReport", typeof(SearsProcessReports));
-            //pending _mapping.Add("SearsFeedProcessingReport", typeof(SearsProcessReports));
+            _mapping.Add("SearsContentMatchingReport", typeof(SearsProcessReports));
+            _mapping.Add("SearsFeedProcessingReport", typeof(SearsProcessReports));
             _mapping.Add("SearsGetOrders", typeof(SearsGetOrders));
             _mapping.Add("SearsProductListingUpdates", typeof(SearsListingUpdates));
             _mapping.Add("SearsTrackingUpdate", typeof(SearsTrackingUpdates));

@@ -119,5 +119,51 @@ namespace SyteFen.Tests
             Assert.Equal("ContentMatching Inventory Pricing", db.Scalar("SELECT GROUP_CONCAT(FeedType ORDER BY FeedType SEPARATOR ' ') FROM SearsFeed WHERE DocumentId IN ('PRC-20521', 'INV-20522', 'CM-20523')"));
             Assert.Equal(3, Directory.GetFiles(outbound, "*.xml").Length);
         }
+
+        /// <summary>
+        /// On the Sears sales channel: the mouse (listing 20505) inactive as no match was found, the keyboard (20506) active
+        /// with 3; the pricing feed PRC-20531 and content-matching feed CM-20533 of StandInFiles/GET/sears/reports.
+        /// </summary>
+        private void AddSentFeeds()
+        {
+            db.Scalar("INSERT INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (20511, 'Sears', 20501) ON DUPLICATE KEY UPDATE Name = VALUES(Name); " +
+                      "DELETE FROM ProductListingSalesChannel WHERE SalesChannelId = 20511; " +
+                      "INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, ListPrice, Quantity, Active, ProductListingStatusReasonId, CreateDate) " +
+                      "VALUES (20515, 20505, 20511, 19.99, 0, 0, 1, NOW()), (20516, 20506, 20511, 29.99, 3, 1, NULL, NOW()); " +
+                      "DELETE e FROM SearsFeedError e JOIN SearsFeed f ON f.SearsFeedId = e.SearsFeedId; DELETE FROM SearsFeed WHERE DocumentId IN ('PRC-20531', 'CM-20533'); " +
+                      "UPDATE SearsFeed SET Status = 'Processed'; " +
+                      "INSERT INTO SearsFeed (FeedType, DocumentId, Status, SubmissionDate, RecordAcceptedCount, ModifyDate, ModifyUser) VALUES " +
+                      "('Pricing', 'PRC-20531', 'Submitted', NOW(), NULL, NOW(), 1), ('ContentMatching', 'CM-20533', 'Processed', NOW(), 2, NOW(), 1)");
+        }
+
+        private string Listings()
+        {
+            return (string)db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', ProductListingId, Active, Quantity, ProductListingStatusReasonId, MarketplaceSku, MarketplaceClassificationCode) " +
+                                     "ORDER BY ProductListingId SEPARATOR '|') FROM ProductListingSalesChannel WHERE SalesChannelId = 20511");
+        }
+
+        [Fact]
+        public void SearsFeedProcessingReportRecordsTheFeedsResultAndDeactivatesRefusedListings()
+        {
+            AddSentFeeds();
+
+            Run("SearsFeedProcessingReport");
+
+            Assert.Equal("Processed 2 1 1 1", db.Scalar("SELECT CONCAT_WS(' ', Status, RecordCount, RecordWarningCount, RecordErrorCount, RecordAcceptedCount) FROM SearsFeed WHERE DocumentId = 'PRC-20531'"));
+            Assert.Equal("2 20506 Error|1 20505 Warning", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', e.RecordId, e.ProductListingId, e.ErrorType) ORDER BY e.ErrorType SEPARATOR '|') " +
+                "FROM SearsFeedError e JOIN SearsFeed f ON f.SearsFeedId = e.SearsFeedId WHERE f.DocumentId = 'PRC-20531'"));
+            Assert.Equal("20505 0 0 1|20506 0 0 1", Listings());
+        }
+
+        [Fact]
+        public void SearsContentMatchingReportTakesMatchesAndDeactivatesTheUnmatched()
+        {
+            AddSentFeeds();
+
+            Run("SearsContentMatchingReport");
+
+            Assert.Equal("20505 1 0 SPM20505 11712|20506 0 0 1", Listings());
+            Assert.Equal("Processed Content Matching Report", db.Scalar("SELECT Status FROM SearsFeed WHERE DocumentId = 'CM-20533'"));
+        }
     }
 }

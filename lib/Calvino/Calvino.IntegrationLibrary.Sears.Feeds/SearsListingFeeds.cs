@@ -204,3 +204,94 @@ namespace Calvino.IntegrationLibrary.Sears.ContentMatchingFbm
         [XmlEnum("non-strict")] BelowMAPdisplayMSRP
     }
 }
+
+// Sears' reports: the processing report of a feed, and the content-matching report of the items sent for matching.
+namespace Calvino.IntegrationLibrary.Sears.ProcessingReport
+{
+    [XmlRoot("processing-report")]
+    public class processingreport
+    {
+        [XmlElement("report", typeof(reporttype))]
+        public object Item { get; set; }
+    }
+
+    public class reporttype
+    {
+        public summarytype summary { get; set; }
+
+        public detailtype detail { get; set; }
+    }
+
+    public class summarytype
+    {
+        [XmlElement("record-count")]
+        public int recordcount { get; set; }
+
+        [XmlElement("records-with-warnings")]
+        public int recordswithwarnings { get; set; }
+
+        [XmlElement("records-with-errors")]
+        public int recordswitherrors { get; set; }
+
+        [XmlElement("records-accepted")]
+        public int recordsaccepted { get; set; }
+    }
+
+    public class detailtype
+    {
+        [XmlElement("error")]
+        public errortype[] errors { get; set; }
+
+        [XmlElement("warning")]
+        public warningtype[] warnings { get; set; }
+    }
+
+    public class errortype
+    {
+        [XmlElement("record-id")]
+        public string recordid { get; set; }
+
+        [XmlElement("error-info")]
+        public string[] errorinfo { get; set; }
+    }
+
+    public class warningtype
+    {
+        [XmlElement("record-id")]
+        public string recordid { get; set; }
+
+        [XmlElement("warning-info")]
+        public string[] warninginfo { get; set; }
+    }
+}
+
+namespace Calvino.IntegrationLibrary.Sears.ContentMatchingReport
+{
+    [XmlRoot("content-matching-report")]
+    public class contentmatchingreport
+    {
+        [XmlElement("content-detail")]
+        public contentdetailtype[] contentdetail { get; set; }
+    }
+
+    public class contentdetailtype
+    {
+        [XmlElement("transaction-id")]
+        public string transactionid { get; set; }
+
+        [XmlElement("item-id")]
+        public string itemid { get; set; }
+
+        [XmlElement("manufacturer-model-number")]
+        public string manufacturermodelnumber { get; set; }
+
+        [XmlElement("match-status")]
+        public string matchstatus { get; set; }
+
+        [XmlElement("ssin")]
+        public string ssin { get; set; }
+
+        [XmlElement("content-item-class-id")]
+        public string contentitemclassid { get; set; }
+    }
+}

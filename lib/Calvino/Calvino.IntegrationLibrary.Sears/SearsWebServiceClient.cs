@@ -75,6 +75,25 @@ namespace Calvino.IntegrationLibrary.Sears
 
         #endregion
 
+        #region Reports
+
+        /// <summary>
+        /// Sears' processing report of the feed; null, with Sears' answer in response, when Sears has none.
+        /// </summary>
+        public ProcessingReport.processingreport GetProcessingReport(string documentId, out string response)
+        {
+            string report = Send("GET", "/reports/processing/v1/" + Uri.EscapeDataString(documentId) + "?", null, out response);
+            return response == null ? SerializationUtil.XmlDeserialize<ProcessingReport.processingreport>(report) : null;
+        }
+
+        public ContentMatchingReport.contentmatchingreport GetContentMatchingReport(DateTime fromDate, DateTime toDate, out string error)
+        {
+            string report = Send("GET", "/reports/contentMatch/v1?fromDate=" + fromDate.ToString("yyyy-MM-dd") + "&toDate=" + toDate.ToString("yyyy-MM-dd") + "&", null, out error);
+            return error == null ? SerializationUtil.XmlDeserialize<ContentMatchingReport.contentmatchingreport>(report) : null;
+        }
+
+        #endregion
+
         private purchaseorders GetPurchaseOrders(string pathAndQuery, ref string error)
         {
             string response = Send("GET", pathAndQuery, null, out error);

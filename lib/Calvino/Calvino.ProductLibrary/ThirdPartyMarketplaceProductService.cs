@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using VaultDbModel;
 
@@ -28,6 +29,42 @@ namespace Calvino.ProductLibrary
                     .FirstOrDefault(c => c.MarketplaceId == marketplaceId && c.EtilizeCategoryId == etilizeCategoryId);
                 errorMessage = classification == null ? "No Walmart category for product listing " + productListingId + " (Etilize category " + etilizeCategoryId + ")." : null;
                 return classification;
+            }
+        }
+
+        /// <summary>
+        /// The listing's Sears item (SSIN) on the sales channel, as Sears matched it.
+        /// </summary>
+        public void InsertUpdateSearsProductMarketplaceSku(int marketplaceId, int salesChannelId, int productListingId, string mfgPartNo, string ssin, int userId, out string errorMessage)
+        {
+            using (var context = new VaultDbContext())
+            {
+                ProductListingSalesChannel listing = context.ProductListingSalesChannels.FirstOrDefault(c => c.ProductListingId == productListingId && c.SalesChannelId == salesChannelId);
+                errorMessage = listing == null ? "Product listing " + productListingId + " is not on the Sears sales channel." : null;
+                if (listing == null)
+                    return;
+                listing.MarketplaceSku = ssin;
+                listing.ModifyDate = DateTime.Now;
+                listing.ModifyUser = userId;
+                context.SaveChanges();
+            }
+        }
+
+        /// <summary>
+        /// The listing's Sears category, as Sears' content matching gave it.
+        /// </summary>
+        public void InsertUpdateSearsProductListingClassification(int productListingSalesChannelId, int marketplaceId, string classificationCode, out string errorMessage)
+        {
+            using (var context = new VaultDbContext())
+            {
+                ProductListingSalesChannel listing = context.ProductListingSalesChannels.Find(productListingSalesChannelId);
+                errorMessage = string.IsNullOrEmpty(classificationCode) ? "Sears gave no category for listing " + listing.ProductListingId + "." : null;
+                if (errorMessage != null)
+                    return;
+                listing.MarketplaceClassificationCode = classificationCode;
+                listing.ModifyDate = DateTime.Now;
+                listing.ModifyUser = userId;
+                context.SaveChanges();
             }
         }
     }

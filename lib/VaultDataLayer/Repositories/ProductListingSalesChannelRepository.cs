@@ -31,6 +31,13 @@ namespace VaultDataLayer.Repositories
                 new MySqlParameter("@userId", userId), new MySqlParameter("@id", productListingSalesChannelId));
         }
 
+        public void UpdateQuantityById(int productListingSalesChannelId, int quantity, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE ProductListingSalesChannel SET Quantity = @quantity, QuantityModifyDate = NOW(), ModifyDate = NOW(), ModifyUser = @userId WHERE ProductListingSalesChannelId = @id",
+                new MySqlParameter("@quantity", quantity), new MySqlParameter("@userId", userId), new MySqlParameter("@id", productListingSalesChannelId));
+        }
+
         /// <summary>
         /// The sales channel's listings that have no marketplace category yet, with their sales channel and product listing.
         /// </summary>

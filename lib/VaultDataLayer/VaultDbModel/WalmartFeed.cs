@@ -73,6 +73,7 @@ namespace VaultDbModel
         public DateTime? ListPriceModifyDate { get; set; }
         public DateTime? QuantityModifyDate { get; set; }
         public DateTime? ProductModifyDate { get; set; }
+        public string MarketplaceSku { get; set; }
 
         [NotMapped]
         public ObjectState ObjectState { get; set; }
