@@ -19,20 +19,35 @@ namespace SyteFen.Tests
             this.db = db;
             this.standIn = standIn;
 
-            // the program's 3P.Config, pointed at the tests' stand-in
-            string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "3P.Config");
-            File.WriteAllText(config, File.ReadAllText(config).Replace("127.0.0.1:8089/", "127.0.0.1:8091/"));
+            UseStandIn();
             db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (20501, 'Jet')");
         }
 
-        private BaseWorker Run(string taskName)
+        /// <summary>
+        /// Points the program's 3P.Config (the Jet and Sears accounts) at the tests' stand-in.
+        /// </summary>
+        internal static void UseStandIn()
         {
-            var worker = db.CreateWorker(taskName, 0, false);
+            string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "3P.Config");
+            File.WriteAllText(config, File.ReadAllText(config).Replace("127.0.0.1:8089/", "127.0.0.1:8091/"));
+        }
+
+        /// <summary>
+        /// Runs a new task of the name, last run an hour ago, which must complete without errors.
+        /// </summary>
+        internal static BaseWorker Run(VaultDatabase db, string taskName, params string[] parameterNamesAndValues)
+        {
+            var worker = db.CreateWorker(taskName, 0, false, parameterNamesAndValues);
             worker.TaskLastRunDate = DateTime.Now.AddHours(-1);
             worker.Process();
             Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
             Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
             return worker;
+        }
+
+        private BaseWorker Run(string taskName)
+        {
+            return Run(db, taskName);
         }
 
         /// <summary>

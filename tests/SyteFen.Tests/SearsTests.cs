@@ -17,20 +17,13 @@ namespace SyteFen.Tests
             this.db = db;
             this.standIn = standIn;
 
-            // the program's 3P.Config, pointed at the tests' stand-in
-            string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "3P.Config");
-            File.WriteAllText(config, File.ReadAllText(config).Replace("127.0.0.1:8089/", "127.0.0.1:8091/"));
+            JetTests.UseStandIn();
             db.Scalar("INSERT INTO Marketplace (MarketplaceId, Name) VALUES (20501, 'Sears') ON DUPLICATE KEY UPDATE Name = VALUES(Name)");
         }
 
         private BaseWorker Run(string taskName, params string[] parameterNamesAndValues)
         {
-            var worker = db.CreateWorker(taskName, 0, false, parameterNamesAndValues);
-            worker.TaskLastRunDate = DateTime.Now.AddHours(-1);
-            worker.Process();
-            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
-            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
-            return worker;
+            return JetTests.Run(db, taskName, parameterNamesAndValues);
         }
 
         /// <summary>
@@ -164,6 +157,23 @@ namespace SyteFen.Tests
 
             Assert.Equal("20505 1 0 SPM20505 11712|20506 0 0 1", Listings());
             Assert.Equal("Processed Content Matching Report", db.Scalar("SELECT Status FROM SearsFeed WHERE DocumentId = 'CM-20533'"));
+        }
+
+        [Fact]
+        public void SearsGetOrdersReportsAnOpenOrderSearsDoesNotKnow()
+        {
+            AddOpenOrder();
+            db.Scalar("DELETE FROM SearsOrder WHERE PoNo = '20519'; INSERT INTO SearsOrder (PoNo, PoNoWithDate, PoStatus, PoOrderDate, CreateDate, ModifyDate, ModifyUser) " +
+                      "VALUES ('20519', '2051920261201', 'Open', '2026-12-01', NOW(), NOW(), 1)");
+            var worker = db.CreateWorker("SearsGetOrders", 0, false);
+            worker.TaskLastRunDate = DateTime.Now.AddHours(-1);
+
+            worker.Process();
+
+            db.Scalar("DELETE FROM SearsOrder WHERE PoNo = '20519'");
+            Assert.Equal(TaskStatusEnum.CompletedWithErrors, worker.TaskStatus);
+            Assert.Equal("Unable to find PO 2051920261201", Assert.Single(worker.TaskErrors));
+            Assert.Equal("New", db.Scalar("SELECT PoStatus FROM SearsOrder WHERE PoNo = '20511'"));
         }
     }
 }

@@ -17,24 +17,23 @@ namespace Calvino.IntegrationLibrary.Jet
     public class JetConfigHelper
     {
         private readonly string configFileName;
+        private readonly string keyPrefix;
 
         // isTest: kept for the callers, who pass false
         public JetConfigHelper(string configFileName, bool isTest = false, string keyPrefix = "")
         {
             this.configFileName = configFileName;
-            KeyPrefix = keyPrefix;
+            this.keyPrefix = keyPrefix;
         }
-
-        public string KeyPrefix { get; private set; }
 
         public JetConfig GetJetConfig()
         {
             var settings = ConfigUtil.GetConfigFileSection(configFileName, "appSettings").Settings;
             return new JetConfig
             {
-                ApiUrl = settings[KeyPrefix + "JetApiUrl"].Value.TrimEnd('/'),
-                User = settings[KeyPrefix + "JetUser"].Value,
-                Secret = settings[KeyPrefix + "JetSecret"].Value
+                ApiUrl = settings[keyPrefix + "JetApiUrl"].Value.TrimEnd('/'),
+                User = settings[keyPrefix + "JetUser"].Value,
+                Secret = settings[keyPrefix + "JetSecret"].Value
             };
         }
     }

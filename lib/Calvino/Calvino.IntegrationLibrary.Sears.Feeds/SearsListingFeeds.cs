@@ -186,16 +186,9 @@ namespace Calvino.IntegrationLibrary.Sears.ContentMatchingFbm
         upsert
     }
 
-    public class saletype
+    [XmlType("fbm-sale")]
+    public class saletype : ProductPricing.saletype
     {
-        [XmlElement("sale-price")]
-        public decimal saleprice { get; set; }
-
-        [XmlElement("sale-start-date", DataType = "date")]
-        public DateTime salestartdate { get; set; }
-
-        [XmlElement("sale-end-date", DataType = "date")]
-        public DateTime saleenddate { get; set; }
     }
 
     public enum mappriceindicatortype
