@@ -11,10 +11,12 @@ namespace Calvino.DataLayer.Managers { }
 namespace Calvino.DataLayer.Web { }
 namespace Calvino.EmailLibrary { }
 namespace Calvino.EnterpriseLibrary.AppException { }
+namespace Calvino.EnterpriseLibrary.Configuration { }
 namespace Calvino.EnterpriseLibrary.Directory { }
 namespace Calvino.EnterpriseLibrary.Enums { }
 namespace Calvino.EnterpriseLibrary.Extensions { }
 namespace Calvino.EnterpriseLibrary.FileSystem { }
+namespace Calvino.EnterpriseLibrary.Integration { }
 namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.EnterpriseLibrary.ProductData.Services { }
 namespace Calvino.EnterpriseLibrary.ProductDataModel { }
@@ -33,8 +35,12 @@ namespace Calvino.IntegrationLibrary.Marketplaces.AmazonMarketplace { }
 namespace Calvino.IntegrationLibrary.MessageFactories { }
 namespace Calvino.IntegrationLibrary.Messages { }
 namespace Calvino.IntegrationLibrary.Xml { }
+namespace Calvino.Order.BLL { }
+namespace Calvino.Order.Entities { }
 namespace Calvino.OrderLibrary.Efficeo { }
+namespace Calvino.OrderLibrary.Entities.Sears { }
 namespace Calvino.OrderLibrary.Wynit { }
+namespace Calvino.ProductLibrary.BLL { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
 namespace Calvino.ProductLibrary.ProductFeed { }
@@ -44,6 +50,9 @@ namespace Calvino.Walmart { }
 namespace Calvino.Walmart.PriceCA { }
 namespace Calvino.Workflow.DataModel { }
 namespace Calvino.Workflow.DataModel.ExecutionTypes { }
+namespace Calvino.Workflow.Entities { }
+namespace Calvino.Workflow.Entities.Config { }
+namespace Calvino.WorkflowLibrary { }
 namespace CalvinoArchitect { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.DataModel { }
 namespace CalvinoArchitect.DataAccess.EntityFramework.Exceptions { }
@@ -89,5 +98,6 @@ namespace SyteFen.Winsoft { }
 namespace SyteFen.Wynit { }
 namespace VaultDataLayer.Entities { }
 namespace VaultDataLayer.Enums { }
+namespace VaultDataLayer.HelperClasses { }
 namespace VaultDbModel.Models { }
 namespace WinSCPnet { }

@@ -1,7 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using System.Text.RegularExpressions;
 
 namespace Calvino.EnterpriseLibrary
@@ -109,6 +109,22 @@ namespace Calvino.EnterpriseLibrary
         public static string ToShortDateString(this System.DateTime? value)
         {
             return value.HasValue ? value.Value.ToShortDateString() : "";
+        }
+
+        /// <summary>
+        /// The date as Jet's API writes dates (ISO 8601 with the offset), or null.
+        /// </summary>
+        public static string FormatJetDateTime(DateTime? date)
+        {
+            return date.HasValue ? date.Value.ToString("yyyy-MM-ddTHH:mm:ss.fffffffzzz", CultureInfo.InvariantCulture) : null;
+        }
+
+        /// <summary>
+        /// The number, or null when there is none.
+        /// </summary>
+        public static int? NullableInt(object value)
+        {
+            return value == null || value is DBNull ? (int?)null : Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
     }
 }

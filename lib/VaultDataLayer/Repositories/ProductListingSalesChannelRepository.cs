@@ -31,6 +31,13 @@ namespace VaultDataLayer.Repositories
                 new MySqlParameter("@userId", userId), new MySqlParameter("@id", productListingSalesChannelId));
         }
 
+        public void UpdateQuantityById(int productListingSalesChannelId, int quantity, int userId)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE ProductListingSalesChannel SET Quantity = @quantity, QuantityModifyDate = NOW(), ModifyDate = NOW(), ModifyUser = @userId WHERE ProductListingSalesChannelId = @id",
+                new MySqlParameter("@quantity", quantity), new MySqlParameter("@userId", userId), new MySqlParameter("@id", productListingSalesChannelId));
+        }
+
         /// <summary>
         /// The sales channel's listings that have no marketplace category yet, with their sales channel and product listing.
         /// </summary>
@@ -78,6 +85,22 @@ namespace VaultDataLayer.Repositories
             Context.Database.ExecuteSqlCommand(
                 "UPDATE ProductListingSalesChannel SET ListPriceModifyDate = NOW(), ModifyDate = NOW(), ModifyUser = @userId WHERE SalesChannelId = @salesChannelId AND SellerSku = @sku",
                 new MySqlParameter("@userId", userId), new MySqlParameter("@salesChannelId", salesChannelId), new MySqlParameter("@sku", sellerSku));
+        }
+
+        /// <summary>
+        /// The sales channel's listings whose price or stock changed since the date.
+        /// </summary>
+        public IEnumerable<ProductListingSalesChannel> AllProductListingPriceAndQtyUpdatesForSalesChannel(DateTime since, int salesChannelId)
+        {
+            return Context.ProductListingSalesChannels.Where(c => c.SalesChannelId == salesChannelId && (c.QuantityModifyDate > since || c.ListPriceModifyDate > since)).ToList();
+        }
+
+        /// <summary>
+        /// The sales channel's listings whose product changed since the date.
+        /// </summary>
+        public IEnumerable<ProductListingSalesChannel> AllProductListingProductUpdatesForSalesChannel(DateTime since, int salesChannelId)
+        {
+            return Context.ProductListingSalesChannels.Where(c => c.SalesChannelId == salesChannelId && c.ProductModifyDate > since).ToList();
         }
     }
 }

@@ -75,6 +75,7 @@ namespace VaultDbModel
         public DateTime? ModifyDate { get; set; }
         public int? ModifyUser { get; set; }
         public int? ProductListingStatusReasonId { get; set; }
+        public string MarketplaceSku { get; set; }
 
         [NotMapped]
         public ObjectState ObjectState { get; set; }
