@@ -66,14 +66,14 @@ namespace SyteFen
                     Calvino.EnterpriseLibrary.Email.SendErrorEmail(General.ProcessorName, "Cart3DGetOrders", sb.ToString());
                     Calvino.EnterpriseLibrary.Email.SendEmail("order-alerts@processor-team.example", null, General.ProcessorEmailAddress, "Cart3DGetOrders Error", sb.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.Pending)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.Pending)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.Completed;
                     }

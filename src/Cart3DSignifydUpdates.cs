@@ -9,6 +9,7 @@ using Calvino.IntegrationLibrary.Cart3D;
 using SyteFen.BLL;
 using Newtonsoft.Json;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.IntegrationLibrary.Cart3D.SignifydCase;
 using Newtonsoft.Json.Linq;
 
@@ -57,7 +58,7 @@ namespace SyteFen
                     sbReport.Append("</ul>");
                     Email.SendErrorEmail(General.ProcessorName, TaskName, sbReport.ToString());
                     Email.SendEmail("alerts.team@company.example", null, General.ProcessorEmailAddress, "Cart3DSignifydUpdates Errors", sbReport.ToString());
-                    if (TaskStatus == TaskStatusEnum.Completed)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }

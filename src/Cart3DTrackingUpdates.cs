@@ -71,12 +71,12 @@ namespace SyteFen
                     errors.Append("</ul>");
                     Calvino.EnterpriseLibrary.Email.SendErrorEmail(SyteFen.BLL.General.ProcessorName, TaskName, errors.ToString());
 
-                    if (TaskStatus == TaskStatusEnum.Completed)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
                 else
                 {
-                    if(TaskStatus == TaskStatusEnum.Completed)
+                    if(TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
                 }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using SyteFen.BLL;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using SyteFen.Helpers;
 using System.Data.Entity.SqlServer;
 using VaultDataLayer.Repositories;

@@ -17,14 +17,18 @@ namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
 namespace Calvino.IntegrationLibrary.GlobalFunctions { }
+namespace Calvino.IntegrationLibrary.Target { }
+namespace Calvino.IntegrationLibrary.Walmart.Feeds { }
 namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Xml { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
+namespace Calvino.OrderLibrary.BLL { }
 namespace Calvino.SearsApi { }
 namespace Calvino.UpdUpsLibrary { }
 namespace Calvino.Walmart { }
 namespace Calvino.Walmart.PriceCA { }
+namespace Calvino.Workflow.BLL { }
 namespace Calvino.Workflow.DataModel { }
 namespace Calvino.Workflow.DataModel.ExecutionTypes { }
 namespace Calvino.Workflow.Entities { }
@@ -52,6 +56,7 @@ namespace SyteFen.Amazon { }
 namespace SyteFen.DAL { }
 namespace SyteFen.Ebay { }
 namespace SyteFen.EnterpriseLibrary { }
+namespace SyteFen.Helpers { }
 namespace SyteFen.Essendant { }
 namespace SyteFen.Jet { }
 namespace SyteFen.MarketplaceProcessor.Jet { }

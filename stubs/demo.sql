@@ -291,3 +291,48 @@ INSERT INTO FileUploadCreditApprovalDll (FileUploadId, VendorName, Po, AmountReq
 -- Walmart's payment of its order 1796277083023 (less a fee), and a payment of an order the company doesn't have
 INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate, Amount) VALUES
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
+
+-- issue 23: the web store (3dCart, the stand-in's /3dcart) and Signifyd (/signifyd): 3dCartGetOrders, 3dCartTrackingUpdates,
+-- 3dCartDataMaintenance, SignifydPerformCaseUpdates. The store has new order 23101 (listing 23301, keyboard K-23) for customer
+-- 23201, whose sales rep is user 23001; order 23111 is in process and its vendor shipped it; its Signifyd case awaits
+-- submission, and case 23502 of order 23112 is under review (Signifyd has declined it); listing 23301's SearchSpring product
+-- has no catalog id yet.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (23001, '3dCartGetOrders', '3dCart Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
+  (23002, '3dCartTrackingUpdates', '3dCart Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (23003, '3dCartDataMaintenance', '3dCart Data Maintenance', 'MarketplaceProcessor', 'Local', 'Interval', 1440, 1, 1, '2026-01-01'),
+  (23004, 'SignifydPerformCaseUpdates', 'Signifyd Perform Case Updates', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
+INSERT INTO `User` (UserId, UserName, FirstName, EmailAddress) VALUES (23001, 'dana.rep@company.example', 'Dana', 'dana.rep@company.example')
+ON DUPLICATE KEY UPDATE EmailAddress = VALUES(EmailAddress);
+INSERT IGNORE INTO Cart3DCustomer (CustomerId, AssignedUserId) VALUES (23201, 23001);
+INSERT INTO ProductListing (ProductListingId, MfgPartNo, ModifyDate) VALUES (23301, 'K-23', NOW()) ON DUPLICATE KEY UPDATE MfgPartNo = VALUES(MfgPartNo);
+INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, ListPrice, Quantity, Active)
+  VALUES (23301, 23301, 23001, 29.99, 5, 1) ON DUPLICATE KEY UPDATE Active = 1;
+INSERT INTO SearchSpringProduct (ProductListingSalesChannelId, ProductListingId, CatalogId, Category, SubCategory, ProductUrl, ImageUrl)
+  VALUES (23301, 23301, NULL, 'Computers', 'Keyboards', 'http://buycalvino.example/p/23301', 'http://buycalvino.example/i/23301.jpg')
+ON DUPLICATE KEY UPDATE CatalogId = NULL;
+DELETE FROM Cart3DOrderLine WHERE Cart3DOrderId BETWEEN 23101 AND 23199;
+DELETE FROM Cart3DOrderSignifydCase WHERE Cart3DOrderId BETWEEN 23101 AND 23199;
+DELETE FROM Cart3DOrder WHERE Cart3DOrderId BETWEEN 23101 AND 23199;
+DELETE i FROM VendorOrderPackageItem i JOIN VendorOrderPackage k ON k.VendorOrderPackageId = i.VendorOrderPackageId JOIN VendorOrder o ON o.VendorOrderId = k.VendorOrderId WHERE o.OrderId = 23011;
+DELETE k FROM VendorOrderPackage k JOIN VendorOrder o ON o.VendorOrderId = k.VendorOrderId WHERE o.OrderId = 23011;
+DELETE FROM VendorOrder WHERE OrderId = 23011;
+INSERT INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES (23011, '23611', '2026-12-15', NOW(), 1), (23012, '23612', '2026-12-16', NOW(), 1)
+ON DUPLICATE KEY UPDATE MarketplaceOrderId = VALUES(MarketplaceOrderId);
+INSERT INTO Cart3DOrder (Cart3DOrderId, CustomerId, InvoiceNo, OrderDate, OrderStatus, OrderAmount, IpAddress, OrderChannel, PaymentMethod, PaymentGateway,
+  TransactionId, AvsResponseCode, Cvv2ResponseCode, CardName, CardNumber, CardExpirationMonth, CardExpirationYear, BillingAddress1, BillingCity, BillingState,
+  BillingZipCode, BillingPhoneNumber, BillingEmail, ShipToFullName, ShipmentAddress1, ShipmentCity, ShipmentState, ShipmentZipCode, InternalOrderId, AssignedUserId) VALUES
+  (23111, 23201, 23611, '2026-12-15 10:00', 'In Process', 29.99, '203.0.113.38', 'web', 'credit_card', 'stripe', 'TX-23111', 'Y', 'M', 'Dana Reyes',
+   'XXXX-XXXX-XXXX-1111', 9, 2028, '12 Elm St', 'Austin', 'TX', '78702', '5125550100', 'dana.reyes@mail.example', 'Dana Reyes', '12 Elm St', 'Austin', 'TX', '78702', 23011, 23001),
+  (23112, 23201, 23612, '2026-12-16 10:00', 'In Process', 29.99, '203.0.113.38', 'web', 'credit_card', 'stripe', 'TX-23112', 'Y', 'M', 'Dana Reyes',
+   'XXXX-XXXX-XXXX-1111', 9, 2028, '12 Elm St', 'Austin', 'TX', '78702', '5125550100', 'dana.reyes@mail.example', 'Dana Reyes', '12 Elm St', 'Austin', 'TX', '78702', 23012, 23001);
+INSERT INTO Cart3DOrderLine (Cart3DOrderId, ItemId, MfgPartNo, ItemDescription, ItemQuantity, ItemUnitPrice, CatalogId) VALUES
+  (23111, '23301', 'K-23', 'Wireless keyboard', 1, 29.99, 23401), (23112, '23301', 'K-23', 'Wireless keyboard', 1, 29.99, 23401);
+INSERT INTO Cart3DOrderSignifydCase (Cart3DOrderId, InternalStatus, CaseId, Status, GuaranteeDisposition, CreateDate, ModifyDate, ModifyUser) VALUES
+  (23111, 'Awaiting Submission', NULL, NULL, NULL, NOW(), NOW(), 1), (23112, 'Submitted', 23502, 'OPEN', 'PENDING', NOW(), NOW(), 1);
+INSERT INTO VendorOrder (OrderId, VendorId, VendorOrderNo, Status) VALUES (23011, 1, 'DH-23011', 'Shipped');
+INSERT INTO VendorOrderPackage (VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (LAST_INSERT_ID(), '1Z999AA10000023011', 'UPSG', '2026-12-17');
+INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (LAST_INSERT_ID(), 'K-23', 1);

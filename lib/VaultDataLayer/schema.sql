@@ -4,7 +4,8 @@
 CREATE TABLE IF NOT EXISTS `User` (
   UserId INT AUTO_INCREMENT PRIMARY KEY,
   UserName VARCHAR(256) NOT NULL UNIQUE,
-  FirstName VARCHAR(100) NULL
+  FirstName VARCHAR(100) NULL,
+  EmailAddress VARCHAR(256) NULL
 );
 
 CREATE TABLE IF NOT EXISTS Task (
@@ -650,7 +651,40 @@ CREATE TABLE IF NOT EXISTS Cart3DCustomer (
 );
 CREATE TABLE IF NOT EXISTS Cart3DOrder (
   Cart3DOrderId INT PRIMARY KEY,
-  CustomerId INT NOT NULL
+  CustomerId INT NOT NULL,
+  InvoiceNo INT NOT NULL DEFAULT 0,
+  OrderDate DATETIME NULL,
+  OrderStatus VARCHAR(50) NULL,                   -- the store's status name (New, In Process, Shipped, Canceled...)
+  OrderAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+  IpAddress VARCHAR(50) NULL,
+  OrderChannel VARCHAR(20) NULL,                  -- web, or phone when a sales person took it
+  PaymentMethod VARCHAR(50) NULL,
+  PaymentGateway VARCHAR(50) NULL,
+  TransactionId VARCHAR(100) NULL,
+  AvsResponseCode VARCHAR(10) NULL,
+  Cvv2ResponseCode VARCHAR(10) NULL,
+  CardName VARCHAR(100) NULL,
+  CardNumber VARCHAR(30) NULL,                    -- masked by the store
+  CardExpirationMonth INT NULL,
+  CardExpirationYear INT NULL,
+  BillingAddress1 VARCHAR(255) NULL,
+  BillingAddress2 VARCHAR(255) NULL,
+  BillingCity VARCHAR(100) NULL,
+  BillingState VARCHAR(50) NULL,
+  BillingZipCode VARCHAR(20) NULL,
+  BillingPhoneNumber VARCHAR(50) NULL,
+  BillingEmail VARCHAR(255) NULL,
+  ShipToFullName VARCHAR(200) NULL,
+  ShipmentAddress1 VARCHAR(255) NULL,
+  ShipmentAddress2 VARCHAR(255) NULL,
+  ShipmentCity VARCHAR(100) NULL,
+  ShipmentState VARCHAR(50) NULL,
+  ShipmentZipCode VARCHAR(20) NULL,
+  InternalOrderId INT NULL,
+  AssignedUserId INT NULL,
+  CreateDate DATETIME NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
 );
 
 -- ReturnsProcessor, EcommProfitabilityTests
@@ -1090,4 +1124,46 @@ CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
   CreateUser INT NOT NULL,
   ModifyDate DATETIME NOT NULL,
   ModifyUser INT NOT NULL
+);
+
+-- issue 23
+-- The web store's order lines, its orders' Signifyd fraud cases, and its listings as the site search shows them.
+CREATE TABLE IF NOT EXISTS Cart3DOrderLine (
+  Cart3DOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  Cart3DOrderId INT NOT NULL,
+  ItemId VARCHAR(100) NULL,                       -- the store's SKU: the product listing id
+  MfgPartNo VARCHAR(100) NULL,
+  ItemDescription VARCHAR(500) NULL,
+  ItemQuantity INT NOT NULL,
+  ItemUnitPrice DECIMAL(12,2) NOT NULL,
+  CatalogId INT NULL
+);
+CREATE TABLE IF NOT EXISTS Cart3DOrderSignifydCase (
+  Cart3DOrderSignifydCaseId INT AUTO_INCREMENT PRIMARY KEY,
+  Cart3DOrderId INT NOT NULL,
+  InternalStatus VARCHAR(50) NOT NULL,            -- Awaiting Submission, Submitted, Error
+  InternalStatusLog TEXT NULL,
+  CaseId INT NULL,
+  Uuid VARCHAR(100) NULL,
+  Headline VARCHAR(255) NULL,
+  GuaranteeDisposition VARCHAR(50) NULL,
+  ReviewDisposition VARCHAR(50) NULL,
+  Status VARCHAR(50) NULL,
+  Score DOUBLE NULL,
+  AdjustedScore DOUBLE NULL,
+  UpdatedAt DATETIME NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS SearchSpringProduct (
+  ProductListingSalesChannelId INT PRIMARY KEY,
+  ProductListingId INT NOT NULL,
+  CatalogId INT NULL,
+  Category VARCHAR(255) NULL,
+  SubCategory VARCHAR(255) NULL,
+  ProductUrl VARCHAR(500) NULL,
+  ImageUrl VARCHAR(500) NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
 );

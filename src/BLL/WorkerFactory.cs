@@ -12,13 +12,13 @@ namespace SyteFen.BLL
         static WorkerFactory()
         {
             _mapping = new Dictionary<string, Type>();
-            //pending _mapping.Add("3dCartDataMaintenance", typeof(Cart3DDataMaintenance));
+            _mapping.Add("3dCartDataMaintenance", typeof(Cart3DDataMaintenance));
             //pending _mapping.Add("3dCartCustomerUpdates", typeof(Cart3DCustomerUpdates));
-            //pending _mapping.Add("3dCartGetOrders", typeof(Cart3DGetOrders));
+            _mapping.Add("3dCartGetOrders", typeof(Cart3DGetOrders));
             //pending _mapping.Add("3dCartListingPriceQtyUpdates", typeof(Cart3DListingUpdates));
             //pending _mapping.Add("3dCartListingProductUpdates", typeof(Cart3DListingUpdates));
-            //pending _mapping.Add("SignifydPerformCaseUpdates", typeof(Cart3DSignifydUpdates));
-            //pending _mapping.Add("3dCartTrackingUpdates", typeof(Cart3DTrackingUpdates));
+            _mapping.Add("SignifydPerformCaseUpdates", typeof(Cart3DSignifydUpdates));
+            _mapping.Add("3dCartTrackingUpdates", typeof(Cart3DTrackingUpdates));
             _mapping.Add("AmazonGetOrders", typeof(AmazonGetOrders));
             //pending _mapping.Add("AmazonExportCmax", typeof(CmaxExport));
             _mapping.Add("AmazonExportMain", typeof(AmazonInventoryExport));

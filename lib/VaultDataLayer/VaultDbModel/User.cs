@@ -10,5 +10,6 @@ namespace VaultDbModel
         public int UserId { get; set; }
         public string UserName { get; set; }
         public string FirstName { get; set; }
+        public string EmailAddress { get; set; }
     }
 }

@@ -86,6 +86,10 @@ namespace VaultDbModel
         public DbSet<AmazonSettlementTransactionNew> AmazonSettlementTransactions { get; set; }
         public DbSet<OrderAddress> OrderAddresses { get; set; }
         public DbSet<OrderAdjustmentShipment> OrderAdjustmentShipments { get; set; }
+        // issue 23
+        public DbSet<Cart3DOrderLine> Cart3DOrderLines { get; set; }
+        public DbSet<Cart3DOrderSignifydCase> Cart3DOrderSignifydCases { get; set; }
+        public DbSet<SearchSpringProduct> SearchSpringProducts { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

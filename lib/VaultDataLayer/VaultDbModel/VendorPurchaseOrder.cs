@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -34,9 +35,160 @@ namespace VaultDbModel
     [Table("Cart3DOrder")]
     public class Cart3DOrder
     {
-        [Key]
+        public Cart3DOrder()
+        {
+            Cart3DOrderLines = new List<Cart3DOrderLine>();
+        }
+
+        [Key, DatabaseGenerated(DatabaseGeneratedOption.None)]
         public int Cart3DOrderId { get; set; }
         public int CustomerId { get; set; }
+        public int InvoiceNo { get; set; }
+        public DateTime? OrderDate { get; set; }
+        public string OrderStatus { get; set; }
+        public decimal OrderAmount { get; set; }
+        public string IpAddress { get; set; }
+        public string OrderChannel { get; set; }
+        public string PaymentMethod { get; set; }
+        public string PaymentGateway { get; set; }
+        public string TransactionId { get; set; }
+        public string AvsResponseCode { get; set; }
+        public string Cvv2ResponseCode { get; set; }
+        public string CardName { get; set; }
+        public string CardNumber { get; set; }
+        public int? CardExpirationMonth { get; set; }
+        public int? CardExpirationYear { get; set; }
+        public string BillingAddress1 { get; set; }
+        public string BillingAddress2 { get; set; }
+        public string BillingCity { get; set; }
+        public string BillingState { get; set; }
+        public string BillingZipCode { get; set; }
+        public string BillingPhoneNumber { get; set; }
+        public string BillingEmail { get; set; }
+        public string ShipToFullName { get; set; }
+        public string ShipmentAddress1 { get; set; }
+        public string ShipmentAddress2 { get; set; }
+        public string ShipmentCity { get; set; }
+        public string ShipmentState { get; set; }
+        public string ShipmentZipCode { get; set; }
+        public int? InternalOrderId { get; set; }
+        public int? AssignedUserId { get; set; }
+        public DateTime? CreateDate { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        public int? ModifyUser { get; set; }
+
+        [ForeignKey("InternalOrderId")]
+        public virtual Order Order { get; set; }
+        [ForeignKey("AssignedUserId")]
+        public virtual User AssignedUserDetail { get; set; }
+        public virtual ICollection<Cart3DOrderLine> Cart3DOrderLines { get; set; }
+    }
+
+    [Table("Cart3DOrderLine")]
+    public class Cart3DOrderLine
+    {
+        [Key]
+        public int Cart3DOrderLineId { get; set; }
+        public int Cart3DOrderId { get; set; }
+        public string ItemId { get; set; }
+        public string MfgPartNo { get; set; }
+        public string ItemDescription { get; set; }
+        public int ItemQuantity { get; set; }
+        public decimal ItemUnitPrice { get; set; }
+        public int? CatalogId { get; set; }
+    }
+
+    /// <summary>
+    /// A 3dCart order's fraud review case at Signifyd: InternalStatus "Awaiting Submission", "Submitted" or "Error".
+    /// </summary>
+    [Table("Cart3DOrderSignifydCase")]
+    public class Cart3DOrderSignifydCase
+    {
+        [Key]
+        public int Cart3DOrderSignifydCaseId { get; set; }
+        public int Cart3DOrderId { get; set; }
+        public string InternalStatus { get; set; }
+        public string InternalStatusLog { get; set; }
+        public int? CaseId { get; set; }
+        public string Uuid { get; set; }
+        public string Headline { get; set; }
+        public string GuaranteeDisposition { get; set; }
+        public string ReviewDisposition { get; set; }
+        public string Status { get; set; }
+        public double? Score { get; set; }
+        public double? AdjustedScore { get; set; }
+        public DateTime? UpdatedAt { get; set; }
+        public DateTime CreateDate { get; set; }
+        public DateTime ModifyDate { get; set; }
+        public int ModifyUser { get; set; }
+    }
+
+    /// <summary>
+    /// A listing of the web store as its site search (SearchSpring) shows it; CatalogId is the store's product id.
+    /// </summary>
+    [Table("SearchSpringProduct")]
+    public class SearchSpringProduct
+    {
+        [Key, DatabaseGenerated(DatabaseGeneratedOption.None)]
+        public int ProductListingSalesChannelId { get; set; }
+        public int ProductListingId { get; set; }
+        public int? CatalogId { get; set; }
+        public string Category { get; set; }
+        public string SubCategory { get; set; }
+        public string ProductUrl { get; set; }
+        public string ImageUrl { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        public int? ModifyUser { get; set; }
+
+        [ForeignKey("ProductListingSalesChannelId")]
+        public virtual ProductListingSalesChannel ProductListingSalesChannel { get; set; }
+    }
+
+    public class spGetCart3DOrderSignifydCaseData_Result
+    {
+        public string IpAddress { get; set; }
+        public string InvoiceNo { get; set; }
+        public DateTime OrderDate { get; set; }
+        public string PaymentGateway { get; set; }
+        public string PaymentMethod { get; set; }
+        public string AvsResponseCode { get; set; }
+        public string Cvv2ResponseCode { get; set; }
+        public string TransactionId { get; set; }
+        public string OrderChannel { get; set; }
+        public decimal? OrderAmount { get; set; }
+        public string ShipToFullName { get; set; }
+        public string BillingEmail { get; set; }
+        public string BillingPhoneNumber { get; set; }
+        public string ShipmentAddress1 { get; set; }
+        public string ShipmentAddress2 { get; set; }
+        public string ShipmentCity { get; set; }
+        public string ShipmentState { get; set; }
+        public string ShipmentZipCode { get; set; }
+        public string CardName { get; set; }
+        public string CardNumber { get; set; }
+        public int? CardExpirationMonth { get; set; }
+        public int? CardExpirationYear { get; set; }
+        public string BillingAddress1 { get; set; }
+        public string BillingAddress2 { get; set; }
+        public string BillingCity { get; set; }
+        public string BillingState { get; set; }
+        public string BillingZipCode { get; set; }
+        public int? CustomerId { get; set; }
+        public long? CustomerOrderCount { get; set; }
+        public decimal? CustomerOrderTotal { get; set; }
+    }
+
+    public class spGetCart3DOrderSignifydCaseProducts_Result
+    {
+        public string ItemId { get; set; }
+        public string ItemDescription { get; set; }
+        public bool? IsDigital { get; set; }
+        public string Category { get; set; }
+        public string SubCategory { get; set; }
+        public string ProductUrl { get; set; }
+        public string ImageUrl { get; set; }
+        public int? ItemQuantity { get; set; }
+        public decimal ItemUnitPrice { get; set; }
     }
 
     [Table("Cart3DCustomer")]

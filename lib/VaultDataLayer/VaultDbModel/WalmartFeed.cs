@@ -75,6 +75,9 @@ namespace VaultDbModel
 
         public virtual SalesChannel SalesChannel { get; set; }
         public virtual ProductListing ProductListing { get; set; }
+        public int? ProductListingStatusReasonId { get; set; }
+        [ForeignKey("ProductListingStatusReasonId")]
+        public virtual ProductListingStatusReason ProductListingStatusReason { get; set; }
     }
 
     /// <summary>

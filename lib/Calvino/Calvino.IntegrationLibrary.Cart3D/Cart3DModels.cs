@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+
+namespace Calvino.IntegrationLibrary.Cart3D.Order
+{
+    /// <summary>
+    /// A 3dCart store order, as the store's REST API gives it (JSON).
+    /// </summary>
+    public class Order
+    {
+        public int OrderID { get; set; }
+        public int InvoiceNumber { get; set; }
+        public DateTime OrderDate { get; set; }
+        public int OrderStatusID { get; set; }
+        public int CustomerID { get; set; }
+        public string BillingFirstName { get; set; }
+        public string BillingLastName { get; set; }
+        public string BillingAddress { get; set; }
+        public string BillingAddress2 { get; set; }
+        public string BillingCity { get; set; }
+        public string BillingState { get; set; }
+        public string BillingZipCode { get; set; }
+        public string BillingPhoneNumber { get; set; }
+        public string BillingEmail { get; set; }
+        public string BillingPaymentMethod { get; set; }
+        public string CardName { get; set; }
+        public string CardNumber { get; set; }
+        public int? CardExpirationMonth { get; set; }
+        public int? CardExpirationYear { get; set; }
+        public string IP { get; set; }
+        public string SalesPerson { get; set; }
+        public decimal OrderAmount { get; set; }
+        public List<Shipment> ShipmentList { get; set; }
+        public List<OrderItem> OrderItemList { get; set; }
+        public List<Transaction> TransactionList { get; set; }
+    }
+
+    public class Shipment
+    {
+        public string ShipmentFirstName { get; set; }
+        public string ShipmentLastName { get; set; }
+        public string ShipmentAddress { get; set; }
+        public string ShipmentAddress2 { get; set; }
+        public string ShipmentCity { get; set; }
+        public string ShipmentState { get; set; }
+        public string ShipmentZipCode { get; set; }
+    }
+
+    public class OrderItem
+    {
+        public int CatalogID { get; set; }
+        public string ItemID { get; set; }
+        public string ItemDescription { get; set; }
+        public int ItemQuantity { get; set; }
+        public decimal ItemUnitPrice { get; set; }
+    }
+
+    public class Transaction
+    {
+        public string TransactionID { get; set; }
+        public string TransactionType { get; set; }
+        public string TransactionMethod { get; set; }
+        public string TransactionAVS { get; set; }
+        public string TransactionCVV2 { get; set; }
+    }
+}
+
+namespace Calvino.IntegrationLibrary.Cart3D.Product
+{
+    public class Product
+    {
+        public SKUInfo SKUInfo { get; set; }
+        public int? RedeemPoints { get; set; }
+        public string RMAMaxPeriod { get; set; }
+    }
+
+    public class SKUInfo
+    {
+        public string SKU { get; set; }
+        public string Name { get; set; }
+        public int CatalogID { get; set; }
+    }
+}
+
+namespace Calvino.IntegrationLibrary.Cart3D.Manufacturer
+{
+    public class Manufacturer
+    {
+        public int ManufacturerID { get; set; }
+        public string ManufacturerName { get; set; }
+        public string Website { get; set; }
+    }
+}

@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace Calvino.IntegrationLibrary.Cart3D
+{
+    /// <summary>
+    /// The company's 3dCart web store (its REST API, JSON, at the appSetting Cart3DApiUrl) and Signifyd's case API
+    /// (at the appSetting SignifydApiUrl).
+    /// </summary>
+    public class Cart3dWebServiceClient
+    {
+        /// <summary>
+        /// The store's order statuses by their id.
+        /// </summary>
+        public static readonly Dictionary<int, string> OrderStatuses = new Dictionary<int, string>
+        {
+            { 1, "New" }, { 2, "In Process" }, { 3, "Partial" }, { 4, "Shipped" }, { 5, "Canceled" }, { 6, "Not Completed" },
+            { 7, "Unpaid" }, { 8, "Backordered" }, { 9, "Pending Review" }, { 10, "Partially Shipped" }
+        };
+
+        private readonly string apiUrl = ConfigurationManager.AppSettings["Cart3DApiUrl"].TrimEnd('/');
+        private readonly string signifydUrl = ConfigurationManager.AppSettings["SignifydApiUrl"].TrimEnd('/');
+
+        #region Orders
+
+        public Order.Order GetOrder(int orderId, out string errorMessage)
+        {
+            return Get<List<Order.Order>>(apiUrl + "/Orders/" + orderId, out errorMessage)?.FirstOrDefault();
+        }
+
+        public List<Order.Order> GetOrdersUpdatedSince(DateTime since, out string errorMessage)
+        {
+            return Get<List<Order.Order>>(apiUrl + "/Orders?lastupdatestart=" + Uri.EscapeDataString(since.ToString("MM/dd/yyyy HH:mm:ss")), out errorMessage) ?? new List<Order.Order>();
+        }
+
+        public int? GetOrderCountByStatusId(int statusId, out string errorMessage)
+        {
+            var count = Get<JObject>(apiUrl + "/Orders?orderstatus=" + statusId + "&countonly=1", out errorMessage);
+            return count == null ? (int?)null : (int)count["TotalCount"];
+        }
+
+        /// <summary>
+        /// The orders in the status from the offset'th (1-based) on, at most limit of them.
+        /// </summary>
+        public List<Order.Order> GetOrdersByStatusId(int statusId, int offset, int limit, out string errorMessage)
+        {
+            return Get<List<Order.Order>>(apiUrl + "/Orders?orderstatus=" + statusId + "&offset=" + offset + "&limit=" + limit, out errorMessage);
+        }
+
+        /// <summary>
+        /// The new orders (the store's other API's call, answered here by the same orders).
+        /// </summary>
+        public NewOrdersResult GetNewOrdersUsingSoapApi(out string errorMessage)
+        {
+            var orders = GetOrdersByStatusId(1, 1, 100, out errorMessage);
+            return orders == null ? null : new NewOrdersResult { Items = orders };
+        }
+
+        public bool UpdateOrderStatus(string invoiceNumber, string statusName, out string errorMessage)
+        {
+            int statusId = OrderStatuses.Single(s => s.Value == statusName).Key;
+            Send("PUT", apiUrl + "/Orders/Status?invoicenumber=" + Uri.EscapeDataString(invoiceNumber), JsonConvert.SerializeObject(new { OrderStatusID = statusId }), out errorMessage);
+            return errorMessage == null;
+        }
+
+        /// <summary>
+        /// Marks the order shipped with the tracking number; message tells why when the store refuses it.
+        /// </summary>
+        public bool UpdateOrderShipment(string invoiceNo, string shipmentId, DateTime shipDate, string trackingNo, ref string message)
+        {
+            string error;
+            Send("PUT", apiUrl + "/Orders/Shipments?invoicenumber=" + Uri.EscapeDataString(invoiceNo) + (shipmentId == null ? "" : "&shipmentid=" + shipmentId),
+                JsonConvert.SerializeObject(new { ShipmentShippedDate = shipDate.ToString("MM/dd/yyyy"), ShipmentTrackingCode = trackingNo, ShipmentOrderStatus = 4 }), out error);
+            message = error;
+            return error == null;
+        }
+
+        #endregion
+
+        #region Products and manufacturers
+
+        /// <summary>
+        /// The store's catalog id of the product whose SKU is the product listing id; null when the store has none.
+        /// </summary>
+        public int? GetCatalogIdByProductListingId(int productListingId, out string error)
+        {
+            var products = Get<List<Product.Product>>(apiUrl + "/Products?sku=" + productListingId, out error);
+            var product = products == null ? null : products.FirstOrDefault(p => p.SKUInfo != null && p.SKUInfo.SKU == productListingId.ToString());
+            return product == null ? (int?)null : product.SKUInfo.CatalogID;
+        }
+
+        /// <summary>
+        /// The products that give no reward points when redeemed; returnValue says how many.
+        /// </summary>
+        public List<Product.Product> GetProductsWithNoRedeemRewards(out string returnValue)
+        {
+            string error;
+            var products = (Get<List<Product.Product>>(apiUrl + "/Products", out error) ?? new List<Product.Product>())
+                .Where(p => (p.RedeemPoints ?? 0) == 0).ToList();
+            returnValue = error ?? products.Count + " products with no redeem rewards";
+            return products;
+        }
+
+        /// <summary>
+        /// Clears each product's own RMA period so that the store's default applies; the summary of what was done.
+        /// </summary>
+        public string UpdateProductsToUseDefaultRMA(out string errorMessage)
+        {
+            var products = Get<List<Product.Product>>(apiUrl + "/Products", out errorMessage) ?? new List<Product.Product>();
+            int count = 0;
+            foreach (var product in products.Where(p => !string.IsNullOrEmpty(p.RMAMaxPeriod)))
+            {
+                string error;
+                Send("PUT", apiUrl + "/Products/" + product.SKUInfo.CatalogID, JsonConvert.SerializeObject(new { RMAMaxPeriod = "" }), out error);
+                if (error == null) count++; else errorMessage += "CatalogId " + product.SKUInfo.CatalogID + ": " + error + " ";
+            }
+            return count + " products set to the default RMA period";
+        }
+
+        /// <summary>
+        /// Gives each manufacturer without a website the store's search page of its name; the summary of what was done.
+        /// </summary>
+        public string UpdateManufacturersWithoutWebsites(out string errorMessage)
+        {
+            var manufacturers = Get<List<Manufacturer.Manufacturer>>(apiUrl + "/Manufacturers", out errorMessage) ?? new List<Manufacturer.Manufacturer>();
+            int count = 0;
+            foreach (var manufacturer in manufacturers.Where(m => string.IsNullOrEmpty(m.Website)))
+            {
+                string error;
+                Send("PUT", apiUrl + "/Manufacturers/" + manufacturer.ManufacturerID,
+                    JsonConvert.SerializeObject(new { Website = "search.asp?keyword=" + Uri.EscapeDataString(manufacturer.ManufacturerName) }), out error);
+                if (error == null) count++; else errorMessage += manufacturer.ManufacturerName + ": " + error + " ";
+            }
+            return count + " of " + manufacturers.Count + " manufacturers given a website";
+        }
+
+        #endregion
+
+        #region Customers
+
+        /// <summary>
+        /// Sets the customer's sales rep in the store.
+        /// </summary>
+        public void AssignRepToCustomer(int customerId, string repName, out string errorMessage)
+        {
+            Send("PUT", apiUrl + "/Customers/" + customerId, JsonConvert.SerializeObject(new { SalesPerson = repName }), out errorMessage);
+        }
+
+        #endregion
+
+        #region Signifyd
+
+        /// <summary>
+        /// Opens the case; Signifyd's case id (its investigationId).
+        /// </summary>
+        public int? SubmitNewCaseToSignifyd(string json, out string error)
+        {
+            string response = Send("POST", signifydUrl + "/v2/cases", json, out error);
+            return response == null ? (int?)null : (int?)JObject.Parse(response)["investigationId"];
+        }
+
+        public SignifydCase.SignifydCase GetSignifydCase(string caseId, out string error)
+        {
+            return Get<SignifydCase.SignifydCase>(signifydUrl + "/v2/cases/" + Uri.EscapeDataString(caseId), out error);
+        }
+
+        #endregion
+
+        private T Get<T>(string url, out string error) where T : class
+        {
+            string response = Send("GET", url, null, out error);
+            return response == null ? null : JsonConvert.DeserializeObject<T>(response);
+        }
+
+        /// <summary>
+        /// The answer's body, or null with the error (the answer's text, else the HTTP status); null alone when a GET finds nothing.
+        /// </summary>
+        private static string Send(string method, string url, string json, out string error)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(url);
+            request.Method = method;
+            request.Accept = "application/json";
+            if (json == null && method != "GET")
+                request.ContentLength = 0;
+            if (json != null)
+            {
+                byte[] body = Encoding.UTF8.GetBytes(json);
+                request.ContentType = "application/json";
+                using (Stream stream = request.GetRequestStream())
+                    stream.Write(body, 0, body.Length);
+            }
+
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException ex) when (ex.Response != null)
+            {
+                response = (HttpWebResponse)ex.Response;
+            }
+            using (response)
+            using (var reader = new StreamReader(response.GetResponseStream()))
+            {
+                string content = reader.ReadToEnd();
+                // the store's answer when nothing matches a query
+                bool noRecords = method == "GET" && response.StatusCode == HttpStatusCode.NotFound;
+                error = (int)response.StatusCode < 300 || noRecords ? null : (content.Length > 0 ? content : response.StatusDescription);
+                return error == null && !noRecords ? content : null;
+            }
+        }
+    }
+
+    public class NewOrdersResult
+    {
+        public List<Order.Order> Items { get; set; }
+    }
+}

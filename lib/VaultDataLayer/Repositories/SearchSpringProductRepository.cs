@@ -1,0 +1,34 @@
+using System;
+using System.Data.Entity;
+using System.Linq;
+using System.Linq.Expressions;
+using VaultDbModel;
+
+namespace VaultDataLayer.Repositories
+{
+    public class SearchSpringProductRepository : RepositoryBase
+    {
+        public IQueryable<SearchSpringProduct> AllIncluding(params Expression<Func<SearchSpringProduct, object>>[] includeProperties)
+        {
+            IQueryable<SearchSpringProduct> query = Context.SearchSpringProducts;
+            foreach (var includeProperty in includeProperties)
+                query = query.Include(includeProperty);
+            return query;
+        }
+
+        /// <summary>
+        /// Stores the web store's catalog id of the listing; false when the listing has no SearchSpring product.
+        /// </summary>
+        public bool UpdateCatalogId(int productListingSalesChannelId, int catalogId, int userId)
+        {
+            var product = Context.SearchSpringProducts.FirstOrDefault(p => p.ProductListingSalesChannelId == productListingSalesChannelId);
+            if (product == null)
+                return false;
+            product.CatalogId = catalogId;
+            product.ModifyDate = DateTime.Now;
+            product.ModifyUser = userId;
+            Context.SaveChanges();
+            return true;
+        }
+    }
+}
