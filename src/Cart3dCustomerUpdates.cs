@@ -4,6 +4,7 @@ using System.Text;
 using System.Collections.Generic;
 using SyteFen.BLL;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.OrderLibrary;
 using Calvino.IntegrationLibrary.Cart3D;
 using VaultDataLayer.Repositories;

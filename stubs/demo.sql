@@ -296,8 +296,10 @@ INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate
 -- 3dCartDataMaintenance, SignifydPerformCaseUpdates. The store has new order 23101 (listing 23301, keyboard K-23) for customer
 -- 23201, whose sales rep is user 23001; order 23111 is in process and its vendor shipped it; its Signifyd case awaits
 -- submission, and case 23502 of order 23112 is under review (Signifyd has declined it); listing 23301's SearchSpring product
--- has no catalog id yet.
+-- has no catalog id yet. 3dCartCustomerUpdates loads the store's customer export (VendorFiles/3dcart_customers.csv, put
+-- in /tmp/sytefen-svc/3dcart/customers/ by start.sh).
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (23005, '3dCartCustomerUpdates', '3dCart Customer Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
   (23001, '3dCartGetOrders', '3dCart Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
   (23002, '3dCartTrackingUpdates', '3dCart Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
   (23003, '3dCartDataMaintenance', '3dCart Data Maintenance', 'MarketplaceProcessor', 'Local', 'Interval', 1440, 1, 1, '2026-01-01'),
@@ -336,3 +338,6 @@ INSERT INTO Cart3DOrderSignifydCase (Cart3DOrderId, InternalStatus, CaseId, Stat
 INSERT INTO VendorOrder (OrderId, VendorId, VendorOrderNo, Status) VALUES (23011, 1, 'DH-23011', 'Shipped');
 INSERT INTO VendorOrderPackage (VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (LAST_INSERT_ID(), '1Z999AA10000023011', 'UPSG', '2026-12-17');
 INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (LAST_INSERT_ID(), 'K-23', 1);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('LocalFileImportPath'), ('LocalFileName');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 23005, ParameterId, IF(ParamName = 'LocalFileName', '3dcart_customers.csv', '/tmp/sytefen-svc/3dcart/customers/')
+FROM Parameter WHERE ParamName IN ('LocalFileImportPath', 'LocalFileName') ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);

@@ -5,6 +5,7 @@ CREATE TABLE IF NOT EXISTS `User` (
   UserId INT AUTO_INCREMENT PRIMARY KEY,
   UserName VARCHAR(256) NOT NULL UNIQUE,
   FirstName VARCHAR(100) NULL,
+  LastName VARCHAR(100) NULL,
   EmailAddress VARCHAR(256) NULL
 );
 
@@ -646,8 +647,12 @@ CREATE TABLE IF NOT EXISTS MarketplaceResourceSchedule (
 
 -- The company's own web store (BuyCALVINO): a customer may have a purchaser of their own
 CREATE TABLE IF NOT EXISTS Cart3DCustomer (
-  CustomerId INT PRIMARY KEY,
-  AssignedUserId INT NULL
+  Cart3DCustomerId INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerId INT NULL UNIQUE,                     -- the store's
+  AssignedUserId INT NULL,
+  SalesPerson VARCHAR(200) NULL,                  -- the sales rep the store shows
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
 );
 CREATE TABLE IF NOT EXISTS Cart3DOrder (
   Cart3DOrderId INT PRIMARY KEY,
@@ -1166,4 +1171,14 @@ CREATE TABLE IF NOT EXISTS SearchSpringProduct (
   ImageUrl VARCHAR(500) NULL,
   ModifyDate DATETIME NULL,
   ModifyUser INT NULL
+);
+-- The store's customer export (3dCartCustomerUpdates): comma-delimited, a header row first.
+CREATE TABLE IF NOT EXISTS Cart3DCustomerImport (
+  CustomerId INT NULL,
+  Email VARCHAR(255) NULL,
+  FirstName VARCHAR(100) NULL,
+  LastName VARCHAR(100) NULL,
+  Company VARCHAR(255) NULL,
+  SalesPerson VARCHAR(200) NULL,
+  LastUpdate DATETIME NULL
 );

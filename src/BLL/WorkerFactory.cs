@@ -13,7 +13,7 @@ namespace SyteFen.BLL
         {
             _mapping = new Dictionary<string, Type>();
             _mapping.Add("3dCartDataMaintenance", typeof(Cart3DDataMaintenance));
-            //pending _mapping.Add("3dCartCustomerUpdates", typeof(Cart3DCustomerUpdates));
+            _mapping.Add("3dCartCustomerUpdates", typeof(Cart3DCustomerUpdates));
             _mapping.Add("3dCartGetOrders", typeof(Cart3DGetOrders));
             //pending _mapping.Add("3dCartListingPriceQtyUpdates", typeof(Cart3DListingUpdates));
             //pending _mapping.Add("3dCartListingProductUpdates", typeof(Cart3DListingUpdates));

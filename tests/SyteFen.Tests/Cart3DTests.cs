@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Calvino.IntegrationLibrary.Cart3D;
 using Calvino.OrderLibrary;
@@ -163,6 +165,24 @@ namespace SyteFen.Tests
             Assert.Equal("alerts.team@company.example; dana.rep@company.example", db.Scalar("SELECT EmailTo FROM Email WHERE EmailType = 'SignfydDeclineNotification'"));
             DeleteOrder(23111);
             DeleteOrder(23112);
+        }
+
+        [Fact]
+        public void CustomerUpdatesLoadTheStoresCustomerExport()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "sytefen-3dcart-customers") + "/";
+            if (Directory.Exists(folder))
+                Directory.Delete(folder, true);
+            Directory.CreateDirectory(folder);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VendorFiles", "3dcart_customers.csv"), folder + "3dcart_customers.csv");
+            var worker = db.CreateWorker("3dCartCustomerUpdates", 0, false, "LocalFileImportPath", folder, "LocalFileName", "3dcart_customers.csv");
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.Equal("23201 Reyes Dana Rep, 23202 Park ", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', CustomerId, LastName, IFNULL(SalesPerson, '')) ORDER BY CustomerId SEPARATOR ', ') FROM Cart3DCustomerImport"));
+            Assert.Single(Directory.GetFiles(folder + "Archive/"));
         }
     }
 }

@@ -107,6 +107,24 @@ namespace Calvino.OrderLibrary
         }
 
         /// <summary>
+        /// Adds the store's customer, or gives it the sales rep (user) the company assigned it.
+        /// </summary>
+        public void ProcessCustomerChanges(int contactId, DateTime runDate, int? internalAccountId, int? buyCalvinoRegistrationCodeId, int? assignedUserId, out string errorMessage)
+        {
+            errorMessage = null;
+            using (var context = new VaultDbContext())
+            {
+                var customer = context.Cart3DCustomers.FirstOrDefault(c => c.CustomerId == contactId);
+                if (customer == null)
+                    customer = context.Cart3DCustomers.Add(new Cart3DCustomer { CustomerId = contactId });
+                customer.AssignedUserId = assignedUserId;
+                customer.ModifyDate = runDate;
+                customer.ModifyUser = userId;
+                context.SaveChanges();
+            }
+        }
+
+        /// <summary>
         /// Opens the order's fraud review: a case awaiting its submission to Signifyd, unless the order has one.
         /// </summary>
         public void CreateCart3DOrderSignifydCase(int orderId, int userId, out string errorMessage)

@@ -78,6 +78,28 @@ namespace VaultDataLayer.Repositories
             });
         }
 
+        #region 3dCart customers
+
+        /// <summary>
+        /// Loads the store's customer export (comma-delimited) into Cart3DCustomerImport; the number of customers.
+        /// </summary>
+        public int? BulkInsert3dCartCustomers(string filePath)
+        {
+            return BulkInsert("Cart3DCustomerImport", filePath, ',');
+        }
+
+        /// <summary>
+        /// The customers of the store's export updated since the date, with the sales rep the company gave them.
+        /// </summary>
+        public List<spGet3dCartCustomersForUpdates_Result> Get3dCartCustomersForUpdates(DateTime since)
+        {
+            return Context.Database.SqlQuery<spGet3dCartCustomersForUpdates_Result>(
+                "SELECT i.CustomerId AS ContactId, CAST(NULL AS SIGNED) AS InternalAccountId, CAST(NULL AS SIGNED) AS BuyCalvinoRegistrationCodeId, c.AssignedUserId " +
+                "FROM Cart3DCustomerImport i LEFT JOIN Cart3DCustomer c ON c.CustomerId = i.CustomerId WHERE i.LastUpdate >= @since", new MySqlParameter("@since", since)).ToList();
+        }
+
+        #endregion
+
         private static string Try(Func<int> perform)
         {
             try

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data.Entity;
 using System.Linq;
 using MySql.Data.MySqlClient;
 using VaultDbModel;
@@ -45,6 +46,15 @@ namespace VaultDataLayer.Repositories
         public Cart3DCustomer GetCart3DCustomer(int customerId)
         {
             return Context.Cart3DCustomers.FirstOrDefault(c => c.CustomerId == customerId);
+        }
+
+        /// <summary>
+        /// The store's customers whose sales rep in the store is not the user the company assigned them, with the user.
+        /// </summary>
+        public List<Cart3DCustomer> Get3dCartCustomersNeedingAssignedUsers()
+        {
+            return Context.Cart3DCustomers.Include(c => c.User)
+                .Where(c => c.User != null && (c.SalesPerson == null || c.SalesPerson != c.User.FirstName + " " + c.User.LastName)).ToList();
         }
 
         #endregion

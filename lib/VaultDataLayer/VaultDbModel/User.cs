@@ -10,6 +10,7 @@ namespace VaultDbModel
         public int UserId { get; set; }
         public string UserName { get; set; }
         public string FirstName { get; set; }
+        public string LastName { get; set; }
         public string EmailAddress { get; set; }
     }
 }

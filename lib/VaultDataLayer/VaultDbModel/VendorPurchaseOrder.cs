@@ -195,7 +195,22 @@ namespace VaultDbModel
     public class Cart3DCustomer
     {
         [Key]
-        public int CustomerId { get; set; }
+        public int Cart3DCustomerId { get; set; }
+        public int? CustomerId { get; set; }
+        public int? AssignedUserId { get; set; }
+        public string SalesPerson { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        public int? ModifyUser { get; set; }
+
+        [ForeignKey("AssignedUserId")]
+        public virtual User User { get; set; }
+    }
+
+    public class spGet3dCartCustomersForUpdates_Result
+    {
+        public int? ContactId { get; set; }
+        public int? InternalAccountId { get; set; }
+        public int? BuyCalvinoRegistrationCodeId { get; set; }
         public int? AssignedUserId { get; set; }
     }
 
