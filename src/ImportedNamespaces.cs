@@ -17,13 +17,13 @@ namespace Calvino.EnterpriseLibrary.Logging { }
 namespace Calvino.Ftp { }
 namespace Calvino.Integration.Connector.Ftp { }
 namespace Calvino.IntegrationLibrary.GlobalFunctions { }
+namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Target { }
 namespace Calvino.IntegrationLibrary.Walmart.Feeds { }
-namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Xml { }
+namespace Calvino.OrderLibrary.BLL { }
 namespace Calvino.ProductLibrary.Essendant { }
 namespace Calvino.ProductLibrary.Model { }
-namespace Calvino.OrderLibrary.BLL { }
 namespace Calvino.SearsApi { }
 namespace Calvino.UpdUpsLibrary { }
 namespace Calvino.Walmart { }
@@ -56,8 +56,8 @@ namespace SyteFen.Amazon { }
 namespace SyteFen.DAL { }
 namespace SyteFen.Ebay { }
 namespace SyteFen.EnterpriseLibrary { }
-namespace SyteFen.Helpers { }
 namespace SyteFen.Essendant { }
+namespace SyteFen.Helpers { }
 namespace SyteFen.Jet { }
 namespace SyteFen.MarketplaceProcessor.Jet { }
 namespace SyteFen.Newegg { }
