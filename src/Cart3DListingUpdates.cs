@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Text;
 using Calvino.EnterpriseLibrary;
+using Email = Calvino.EnterpriseLibrary.Email;
 using Calvino.IntegrationLibrary.Cart3D;
 using Calvino.ProductLibrary.BuyCALVINO;
 using VaultDataLayer.Models;
@@ -288,14 +289,14 @@ namespace SyteFen
                     }
                     sb.Append("</ul>");
                     Email.SendErrorEmail(SyteFen.BLL.General.ProcessorName, TaskName, sb.ToString());
-                    if (TaskStatus == TaskStatusEnum.NotSet)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
                 else
                 {
-                    if (TaskStatus == TaskStatusEnum.NotSet)
+                    if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.Completed;
                     }
@@ -337,11 +338,11 @@ namespace SyteFen
                 {
                     Protocol = Protocol.Ftp,
                     HostName = ftpUrl,
-                    PortNumber = 990,
+                    PortNumber = Convert.ToInt32(TaskParams.GetDictionaryValueByKey("FtpPort") ?? "990"),
                     UserName = ftpUserId,
                     Password = ftpPassword,
                     FtpSecure = FtpSecure.Implicit,
-                    TlsHostCertificateFingerprint = "13:dd:95:c2:28:e2:2b:5f:43:60:35:87:23:39:59:ed:b4:b0:cc:8f"
+                    TlsHostCertificateFingerprint = TaskParams.GetDictionaryValueByKey("FtpTlsFingerprint")
                 };
 
                 using (WinSCP.Session session = new WinSCP.Session())
@@ -2027,7 +2028,7 @@ namespace SyteFen
         {
             SalesChannelId = Convert.ToInt32(TaskParams.FirstOrDefault(p => p.Key.Equals("BuyCalvinoSalesChannelId")).Value);
             ExportFilePath = TaskParams.FirstOrDefault(p => p.Key.Equals("ExportFilePath")).Value;
-            ArchiveFilePath = ExportFilePath + @"Archive\";
+            ArchiveFilePath = ExportFilePath + @"Archive/";
         }
     }
 }

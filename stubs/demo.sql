@@ -297,9 +297,13 @@ INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate
 -- 23201, whose sales rep is user 23001; order 23111 is in process and its vendor shipped it; its Signifyd case awaits
 -- submission, and case 23502 of order 23112 is under review (Signifyd has declined it); listing 23301's SearchSpring product
 -- has no catalog id yet. 3dCartCustomerUpdates loads the store's customer export (VendorFiles/3dcart_customers.csv, put
--- in /tmp/sytefen-svc/3dcart/customers/ by start.sh).
+-- in /tmp/sytefen-svc/3dcart/customers/ by start.sh). The listing tasks export the store's sales channel 23001 (marketplace
+-- BUYVPC): its listings 23301 and 23302 (store catalog id 23402) changed price; the price and stock file goes to the FTP
+-- server's /3dcart/ (as product_import.csv), the products to the store's API, their Google feed products to GoogleFeedProduct.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
   (23005, '3dCartCustomerUpdates', '3dCart Customer Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (23006, '3dCartListingPriceQtyUpdates', '3dCart Listing Price Qty Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (23007, '3dCartListingProductUpdates', '3dCart Listing Product Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
   (23001, '3dCartGetOrders', '3dCart Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
   (23002, '3dCartTrackingUpdates', '3dCart Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
   (23003, '3dCartDataMaintenance', '3dCart Data Maintenance', 'MarketplaceProcessor', 'Local', 'Interval', 1440, 1, 1, '2026-01-01'),
@@ -310,12 +314,25 @@ ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), 
 INSERT INTO `User` (UserId, UserName, FirstName, EmailAddress) VALUES (23001, 'dana.rep@company.example', 'Dana', 'dana.rep@company.example')
 ON DUPLICATE KEY UPDATE EmailAddress = VALUES(EmailAddress);
 INSERT IGNORE INTO Cart3DCustomer (CustomerId, AssignedUserId) VALUES (23201, 23001);
-INSERT INTO ProductListing (ProductListingId, MfgPartNo, ModifyDate) VALUES (23301, 'K-23', NOW()) ON DUPLICATE KEY UPDATE MfgPartNo = VALUES(MfgPartNo);
-INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, ListPrice, Quantity, Active)
-  VALUES (23301, 23301, 23001, 29.99, 5, 1) ON DUPLICATE KEY UPDATE Active = 1;
-INSERT INTO SearchSpringProduct (ProductListingSalesChannelId, ProductListingId, CatalogId, Category, SubCategory, ProductUrl, ImageUrl)
-  VALUES (23301, 23301, NULL, 'Computers', 'Keyboards', 'http://buycalvino.example/p/23301', 'http://buycalvino.example/i/23301.jpg')
-ON DUPLICATE KEY UPDATE CatalogId = NULL;
+UPDATE Task SET IsFtp = 1, LastFileDate = '2026-01-01' WHERE TaskId = 23006;
+UPDATE Task SET LastFileDate = '2026-01-01' WHERE TaskId = 23007;
+INSERT IGNORE INTO Marketplace (MarketplaceId, Name) VALUES (23001, 'BUYVPC');
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (23001, 'BuyCALVINO', 23001);
+INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) VALUES (23001, 23901, 'Computers > Keyboards');
+INSERT INTO ProductListing (ProductListingId, MfgPartNo, EtilizeCategoryId, ListPrice, ModifyDate) VALUES (23301, 'K-23', 23901, 27.99, NOW()),
+  (23302, 'MP-23', 23901, 7.49, NOW())
+ON DUPLICATE KEY UPDATE MfgPartNo = VALUES(MfgPartNo), EtilizeCategoryId = VALUES(EtilizeCategoryId), ListPrice = VALUES(ListPrice), ModifyDate = NOW();
+INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, SourceProductId, ListPrice, Quantity, Active)
+  VALUES (23301, 23301, 23001, 23301, 29.99, 0, 1), (23302, 23302, 23001, 23302, 7.99, 0, 1)
+ON DUPLICATE KEY UPDATE Active = 1, ListPrice = 29.99, Quantity = 0, MarketplaceClassificationCode = NULL, MarketplaceProductClassificationId = NULL, ProductModifyDate = NULL;
+INSERT INTO SearchSpringProduct (ProductListingSalesChannelId, ProductListingId, CatalogId, Category, SubCategory, ProductUrl, ImageUrl, ThumbnailImageUrl,
+  ProductName, ShortDescription, MfgName, MfgPartNo, Upc, DepartmentHierarchy, ListPrice, QtyInStock, NotForSale, PriceDisplayText, ShippingWeight, ModifyDate)
+  VALUES (23301, 23301, NULL, 'Computers', 'Keyboards', 'http://buycalvino.example/p/23301', 'http://buycalvino.example/i/23301.jpg', 'http://buycalvino.example/t/23301.jpg',
+  'Wireless keyboard', 'A quiet wireless keyboard', 'Keytronic', 'K-23', '012345678905', 'Computers > Keyboards', 29.99, 0, 0, NULL, 1.50, '2025-12-01'),
+  (23302, 23302, 23402, 'Computers', 'Keyboards', 'http://buycalvino.example/p/23302', 'http://buycalvino.example/i/23302.jpg', 'http://buycalvino.example/t/23302.jpg',
+  'Mouse pad', 'A cloth mouse pad', 'Keytronic', 'MP-23', '012345678912', 'Computers > Keyboards', 7.99, 0, 0, 'Call for price', 0.20, '2025-12-01')
+ON DUPLICATE KEY UPDATE CatalogId = VALUES(CatalogId), ListPrice = VALUES(ListPrice), QtyInStock = 0, ModifyDate = '2025-12-01';
+DELETE FROM GoogleFeedProduct WHERE ProductListingSalesChannelId IN (23301, 23302);
 DELETE FROM Cart3DOrderLine WHERE Cart3DOrderId BETWEEN 23101 AND 23199;
 DELETE FROM Cart3DOrderSignifydCase WHERE Cart3DOrderId BETWEEN 23101 AND 23199;
 DELETE FROM Cart3DOrder WHERE Cart3DOrderId BETWEEN 23101 AND 23199;
@@ -341,3 +358,10 @@ INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped)
 INSERT IGNORE INTO Parameter (ParamName) VALUES ('LocalFileImportPath'), ('LocalFileName');
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 23005, ParameterId, IF(ParamName = 'LocalFileName', '3dcart_customers.csv', '/tmp/sytefen-svc/3dcart/customers/')
 FROM Parameter WHERE ParamName IN ('LocalFileImportPath', 'LocalFileName') ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('BuyCalvinoSalesChannelId'), ('ExportFilePath'), ('FtpUrl'), ('FtpPort'), ('FtpUserId'), ('FtpPassword'), ('FtpFilePath'), ('ExportNotification');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT t.TaskId, p.ParameterId, v.ParamValue FROM Task t
+JOIN (SELECT 'BuyCalvinoSalesChannelId' ParamName, '23001' ParamValue UNION ALL SELECT 'ExportFilePath', '/tmp/sytefen-svc/3dcart/listings/' UNION ALL
+      SELECT 'FtpUrl', '127.0.0.1' UNION ALL SELECT 'FtpPort', '2121' UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL SELECT 'FtpPassword', 'ftppass' UNION ALL
+      SELECT 'FtpFilePath', '/3dcart/' UNION ALL SELECT 'ExportNotification', 'buycalvino.team@company.example') v
+JOIN Parameter p ON p.ParamName = v.ParamName WHERE t.TaskId IN (23006, 23007)
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);

@@ -12,7 +12,7 @@ mkdir -p "$SVC/ftproot/vendors" && cp -n tests/SyteFen.Tests/VendorFiles/* "$SVC
 mkdir -p "$SVC/standin" && cp -rn tests/SyteFen.Tests/StandInFiles/. "$SVC/standin/"
 mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process"
 cp -n tests/SyteFen.Tests/AmazonReports/* "$SVC/amazon/process/"
-mkdir -p "$SVC/3dcart/customers" && cp -n tests/SyteFen.Tests/VendorFiles/3dcart_customers.csv "$SVC/3dcart/customers/"
+mkdir -p "$SVC/3dcart/customers" "$SVC/3dcart/listings" "$SVC/ftproot/3dcart" && cp -n tests/SyteFen.Tests/VendorFiles/3dcart_customers.csv "$SVC/3dcart/customers/"
 dotnet build SyteFen.slnx -c Release -nologo -v q
 out=src/bin/Release/net48
 cp src/Processor.config.xml $out/

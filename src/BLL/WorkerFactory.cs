@@ -15,8 +15,8 @@ namespace SyteFen.BLL
             _mapping.Add("3dCartDataMaintenance", typeof(Cart3DDataMaintenance));
             _mapping.Add("3dCartCustomerUpdates", typeof(Cart3DCustomerUpdates));
             _mapping.Add("3dCartGetOrders", typeof(Cart3DGetOrders));
-            //pending _mapping.Add("3dCartListingPriceQtyUpdates", typeof(Cart3DListingUpdates));
-            //pending _mapping.Add("3dCartListingProductUpdates", typeof(Cart3DListingUpdates));
+            _mapping.Add("3dCartListingPriceQtyUpdates", typeof(Cart3DListingUpdates));
+            _mapping.Add("3dCartListingProductUpdates", typeof(Cart3DListingUpdates));
             _mapping.Add("SignifydPerformCaseUpdates", typeof(Cart3DSignifydUpdates));
             _mapping.Add("3dCartTrackingUpdates", typeof(Cart3DTrackingUpdates));
             _mapping.Add("AmazonGetOrders", typeof(AmazonGetOrders));

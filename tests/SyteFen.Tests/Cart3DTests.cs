@@ -184,5 +184,62 @@ namespace SyteFen.Tests
             Assert.Equal("23201 Reyes Dana Rep, 23202 Park ", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', CustomerId, LastName, IFNULL(SalesPerson, '')) ORDER BY CustomerId SEPARATOR ', ') FROM Cart3DCustomerImport"));
             Assert.Single(Directory.GetFiles(folder + "Archive/"));
         }
+
+        /// <summary>
+        /// The store's sales channel 23001 and its listings 23301 (no store catalog id yet) and 23302 (catalog id 23402),
+        /// whose product listings now cost 27.99 and 7.49, with a BuyCALVINO category for their Etilize category.
+        /// </summary>
+        private void AddStoreListings()
+        {
+            db.Scalar("INSERT IGNORE INTO Marketplace (MarketplaceId, Name) VALUES (23001, 'BUYVPC'); INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (23001, 'BuyCALVINO', 23001); " +
+                      "INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) VALUES (23001, 23901, 'Computers > Keyboards'); " +
+                      "DELETE FROM GoogleFeedProduct WHERE ProductListingSalesChannelId IN (23301, 23302); DELETE FROM SearchSpringProduct WHERE ProductListingSalesChannelId IN (23301, 23302); " +
+                      "DELETE FROM ProductListingSalesChannel WHERE ProductListingSalesChannelId IN (23301, 23302); " +
+                      "REPLACE INTO ProductListing (ProductListingId, MfgPartNo, EtilizeCategoryId, ListPrice, ModifyDate) VALUES (23301, 'K-23', 23901, 27.99, NOW()), (23302, 'MP-23', 23901, 7.49, NOW()); " +
+                      "INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, SourceProductId, ListPrice, Quantity, Active) VALUES " +
+                      "(23301, 23301, 23001, 23301, 29.99, 0, 1), (23302, 23302, 23001, 23302, 7.99, 0, 1); " +
+                      "INSERT INTO SearchSpringProduct (ProductListingSalesChannelId, ProductListingId, CatalogId, ProductName, ShortDescription, MfgName, MfgPartNo, DepartmentHierarchy, ListPrice, NotForSale, PriceDisplayText, ShippingWeight, ModifyDate) VALUES " +
+                      "(23301, 23301, NULL, 'Wireless keyboard', 'A quiet wireless keyboard', 'Keytronic', 'K-23', 'Computers > Keyboards', 29.99, 0, NULL, 1.50, '2025-12-01'), " +
+                      "(23302, 23302, 23402, 'Mouse pad', 'A cloth mouse pad', 'Keytronic', 'MP-23', 'Computers > Keyboards', 7.99, 0, 'Call for price', 0.20, '2025-12-01')");
+        }
+
+        [Fact]
+        public void ListingPriceQtyUpdatesUploadTheChangedPricesOfCatalogedProducts()
+        {
+            AddStoreListings();
+            string ftpFolder = Path.Combine(Environment.GetEnvironmentVariable("SVC") ?? "/tmp/sytefen-svc", "ftproot", "3dcart-tests") + "/";
+            string exportFolder = Path.Combine(Path.GetTempPath(), "sytefen-3dcart-listings") + "/";
+            Directory.CreateDirectory(ftpFolder);
+            File.Delete(ftpFolder + "product_import.csv");
+            var worker = db.CreateWorker("3dCartListingPriceQtyUpdates", 0, true, "BuyCalvinoSalesChannelId", "23001", "ExportFilePath", exportFolder, "FtpUrl", "127.0.0.1",
+                "FtpPort", "2121", "FtpUserId", "ftpuser", "FtpPassword", "ftppass", "FtpFilePath", "/3dcart-tests/");
+            worker.TaskLastRunFileDate = new DateTime(2026, 1, 1);
+            Directory.CreateDirectory(exportFolder);
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.Equal(new[] { "id,price,saleprice,onsale,retailprice,stock,reward_redeem,hide,notforsale,displaytext,weight", "23302,7.49,0.00,0,0.00,0,,0,0,Call for price,0.20" },
+                File.ReadAllLines(ftpFolder + "product_import.csv"));
+        }
+
+        [Fact]
+        public void ListingProductUpdatesSendTheProductsToTheStoreAndTheGoogleFeed()
+        {
+            AddStoreListings();
+            var worker = db.CreateWorker("3dCartListingProductUpdates", 0, false, "BuyCalvinoSalesChannelId", "23001", "ExportFilePath", Path.GetTempPath());
+            worker.TaskLastRunFileDate = new DateTime(2026, 1, 1);
+
+            worker.Process();
+
+            Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.Equal("Computers > Keyboards", db.Scalar("SELECT MarketplaceClassificationCode FROM ProductListingSalesChannel WHERE ProductListingSalesChannelId = 23301"));
+            string product = standIn.Received("PUT /3dcart/Products/23401").Single();
+            Assert.Contains("\"SKU\":\"23301\",\"Name\":\"Wireless keyboard\",\"CatalogID\":23401,\"Price\":27.99", product);
+            Assert.Contains("\"ManufacturerID\":23701,\"CategoryList\":[{\"CategoryID\":23801,\"CategoryName\":\"Computers\"},{\"CategoryID\":23802,\"CategoryName\":\"Keyboards\"}]", product);
+            Assert.Equal("Mouse pad 7.49 out of stock", db.Scalar("SELECT CONCAT_WS(' ', Title, Price, Availability) FROM GoogleFeedProduct WHERE ProductListingSalesChannelId = 23302"));
+        }
     }
 }

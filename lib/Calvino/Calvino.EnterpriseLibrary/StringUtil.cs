@@ -56,5 +56,55 @@ namespace Calvino.EnterpriseLibrary
             decimal number;
             return decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out number);
         }
-    }
+    
+        /// <summary>
+        /// The value as a CSV field: quoted, its quotes doubled, when it holds a comma, a quote or a line break; empty when null.
+        /// </summary>
+        public static string ToStringForCsvFile(this string value)
+        {
+            if (value == null)
+                return "";
+            return value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? value : "\"" + value.Replace("\"", "\"\"") + "\"";
+        }
+
+        public static string ToNonNullString(this string value)
+        {
+            return value ?? "";
+        }
+
+        public static double ToDouble(this decimal value)
+        {
+            return (double)value;
+        }
+
+        /// <summary>
+        /// The value as a double; 0 when it is null.
+        /// </summary>
+        public static double ToDouble(this decimal? value)
+        {
+            return (double)(value ?? 0);
+        }
+
+        public static double ToDouble(this int value)
+        {
+            return value;
+        }
+
+        /// <summary>
+        /// The value as a double; 0 when it is empty or no number.
+        /// </summary>
+        public static double ToDouble(this string value)
+        {
+            double result;
+            return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 0;
+        }
+
+        /// <summary>
+        /// A flag stored as a number: true but for 0.
+        /// </summary>
+        public static bool? ToBoolean(int value)
+        {
+            return value != 0;
+        }
+}
 }

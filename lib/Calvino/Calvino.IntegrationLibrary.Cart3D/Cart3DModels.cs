@@ -67,11 +67,44 @@ namespace Calvino.IntegrationLibrary.Cart3D.Order
 
 namespace Calvino.IntegrationLibrary.Cart3D.Product
 {
+    /// <summary>
+    /// A product of the 3dCart store, as its REST API gives and takes it (JSON).
+    /// </summary>
     public class Product
     {
         public SKUInfo SKUInfo { get; set; }
+        public string MFGID { get; set; }
+        public int ManufacturerID { get; set; }
+        public List<Category> CategoryList { get; set; }
+        public string ShortDescription { get; set; }
+        public string Description { get; set; }
+        public string MainImageFile { get; set; }
+        public string MainImageCaption { get; set; }
+        public string ThumbnailFile { get; set; }
+        public string GTIN { get; set; }
+        public int InventoryControl { get; set; }
+        public double Weight { get; set; }
+        public double Height { get; set; }
+        public double Width { get; set; }
+        public double Depth { get; set; }
+        public bool FreeShipping { get; set; }
+        public bool Hide { get; set; }
+        public bool NotForSale { get; set; }
         public int? RedeemPoints { get; set; }
+        public string DisplayText { get; set; }
         public string RMAMaxPeriod { get; set; }
+        public string ExtraField2 { get; set; }
+        public string ExtraField6 { get; set; }
+        public string ExtraField7 { get; set; }
+        public string ExtraField8 { get; set; }
+        public string ExtraField12 { get; set; }
+        public string ExtraField13 { get; set; }
+        public string Title { get; set; }
+        public string CustomFileName { get; set; }
+        public string MetaTags { get; set; }
+        public DateTime DateCreated { get; set; }
+        public DateTime LastUpdate { get; set; }
+        public int UserID { get; set; }
     }
 
     public class SKUInfo
@@ -79,6 +112,17 @@ namespace Calvino.IntegrationLibrary.Cart3D.Product
         public string SKU { get; set; }
         public string Name { get; set; }
         public int CatalogID { get; set; }
+        public double Price { get; set; }
+        public double RetailPrice { get; set; }
+        public double SalePrice { get; set; }
+        public bool OnSale { get; set; }
+        public double Stock { get; set; }
+    }
+
+    public class Category
+    {
+        public int CategoryID { get; set; }
+        public string CategoryName { get; set; }
     }
 }
 
@@ -89,5 +133,6 @@ namespace Calvino.IntegrationLibrary.Cart3D.Manufacturer
         public int ManufacturerID { get; set; }
         public string ManufacturerName { get; set; }
         public string Website { get; set; }
+        public DateTime LastUpdate { get; set; }
     }
 }

@@ -96,6 +96,55 @@ namespace Calvino.IntegrationLibrary.Cart3D
             return product == null ? (int?)null : product.SKUInfo.CatalogID;
         }
 
+        public bool ProductListingExistsIn3DCart(int productListingId)
+        {
+            string error;
+            return GetCatalogIdByProductListingId(productListingId, out error).HasValue;
+        }
+
+        public Product.Product GetProduct(int catalogId, out string error)
+        {
+            return Get<List<Product.Product>>(apiUrl + "/Products/" + catalogId, out error)?.FirstOrDefault();
+        }
+
+        public bool UpdateProduct(Product.Product product, out string error)
+        {
+            Send("PUT", apiUrl + "/Products/" + product.SKUInfo.CatalogID, JsonConvert.SerializeObject(product), out error);
+            return error == null;
+        }
+
+        /// <summary>
+        /// Adds the product; catalogId is the store's id of it (the answer's Value).
+        /// </summary>
+        public bool InsertProduct(Product.Product product, out int? catalogId, out string error)
+        {
+            catalogId = NewId(Send("POST", apiUrl + "/Products", JsonConvert.SerializeObject(product), out error));
+            return error == null;
+        }
+
+        /// <summary>
+        /// The id of the category of the name under the parent category (0: the top); null when the store has none.
+        /// </summary>
+        public int? GetCategoryIdByName(string name, int parentId, out string error)
+        {
+            var categories = Get<JArray>(apiUrl + "/Categories?categoryname=" + Uri.EscapeDataString(name) + "&parentcategoryid=" + parentId, out error);
+            var category = categories == null ? null : categories.FirstOrDefault(c => (string)c["CategoryName"] == name && (int)c["CategoryParent"] == parentId);
+            return category == null ? (int?)null : (int)category["CategoryID"];
+        }
+
+        public int? GetMfgIdByName(string name, out string error)
+        {
+            var manufacturers = Get<List<Manufacturer.Manufacturer>>(apiUrl + "/Manufacturers", out error);
+            var manufacturer = manufacturers == null ? null : manufacturers.FirstOrDefault(m => string.Equals(m.ManufacturerName, name, StringComparison.OrdinalIgnoreCase));
+            return manufacturer == null ? (int?)null : manufacturer.ManufacturerID;
+        }
+
+        public bool InsertManufacturer(Manufacturer.Manufacturer manufacturer, out int? mfgId, out string error)
+        {
+            mfgId = NewId(Send("POST", apiUrl + "/Manufacturers", JsonConvert.SerializeObject(manufacturer), out error));
+            return error == null;
+        }
+
         /// <summary>
         /// The products that give no reward points when redeemed; returnValue says how many.
         /// </summary>
@@ -172,6 +221,12 @@ namespace Calvino.IntegrationLibrary.Cart3D
         }
 
         #endregion
+
+        // the store's answer to an insert: [{"Key":"...","Value":"<new id>","Status":"201",...}]
+        private static int? NewId(string response)
+        {
+            return response == null ? (int?)null : (int?)JArray.Parse(response)[0]["Value"];
+        }
 
         private T Get<T>(string url, out string error) where T : class
         {

@@ -32,3 +32,15 @@ namespace Calvino.ProductLibrary
         }
     }
 }
+
+namespace Calvino.ProductLibrary
+{
+    /// <summary>
+    /// What a marketplace listing is built for: its price and stock only, or the whole product.
+    /// </summary>
+    public enum ProductListingTypeEnum
+    {
+        QtyAndPrice,
+        Product
+    }
+}

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
@@ -33,5 +34,17 @@ namespace VaultDataLayer.Models
         {
             return Context.Users.FirstOrDefault(u => u.UserName == userName);
         }
-    }
+    
+        /// <summary>
+        /// The web store's products as its site search holds them.
+        /// </summary>
+        public List<spGet3dCartProds_Result> Get3dCartProducts()
+        {
+            return Context.Database.SqlQuery<spGet3dCartProds_Result>(
+                "SELECT ProductListingId, CatalogId, MfgPartNo AS MfgId, ProductCreateDate AS DateCreated, ProductName AS Name, ImageUrl, ThumbnailImageUrl AS ThumbnailUrl, " +
+                "ShortDescription, MfgName, ListPrice AS Price, CAST(Msrp AS CHAR) AS Price2, PriceDisplayText AS DisplayText, CAST(OnSale AS SIGNED) AS OnSale, " +
+                "CAST(HideProduct AS SIGNED) AS Hide, CAST(FreeShipping AS SIGNED) AS FreeShipping, ProductType, RedeemPoints AS RewardRedeem, " +
+                "DepartmentHierarchy AS CategoryNav, CONCAT_WS(' | ', CONCAT('Brand: ', BrandName), CONCAT('Color: ', Color)) AS SearchSpringFilters FROM SearchSpringProduct").ToList();
+        }
+}
 }

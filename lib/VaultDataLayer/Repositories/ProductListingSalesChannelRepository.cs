@@ -59,5 +59,23 @@ namespace VaultDataLayer.Repositories
                 "WHERE c.SalesChannelId = @salesChannelId AND c.SellerSku = @sellerSku LIMIT 1",
                 new MySqlParameter("@salesChannelId", salesChannelId), new MySqlParameter("@sellerSku", sellerSku)).FirstOrDefault();
         }
-    }
+    
+        /// <summary>
+        /// The sales channel's listings whose product changed since the date, with their product listing.
+        /// </summary>
+        public IEnumerable<ProductListingSalesChannel> AllProductListingProductUpdatesForSalesChannel(DateTime since, int salesChannelId)
+        {
+            return Context.ProductListingSalesChannels.Include(c => c.ProductListing)
+                .Where(c => c.SalesChannelId == salesChannelId && c.ProductModifyDate > since).ToList();
+        }
+
+        /// <summary>
+        /// The sales channel's listings whose price or stock changed since the date.
+        /// </summary>
+        public IEnumerable<ProductListingSalesChannel> AllProductListingPriceAndQtyUpdatesForSalesChannel(DateTime since, int salesChannelId)
+        {
+            return Context.ProductListingSalesChannels
+                .Where(c => c.SalesChannelId == salesChannelId && (c.ListPriceModifyDate > since || c.QuantityModifyDate > since)).ToList();
+        }
+}
 }

@@ -78,5 +78,39 @@ namespace VaultDataLayer.Repositories
                 "JOIN ProductListing pl ON pl.ProductListingId = c.ProductListingId LEFT JOIN Product p ON p.ProductId = pl.ProductId",
                 new MySqlParameter("@taskId", taskId)).ToList();
         }
-    }
+    
+        #region BuyCALVINO (the web store)
+
+        /// <summary>
+        /// Brings the store's listings up to date with their product listings, as CreateWalmartInventoryListings does.
+        /// </summary>
+        public void CreateBuyCalvinoInventoryListings(int taskId, int salesChannelId, bool zeroQtyExport, DateTime runDate, bool productUpdates, int userId)
+        {
+            CreateWalmartInventoryListings(taskId, salesChannelId, zeroQtyExport, runDate, userId);
+        }
+
+        /// <summary>
+        /// Gives the SearchSpring products their listing's price, MSRP and stock; a changed product is dated with the run.
+        /// </summary>
+        public void PerformBuyCalvinoSearchSpringProductUpdates(DateTime runDate)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE SearchSpringProduct s JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = s.ProductListingSalesChannelId " +
+                "SET s.ListPrice = c.ListPrice, s.Msrp = c.Msrp, s.QtyInStock = c.Quantity, s.ModifyDate = @runDate " +
+                "WHERE NOT (s.ListPrice <=> c.ListPrice AND s.Msrp <=> c.Msrp AND s.QtyInStock <=> c.Quantity)", new MySqlParameter("@runDate", runDate));
+        }
+
+        /// <summary>
+        /// Gives the Google feed's products their listing's price and availability; a changed product is dated with the run.
+        /// </summary>
+        public void PerformBuyCalvinoGoogleFeedProductUpdates(DateTime runDate)
+        {
+            Context.Database.ExecuteSqlCommand(
+                "UPDATE GoogleFeedProduct g JOIN ProductListingSalesChannel c ON c.ProductListingSalesChannelId = g.ProductListingSalesChannelId " +
+                "SET g.Price = c.ListPrice, g.Availability = IF(c.Quantity > 0, 'in stock', 'out of stock'), g.ProductModifyDate = @runDate, g.ModifyDate = @runDate " +
+                "WHERE NOT (g.Price <=> c.ListPrice AND g.Availability <=> IF(c.Quantity > 0, 'in stock', 'out of stock'))", new MySqlParameter("@runDate", runDate));
+        }
+
+        #endregion
+}
 }

@@ -90,6 +90,7 @@ namespace VaultDbModel
         public DbSet<Cart3DOrderLine> Cart3DOrderLines { get; set; }
         public DbSet<Cart3DOrderSignifydCase> Cart3DOrderSignifydCases { get; set; }
         public DbSet<SearchSpringProduct> SearchSpringProducts { get; set; }
+        public DbSet<GoogleFeedProduct> GoogleFeedProducts { get; set; }
 
         /// <summary>
         /// The category codes of the staged BlueStar file, each with the vendor's category of that code, if any.

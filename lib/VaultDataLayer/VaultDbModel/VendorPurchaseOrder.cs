@@ -137,11 +137,116 @@ namespace VaultDbModel
         public string SubCategory { get; set; }
         public string ProductUrl { get; set; }
         public string ImageUrl { get; set; }
+        public string ThumbnailImageUrl { get; set; }
+        public string ProductName { get; set; }
+        public string ShortDescription { get; set; }
+        public string MfgName { get; set; }
+        public string MfgPartNo { get; set; }
+        public string Upc { get; set; }
+        public string ProductType { get; set; }
+        public string Categories { get; set; }
+        public string DepartmentHierarchy { get; set; }
+        public DateTime? ProductCreateDate { get; set; }
+        public decimal ListPrice { get; set; }
+        public decimal? SalePrice { get; set; }
+        public bool OnSale { get; set; }
+        public decimal? Msrp { get; set; }
+        public int QtyInStock { get; set; }
+        public int? RedeemPoints { get; set; }
+        public bool HideProduct { get; set; }
+        public bool? NotForSale { get; set; }
+        public bool FreeShipping { get; set; }
+        public string PriceDisplayText { get; set; }
+        public decimal? ShippingWeight { get; set; }
+        public string BrandName { get; set; }
+        public decimal? ReviewRating { get; set; }
+        public int? ReviewCount { get; set; }
+        public string Color { get; set; }
+        public string PrintColor { get; set; }
+        public string OperatingSystem { get; set; }
+        public string MemorySize { get; set; }
+        public string HardDriveSize { get; set; }
+        public double? ScreenSize { get; set; }
+        public string CableType { get; set; }
+        public double? CableLength { get; set; }
+        public string ProcessorMfg { get; set; }
+        public string ProcessorCore { get; set; }
+        public string ProcessorType { get; set; }
+        public string ProcessorSupported { get; set; }
+        public string ProductModel { get; set; }
+        public DateTime? CreateDate { get; set; }
+        public int? CreateUser { get; set; }
         public DateTime? ModifyDate { get; set; }
         public int? ModifyUser { get; set; }
 
+        [NotMapped]
+        public ObjectState ObjectState { get; set; }
+
         [ForeignKey("ProductListingSalesChannelId")]
         public virtual ProductListingSalesChannel ProductListingSalesChannel { get; set; }
+    }
+
+    /// <summary>
+    /// A listing of the web store in the feed Google Shopping reads.
+    /// </summary>
+    [Table("GoogleFeedProduct")]
+    public class GoogleFeedProduct
+    {
+        [Key, DatabaseGenerated(DatabaseGeneratedOption.None)]
+        public int ProductListingSalesChannelId { get; set; }
+        public int ProductListingId { get; set; }
+        public int? GoogleCategoryId { get; set; }
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public string BuyCalvinoCategory { get; set; }
+        public string ProductUrl { get; set; }
+        public string PrimaryImageUrl { get; set; }
+        public string Condition { get; set; }
+        public string Availability { get; set; }
+        public decimal Price { get; set; }
+        public decimal? SalePrice { get; set; }
+        public string Upc { get; set; }
+        public string MfgPartNo { get; set; }
+        public string Brand { get; set; }
+        public string Color { get; set; }
+        public string Gender { get; set; }
+        public string AgeGroup { get; set; }
+        public decimal? ShippingWeight { get; set; }
+        public bool Active { get; set; }
+        public DateTime? ProductModifyDate { get; set; }
+        public DateTime CreateDate { get; set; }
+        public int CreateUser { get; set; }
+        public DateTime? ModifyDate { get; set; }
+        public int? ModifyUser { get; set; }
+
+        [NotMapped]
+        public ObjectState ObjectState { get; set; }
+    }
+
+    /// <summary>
+    /// A product of the web store as its site search holds it (AdminRepository.Get3dCartProducts).
+    /// </summary>
+    public class spGet3dCartProds_Result
+    {
+        public int ProductListingId { get; set; }
+        public int? CatalogId { get; set; }
+        public string MfgId { get; set; }
+        public DateTime? DateCreated { get; set; }
+        public string Name { get; set; }
+        public string ImageUrl { get; set; }
+        public string ThumbnailUrl { get; set; }
+        public string ShortDescription { get; set; }
+        public string MfgName { get; set; }
+        public decimal Price { get; set; }
+        public string Price2 { get; set; }
+        public string DisplayText { get; set; }
+        public int? OnSale { get; set; }
+        public int? Hide { get; set; }
+        public int? FreeShipping { get; set; }
+        public string ProductType { get; set; }
+        public int? RewardRedeem { get; set; }
+        public string CategoryNav { get; set; }
+        public string SearchSpringFilters { get; set; }
     }
 
     public class spGetCart3DOrderSignifydCaseData_Result

@@ -75,6 +75,10 @@ namespace VaultDbModel
 
         public virtual SalesChannel SalesChannel { get; set; }
         public virtual ProductListing ProductListing { get; set; }
+        public int? MarketplaceProductClassificationId { get; set; }
+        public DateTime? ListPriceModifyDate { get; set; }
+        public DateTime? QuantityModifyDate { get; set; }
+        public DateTime? ProductModifyDate { get; set; }
         public int? ProductListingStatusReasonId { get; set; }
         [ForeignKey("ProductListingStatusReasonId")]
         public virtual ProductListingStatusReason ProductListingStatusReason { get; set; }

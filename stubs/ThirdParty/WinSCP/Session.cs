@@ -1,16 +1,33 @@
 // Stand-in for the WinSCP .NET assembly (it drives winscp.exe, which does not run here): the members the program
-// calls, for the SFTP protocol, handed on to SSH.NET.
+// calls, for the SFTP protocol, handed on to SSH.NET, and uploads over FTP, handed on to FtpWebRequest (plain FTP: the
+// FTPS options are taken and not applied, as this machine's FTP server has no TLS).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using Renci.SshNet;
 
 namespace WinSCP
 {
     public enum Protocol
     {
-        Sftp
+        Sftp,
+        Ftp
+    }
+
+    public enum FtpSecure
+    {
+        None,
+        Implicit,
+        Explicit
+    }
+
+    public enum TransferMode
+    {
+        Binary,
+        Ascii,
+        Automatic
     }
 
     public enum TransferResumeSupportState
@@ -27,6 +44,8 @@ namespace WinSCP
         public string UserName { get; set; }
         public string Password { get; set; }
         public bool GiveUpSecurityAndAcceptAnySshHostKey { get; set; }
+        public FtpSecure FtpSecure { get; set; }
+        public string TlsHostCertificateFingerprint { get; set; }
     }
 
     public class TransferResumeSupport
@@ -37,6 +56,7 @@ namespace WinSCP
     public class TransferOptions
     {
         public bool PreserveTimestamp { get; set; } = true;
+        public TransferMode TransferMode { get; set; }
         public TransferResumeSupport ResumeSupport { get; } = new TransferResumeSupport();
     }
 
@@ -76,9 +96,15 @@ namespace WinSCP
     public class Session : IDisposable
     {
         private SftpClient client;
+        private SessionOptions ftpOptions;
 
         public void Open(SessionOptions sessionOptions)
         {
+            if (sessionOptions.Protocol == Protocol.Ftp)
+            {
+                ftpOptions = sessionOptions;
+                return;
+            }
             client = new SftpClient(sessionOptions.HostName, sessionOptions.PortNumber, sessionOptions.UserName, sessionOptions.Password);
             client.Connect();
         }
@@ -134,6 +160,19 @@ namespace WinSCP
             try
             {
                 string target = remotePath.EndsWith("/") ? remotePath + Path.GetFileName(localPath) : remotePath;
+                if (ftpOptions != null)
+                {
+                    var request = (FtpWebRequest)WebRequest.Create("ftp://" + ftpOptions.HostName + ":" + ftpOptions.PortNumber + target);
+                    request.Method = WebRequestMethods.Ftp.UploadFile;
+                    request.Credentials = new NetworkCredential(ftpOptions.UserName, ftpOptions.Password);
+                    request.UseBinary = options == null || options.TransferMode != TransferMode.Ascii;
+                    using (var stream = request.GetRequestStream())
+                        stream.Write(File.ReadAllBytes(localPath), 0, (int)new FileInfo(localPath).Length);
+                    request.GetResponse().Close();
+                    if (remove) File.Delete(localPath);
+                    result.Transfers.Add(transfer);
+                    return result;
+                }
                 using (var stream = File.OpenRead(localPath))
                 {
                     client.UploadFile(stream, target);
