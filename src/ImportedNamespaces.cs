@@ -34,9 +34,12 @@ namespace Calvino.IntegrationLibrary.Json { }
 namespace Calvino.IntegrationLibrary.Marketplaces.AmazonMarketplace { }
 namespace Calvino.IntegrationLibrary.MessageFactories { }
 namespace Calvino.IntegrationLibrary.Messages { }
+namespace Calvino.IntegrationLibrary.Target { }
+namespace Calvino.IntegrationLibrary.Walmart.Feeds { }
 namespace Calvino.IntegrationLibrary.Xml { }
 namespace Calvino.Order.BLL { }
 namespace Calvino.Order.Entities { }
+namespace Calvino.OrderLibrary.BLL { }
 namespace Calvino.OrderLibrary.Efficeo { }
 namespace Calvino.OrderLibrary.Entities.Sears { }
 namespace Calvino.OrderLibrary.Wynit { }
@@ -48,6 +51,7 @@ namespace Calvino.SearsApi { }
 namespace Calvino.UpdUpsLibrary { }
 namespace Calvino.Walmart { }
 namespace Calvino.Walmart.PriceCA { }
+namespace Calvino.Workflow.BLL { }
 namespace Calvino.Workflow.DataModel { }
 namespace Calvino.Workflow.DataModel.ExecutionTypes { }
 namespace Calvino.Workflow.Entities { }
@@ -87,6 +91,7 @@ namespace SyteFen.DAL { }
 namespace SyteFen.Ebay { }
 namespace SyteFen.EnterpriseLibrary { }
 namespace SyteFen.Essendant { }
+namespace SyteFen.Helpers { }
 namespace SyteFen.Jet { }
 namespace SyteFen.MarketplaceProcessor.Jet { }
 namespace SyteFen.Newegg { }

@@ -734,7 +734,7 @@ REPLACE INTO CarrierInvoiceReconciliation (CarrierInvoiceReconciliationId, Carri
 
 -- TestFreaksRatingFeed and TestFreaksReviewExport (processor VendorProcessor): the ratings file
 -- testfreaks_ratings.csv on the FTP server's /testfreaks/ (start.sh puts it there), the web store (sales channel 17001,
--- the stand-in's /cart3d) knowing catalog ids 17001 and 17002 as listings 17001 and 17002; order 17001 of the store,
+-- the stand-in's /3dcart) knowing catalog ids 17001 and 17002 as listings 17001 and 17002; order 17001 of the store,
 -- delivered yesterday, whose review request goes to /testfreaks/ on the FTP server.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
   (17001, 'TestFreaksRatingFeed', 'TestFreaks Rating Feed', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', NULL),
@@ -1110,3 +1110,78 @@ DELETE e FROM SearsFeedError e JOIN SearsFeed f ON f.SearsFeedId = e.SearsFeedId
 DELETE FROM SearsFeed WHERE DocumentId IN ('PRC-20531', 'CM-20533');
 INSERT INTO SearsFeed (FeedType, DocumentId, Status, SubmissionDate, RecordAcceptedCount, ModifyDate, ModifyUser) VALUES
   ('Pricing', 'PRC-20531', 'Submitted', NOW(), NULL, NOW(), 1), ('ContentMatching', 'CM-20533', 'Processed', NOW(), 2, NOW(), 1);
+
+
+-- issue 23: the web store (3dCart, the stand-in's /3dcart) and Signifyd (/signifyd): 3dCartGetOrders, 3dCartTrackingUpdates,
+-- 3dCartDataMaintenance, SignifydPerformCaseUpdates. The store has new order 23101 (listing 23301, keyboard K-23) for customer
+-- 23201, whose sales rep is user 23001; order 23111 is in process and its vendor shipped it; its Signifyd case awaits
+-- submission, and case 23502 of order 23112 is under review (Signifyd has declined it); listing 23301's SearchSpring product
+-- has no catalog id yet. 3dCartCustomerUpdates loads the store's customer export (VendorFiles/3dcart_customers.csv, put
+-- in /tmp/sytefen-svc/3dcart/customers/ by start.sh). The listing tasks export the store's sales channel 23001 (marketplace
+-- BUYVPC): its listings 23301 and 23302 (store catalog id 23402) changed price; the price and stock file goes to the FTP
+-- server's /3dcart/ (as product_import.csv), the products to the store's API, their Google feed products to GoogleFeedProduct.
+INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, LastRunDate) VALUES
+  (23005, '3dCartCustomerUpdates', '3dCart Customer Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (23006, '3dCartListingPriceQtyUpdates', '3dCart Listing Price Qty Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (23007, '3dCartListingProductUpdates', '3dCart Listing Product Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (23001, '3dCartGetOrders', '3dCart Get Orders', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01'),
+  (23002, '3dCartTrackingUpdates', '3dCart Tracking Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, '2026-01-01'),
+  (23003, '3dCartDataMaintenance', '3dCart Data Maintenance', 'MarketplaceProcessor', 'Local', 'Interval', 1440, 1, 1, '2026-01-01'),
+  (23004, 'SignifydPerformCaseUpdates', 'Signifyd Perform Case Updates', 'MarketplaceProcessor', 'Local', 'Interval', 15, 1, 1, '2026-01-01')
+ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
+  ServerLocation = VALUES(ServerLocation), Frequency = VALUES(Frequency), Minutes = VALUES(Minutes),
+  Active = VALUES(Active), LogTaskRun = VALUES(LogTaskRun), LastRunDate = VALUES(LastRunDate);
+INSERT INTO `User` (UserId, UserName, FirstName, EmailAddress) VALUES (23001, 'dana.rep@company.example', 'Dana', 'dana.rep@company.example')
+ON DUPLICATE KEY UPDATE EmailAddress = VALUES(EmailAddress);
+INSERT IGNORE INTO Cart3DCustomer (CustomerId, AssignedUserId) VALUES (23201, 23001);
+UPDATE Task SET IsFtp = 1, LastFileDate = '2026-01-01' WHERE TaskId = 23006;
+UPDATE Task SET LastFileDate = '2026-01-01' WHERE TaskId = 23007;
+INSERT IGNORE INTO Marketplace (MarketplaceId, Name) VALUES (23001, 'BUYVPC');
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (23001, 'BuyCALVINO', 23001);
+INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) VALUES (23001, 23901, 'Computers > Keyboards');
+INSERT INTO ProductListing (ProductListingId, MfgPartNo, EtilizeCategoryId, ListPrice, ModifyDate) VALUES (23301, 'K-23', 23901, 27.99, NOW()),
+  (23302, 'MP-23', 23901, 7.49, NOW())
+ON DUPLICATE KEY UPDATE MfgPartNo = VALUES(MfgPartNo), EtilizeCategoryId = VALUES(EtilizeCategoryId), ListPrice = VALUES(ListPrice), ModifyDate = NOW();
+INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, SourceProductId, ListPrice, Quantity, Active)
+  VALUES (23301, 23301, 23001, 23301, 29.99, 0, 1), (23302, 23302, 23001, 23302, 7.99, 0, 1)
+ON DUPLICATE KEY UPDATE Active = 1, ListPrice = 29.99, Quantity = 0, MarketplaceClassificationCode = NULL, MarketplaceProductClassificationId = NULL, ProductModifyDate = NULL;
+INSERT INTO SearchSpringProduct (ProductListingSalesChannelId, ProductListingId, CatalogId, Category, SubCategory, ProductUrl, ImageUrl, ThumbnailImageUrl,
+  ProductName, ShortDescription, MfgName, MfgPartNo, Upc, DepartmentHierarchy, ListPrice, QtyInStock, NotForSale, PriceDisplayText, ShippingWeight, ModifyDate)
+  VALUES (23301, 23301, NULL, 'Computers', 'Keyboards', 'http://buycalvino.example/p/23301', 'http://buycalvino.example/i/23301.jpg', 'http://buycalvino.example/t/23301.jpg',
+  'Wireless keyboard', 'A quiet wireless keyboard', 'Keytronic', 'K-23', '012345678905', 'Computers > Keyboards', 29.99, 0, 0, NULL, 1.50, '2025-12-01'),
+  (23302, 23302, 23402, 'Computers', 'Keyboards', 'http://buycalvino.example/p/23302', 'http://buycalvino.example/i/23302.jpg', 'http://buycalvino.example/t/23302.jpg',
+  'Mouse pad', 'A cloth mouse pad', 'Keytronic', 'MP-23', '012345678912', 'Computers > Keyboards', 7.99, 0, 0, 'Call for price', 0.20, '2025-12-01')
+ON DUPLICATE KEY UPDATE CatalogId = VALUES(CatalogId), ListPrice = VALUES(ListPrice), QtyInStock = 0, ModifyDate = '2025-12-01';
+DELETE FROM GoogleFeedProduct WHERE ProductListingSalesChannelId IN (23301, 23302);
+DELETE FROM Cart3DOrderLine WHERE Cart3DOrderId BETWEEN 23101 AND 23199;
+DELETE FROM Cart3DOrderSignifydCase WHERE Cart3DOrderId BETWEEN 23101 AND 23199;
+DELETE FROM Cart3DOrder WHERE Cart3DOrderId BETWEEN 23101 AND 23199;
+DELETE i FROM VendorOrderPackageItem i JOIN VendorOrderPackage k ON k.VendorOrderPackageId = i.VendorOrderPackageId JOIN VendorOrder o ON o.VendorOrderId = k.VendorOrderId WHERE o.OrderId = 23011;
+DELETE k FROM VendorOrderPackage k JOIN VendorOrder o ON o.VendorOrderId = k.VendorOrderId WHERE o.OrderId = 23011;
+DELETE FROM VendorOrder WHERE OrderId = 23011;
+INSERT INTO `Order` (OrderId, MarketplaceOrderId, OrderDate, CreateDate, CreateUser) VALUES (23011, '23611', '2026-12-15', NOW(), 1), (23012, '23612', '2026-12-16', NOW(), 1)
+ON DUPLICATE KEY UPDATE MarketplaceOrderId = VALUES(MarketplaceOrderId);
+INSERT INTO Cart3DOrder (Cart3DOrderId, CustomerId, InvoiceNo, OrderDate, OrderStatus, OrderAmount, IpAddress, OrderChannel, PaymentMethod, PaymentGateway,
+  TransactionId, AvsResponseCode, Cvv2ResponseCode, CardName, CardNumber, CardExpirationMonth, CardExpirationYear, BillingAddress1, BillingCity, BillingState,
+  BillingZipCode, BillingPhoneNumber, BillingEmail, ShipToFullName, ShipmentAddress1, ShipmentCity, ShipmentState, ShipmentZipCode, InternalOrderId, AssignedUserId) VALUES
+  (23111, 23201, 23611, '2026-12-15 10:00', 'In Process', 29.99, '203.0.113.38', 'web', 'credit_card', 'stripe', 'TX-23111', 'Y', 'M', 'Dana Reyes',
+   'XXXX-XXXX-XXXX-1111', 9, 2028, '12 Elm St', 'Austin', 'TX', '78702', '5125550100', 'dana.reyes@mail.example', 'Dana Reyes', '12 Elm St', 'Austin', 'TX', '78702', 23011, 23001),
+  (23112, 23201, 23612, '2026-12-16 10:00', 'In Process', 29.99, '203.0.113.38', 'web', 'credit_card', 'stripe', 'TX-23112', 'Y', 'M', 'Dana Reyes',
+   'XXXX-XXXX-XXXX-1111', 9, 2028, '12 Elm St', 'Austin', 'TX', '78702', '5125550100', 'dana.reyes@mail.example', 'Dana Reyes', '12 Elm St', 'Austin', 'TX', '78702', 23012, 23001);
+INSERT INTO Cart3DOrderLine (Cart3DOrderId, ItemId, MfgPartNo, ItemDescription, ItemQuantity, ItemUnitPrice, CatalogId) VALUES
+  (23111, '23301', 'K-23', 'Wireless keyboard', 1, 29.99, 23401), (23112, '23301', 'K-23', 'Wireless keyboard', 1, 29.99, 23401);
+INSERT INTO Cart3DOrderSignifydCase (Cart3DOrderId, InternalStatus, CaseId, Status, GuaranteeDisposition, CreateDate, ModifyDate, ModifyUser) VALUES
+  (23111, 'Awaiting Submission', NULL, NULL, NULL, NOW(), NOW(), 1), (23112, 'Submitted', 23502, 'OPEN', 'PENDING', NOW(), NOW(), 1);
+INSERT INTO VendorOrder (OrderId, VendorId, VendorOrderNo, Status) VALUES (23011, 1, 'DH-23011', 'Shipped');
+INSERT INTO VendorOrderPackage (VendorOrderId, TrackingNo, CarrierCode, ShipDate) VALUES (LAST_INSERT_ID(), '1Z999AA10000023011', 'UPSG', '2026-12-17');
+INSERT INTO VendorOrderPackageItem (VendorOrderPackageId, MfgPartNo, QtyShipped) VALUES (LAST_INSERT_ID(), 'K-23', 1);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('LocalFileImportPath'), ('LocalFileName');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT 23005, ParameterId, IF(ParamName = 'LocalFileName', '3dcart_customers.csv', '/tmp/sytefen-svc/3dcart/customers/')
+FROM Parameter WHERE ParamName IN ('LocalFileImportPath', 'LocalFileName') ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
+INSERT IGNORE INTO Parameter (ParamName) VALUES ('BuyCalvinoSalesChannelId'), ('ExportFilePath'), ('FtpUrl'), ('FtpPort'), ('FtpUserId'), ('FtpPassword'), ('FtpFilePath'), ('ExportNotification');
+INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue) SELECT t.TaskId, p.ParameterId, v.ParamValue FROM Task t
+JOIN (SELECT 'BuyCalvinoSalesChannelId' ParamName, '23001' ParamValue UNION ALL SELECT 'ExportFilePath', '/tmp/sytefen-svc/3dcart/listings/' UNION ALL
+      SELECT 'FtpUrl', '127.0.0.1' UNION ALL SELECT 'FtpPort', '2121' UNION ALL SELECT 'FtpUserId', 'ftpuser' UNION ALL SELECT 'FtpPassword', 'ftppass' UNION ALL
+      SELECT 'FtpFilePath', '/3dcart/' UNION ALL SELECT 'ExportNotification', 'buycalvino.team@company.example') v
+JOIN Parameter p ON p.ParamName = v.ParamName WHERE t.TaskId IN (23006, 23007)
+ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);

@@ -30,6 +30,7 @@ mkdir -p "$SVC/ftproot/flxpoint/orders" "$SVC/flxpoint/orders" && cp -n tests/Sy
 mkdir -p "$SVC/ftproot/newegg" "$SVC/newegg/exports" && cp -n tests/SyteFen.Tests/NeweggReports/* "$SVC/ftproot/newegg/"
 mkdir -p "$SVC/repricer/AmazonExportCmax" "$SVC/ftproot/feedvisor" "$SVC/channeladvisor/tracking" "$SVC/ftproot/Orders" "$SVC/ftproot/Inventory" "$SVC/paypal/errors" "$SVC/channeladvisor/WalmartTransactionUpdates" "$SVC/channeladvisor/WalmartProductTypeUpdates"
 mkdir -p /home/sftpuser/paypal && cp -n tests/SyteFen.Tests/VendorFiles/STL-*.CSV /home/sftpuser/paypal/
+mkdir -p "$SVC/3dcart/customers" "$SVC/3dcart/listings" "$SVC/ftproot/3dcart" && cp -n tests/SyteFen.Tests/VendorFiles/3dcart_customers.csv "$SVC/3dcart/customers/"
 dotnet build SyteFen.slnx -c Release -nologo -v q
 out=src/bin/Release/net48
 cp src/Processor.config.xml $out/

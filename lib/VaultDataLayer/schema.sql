@@ -6,6 +6,7 @@ CREATE TABLE IF NOT EXISTS `User` (
   UserName VARCHAR(256) NOT NULL UNIQUE,
   FirstName VARCHAR(100) NULL,
   SalesRep TINYINT(1) NOT NULL DEFAULT 0,         -- assigned the Salesforce leads in turn
+  LastName VARCHAR(100) NULL,
   EmailAddress VARCHAR(256) NULL
 );
 
@@ -683,19 +684,53 @@ CREATE TABLE IF NOT EXISTS MarketplaceResourceSchedule (
 
 -- The company's own web store (BuyCALVINO): a customer may have a purchaser of their own
 CREATE TABLE IF NOT EXISTS Cart3DCustomer (
-  CustomerId INT PRIMARY KEY,
-  AssignedUserId INT NULL
+  Cart3DCustomerId INT AUTO_INCREMENT PRIMARY KEY,
+  CustomerId INT NULL UNIQUE,                     -- the store's
+  AssignedUserId INT NULL,
+  SalesPerson VARCHAR(200) NULL,                  -- the sales rep the store shows
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
 );
 CREATE TABLE IF NOT EXISTS Cart3DOrder (
   Cart3DOrderId INT PRIMARY KEY,
   CustomerId INT NOT NULL,
-  InvoiceNo INT NULL,
+  InvoiceNo INT NOT NULL DEFAULT 0,
   OrderDate DATETIME NULL,
+  OrderStatus VARCHAR(50) NULL,                   -- the store's status name (New, In Process, Shipped, Canceled...)
+  OrderAmount DECIMAL(12,2) NOT NULL DEFAULT 0,
+  IpAddress VARCHAR(50) NULL,
+  OrderChannel VARCHAR(20) NULL,                  -- web, or phone when a sales person took it
+  PaymentMethod VARCHAR(50) NULL,
+  PaymentGateway VARCHAR(50) NULL,
+  TransactionId VARCHAR(100) NULL,
+  AvsResponseCode VARCHAR(10) NULL,
+  Cvv2ResponseCode VARCHAR(10) NULL,
+  CardName VARCHAR(100) NULL,
+  CardNumber VARCHAR(30) NULL,                    -- masked by the store
+  CardExpirationMonth INT NULL,
+  CardExpirationYear INT NULL,
+  BillingAddress1 VARCHAR(255) NULL,
+  BillingAddress2 VARCHAR(255) NULL,
+  BillingCity VARCHAR(100) NULL,
+  BillingState VARCHAR(50) NULL,
+  BillingZipCode VARCHAR(20) NULL,
+  BillingPhoneNumber VARCHAR(50) NULL,
+  BillingEmail VARCHAR(255) NULL,
+  ShipToFullName VARCHAR(200) NULL,
+  ShipmentAddress1 VARCHAR(255) NULL,
+  ShipmentAddress2 VARCHAR(255) NULL,
+  ShipmentCity VARCHAR(100) NULL,
+  ShipmentState VARCHAR(50) NULL,
+  ShipmentZipCode VARCHAR(20) NULL,
+  InternalOrderId INT NULL,
+  AssignedUserId INT NULL,
+  CreateDate DATETIME NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL,
   CustomerName VARCHAR(200) NULL,
   CustomerEmail VARCHAR(200) NULL,
   EstimatedDeliveryDate DATETIME NULL,
-  ReviewRequestSubmitDate DATETIME NULL,
-  ModifyDate DATETIME NULL
+  ReviewRequestSubmitDate DATETIME NULL
 );
 
 -- ReturnsProcessor, EcommProfitabilityTests
@@ -2180,4 +2215,123 @@ CREATE TABLE IF NOT EXISTS SearsFeedError (
   CreateDate DATETIME NOT NULL,
   CreateUser INT NOT NULL,
   FOREIGN KEY (SearsFeedId) REFERENCES SearsFeed (SearsFeedId)
+);
+
+-- issue 23
+-- The web store's order lines, its orders' Signifyd fraud cases, and its listings as the site search shows them.
+CREATE TABLE IF NOT EXISTS Cart3DOrderLine (
+  Cart3DOrderLineId INT AUTO_INCREMENT PRIMARY KEY,
+  Cart3DOrderId INT NOT NULL,
+  ItemId VARCHAR(100) NULL,                       -- the store's SKU: the product listing id
+  MfgPartNo VARCHAR(100) NULL,
+  ItemDescription VARCHAR(500) NULL,
+  ItemQuantity INT NOT NULL,
+  ItemUnitPrice DECIMAL(12,2) NOT NULL,
+  CatalogId INT NULL
+);
+CREATE TABLE IF NOT EXISTS Cart3DOrderSignifydCase (
+  Cart3DOrderSignifydCaseId INT AUTO_INCREMENT PRIMARY KEY,
+  Cart3DOrderId INT NOT NULL,
+  InternalStatus VARCHAR(50) NOT NULL,            -- Awaiting Submission, Submitted, Error
+  InternalStatusLog TEXT NULL,
+  CaseId INT NULL,
+  Uuid VARCHAR(100) NULL,
+  Headline VARCHAR(255) NULL,
+  GuaranteeDisposition VARCHAR(50) NULL,
+  ReviewDisposition VARCHAR(50) NULL,
+  Status VARCHAR(50) NULL,
+  Score DOUBLE NULL,
+  AdjustedScore DOUBLE NULL,
+  UpdatedAt DATETIME NULL,
+  CreateDate DATETIME NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+CREATE TABLE IF NOT EXISTS SearchSpringProduct (
+  ProductListingSalesChannelId INT PRIMARY KEY,
+  ProductListingId INT NOT NULL,
+  CatalogId INT NULL,
+  Category VARCHAR(255) NULL,
+  SubCategory VARCHAR(255) NULL,
+  ProductUrl VARCHAR(500) NULL,
+  ImageUrl VARCHAR(500) NULL,
+  ThumbnailImageUrl VARCHAR(500) NULL,
+  ProductName VARCHAR(500) NULL,
+  ShortDescription TEXT NULL,
+  MfgName VARCHAR(255) NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  Upc VARCHAR(50) NULL,
+  ProductType VARCHAR(255) NULL,
+  Categories VARCHAR(1000) NULL,                  -- the category path, '|'-separated
+  DepartmentHierarchy VARCHAR(1000) NULL,         -- the category path, "A > B > C"
+  ProductCreateDate DATETIME NULL,
+  ListPrice DECIMAL(12,2) NOT NULL DEFAULT 0,
+  SalePrice DECIMAL(12,2) NULL,
+  OnSale TINYINT(1) NOT NULL DEFAULT 0,
+  Msrp DECIMAL(12,2) NULL,
+  QtyInStock INT NOT NULL DEFAULT 0,
+  RedeemPoints INT NULL,
+  HideProduct TINYINT(1) NOT NULL DEFAULT 0,
+  NotForSale TINYINT(1) NULL,
+  FreeShipping TINYINT(1) NOT NULL DEFAULT 0,
+  PriceDisplayText VARCHAR(255) NULL,
+  ShippingWeight DECIMAL(12,2) NULL,
+  BrandName VARCHAR(255) NULL,                    -- the search filters
+  ReviewRating DECIMAL(4,2) NULL,
+  ReviewCount INT NULL,
+  Color VARCHAR(100) NULL,
+  PrintColor VARCHAR(100) NULL,
+  OperatingSystem VARCHAR(100) NULL,
+  MemorySize VARCHAR(100) NULL,
+  HardDriveSize VARCHAR(100) NULL,
+  ScreenSize DOUBLE NULL,
+  CableType VARCHAR(100) NULL,
+  CableLength DOUBLE NULL,
+  ProcessorMfg VARCHAR(100) NULL,
+  ProcessorCore VARCHAR(100) NULL,
+  ProcessorType VARCHAR(100) NULL,
+  ProcessorSupported VARCHAR(100) NULL,
+  ProductModel VARCHAR(100) NULL,
+  CreateDate DATETIME NULL,
+  CreateUser INT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+-- The web store's listings in the feed Google Shopping reads.
+CREATE TABLE IF NOT EXISTS GoogleFeedProduct (
+  ProductListingSalesChannelId INT PRIMARY KEY,
+  ProductListingId INT NOT NULL,
+  GoogleCategoryId INT NULL,
+  Title VARCHAR(500) NULL,
+  Description TEXT NULL,
+  BuyCalvinoCategory VARCHAR(1000) NULL,
+  ProductUrl VARCHAR(500) NULL,
+  PrimaryImageUrl VARCHAR(500) NULL,
+  `Condition` VARCHAR(20) NULL,
+  Availability VARCHAR(20) NULL,
+  Price DECIMAL(12,2) NOT NULL,
+  SalePrice DECIMAL(12,2) NULL,
+  Upc VARCHAR(50) NULL,
+  MfgPartNo VARCHAR(255) NULL,
+  Brand VARCHAR(255) NULL,
+  Color VARCHAR(100) NULL,
+  Gender VARCHAR(20) NULL,
+  AgeGroup VARCHAR(20) NULL,
+  ShippingWeight DECIMAL(12,2) NULL,
+  Active TINYINT(1) NOT NULL DEFAULT 1,
+  ProductModifyDate DATETIME NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NULL,
+  ModifyUser INT NULL
+);
+-- The store's customer export (3dCartCustomerUpdates): comma-delimited, a header row first.
+CREATE TABLE IF NOT EXISTS Cart3DCustomerImport (
+  CustomerId INT NULL,
+  Email VARCHAR(255) NULL,
+  FirstName VARCHAR(100) NULL,
+  LastName VARCHAR(100) NULL,
+  Company VARCHAR(255) NULL,
+  SalesPerson VARCHAR(200) NULL,
+  LastUpdate DATETIME NULL
 );

@@ -163,7 +163,7 @@ namespace SyteFen.Tests
 
             AssertCompleted(worker);
             Assert.Equal("17001 4.50 12|17002 3.80 5", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', ProductListingId, StarRating, ReviewCount) ORDER BY ProductListingId SEPARATOR '|') FROM ProductListing WHERE ProductListingId IN (17001, 17002)"));
-            Assert.NotEmpty(standIn.Received("GET /cart3d/Products/17002"));
+            Assert.NotEmpty(standIn.Received("GET /3dcart/Products/17002"));
             Assert.Single(Directory.GetFiles(local + "Archive/", "testfreaks_solvodor_*.csv"));
         }
 

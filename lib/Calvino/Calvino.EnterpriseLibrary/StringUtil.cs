@@ -126,5 +126,46 @@ namespace Calvino.EnterpriseLibrary
         {
             return value == null || value is DBNull ? (int?)null : Convert.ToInt32(value, CultureInfo.InvariantCulture);
         }
+
+
+        public static string ToNonNullString(this string value)
+        {
+            return value ?? "";
+        }
+
+        public static double ToDouble(this decimal value)
+        {
+            return (double)value;
+        }
+
+        /// <summary>
+        /// The value as a double; 0 when it is null.
+        /// </summary>
+        public static double ToDouble(this decimal? value)
+        {
+            return (double)(value ?? 0);
+        }
+
+        public static double ToDouble(this int value)
+        {
+            return value;
+        }
+
+        /// <summary>
+        /// The value as a double; 0 when it is empty or no number.
+        /// </summary>
+        public static double ToDouble(this string value)
+        {
+            double result;
+            return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result) ? result : 0;
+        }
+
+        /// <summary>
+        /// A flag stored as a number: true but for 0.
+        /// </summary>
+        public static bool? ToBoolean(int value)
+        {
+            return value != 0;
+        }
     }
 }

@@ -82,6 +82,9 @@ namespace VaultDbModel
 
         public virtual SalesChannel SalesChannel { get; set; }
         public virtual ProductListing ProductListing { get; set; }
+        public int? MarketplaceProductClassificationId { get; set; }
+        [ForeignKey("ProductListingStatusReasonId")]
+        public virtual ProductListingStatusReason ProductListingStatusReason { get; set; }
     }
 
     /// <summary>
