@@ -332,7 +332,7 @@ DELETE FROM RakutenFeed WHERE FileName LIKE 'NewProducts%';
 -- and ACD has 7 (in the inventory file), and the headset 22002 not yet known to Rakuten, whose Etilize category Rakuten calls 4000123 (in the
 -- new-products file).
 INSERT IGNORE INTO Product (ProductId, MfgName, MfgPartNo, Description, Upc, CarrierShipWeight, CreateDate, CreateUser) VALUES
-  (22001, 'Logitech', 'K120', 'Keyboard K120', '097855070001', 1.50, '2026-12-01', 1), (22002, 'Logitech', 'H390', 'USB headset H390', '097855070002', 0.80, '2026-12-01', 1);
+  (22001, 'Logitech', 'K120-22', 'Keyboard K120', '097855070001', 1.50, '2026-12-01', 1), (22002, 'Logitech', 'H390', 'USB headset H390', '097855070002', 0.80, '2026-12-01', 1);
 INSERT IGNORE INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, ProductId) VALUES (1, 'ACD-K120', 'Logitech', 'K120', 7, 22001);
 REPLACE INTO ProductListing (ProductListingId, ProductId, EtilizeCategoryId, ListPrice, Msrp, ModifyDate) VALUES
   (22001, 22001, 22001, 34.99, 39.99, '2026-12-01'), (22002, 22002, 22002, 49.99, 59.99, '2026-12-01'), (22004, NULL, NULL, 19.99, NULL, '2026-12-01'),
@@ -905,7 +905,7 @@ REPLACE INTO ProductListingRepricer (ProductListingSalesChannelId, MinPrice, Max
 SELECT ProductListingSalesChannelId, ListPrice - 1, ListPrice + 5, NULL, 3, 1 FROM ProductListingSalesChannel
 WHERE (SalesChannelId = 2 AND ProductListingId IN (7001, 6101, 6104)) OR (ProductListingId = 18001 AND SalesChannelId <> 18002);
 -- GoogleShoppingListingUpdates: the keyboard on the web store's Google Shopping feed 1, written to /tmp/sytefen-svc/google/
-INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (18002, 'BuyCALVINO');
+INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (18002, 'BuyCALVINO Google Shopping');
 INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (18001, 18002, 'CALVINO18001', 13.99, 7);
 REPLACE INTO ProductListingShoppingFeed (ProductListingShoppingFeedId, ShoppingFeedId, ProductListingSalesChannelId, GoogleProductCategory, GoogleProductType, Link, ImageLink)
 SELECT 18001, 1, ProductListingSalesChannelId, 'Electronics > Electronics Accessories > Computer Components > Input Devices > Keyboards', 'Keyboards',
