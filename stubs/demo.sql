@@ -422,7 +422,7 @@ UPDATE DemoParameter SET ParamValue = CASE ParamName WHEN 'FtpUrl' THEN '127.0.0
   ELSE '/home/sftpuser/vendors/' END
 WHERE TaskId IN (12001, 12002) AND ParamName IN ('FtpUrl', 'FtpUserId', 'FtpPassword', 'FtpFilePath');
 INSERT INTO DemoParameter VALUES (12001, 'FtpPartialFileName', 'price_qty'), (12002, 'FtpPartialFileName', 'product_map'),
-  (12001, 'FtpPort', '2121'), (12002, 'FtpPort', '2121'), (12005, 'FtpPartialFileName', 'sprichards_price');
+  (12005, 'FtpPartialFileName', 'sprichards_price');
 INSERT IGNORE INTO Parameter (ParamName) SELECT DISTINCT ParamName FROM DemoParameter;
 INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
 SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName

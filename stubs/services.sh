@@ -66,6 +66,11 @@ PY
   setsid /usr/bin/python3 "$SVC/ftpd.py" "$SVC/ftproot" 2121 >"$SVC/ftpd.log" 2>&1 < /dev/null & echo $! >"$SVC/ftpd.pid"
   wait_port 2121
 fi
+# the same server on FTP's own port, for the jobs that delete by FTP on a host they read by SFTP
+if ! port_open 21; then
+  setsid /usr/bin/python3 "$SVC/ftpd.py" "$SVC/ftproot" 21 >"$SVC/ftpd21.log" 2>&1 < /dev/null &
+  wait_port 21
+fi
 
 # --- SFTP 127.0.0.1:22 (the code's SftpClient(host, user, password) uses port 22) (OpenSSH, internal-sftp), user sftpuser/sftppass -------------------------------------
 if ! port_open 22; then
@@ -95,4 +100,4 @@ if ! port_open 25; then
   echo $! >"$SVC/smtpd.pid"
   wait_port 25
 fi
-echo "services up: DISPLAY=:99 mariadb:3306 (vault) ftp:2121 sftp:22 smtp:25 (state in $SVC)"
+echo "services up: DISPLAY=:99 mariadb:3306 (vault) ftp:2121,21 sftp:22 smtp:25 (state in $SVC)"

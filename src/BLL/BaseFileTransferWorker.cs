@@ -921,7 +921,7 @@ namespace SyteFen.BLL
                     {
                         ReportStatus(0, "Removing " + file + " from FTP Server");
                         FtpWebRequest webRequest =
-                            (FtpWebRequest)WebRequest.Create("ftp://" + FtpUrl + (string.IsNullOrEmpty(FtpPort) ? "" : ":" + FtpPort) + FtpFilePath + file);
+                            (FtpWebRequest)WebRequest.Create("ftp://" + FtpUrl + FtpFilePath + file);
                         webRequest.Method = "DELE";
                         webRequest.Credentials = new NetworkCredential(FtpUserId.Normalize(), FtpPassword.Normalize());
                         if (TaskName == "RakutenGetOrders" || TaskName == "RakutenGetPayments")

@@ -171,7 +171,7 @@ namespace SyteFen.Tests
             foreach (string file in new[] { "price_qty.txt", "price_qty_delta.txt" })
             {
                 var worker = (BaseFeed)Feed("NotionsMarketingPriceAvailabilityFeed", "NotionsMarketing", "price_qty.txt", true,
-                    "FtpPartialFileName", "price_qty", "FtpPort", "2121");
+                    "FtpPartialFileName", "price_qty");
                 if (file != "price_qty.txt")
                     File.Move(FtpRoot + ((BaseFileTransferWorker)worker).FtpFilePath + "price_qty.txt", FtpRoot + ((BaseFileTransferWorker)worker).FtpFilePath + file);
                 AddVendorProducts("NotionsMarketing", 4);
@@ -188,7 +188,7 @@ namespace SyteFen.Tests
         public void NotionsMarketingProductFeedUpdatesAndCreatesProductsAndRemovesItsFile()
         {
             var worker = (BaseFeed)Feed("NotionsMarketingProductFeed", "NotionsMarketing", "product_map.txt", true,
-                "FtpPartialFileName", "product_map", "FtpPort", "2121");
+                "FtpPartialFileName", "product_map");
             AddVendorProducts("NotionsMarketing", 4);
             worker.Process();
 
