@@ -1303,7 +1303,8 @@ CREATE TABLE IF NOT EXISTS EtilizeProductAttribute (
 CREATE TABLE IF NOT EXISTS EtilizeProductDescription (
   productid INT NOT NULL,
   typedescription VARCHAR(50) NOT NULL,
-  description TEXT NULL
+  description TEXT NULL,
+  PRIMARY KEY (productid, typedescription)
 );
 CREATE TABLE IF NOT EXISTS EtilizeProductFeature (
   productid INT NOT NULL,
