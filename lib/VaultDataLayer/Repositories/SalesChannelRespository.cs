@@ -171,9 +171,7 @@ namespace VaultDataLayer.Repositories
         /// </summary>
         public void CreateNeweggInventoryListings(int taskId, bool zeroQtyExport, DateTime runDate, int userId)
         {
-            int salesChannelId = Context.Database.SqlQuery<int>("SELECT CAST(ParamValue AS INT) FROM vIntegrationParameter WHERE TaskId = @taskId AND ParamName = 'SalesChannelId'",
-                new MySqlParameter("@taskId", taskId)).Single();
-            CreateWalmartInventoryListings(taskId, salesChannelId, zeroQtyExport, runDate, userId);
+            CreateWalmartInventoryListings(taskId, TaskSalesChannelId(taskId), zeroQtyExport, runDate, userId);
         }
 
         /// <summary>
