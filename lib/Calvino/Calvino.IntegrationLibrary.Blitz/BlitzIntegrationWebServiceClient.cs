@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Text;
+using Calvino.EnterpriseLibrary;
 using Newtonsoft.Json;
 using VaultDbModel;
 
@@ -82,12 +82,9 @@ namespace Calvino.IntegrationLibrary.Blitz
         {
             var webRequest = (HttpWebRequest)WebRequest.Create(baseUrl + "/api/" + records);
             webRequest.Method = "POST";
-            webRequest.ContentType = "application/json";
             try
             {
-                byte[] body = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(request));
-                using (Stream stream = webRequest.GetRequestStream())
-                    stream.Write(body, 0, body.Length);
+                WebRequestUtil.WriteBody(webRequest, "application/json", JsonConvert.SerializeObject(request));
                 using (var response = webRequest.GetResponse())
                 using (var reader = new StreamReader(response.GetResponseStream()))
                 {

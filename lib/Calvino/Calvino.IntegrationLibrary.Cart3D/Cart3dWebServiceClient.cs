@@ -4,7 +4,7 @@ using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
+using Calvino.EnterpriseLibrary;
 using Calvino.IntegrationLibrary.Cart3D.Product;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -272,26 +272,9 @@ namespace Calvino.IntegrationLibrary.Cart3D
             var request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = method;
             request.Accept = "application/json";
-            if (json == null && method != "GET")
-                request.ContentLength = 0;
-            if (json != null)
-            {
-                byte[] body = Encoding.UTF8.GetBytes(json);
-                request.ContentType = "application/json";
-                using (Stream stream = request.GetRequestStream())
-                    stream.Write(body, 0, body.Length);
-            }
+            WebRequestUtil.WriteBody(request, "application/json", json);
 
-            HttpWebResponse response;
-            try
-            {
-                response = (HttpWebResponse)request.GetResponse();
-            }
-            catch (WebException ex) when (ex.Response != null)
-            {
-                response = (HttpWebResponse)ex.Response;
-            }
-            using (response)
+            using (HttpWebResponse response = WebRequestUtil.GetResponse(request))
             using (var reader = new StreamReader(response.GetResponseStream()))
             {
                 string content = reader.ReadToEnd();

@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
+using Calvino.EnterpriseLibrary;
 
 namespace Calvino.IntegrationLibrary.ChannelAdvisorApi
 {
@@ -49,11 +50,8 @@ namespace Calvino.IntegrationLibrary.ChannelAdvisorApi
 
             var request = (HttpWebRequest)WebRequest.Create(url);
             request.Method = "POST";
-            request.ContentType = "text/xml; charset=utf-8";
             request.Headers.Add("SOAPAction", "\"" + Namespace + operation + "\"");
-            byte[] content = Encoding.UTF8.GetBytes(body.ToString());
-            using (Stream stream = request.GetRequestStream())
-                stream.Write(content, 0, content.Length);
+            WebRequestUtil.WriteBody(request, "text/xml; charset=utf-8", body.ToString());
 
             using (var response = (HttpWebResponse)request.GetResponse())
             using (var reader = new StreamReader(response.GetResponseStream()))

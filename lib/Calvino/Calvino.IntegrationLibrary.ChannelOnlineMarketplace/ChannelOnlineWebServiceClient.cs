@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Xml.Linq;
 using Calvino.EnterpriseLibrary;
 using VaultDbModel;
@@ -107,13 +106,7 @@ namespace Calvino.IntegrationLibrary.ChannelOnlineMarketplace
             request.UserAgent = sourceApplication;
             try
             {
-                if (xmlBody != null)
-                {
-                    request.ContentType = "application/xml";
-                    byte[] body = Encoding.UTF8.GetBytes(xmlBody);
-                    using (Stream stream = request.GetRequestStream())
-                        stream.Write(body, 0, body.Length);
-                }
+                WebRequestUtil.WriteBody(request, "application/xml", xmlBody);
                 using (var response = request.GetResponse())
                 using (var reader = new StreamReader(response.GetResponseStream()))
                     return reader.ReadToEnd();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
-using System.Text;
 using System.Threading;
 using Calvino.EnterpriseLibrary;
 using Newtonsoft.Json;
@@ -198,15 +197,8 @@ namespace Calvino.IntegrationLibrary.Jet
             request.Accept = "application/json";
             if (token != null)
                 request.Headers.Add("Authorization", "Bearer " + token);
-            if (body == null && method != "GET")
-                request.ContentLength = 0;
-            if (body != null)
-            {
-                byte[] json = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(body, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
-                request.ContentType = "application/json";
-                using (Stream stream = request.GetRequestStream())
-                    stream.Write(json, 0, json.Length);
-            }
+            WebRequestUtil.WriteBody(request, "application/json",
+                body == null ? null : JsonConvert.SerializeObject(body, new JsonSerializerSettings { NullValueHandling = NullValueHandling.Ignore }));
             string response = Read(request);
             return string.IsNullOrWhiteSpace(response) ? default(T) : JsonConvert.DeserializeObject<T>(response);
         }

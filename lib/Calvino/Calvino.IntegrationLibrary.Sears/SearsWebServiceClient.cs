@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Text;
 using System.Xml.Linq;
 using Calvino.EnterpriseLibrary;
 using Calvino.IntegrationLibrary.Sears.PurchaseOrder;
@@ -111,13 +110,7 @@ namespace Calvino.IntegrationLibrary.Sears
             error = null;
             var request = (HttpWebRequest)WebRequest.Create(apiUrl + pathAndQuery + credentials);
             request.Method = method;
-            if (body != null)
-            {
-                byte[] content = Encoding.UTF8.GetBytes(body);
-                request.ContentType = "application/xml";
-                using (Stream stream = request.GetRequestStream())
-                    stream.Write(content, 0, content.Length);
-            }
+            WebRequestUtil.WriteBody(request, "application/xml", body);
             try
             {
                 using (var response = (HttpWebResponse)request.GetResponse())

@@ -239,27 +239,9 @@ namespace Calvino.IntegrationLibrary.Walmart
             request.Headers.Add("WM_SEC.AUTH_SIGNATURE", Sign(consumerId + "\n" + url + "\n" + method + "\n" + timestamp + "\n"));
             request.Headers.Add("WM_CONSUMER.ID", consumerId);
             request.Headers.Add("WM_CONSUMER.CHANNEL.TYPE", consumerChannelType);
-            if (xmlBody == null && method != "GET")
-                request.ContentLength = 0;
-            if (xmlBody != null)
-            {
-                byte[] body = Encoding.UTF8.GetBytes(xmlBody);
-                request.ContentType = "application/xml";
-                using (Stream stream = request.GetRequestStream())
-                    stream.Write(body, 0, body.Length);
-            }
+            WebRequestUtil.WriteBody(request, "application/xml", xmlBody);
 
-            HttpWebResponse response;
-            try
-            {
-                response = (HttpWebResponse)request.GetResponse();
-            }
-            catch (WebException ex) when (ex.Response != null)
-            {
-                response = (HttpWebResponse)ex.Response;
-            }
-
-            using (response)
+            using (HttpWebResponse response = WebRequestUtil.GetResponse(request))
             using (var content = new MemoryStream())
             {
                 response.GetResponseStream().CopyTo(content);

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
 using System.Xml.Linq;
+using Calvino.EnterpriseLibrary;
 using VaultDbModel;
 
 namespace Calvino.OrderLibrary
@@ -88,13 +87,10 @@ namespace Calvino.OrderLibrary
                 new XElement(Ebay + "DetailLevel", "ReturnAll")));
             var request = (HttpWebRequest)WebRequest.Create(ConfigurationManager.AppSettings["EbayApiUrl"]);
             request.Method = "POST";
-            request.ContentType = "text/xml";
             request.Headers.Add("X-EBAY-API-CALL-NAME", "GetOrders");
             request.Headers.Add("X-EBAY-API-SITEID", "0");
             request.Headers.Add("X-EBAY-API-COMPATIBILITY-LEVEL", "967");
-            byte[] content = Encoding.UTF8.GetBytes(body.ToString());
-            using (Stream stream = request.GetRequestStream())
-                stream.Write(content, 0, content.Length);
+            WebRequestUtil.WriteBody(request, "text/xml", body.ToString());
             using (var response = (HttpWebResponse)request.GetResponse())
             {
                 XDocument answer = XDocument.Load(response.GetResponseStream());
