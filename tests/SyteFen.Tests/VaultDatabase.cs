@@ -10,7 +10,7 @@ using Xunit;
 namespace SyteFen.Tests
 {
     /// <summary>
-    /// The test database (vault_test), made from schema.sql once; each test adds its own task rows.
+    /// The test database (vault_test), made anew from schema.sql at each run; each test adds its own task rows.
     /// </summary>
     public class VaultDatabase
     {
@@ -25,7 +25,7 @@ namespace SyteFen.Tests
             using (var connection = new MySqlConnection(server.ConnectionString))
             {
                 connection.Open();
-                new MySqlCommand("CREATE DATABASE IF NOT EXISTS " + database, connection).ExecuteNonQuery();
+                new MySqlCommand("DROP DATABASE IF EXISTS " + database + "; CREATE DATABASE " + database, connection).ExecuteNonQuery();
                 connection.ChangeDatabase(database);
                 new MySqlScript(connection, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "schema.sql"))).Execute();
             }
