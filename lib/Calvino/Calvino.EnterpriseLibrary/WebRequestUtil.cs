@@ -41,5 +41,14 @@ namespace Calvino.EnterpriseLibrary
                 return (HttpWebResponse)ex.Response;
             }
         }
+
+        /// <summary>
+        /// The failed request's HTTP status and answer, or the error's message when no answer came.
+        /// </summary>
+        public static string ErrorText(WebException ex)
+        {
+            var response = ex.Response as HttpWebResponse;
+            return response == null ? ex.Message : response.StatusDescription + ": " + new StreamReader(response.GetResponseStream()).ReadToEnd();
+        }
     }
 }

@@ -96,8 +96,7 @@ namespace Calvino.IntegrationLibrary.Blitz
             }
             catch (WebException ex)
             {
-                var response = ex.Response as HttpWebResponse;
-                responseDesc = response == null ? ex.Message : response.StatusDescription + ": " + new StreamReader(response.GetResponseStream()).ReadToEnd();
+                responseDesc = WebRequestUtil.ErrorText(ex);
                 return null;
             }
         }

@@ -113,8 +113,7 @@ namespace Calvino.IntegrationLibrary.ChannelOnlineMarketplace
             }
             catch (WebException ex)
             {
-                var response = ex.Response as HttpWebResponse;
-                rawResponse = response == null ? ex.Message : response.StatusDescription + ": " + new StreamReader(response.GetResponseStream()).ReadToEnd();
+                rawResponse = WebRequestUtil.ErrorText(ex);
                 return null;
             }
         }
