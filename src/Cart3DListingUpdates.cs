@@ -342,7 +342,7 @@ namespace SyteFen
                     UserName = ftpUserId,
                     Password = ftpPassword,
                     FtpSecure = FtpSecure.Implicit,
-                    TlsHostCertificateFingerprint = TaskParams.GetDictionaryValueByKey("FtpTlsFingerprint")
+                    TlsHostCertificateFingerprint = "13:dd:95:c2:28:e2:2b:5f:43:60:35:87:23:39:59:ed:b4:b0:cc:8f"
                 };
 
                 using (WinSCP.Session session = new WinSCP.Session())

@@ -7,6 +7,7 @@ using Calvino.EnterpriseLibrary;
 using SyteFen.BLL;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
+using OrderRepository = VaultDataLayer.Models.OrderRepository;
 
 namespace SyteFen
 {

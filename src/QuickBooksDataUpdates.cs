@@ -8,6 +8,7 @@ using Calvino.WorkflowLibrary;
 using SyteFen.BLL;
 using Calvino.OrderLibrary;
 using Calvino.IntegrationLibrary;
+using General = SyteFen.BLL.General;
 
 namespace SyteFen
 {

@@ -496,6 +496,8 @@ INSERT INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductLis
   (19001, 19001, 201, 'N19-1001', '9SIA19001', 22.99, 2), (19002, 19002, 201, 'N19-1002', '9SIA19002', 9.99, 3), (19003, 19003, 201, 'N19-1003', NULL, 49.99, 0),
   (19004, 19001, 19002, 'N19-1001', '9SIA19001', 22.99, 2), (19005, 19002, 19002, 'N19-1002', '9SIA19002', 9.99, 3), (19006, 19003, 19002, 'N19-1003', NULL, 49.99, 0)
 ON DUPLICATE KEY UPDATE ListPrice = VALUES(ListPrice), Quantity = VALUES(Quantity), MarketplaceSku = VALUES(MarketplaceSku);
+-- the mouse's volume discount on RenroTix: 5 or more at 21.99, 10 or more at 20.99, 25 or more at 19.99
+REPLACE INTO NeweggVolumePricing VALUES (19001, 1, 5, 21.99, 'Free', 10, 20.99, 'Free', 25, 19.99, 'Free');
 INSERT INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode, ReferralFeePercent) VALUES (201, 1919, 'Mice', 12.00)
 ON DUPLICATE KEY UPDATE ReferralFeePercent = VALUES(ReferralFeePercent);
 INSERT INTO VendorProduct (VendorId, VendorSku, MfgName, MfgPartNo, QtyAvailable, ProductId) VALUES (19, 'N19-V1001', 'Logitech', 'M19-1001', 5, 19001),
@@ -993,12 +995,14 @@ ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
 
 -- issue 18: ChannelAdvisorListingAllUpdates writes the eBay listings (sales channel 10, listed through ChannelAdvisor)
 -- changed since its last file date into its listing file and sends it to /Inventory/ on this machine's FTP server: the
--- keyboard 18001, whose eBay category comes from its Etilize category.
+-- keyboard 18001, whose eBay category comes from its Etilize category, with its price on Walmart (sales channel 1).
 INSERT INTO Marketplace (MarketplaceId, Name) SELECT 18001, 'eBay' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Marketplace WHERE Name = 'eBay');
 UPDATE SalesChannel SET ChannelAdvisor = 1, MarketplaceId = (SELECT MarketplaceId FROM Marketplace WHERE Name = 'eBay') WHERE SalesChannelId = 10;
 UPDATE ProductListing SET EtilizeCategoryId = 18001 WHERE ProductListingId = 18001;
 UPDATE ProductListingSalesChannel SET SourceProductId = 18001, MarketplaceClassificationCode = NULL, Active = 1 WHERE ProductListingId = 18001 AND SalesChannelId = 10;
 INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) SELECT MarketplaceId, 18001, '33963' FROM Marketplace WHERE Name = 'eBay';
+INSERT INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (18001, 1, 'CALVINO18001', 13.79, 7)
+ON DUPLICATE KEY UPDATE ListPrice = VALUES(ListPrice);
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
   (18013, 'ChannelAdvisorListingAllUpdates', 'ChannelAdvisor Listing All Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
@@ -1152,6 +1156,17 @@ INSERT INTO SearchSpringProduct (ProductListingSalesChannelId, ProductListingId,
   (23302, 23302, 23402, 'Computers', 'Keyboards', 'http://buycalvino.example/p/23302', 'http://buycalvino.example/i/23302.jpg', 'http://buycalvino.example/t/23302.jpg',
   'Mouse pad', 'A cloth mouse pad', 'Keytronic', 'MP-23', '012345678912', 'Computers > Keyboards', 7.99, 0, 0, 'Call for price', 0.20, '2025-12-01')
 ON DUPLICATE KEY UPDATE CatalogId = VALUES(CatalogId), ListPrice = VALUES(ListPrice), QtyInStock = 0, ModifyDate = '2025-12-01';
+-- the keyboard's catalog product (its carrier's package 18 x 6 x 1.5 in), Etilize description and attributes, and its
+-- SearchSpring filters, which 3dCartListingProductUpdates sends to the store
+INSERT INTO Product (ProductId, MfgName, MfgPartNo, Description, CarrierLength, CarrierWidth, CarrierHeight, CreateDate, CreateUser)
+  VALUES (23301, 'Keytronic', 'K-23', 'Wireless keyboard', 18.00, 6.00, 1.50, NOW(), 1)
+ON DUPLICATE KEY UPDATE CarrierLength = VALUES(CarrierLength), CarrierWidth = VALUES(CarrierWidth), CarrierHeight = VALUES(CarrierHeight);
+UPDATE ProductListing SET ProductId = 23301, EtilizeProductId = 23301 WHERE ProductListingId = 23301;
+REPLACE INTO EtilizeProductDescription VALUES (23301, 'Detailed', 'Quiet full-size wireless keyboard with a 3-year battery');
+DELETE FROM EtilizeProductAttribute WHERE productid = 23301;
+INSERT INTO EtilizeProductAttribute VALUES (23301, 23901, 1, 'General Information', 1, 'Manufacturer', 1, 'Keytronic'),
+  (23301, 23901, 2, 'Physical Characteristics', 2, 'Color', 1, 'Black');
+UPDATE SearchSpringProduct SET BrandName = 'Keytronic', Color = 'Black' WHERE ProductListingSalesChannelId = 23301;
 DELETE FROM GoogleFeedProduct WHERE ProductListingSalesChannelId IN (23301, 23302);
 DELETE FROM Cart3DOrderLine WHERE Cart3DOrderId BETWEEN 23101 AND 23199;
 DELETE FROM Cart3DOrderSignifydCase WHERE Cart3DOrderId BETWEEN 23101 AND 23199;

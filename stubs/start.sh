@@ -18,7 +18,7 @@ mv "$SVC"/ftproot/orderupdates/*_14013.xml /home/sftpuser/essendant/; mv "$SVC"/
 mkdir -p "$SVC/standin" && cp -rn tests/SyteFen.Tests/StandInFiles/. "$SVC/standin/"
 sed -i "s/127.0.0.1:8091/127.0.0.1:8089/" "$SVC/standin/GET/zendesk/api/v2/search.json"   # Zendesk's next page, on this stand-in
 mkdir -p "$SVC/walmart/reports" "$SVC/walmart/outbound" "$SVC/walmart/listings" "$SVC/amazon/reports" "$SVC/amazon/process" "$SVC/salesforce/outbound" \
-  "$SVC/amazon/repricing" "$SVC/finale"
+  "$SVC/amazon/repricing" "$SVC/finale" "$SVC/sears/tracking"
 mkdir -p "$SVC/ftproot/testfreaks" && cp -n tests/SyteFen.Tests/VendorFiles/testfreaks_ratings.csv "$SVC/ftproot/testfreaks/"
 cp -n tests/SyteFen.Tests/AmazonReports/* "$SVC/amazon/process/"
 mkdir -p "$SVC"/ftproot/rakuten/{orders,payments,inventory,tracking} "$SVC/ftproot/NewSku/Results"

@@ -1210,6 +1210,27 @@ CREATE TABLE IF NOT EXISTS VendorInvoiceStatement (
   ModifyUser INT NOT NULL
 );
 
+-- The vendors' invoices of vendor orders that the invoice import keeps.
+CREATE TABLE IF NOT EXISTS VendorInvoice (
+  VendorInvoiceId INT AUTO_INCREMENT PRIMARY KEY,
+  VendorId INT NOT NULL,
+  VendorInvoiceNo VARCHAR(50) NULL,
+  InvoiceType VARCHAR(20) NOT NULL,
+  InvoiceSource VARCHAR(20) NULL,
+  Status VARCHAR(20) NULL,
+  VendorOrderId INT NULL,
+  VendorOrderNo VARCHAR(50) NULL,
+  PurchaseOrderNo VARCHAR(50) NULL,
+  ReferenceNo VARCHAR(50) NULL,
+  InvoiceDate DATETIME NULL,
+  DueDate DATETIME NULL,
+  AmountDue DECIMAL(12,2) NULL,
+  CreateDate DATETIME NOT NULL,
+  CreateUser INT NOT NULL,
+  ModifyDate DATETIME NOT NULL,
+  ModifyUser INT NOT NULL
+);
+
 -- issue 22: Rakuten and Flxpoint
 -- The Rakuten orders of the order files and their lines; the payments report's rows, staged as the file has them.
 CREATE TABLE IF NOT EXISTS RakutenOrder (
@@ -1378,6 +1399,15 @@ CREATE TABLE IF NOT EXISTS NeweggOrder (
   LockedForAutomatedProcessing TINYINT(1) NOT NULL DEFAULT 0,
   CreateDate DATETIME NOT NULL,
   ModifyDate DATETIME NOT NULL
+);
+
+-- A listing's volume discount on Newegg: switched on or off, and its three tiers (lowest quantity, price, shipping).
+CREATE TABLE IF NOT EXISTS NeweggVolumePricing (
+  ProductListingSalesChannelId INT PRIMARY KEY,
+  VolumeActivation TINYINT(1) NOT NULL,
+  Qty1LowerBound INT NULL, Qty1ListPrice DECIMAL(12,2) NULL, Qty1Shipping VARCHAR(20) NULL,
+  Qty2LowerBound INT NULL, Qty2ListPrice DECIMAL(12,2) NULL, Qty2Shipping VARCHAR(20) NULL,
+  Qty3LowerBound INT NULL, Qty3ListPrice DECIMAL(12,2) NULL, Qty3Shipping VARCHAR(20) NULL
 );
 
 -- The datafeeds submitted to Newegg, with Newegg's status and processing result.

@@ -228,6 +228,8 @@ namespace SyteFen.Tests
         public void ListingProductUpdatesSendTheProductsToTheStoreAndTheGoogleFeed()
         {
             AddStoreListings();
+            db.Scalar("UPDATE ProductListing SET EtilizeProductId = 23301 WHERE ProductListingId = 23301; " +
+                      "REPLACE INTO EtilizeProductDescription VALUES (23301, 'Detailed', 'Quiet full-size wireless keyboard with a 3-year battery')");
             var worker = db.CreateWorker("3dCartListingProductUpdates", 0, false, "BuyCalvinoSalesChannelId", "23001", "ExportFilePath", Path.GetTempPath());
             worker.TaskLastRunFileDate = new DateTime(2026, 1, 1);
 
@@ -238,6 +240,8 @@ namespace SyteFen.Tests
             Assert.Equal("Computers > Keyboards", db.Scalar("SELECT MarketplaceClassificationCode FROM ProductListingSalesChannel WHERE ProductListingSalesChannelId = 23301"));
             string product = standIn.Received("PUT /3dcart/Products/23401").Single();
             Assert.Contains("\"SKU\":\"23301\",\"Name\":\"Wireless keyboard\",\"CatalogID\":23401,\"Price\":27.99", product);
+            // the keyboard's Etilize description is the store's overview
+            Assert.Contains("\"Description\":\"Quiet full-size wireless keyboard with a 3-year battery\"", product);
             Assert.Contains("\"ManufacturerID\":23701,\"CategoryList\":[{\"CategoryID\":23801,\"CategoryName\":\"Computers\"},{\"CategoryID\":23802,\"CategoryName\":\"Keyboards\"}]", product);
             Assert.Equal("Mouse pad 7.49 out of stock", db.Scalar("SELECT CONCAT_WS(' ', Title, Price, Availability) FROM GoogleFeedProduct WHERE ProductListingSalesChannelId = 23302"));
         }

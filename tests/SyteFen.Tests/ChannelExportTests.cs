@@ -305,12 +305,12 @@ namespace SyteFen.Tests
                 Directory.Delete(ftp, true);
             Directory.CreateDirectory(ftp);
             db.Scalar("INSERT INTO Marketplace (MarketplaceId, Name) SELECT 18001, 'eBay' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Marketplace WHERE Name = 'eBay'); " +
-                      "INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (10, 'eBay'); " +
+                      "INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (10, 'eBay'); INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (18103, 'Walmart 18103', 3); " +
                       "UPDATE SalesChannel SET ChannelAdvisor = 1, MarketplaceId = (SELECT MarketplaceId FROM Marketplace WHERE Name = 'eBay') WHERE SalesChannelId = 10; " +
                       "UPDATE ProductListing SET EtilizeCategoryId = 18101 WHERE ProductListingId = 18101; " +
                       "INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) SELECT MarketplaceId, 18101, '33963' FROM Marketplace WHERE Name = 'eBay'; " +
                       "REPLACE INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, SourceProductId, ListPrice, Quantity, Active, CreateDate, ModifyDate) VALUES " +
-                      "(18111, 18101, 10, 18101, 14.99, 0, 1, NOW(), NOW()), (18112, 18102, 10, 18102, 5.00, 0, 1, NOW(), NOW())");
+                      "(18111, 18101, 10, 18101, 14.99, 0, 1, NOW(), NOW()), (18112, 18102, 10, 18102, 5.00, 0, 1, NOW(), NOW()), (18113, 18101, 18103, 18101, 13.49, 0, 1, NOW(), NOW())");
             var worker = db.CreateWorker("ChannelAdvisorListingAllUpdates", 0, true, "EbaySalesChannelId", "10", "ExportFilePath", path, "ExportFileName", "CaListings",
                 "FtpUrl", "127.0.0.1:2121", "FtpUserId", "ftpuser", "FtpPassword", "ftppass", "FtpFilePath", "/tests-ca-listings/");
             worker.TaskLastRunFileDate = DateTime.Now.AddMinutes(-5);
@@ -322,6 +322,8 @@ namespace SyteFen.Tests
             Func<string, int> column = name => Array.IndexOf(rows[0], name);
             Assert.Equal("18101 Logitech Keyboard K120-T 097855070001 0 33963 14.99", string.Join("|", rows.Skip(1).Select(r => string.Join(" ", r[0], r[1], r[3], r[8],
                 r[column("Quantity")], r[column("eBay Category ID")], r[column("eBay Price")]))));
+            // the keyboard's price on the Walmart sales channel
+            Assert.Equal("13.49", rows[1][column("Walmart Price")]);
             Assert.Equal("0 3", db.Scalar("SELECT CONCAT_WS(' ', Active, ProductListingStatusReasonId) FROM ProductListingSalesChannel WHERE ProductListingSalesChannelId = 18112"));
         }
 

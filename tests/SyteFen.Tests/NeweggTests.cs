@@ -151,7 +151,8 @@ namespace SyteFen.Tests
         public void NeweggInventoryExportSendsTheStockPriceItemAndVolumeDiscountFeeds()
         {
             string exports = Folder("export");
-            db.Scalar("DELETE FROM NeweggFeed WHERE SalesChannelId = @channel", new MySqlParameter("@channel", LISTINGS));
+            db.Scalar("DELETE FROM NeweggFeed WHERE SalesChannelId = @channel; REPLACE INTO NeweggVolumePricing SELECT ProductListingSalesChannelId, 1, 5, 21.99, 'Free', 10, 20.99, 'Free', 25, 19.99, 'Free' " +
+                      "FROM ProductListingSalesChannel WHERE ProductListingId = 19001 AND SalesChannelId = @channel", new MySqlParameter("@channel", LISTINGS));
 
             Assert.Equal("SubmitInventoryFeed SubmitPriceFeed SubmitItemCreationFeed SubmitVolumeDiscountFeed", Export("NeweggInventoryExport", exports));
 
@@ -161,6 +162,10 @@ namespace SyteFen.Tests
             // only the listing not on Newegg yet is created
             Assert.Contains("\"SellerPartNumber\":\"N19-1003\",\"Manufacturer\":\"Logitech\"", feeds[2]);
             Assert.DoesNotContain("N19-1001", feeds[2]);
+            // the mouse's tiers; the pad has none, so its volume discount is switched off
+            Assert.Contains("\"SellerPartNumber\":\"N19-1001\",\"NeweggItemNumber\":\"9SIA19001\",\"VolumeActivation\":\"True\",\"DiscountSetting\":{\"Tier\":[{\"Priority\":\"1\",\"Quantity\":\"5\",\"SellingPrice\":\"21.99\"", feeds[3]);
+            Assert.Contains("{\"Priority\":\"3\",\"Quantity\":\"25\",\"SellingPrice\":\"19.99\",\"EnableFreeShipping\":\"1\"}", feeds[3]);
+            Assert.Contains("\"SellerPartNumber\":\"N19-1002\",\"NeweggItemNumber\":\"9SIA19002\",\"VolumeActivation\":\"False\"", feeds[3]);
             Assert.Equal(4L, db.Scalar("SELECT COUNT(*) FROM NeweggFeed WHERE SalesChannelId = @channel AND FeedId = '19F0009' AND FeedProcessingStatus = 'SUBMITTED'", new MySqlParameter("@channel", LISTINGS)));
             // the local copy of the price feed has the price file's header
             string price = File.ReadAllText(Assert.Single(Directory.GetFiles(exports, "Newegg_Price_1_*")));

@@ -74,7 +74,7 @@ namespace SyteFen.Tests
         private string VendorOrder(string purchaseOrderNo)
         {
             return Convert.ToString(db.Scalar(
-                "SELECT CONCAT_WS(' ', o.VendorOrderNo, o.Status, GROUP_CONCAT(CONCAT_WS(' ', k.TrackingNo, k.CarrierCode, DATE_FORMAT(k.ShipDate, '%Y-%m-%d'), i.MfgPartNo, i.QtyShipped))) " +
+                "SELECT CONCAT_WS(' ', o.VendorOrderNo, o.Status, GROUP_CONCAT(CONCAT_WS(' ', k.TrackingNo, k.CarrierCode, DATE_FORMAT(k.ShipDate, '%Y-%m-%d'), i.MfgPartNo, i.QtyShipped) ORDER BY i.MfgPartNo)) " +
                 "FROM VendorOrder o JOIN VendorPurchaseOrder p ON p.VendorPurchaseOrderId = o.VendorPurchaseOrderId LEFT JOIN VendorOrderPackage k ON k.VendorOrderId = o.VendorOrderId " +
                 "LEFT JOIN VendorOrderPackageItem i ON i.VendorOrderPackageId = k.VendorOrderPackageId WHERE p.PurchaseOrderNo = @po GROUP BY o.VendorOrderId",
                 new MySqlParameter("@po", purchaseOrderNo))).TrimEnd();
@@ -96,6 +96,24 @@ namespace SyteFen.Tests
             Assert.Equal("Shipped/Shipped", Status("PO-14011"));
             Assert.Equal("SO-VP1001 Shipped 1Z999AA10000014011 UPS 2026-12-18 MPN-14011 2", VendorOrder("PO-14011"));
             Assert.Empty(Directory.GetFiles(FtpRoot + "/updatetests/AcdDistributionOrderUpdates/"));
+        }
+
+        [Fact]
+        public void AcdRowsOfOneBoxLeaveOnePackageHoldingEachLinesItems()
+        {
+            Placement.AddPurchaseOrder(db, "AcdDistribution", "PO-14011", "Awaiting Vendor Confirmation");
+            db.Scalar("INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, MfgPartNo, QtyOrdered, InternalStatusId) SELECT VendorOrderId, '2', 'SKU-BOX-2', 'MPN-BOX-2', 1, 5 FROM VendorOrder");
+            string ftpFolder = Folder(FtpRoot + "/updatetests/AcdDistributionOrderUpdates/");
+            File.WriteAllText(ftpFolder + "ACD_Tracking_20261219.csv", "PONumber,OrderNumber,ShipDate,TrackingNumber,VendorSku,Quantity\n" +
+                "PO-14011,VP1001,2026-12-18,794600914011,SKU-14011,2\nPO-14011,VP1001,2026-12-18,794600914011,SKU-BOX-2,1\n");
+            string local = LocalFolder("AcdDistributionOrderUpdates");
+
+            var worker = Placement.Run(db, "AcdDistributionOrderUpdates", "AcdDistribution", true, "FtpFilePath", "/updatetests/AcdDistributionOrderUpdates/",
+                "FtpPartialFileName", "ACD_", "FtpFileName", "none", "LocalFilePath", local, "LocalFileImportPath", local);
+
+            AssertCompleted(worker);
+            Assert.Equal(1L, db.Scalar("SELECT COUNT(*) FROM VendorOrderPackage"));
+            Assert.Equal("Shipped 794600914011 FEDEX 2026-12-18 MPN-14011 2,794600914011 FEDEX 2026-12-18 MPN-BOX-2 1", VendorOrder("PO-14011"));
         }
 
         [Fact]

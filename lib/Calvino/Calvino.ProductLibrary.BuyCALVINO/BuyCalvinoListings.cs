@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using VaultDataLayer.Repositories;
 using VaultDbModel;
 
 namespace Calvino.ProductLibrary.BuyCALVINO
@@ -34,8 +38,9 @@ namespace Calvino.ProductLibrary.BuyCALVINO
     }
 
     /// <summary>
-    /// A listing of the web store as the store takes it, from the sales channel's listing (price, stock) and its
-    /// SearchSpring product (the content the site shows). Initialized is false, with the errors, when it has none.
+    /// A listing of the web store as the store takes it, from the sales channel's listing (price, stock), its
+    /// SearchSpring product (the content the site shows) and its product's dimensions and Etilize content. Initialized
+    /// is false, with the errors, when it has no SearchSpring product.
     /// </summary>
     public class Cart3DListing
     {
@@ -81,11 +86,67 @@ namespace Calvino.ProductLibrary.BuyCALVINO
                 ProductType = product.ProductType;
                 SearchSpringCategoryNavigation = product.DepartmentHierarchy;
                 MetaTitle = product.ProductName;
+                MetaFileName = product.ProductName == null ? null : Regex.Replace(product.ProductName.ToLowerInvariant(), "[^a-z0-9]+", "-").Trim('-');
                 MetaDescription = product.ShortDescription;
+                AboutTheBrand = product.BrandName ?? product.MfgName;
+                SearchSpringFilters = string.Join("|", new[]
+                {
+                    Filter("Brand", product.BrandName), Filter("Review Rating", product.ReviewRating), Filter("Review Count", product.ReviewCount),
+                    Filter("Cable Length", product.CableLength), Filter("Cable Type", product.CableType), Filter("Color", product.Color),
+                    Filter("Hard Drive Size", product.HardDriveSize), Filter("Memory Size", product.MemorySize), Filter("Operating System", product.OperatingSystem),
+                    Filter("Print Color", product.PrintColor), Filter("Processor Core", product.ProcessorCore), Filter("Processor Manufacturer", product.ProcessorMfg),
+                    Filter("Processor Supported", product.ProcessorSupported), Filter("Processor Type", product.ProcessorType), Filter("Product Model", product.ProductModel),
+                    Filter("Screen Size", product.ScreenSize)
+                }.Where(f => f != null));
+                SetProductDetails(listing.ProductListingId);
                 if (string.IsNullOrEmpty(MfgName) || string.IsNullOrEmpty(SearchSpringCategoryNavigation))
                     errors.Add("ProductListingId " + listing.ProductListingId + " has no manufacturer or category.");
             }
             Initialized = true;
+        }
+
+        /// <summary>
+        /// "Name: value" of a SearchSpring filter, as the store's filters hold it; null when it has no value.
+        /// </summary>
+        private static string Filter(string name, object value)
+        {
+            string text = Convert.ToString(value, CultureInfo.InvariantCulture);
+            return string.IsNullOrEmpty(text) ? null : name + ": " + text;
+        }
+
+        /// <summary>
+        /// The dimensions of the listing's product (its carrier's package: width, height, and length as depth), its
+        /// Etilize detailed description as the overview, and its Etilize attributes, under their headers, as the specs.
+        /// </summary>
+        private void SetProductDetails(int productListingId)
+        {
+            ProductListing productListing;
+            Product catalogProduct;
+            using (var context = new VaultDbContext())
+            {
+                productListing = context.ProductListings.Find(productListingId);
+                catalogProduct = productListing == null || productListing.SourceProductId == null ? null : context.Products.Find(productListing.SourceProductId);
+            }
+            if (catalogProduct != null)
+            {
+                Width = Convert.ToString(catalogProduct.CarrierWidth, CultureInfo.InvariantCulture);
+                Height = Convert.ToString(catalogProduct.CarrierHeight, CultureInfo.InvariantCulture);
+                Depth = Convert.ToString(catalogProduct.CarrierLength, CultureInfo.InvariantCulture);
+            }
+            if (productListing == null || productListing.EtilizeProductId == null)
+                return;
+            using (var repository = new EtilizeRepository())
+            {
+                ProductOverview = repository.AllEtilizeProductDescriptionsById(productListing.EtilizeProductId.Value)
+                    .Where(d => d.typedescription == "Detailed").Select(d => d.description).FirstOrDefault();
+                var specs = new StringBuilder();
+                foreach (var header in repository.AllEtilizeBasicProductAttributesById(productListing.EtilizeProductId.Value, productListing.EtilizeCategoryId ?? 0)
+                    .GroupBy(a => a.headername))
+                {
+                    specs.Append("<b>" + header.Key + "</b><ul>" + string.Concat(header.Select(a => "<li>" + a.attributename + ": " + a.displayvalue + "</li>")) + "</ul>");
+                }
+                ProductDetailedSpecs = specs.Length == 0 ? null : specs.ToString();
+            }
         }
 
         public bool Initialized { get; set; }

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Collections.Generic;
-using System.Collections.Generic;
 using System.Linq;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
@@ -45,6 +43,14 @@ namespace VaultDataLayer.Models
         public IEnumerable<FlxpointFeedSetting> GetFlxpointFeedSettings()
         {
             return Context.FlxpointFeedSettings.ToList();
+        }
+
+        /// <summary>
+        /// The vendor's invoices of the purchase order number.
+        /// </summary>
+        public IEnumerable<VendorInvoice> GetVendorInvoicesByPo(int vendorId, string purchaseOrderNo)
+        {
+            return Context.VendorInvoices.Where(i => i.VendorId == vendorId && i.PurchaseOrderNo == purchaseOrderNo).ToList();
         }
 
         public IEnumerable<Vendor> GetVendors()

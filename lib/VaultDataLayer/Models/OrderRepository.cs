@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.Entity;
 using System.Linq;
 using MySql.Data.MySqlClient;
-using MySql.Data.MySqlClient;
 using VaultDataLayer.Repositories;
 using VaultDbModel;
 
@@ -139,6 +138,20 @@ namespace VaultDataLayer.Models
         {
             return Context.VendorOrders.Include(o => o.VendorOrderLines).Include(o => o.Order)
                 .FirstOrDefault(o => o.VendorId == vendorId && o.VendorPurchaseOrder.PurchaseOrderNo == purchaseOrderNo);
+        }
+
+        /// <summary>
+        /// The vendor's order of the vendor's order number, with its purchase order.
+        /// </summary>
+        public VendorOrder GetVendorOrder(int vendorId, string vendorOrderNo)
+        {
+            return Context.VendorOrders.Include(o => o.VendorPurchaseOrder)
+                .FirstOrDefault(o => o.VendorId == vendorId && o.VendorOrderNo == vendorOrderNo);
+        }
+
+        public void InsertOrUpdateVendorInvoice(VendorInvoice invoice)
+        {
+            Save(invoice, invoice.ObjectState);
         }
 
         #endregion

@@ -76,14 +76,25 @@ namespace VaultDataLayer.Repositories
 
         /// <summary>
         /// Saves the vendor order's status and number as its vendor gives them, and the packages with tracking numbers it
-        /// doesn't have yet.
+        /// doesn't have yet; a package of a tracking number it has adds the items that package doesn't hold yet to it.
         /// </summary>
         public void UpdateVendorOrder(VendorOrder vendorOrder, IEnumerable<VendorOrderPackage> packages)
         {
-            foreach (var package in packages.Where(p => !Context.VendorOrderPackages.Any(k => k.VendorOrderId == vendorOrder.VendorOrderId && k.TrackingNo == p.TrackingNo)))
+            foreach (var package in packages)
             {
-                package.VendorOrderId = vendorOrder.VendorOrderId;
-                Context.VendorOrderPackages.Add(package);
+                var held = Context.VendorOrderPackages.Local.FirstOrDefault(k => k.VendorOrderId == vendorOrder.VendorOrderId && k.TrackingNo == package.TrackingNo)
+                    ?? Context.VendorOrderPackages.Include(k => k.VendorOrderPackageItems)
+                        .FirstOrDefault(k => k.VendorOrderId == vendorOrder.VendorOrderId && k.TrackingNo == package.TrackingNo);
+                if (held == null)
+                {
+                    package.VendorOrderId = vendorOrder.VendorOrderId;
+                    Context.VendorOrderPackages.Add(package);
+                    continue;
+                }
+                foreach (var item in package.VendorOrderPackageItems.Where(i => !held.VendorOrderPackageItems.Any(h => h.MfgPartNo == i.MfgPartNo)).ToList())
+                {
+                    held.VendorOrderPackageItems.Add(item);
+                }
             }
             vendorOrder.ModifyDate = DateTime.Now;
             Context.SaveChanges();

@@ -195,15 +195,15 @@ namespace VaultDataLayer.Repositories
         }
 
         /// <summary>
-        /// The volume discounts of the task's listings whose price changed since the task last ran: no tiers are kept
-        /// here, so each is switched off.
+        /// The volume discounts (NeweggVolumePricing) of the task's listings whose price changed since the task last ran;
+        /// a listing without one is switched off.
         /// </summary>
         public List<spGetNeweggVolumePricingExport_Result> GetNeweggVolumePricingExport(int taskId, DateTime runDate)
         {
             return Context.Database.SqlQuery<spGetNeweggVolumePricingExport_Result>(
-                "SELECT c.SellerSku, c.MarketplaceSku, 'False' AS VolumeActivation, NULL AS Qty1LowerBound, NULL AS Qty2LowerBound, NULL AS Qty3LowerBound, NULL AS Qty1ListPrice, " +
-                "NULL AS Qty2ListPrice, NULL AS Qty3ListPrice, NULL AS Qty1Shipping, NULL AS Qty2Shipping, NULL AS Qty3Shipping " + TASK_LISTINGS +
-                "WHERE c.SellerSku IS NOT NULL AND c.MarketplaceSku <> '' AND (k.LastRunDate IS NULL OR c.ListPriceModifyDate > k.LastRunDate) ORDER BY c.SellerSku",
+                "SELECT c.SellerSku, c.MarketplaceSku, IF(v.VolumeActivation, 'True', 'False') AS VolumeActivation, v.Qty1LowerBound, v.Qty2LowerBound, v.Qty3LowerBound, " +
+                "v.Qty1ListPrice, v.Qty2ListPrice, v.Qty3ListPrice, v.Qty1Shipping, v.Qty2Shipping, v.Qty3Shipping " + TASK_LISTINGS +
+                "LEFT JOIN NeweggVolumePricing v ON v.ProductListingSalesChannelId = c.ProductListingSalesChannelId WHERE c.SellerSku IS NOT NULL AND c.MarketplaceSku <> '' AND (k.LastRunDate IS NULL OR c.ListPriceModifyDate > k.LastRunDate) ORDER BY c.SellerSku",
                 new MySqlParameter("@taskId", taskId)).ToList();
         }
 

@@ -657,6 +657,21 @@ namespace VaultDataLayer.Repositories
         #region All vendors
 
         /// <summary>
+        /// The invoice statements read from the vendors' XML files (no file upload) that no vendor invoice of their
+        /// vendor, purchase order, type and number holds yet, with the vendor order's number.
+        /// </summary>
+        public List<spGetNewVendorXmlInvoices_Result> GetNewVendorXmlInvoices()
+        {
+            return Context.Database.SqlQuery<spGetNewVendorXmlInvoices_Result>(
+                "SELECT s.VendorId, s.ReferencePoNo PurchaseOrderNo, s.InvoiceType VendorInvoiceType, COALESCE(vo.VendorOrderNo, '') VendorOrderNo, " +
+                "s.InvoiceNo ReferenceNo, DATE_FORMAT(s.InvoiceDate, '%Y-%m-%dT%H:%i:%s') InvoiceDate, DATE_FORMAT(s.DueDate, '%Y-%m-%dT%H:%i:%s') DueDate, " +
+                "CAST(s.AmountDue AS CHAR) AmountDue FROM VendorInvoiceStatement s " +
+                "LEFT JOIN VendorOrder vo ON vo.VendorPurchaseOrderId = s.VendorPurchaseOrderId AND vo.VendorId = s.VendorId " +
+                "WHERE s.SourceFileUploadId IS NULL AND NOT EXISTS (SELECT 1 FROM VendorInvoice i WHERE i.VendorId = s.VendorId " +
+                "AND i.PurchaseOrderNo = s.ReferencePoNo AND i.InvoiceType = s.InvoiceType AND i.ReferenceNo = s.InvoiceNo)").ToList();
+        }
+
+        /// <summary>
         /// The products of the task's vendor that are not in the catalog yet.
         /// </summary>
         public List<spGetNewVendorProducts_Result> GetNewVendorProducts(int taskId)

@@ -24,6 +24,9 @@ namespace VaultDbModel
         public int? ProductUnitOfMeasureId { get; set; }
         public int? LocaleId { get; set; }
         public bool? Valid { get; set; }
+        public decimal? CarrierLength { get; set; }
+        public decimal? CarrierWidth { get; set; }
+        public decimal? CarrierHeight { get; set; }
         public DateTime CreateDate { get; set; }
 
         public virtual ProductDescription ProductDescription { get; set; }

@@ -85,6 +85,7 @@ namespace VaultDbModel
         public DbSet<CreditLineApprovalAudit> CreditLineApprovalAudits { get; set; }
         public DbSet<Vendor> Vendors { get; set; }
         public DbSet<VendorInvoiceStatement> VendorInvoiceStatements { get; set; }
+        public DbSet<VendorInvoice> VendorInvoices { get; set; }
         public DbSet<AmazonSettlementTransactionNew> AmazonSettlementTransactions { get; set; }
         public DbSet<OrderAddress> OrderAddresses { get; set; }
         public DbSet<OrderAdjustmentShipment> OrderAdjustmentShipments { get; set; }
