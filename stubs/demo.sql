@@ -1001,8 +1001,9 @@ UPDATE SalesChannel SET ChannelAdvisor = 1, MarketplaceId = (SELECT MarketplaceI
 UPDATE ProductListing SET EtilizeCategoryId = 18001 WHERE ProductListingId = 18001;
 UPDATE ProductListingSalesChannel SET SourceProductId = 18001, MarketplaceClassificationCode = NULL, Active = 1 WHERE ProductListingId = 18001 AND SalesChannelId = 10;
 INSERT IGNORE INTO MarketplaceProductClassification (MarketplaceId, EtilizeCategoryId, ClassificationCode) SELECT MarketplaceId, 18001, '33963' FROM Marketplace WHERE Name = 'eBay';
-INSERT INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SellerSku, ListPrice, Quantity) VALUES (18001, 1, 'CALVINO18001', 13.79, 7)
-ON DUPLICATE KEY UPDATE ListPrice = VALUES(ListPrice);
+INSERT INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, SourceProductId, SellerSku, MarketplaceClassificationCode, ListPrice, Quantity)
+  VALUES (18001, 1, 18001, 'CALVINO18001', 'Keyboards', 13.79, 7)
+ON DUPLICATE KEY UPDATE SourceProductId = VALUES(SourceProductId), MarketplaceClassificationCode = VALUES(MarketplaceClassificationCode), ListPrice = VALUES(ListPrice);
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
   (18013, 'ChannelAdvisorListingAllUpdates', 'ChannelAdvisor Listing All Updates', 'MarketplaceProcessor', 'Local', 'Interval', 60, 1, 1, 1, '2026-01-01', '2026-01-01')
 ON DUPLICATE KEY UPDATE Name = VALUES(Name), Description = VALUES(Description), Processor = VALUES(Processor),
