@@ -78,11 +78,19 @@ namespace Calvino.IntegrationLibrary.ChannelAdvisor
     /// <summary>
     /// A product listing as a row of ChannelAdvisor's listing file: a new listing carries its catalog product (title,
     /// maker, part number, UPC, weight) and its eBay category, a price and quantity row its eBay price and quantity
-    /// only, and each its Walmart price (the listing's on the Walmart sales channel). It is initialized when the listing is on eBay and, for a new listing, has a product with a title and UPC and
-    /// an eBay category. The Target details are not kept here (no Target channel), so they are never initialized.
+    /// only, and each its Walmart price (the listing's on the Walmart sales channel). It is initialized when the listing
+    /// is on eBay and, for a new listing, has a product with a title and UPC and an eBay category. The Target details
+    /// are not kept here (no Target channel), so they are never initialized.
     /// </summary>
     public class ChannelAdvisorListing
     {
+        // the marketplace of the Walmart sales channels, looked up once for all the listings
+        private static readonly Lazy<int> WalmartMarketplaceId = new Lazy<int>(() =>
+        {
+            using (var context = new VaultDbContext())
+                return context.Marketplaces.Where(m => m.Name == "Walmart").Select(m => m.MarketplaceId).FirstOrDefault();
+        });
+
         public bool Initialized { get; private set; }
         public bool TargetDetailsInitialized { get; private set; }
         public int ProductListingId { get; private set; }
@@ -179,12 +187,8 @@ namespace Calvino.IntegrationLibrary.ChannelAdvisor
                 return;
             Quantity = ebay.Quantity;
             EbayPrice = ebay.ListPrice;
-            using (var context = new VaultDbContext())
-            {
-                int walmartMarketplaceId = context.Marketplaces.Where(m => m.Name == "Walmart").Select(m => m.MarketplaceId).FirstOrDefault();
-                ProductListingSalesChannel walmart = productListing.ProductListingSalesChannels.FirstOrDefault(c => c.SalesChannel.MarketplaceId == walmartMarketplaceId);
-                WalmartPrice = walmart == null ? 0 : walmart.ListPrice;
-            }
+            ProductListingSalesChannel walmart = productListing.ProductListingSalesChannels.FirstOrDefault(c => c.SalesChannel.MarketplaceId == WalmartMarketplaceId.Value);
+            WalmartPrice = walmart == null ? 0 : walmart.ListPrice;
             if (listingType == ProductListingTypeEnum.ChannelAdvisorPriceQuantity)
             {
                 Initialized = true;
