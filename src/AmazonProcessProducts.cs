@@ -158,6 +158,11 @@ namespace SyteFen
 									= azIntegrationClient.GetMatchingProductsForUpcCodes(
 										searchParams.Select(p => p.Value).ToList(), out error);
 
+								if (productResponse == null)
+								{
+									this.AddError(String.Concat("Error searching UPC codes: ", error));
+								}
+
 								if (productResponse != null)
 								{
 									foreach (GetMatchingProductForIdResult result in productResponse.GetMatchingProductForIdResult)
@@ -177,12 +182,18 @@ namespace SyteFen
 											try
 											{
 												searchRecordForResult = marketplaceGroup.Records
-														.Where(r => r.MarketplaceProductListingXrefId == searchParams.Where(p => p.Value == result.Id).SingleOrDefault().Key)
+														.Where(r => r.MarketplaceProductListingXrefId == searchParams.Where(p => p.Value == result.Id).FirstOrDefault().Key)
 														.SingleOrDefault();
 											}
 											catch (Exception ex)
 											{
 												String exMessage = ex.Message;
+											}
+
+											if (searchRecordForResult == null)
+											{
+												this.AddError(String.Concat("No search record found for result Id ", result.Id));
+												continue;
 											}
 
 											if (result.Products != null)
@@ -364,6 +375,7 @@ namespace SyteFen
 										catch (Exception ex)
 										{
 											string exMessage = ex.Message;
+											this.AddError(String.Concat("Error processing search result: ", exMessage));
 										}
 									}
 								}
@@ -372,8 +384,9 @@ namespace SyteFen
 					}
 				}
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				AddError("Caught Exception: " + ex.Message);
 			}
 		}
 
@@ -577,6 +590,11 @@ namespace SyteFen
 							List<CalvinoAmazonProduct> calvinoAzProducts
 								= azIntegrationClient.GetCalvinoAmazonProductsForAsins(
 									searchRecords.Select(r => r.MarketplaceSku).ToList(), out error);
+
+							if (calvinoAzProducts == null)
+							{
+								AddError(String.Concat("Error retrieving products for ASINs: ", error));
+							}
 
 							if (calvinoAzProducts != null)
 							{
