@@ -69,7 +69,10 @@ namespace SyteFen
                     }
                 }
 
-                ArchiveFile();
+                if (TaskStatus != TaskStatusEnum.Cancelled)
+                {
+                    ArchiveFile();
+                }
 
             }
             catch (Exception ex)
@@ -104,7 +107,7 @@ namespace SyteFen
                 }
 
                 //only update last run dates if status is success
-                if (TaskStatus != TaskStatusEnum.Failed)
+                if (TaskStatus != TaskStatusEnum.Failed && TaskStatus != TaskStatusEnum.Cancelled)
                 {
                     TaskLastRunFileDate = FeedFileDate;
                     TaskLastRunDate = CurrentTaskRunDate;
@@ -494,9 +497,9 @@ namespace SyteFen
                                     AddError("Error occurred Inserting Marketplace Product Listing Xref for ProductListingSalesChannelId " + l.ProductListingSalesChannelId + ": " + updateError);
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
-                                AddError("Error processing listing for MarkeptlaceProductListingXrefId = " + (l.MarketplaceProductListingXrefId == null ? "" : l.MarketplaceProductListingXrefId.ToString()) + " and NewMarketplaceSku  " + l.NewMarketplaceSku);
+                                AddError("Error processing listing for MarkeptlaceProductListingXrefId = " + (l.MarketplaceProductListingXrefId == null ? "" : l.MarketplaceProductListingXrefId.ToString()) + " and NewMarketplaceSku  " + l.NewMarketplaceSku + ": " + ex.Message + " Base Exception: " + ex.GetBaseException().ToString());
                             }
                         }
                     }
