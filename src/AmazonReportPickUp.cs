@@ -727,13 +727,14 @@ namespace SyteFen
             // service call returns without throwing.
             bool ret = false;
             reportFileName = string.Empty;
+            string filename = null;
 
             try
             {
                 // Create GetReport request with a FileStream. 
                 GetReportRequest request = new GetReportRequest();
                 request.Merchant = merchantId;
-                string filename = Path.GetTempFileName();
+                filename = Path.GetTempFileName();
                 request.ReportId = reportId;
 
                 using (FileStream target = File.Open(filename, FileMode.OpenOrCreate, FileAccess.ReadWrite))
@@ -749,8 +750,12 @@ namespace SyteFen
             }
             catch (MarketplaceWebServiceException ex)
             {
-                // On a service error, the temporary file stays behind and false is returned. Other
+                // On a service error, the temporary file is deleted and false is returned. Other
                 // exceptions propagate to SaveReportData's catch.
+                if (!string.IsNullOrEmpty(filename) && File.Exists(filename))
+                {
+                    File.Delete(filename);
+                }
                 AddError("Caught Exception: " + ex.Message + " Response Status Code: " + ex.StatusCode + " Error Code: " + ex.ErrorCode + "Error Type: " + ex.ErrorType + " Request ID: " + ex.RequestId + "\nXML: " + ex.XML + "\nResponseHeaderMetadata: " + ex.ResponseHeaderMetadata);
             }
 
