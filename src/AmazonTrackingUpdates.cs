@@ -105,7 +105,7 @@ namespace SyteFen
                 exportData = FetchUnshippedOrdersWithTrackingInfo();
                 #endregion
 
-                if (exportData.Any())
+                if (exportData != null && exportData.Any())
                 {
                     // Cancellation is honoured only for interactive runs, and only before any file
                     // is created, so a cancel leaves no partial file behind.
@@ -548,15 +548,18 @@ namespace SyteFen
                                     carrierName = null;
                                     shipMethod = null;
 
+                                    if (remainingSellerSkuOrderQty <= 0)
+                                        break;
+
                                     int shipmentQtyUsed = 0;
-                                    // The quantity used is the smaller of the ordered and shipped
-                                    // amounts. Ordered 3 against an entry that shipped 5 uses 3;
+                                    // The quantity used is the smaller of the remaining ordered and
+                                    // unused shipped amounts. Ordered 3 against an entry that shipped 5 uses 3;
                                     // ordered 3 against one that shipped 2 uses 2 and leaves 1 to
                                     // take from the next matching entry.
-                                    if (amazonOrderItem.QuantityOrdered <= shipmentQtyTracking.QtyShipped)
-                                        shipmentQtyUsed = amazonOrderItem.QuantityOrdered.Value;
+                                    if (remainingSellerSkuOrderQty <= shipmentQtyTracking.QtyShipped - shipmentQtyTracking.QtyUsed)
+                                        shipmentQtyUsed = remainingSellerSkuOrderQty;
                                     else
-                                        shipmentQtyUsed = shipmentQtyTracking.QtyShipped;
+                                        shipmentQtyUsed = shipmentQtyTracking.QtyShipped - shipmentQtyTracking.QtyUsed;
 
                                     // Capacity is marked as used before the carrier lookup, so a
                                     // failed lookup or a missing tracking number still takes up
@@ -570,7 +573,7 @@ namespace SyteFen
                                     {
                                         if (!string.IsNullOrEmpty(shipmentQtyTracking.TrackingNo))
                                         {
-                                            WriteTrackingRecordToFile(amazonOrder.AmazonOrderId, amazonOrderItem.OrderItemId, amazonOrderItem.QuantityOrdered, shipmentQtyTracking.ShipDate.ToString("yyyy-MM-dd"), carrierCode, carrierName, shipmentQtyTracking.TrackingNo, shipMethod);
+                                            WriteTrackingRecordToFile(amazonOrder.AmazonOrderId, amazonOrderItem.OrderItemId, shipmentQtyUsed, shipmentQtyTracking.ShipDate.ToString("yyyy-MM-dd"), carrierCode, carrierName, shipmentQtyTracking.TrackingNo, shipMethod);
                                         }
                                         else
                                         {
@@ -646,11 +649,10 @@ namespace SyteFen
 
             try
             {
-                // Must have filled carrierCode and carrierName
-                if (string.IsNullOrWhiteSpace(carrierCode.Trim()) || string.IsNullOrWhiteSpace(carrierName.Trim()))
+                // Must have filled carrierCode, and carrierName when the code is OTHER
+                if (string.IsNullOrWhiteSpace(carrierCode) || (carrierCode.Trim().ToUpper() == "OTHER" && string.IsNullOrWhiteSpace(carrierName)))
                 {
-                    // Calling Trim on a null carrier code or name throws before this check; both
-                    // that case and a blank value end in the catch below, which records the error
+                    // A missing or blank value ends in the catch below, which records the error
                     // and skips the row.
                     throw new Exception("Carrier Code or Name is Null Or Empty");
                 }
