@@ -208,7 +208,7 @@ namespace SyteFen
         private List<spGetAppEagleExportData_Result> FetchAppEagleExportData()
         {
             ReportStatus(BLL.General.ALWAYS_REPORT_STATUS, "Getting AppEagle Export Data for " + TaskName);
-            List<spGetAppEagleExportData_Result> records = null;
+            List<spGetAppEagleExportData_Result> records = new List<spGetAppEagleExportData_Result>();
             try
             {
                 using (var rep = new IntegrationRepository())
