@@ -237,7 +237,14 @@ namespace SyteFen
                     var createErrors = new List<string>();
 
 
-                    ps.CreateNewProduct(vp, ref createErrors);
+                    try
+                    {
+                        ps.CreateNewProduct(vp, ref createErrors);
+                    }
+                    catch (Exception ex)
+                    {
+                        createErrors.Add("Error creating product " + ex.Message);
+                    }
 
 
                     // check for product processing errors
@@ -292,9 +299,11 @@ namespace SyteFen
                     inventoryStatus = ProcessProductInventoryUpdates();
 
                     ClearPreviousVendorInventory(inventoryStatus);
-                }
 
-                ArchiveFile();
+                    ArchiveFile();
+                }
+                else
+                    TaskStatus = TaskStatusEnum.Failed;
 
             }
             catch (Exception ex)
