@@ -201,7 +201,7 @@ namespace SyteFen.BLL
                                     foreach (string file in filesToProcess)
                                     {
 
-                                        if (file.ToUpper().Contains("ZIP"))
+                                        if (file.ToUpper().Contains("ZIP") || file.Contains(".gz"))
                                         {
                                             if (ExtractAllFilesFromZip(file))
                                             {
@@ -321,6 +321,7 @@ namespace SyteFen.BLL
 
                 // Create an object to store the Last Modified Date and Time by the FtpWebResponse Object.
                 DateTime lastModified = webResponse.LastModified;
+                webResponse.Close();
 
                 if (!TaskLastRunFileDate.HasValue || TaskLastRunFileDate < lastModified)
                 {
@@ -336,8 +337,9 @@ namespace SyteFen.BLL
                     ReportStatus(0, "Failed.  Flag to Retry Task.  Retry Attempt = " + RetryAttempts.ToString());
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AddError("An error occured while checking for new file " + fileName + ".  Error: " + ex.Message);
                 returnValue = false;
             }
             return returnValue;
@@ -388,7 +390,7 @@ namespace SyteFen.BLL
                                 if (hasNewerDate)
                                 {
 
-                                    session.GetFiles(FtpFilePath + file, local, false, null);
+                                    session.GetFiles(FtpFilePath + file, local, false, null).Check();
 
                                     filesToProcess.Add(file);
                                 }
@@ -456,7 +458,7 @@ namespace SyteFen.BLL
                         using (var sftp = new SftpClient(FtpUrl, FtpUserId.Normalize(), FtpPassword.Normalize()))
                         {
                             sftp.Connect();
-                            using (var fileStream = System.IO.File.OpenWrite(LocalFilePath + file))
+                            using (var fileStream = System.IO.File.Create(LocalFilePath + file))
                             {
                                 sftp.DownloadFile(FtpFilePath + file, fileStream);
                             }
@@ -531,25 +533,25 @@ namespace SyteFen.BLL
                             webRequest.KeepAlive = false; 
                         }
 
-                        Stream resStream = webRequest.GetResponse().GetResponseStream();
-
-                        FileStream writeStream = new FileStream(LocalFilePath + file, FileMode.Create);
-
-                        // Buffer for the downloaded data
-                        const int bufferLength = 2048;
-                        Byte[] buffer = new Byte[bufferLength];
-
-                        // Total bytes to be read for the file
-                        int bytesToCount = resStream.Read(buffer, 0, bufferLength);
-
-                        while (bytesToCount > 0)
+                        using (Stream resStream = webRequest.GetResponse().GetResponseStream())
+                        using (FileStream writeStream = new FileStream(LocalFilePath + file, FileMode.Create))
                         {
-                            writeStream.Write(buffer, 0, bytesToCount);
-                            bytesToCount = resStream.Read(buffer, 0, bufferLength);
-                        }
+                            // Buffer for the downloaded data
+                            const int bufferLength = 2048;
+                            Byte[] buffer = new Byte[bufferLength];
 
-                        resStream.Close();
-                        writeStream.Close();
+                            // Total bytes to be read for the file
+                            int bytesToCount = resStream.Read(buffer, 0, bufferLength);
+
+                            while (bytesToCount > 0)
+                            {
+                                writeStream.Write(buffer, 0, bytesToCount);
+                                bytesToCount = resStream.Read(buffer, 0, bufferLength);
+                            }
+
+                            resStream.Close();
+                            writeStream.Close();
+                        }
                         webRequest = null;
 
                         filesToProcess.Add(file);
@@ -597,7 +599,7 @@ namespace SyteFen.BLL
                     sftp.Dispose();
                     if (files.Any())
                     {
-                        foreach (var file in files.Where(f => IsPlainFileName(f.Name) && f.Name.ToUpper().Contains(FtpPartialFileName.ToUpper()) && f.LastWriteTime >= TaskLastRunFileDate).OrderBy(f => f.LastWriteTime))
+                        foreach (var file in files.Where(f => IsPlainFileName(f.Name) && f.Name.ToUpper().Contains(FtpPartialFileName.ToUpper()) && (!TaskLastRunFileDate.HasValue || f.LastWriteTime > TaskLastRunFileDate)).OrderBy(f => f.LastWriteTime))
                         {
                             filesToDownload.Add(file.Name);
                             if (!LastFileDate.HasValue || (LastFileDate.HasValue && LastFileDate.Value < file.LastWriteTime))
@@ -661,7 +663,7 @@ namespace SyteFen.BLL
                     string tempPath = FtpFilePath;
 
   
-                    foreach (RemoteFileInfo remoteFile in session.ListDirectory(tempPath).Files.Where(x => x.LastWriteTime > LastRunDate).ToList())
+                    foreach (RemoteFileInfo remoteFile in session.ListDirectory(tempPath).Files.Where(x => !x.IsDirectory && x.LastWriteTime > LastRunDate && x.Name.ToUpper().Contains(FtpPartialFileName.ToUpper())).ToList())
                     {
                         if (IsPlainFileName(remoteFile.Name)) //getting ".." all the time for some reason
                             filesToDownload.Add(remoteFile.Name);
@@ -970,6 +972,8 @@ namespace SyteFen.BLL
                 try
                 {
                     CurrentFileNameToProcess = file;
+                    if (file.Contains(".gz"))
+                        CurrentFileNameToProcess = file.Replace(".gz", "");
 
                     if (file.ToUpper().Contains("ZIP"))
                     {
@@ -1044,18 +1048,23 @@ namespace SyteFen.BLL
                     request.Timeout = 2*60*1000;
 
                     // Copy the contents of the file to the request stream.
-                    StreamReader sourceStream = new StreamReader(ExportFilePathAndName);
-                    byte[] fileContents = Encoding.UTF8.GetBytes(sourceStream.ReadToEnd());
-                    request.ContentLength = fileContents.Length;
-                    Stream requestStream = request.GetRequestStream();
-                    requestStream.Write(fileContents, 0, fileContents.Length);
-                    requestStream.Close();
+                    using (StreamReader sourceStream = new StreamReader(ExportFilePathAndName))
+                    {
+                        byte[] fileContents = Encoding.UTF8.GetBytes(sourceStream.ReadToEnd());
+                        request.ContentLength = fileContents.Length;
+                        using (Stream requestStream = request.GetRequestStream())
+                        {
+                            requestStream.Write(fileContents, 0, fileContents.Length);
+                            requestStream.Close();
+                        }
 
-                    FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-
-                    FtpStatusCode status = response.StatusCode;
-                    sourceStream.Close();
-                    response.Close();
+                        using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                        {
+                            FtpStatusCode status = response.StatusCode;
+                            sourceStream.Close();
+                            response.Close();
+                        }
+                    }
                     
                 }
                 catch (Exception ex)

@@ -64,6 +64,7 @@ namespace WinSCP
     {
         public string Name { get; set; }
         public DateTime LastWriteTime { get; set; }
+        public bool IsDirectory { get; set; }
     }
 
     public class RemoteDirectoryInfo
@@ -112,7 +113,7 @@ namespace WinSCP
         public RemoteDirectoryInfo ListDirectory(string path)
         {
             var directory = new RemoteDirectoryInfo();
-            directory.Files.AddRange(client.ListDirectory(path).Select(f => new RemoteFileInfo { Name = f.Name, LastWriteTime = f.LastWriteTime }));
+            directory.Files.AddRange(client.ListDirectory(path).Select(f => new RemoteFileInfo { Name = f.Name, LastWriteTime = f.LastWriteTime, IsDirectory = f.IsDirectory }));
             return directory;
         }
 
