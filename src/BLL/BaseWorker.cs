@@ -159,8 +159,8 @@ namespace SyteFen.BLL
             if (this.TaskFrequency == FrequencyTypeEnum.Daily && this.dailyRunComplete == true)
             {
                 // Daily Run is Complete = True
-                // Look at start time and compare to current time = LastStartTime Hour > DateTime.Now.Hour, then reset flag
-                if (lastStartTime.Hour > DateTime.Now.Hour)
+                // Look at start time and compare to current time = LastStartTime Date < DateTime.Now.Date, then reset flag
+                if (lastStartTime.Date < DateTime.Now.Date)
                 {
                     ReportStatus(0, "Daily Task last start time (" + lastStartTime.Hour.ToString() + ") earlier than now. Reset DailyRunComplete flag");
                     this.dailyRunComplete = false;
@@ -190,7 +190,7 @@ namespace SyteFen.BLL
                 }
                 else if (this.RetryTask == false && allMinutes >= this.TaskMinutes)
                 {
-                    DateTime runDate = (this.TaskLastRunDate.HasValue ? (DateTime)TaskLastRunDate : DateTime.Now);
+                    DateTime runDate = (this.TaskLastRunDate.HasValue ? (DateTime)TaskLastRunDate : DateTime.MinValue);
                     elapsedTime = DateTime.Now - (DateTime)runDate;
                     if (elapsedTime.TotalMinutes >= this.TaskMinutes)
                     {
@@ -541,7 +541,15 @@ namespace SyteFen.BLL
                 }
 
 
-                smtp.Send(mailMsg);
+                try
+                {
+                    smtp.Send(mailMsg);
+                }
+                finally
+                {
+                    smtp.Dispose();
+                    mailMsg.Dispose();
+                }
                 mailMsg = null;
             }
         }
@@ -615,7 +623,15 @@ namespace SyteFen.BLL
                     smtp.Credentials = new System.Net.NetworkCredential(General.SmtpUserName, General.SmtpPassword);
                 }
 
-                smtp.Send(mailMsg);
+                try
+                {
+                    smtp.Send(mailMsg);
+                }
+                finally
+                {
+                    smtp.Dispose();
+                    mailMsg.Dispose();
+                }
                 mailMsg = null;
             }
 
@@ -659,7 +675,15 @@ namespace SyteFen.BLL
                     smtp.Credentials = new System.Net.NetworkCredential(General.SmtpUserName, General.SmtpPassword);
                 }
 
-                smtp.Send(mailMsg);
+                try
+                {
+                    smtp.Send(mailMsg);
+                }
+                finally
+                {
+                    smtp.Dispose();
+                    mailMsg.Dispose();
+                }
                 mailMsg = null;
             }
         }

@@ -66,6 +66,10 @@ namespace SyteFen.Tests
 
             var startedAfter = TestWorker.Create(FrequencyTypeEnum.Daily, 0, DateTime.Now.AddDays(-1));
             Assert.False(startedAfter.TimeToRunAgain());
+
+            var neverRan = TestWorker.Create(FrequencyTypeEnum.Daily, 24 * 60, null);
+            neverRan.TaskMinutes = 1;
+            Assert.True(neverRan.TimeToRunAgain());
         }
 
         [Fact]
