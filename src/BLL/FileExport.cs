@@ -371,21 +371,25 @@ namespace SyteFen.BLL
 		{
 			try
 			{ 
-                var sftp = new SftpClient(ftpUrl, 22, ftpUserId, ftpPassword);
-                sftp.Connect();
-                // set the directory path to save the file.
-                sftp.ChangeDirectory(ftpFilePath);
-				
-                using (var file = new FileStream(ExportFilePath, FileMode.Open))
+                using (var sftp = new SftpClient(ftpUrl, 22, ftpUserId, ftpPassword))
                 {
-                    sftp.BufferSize = 4 * 1024; // set buffer size
-                    sftp.UploadFile(file, ExportFileName); // save the file
-					sftp.Disconnect(); // disconnection the sFTP connections
+                    sftp.Connect();
+                    // set the directory path to save the file.
+                    sftp.ChangeDirectory(ftpFilePath);
+
+                    using (var file = new FileStream(ExportFilePathAndName, FileMode.Open))
+                    {
+                        sftp.BufferSize = 4 * 1024; // set buffer size
+                        sftp.UploadFile(file, ExportFileNameAndExtension); // save the file
+                        sftp.Disconnect(); // disconnection the sFTP connections
+                    }
                 }
 			}
 			catch (Exception ex)
 			{
 				string err = ex.Message;
+				WriteFileToFtpServerError = err;
+				return false;
 			}
 
 			return true;
@@ -428,20 +432,26 @@ namespace SyteFen.BLL
                     request.Method = WebRequestMethods.Ftp.UploadFile;
 
                     StreamReader sourceStream = null;
-                    sourceStream = new StreamReader(ExportFilePathAndName);
-                    byte[] byteArray = Encoding.UTF8.GetBytes(sourceStream.ReadToEnd());
+                    byte[] byteArray;
+                    using (sourceStream = new StreamReader(ExportFilePathAndName))
+                    {
+                        byteArray = Encoding.UTF8.GetBytes(sourceStream.ReadToEnd());
+                    }
 
                     request.ContentLength = byteArray.Length;
-                    Stream stream = request.GetRequestStream();
-                    stream.Write(byteArray, 0, byteArray.Length);
-                    stream.Close();
+                    using (Stream stream = request.GetRequestStream())
+                    {
+                        stream.Write(byteArray, 0, byteArray.Length);
+                        stream.Close();
+                    }
 
-                    FtpWebResponse response = (FtpWebResponse)request.GetResponse();
+                    using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                    {
+                        FtpStatusCode status = response.StatusCode;
 
-                    FtpStatusCode status = response.StatusCode;
-
-                    sourceStream.Close();
-                    response.Close();
+                        sourceStream.Close();
+                        response.Close();
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -478,19 +488,24 @@ namespace SyteFen.BLL
 
                     request.Method = WebRequestMethods.Ftp.UploadFile;
 
-                    StreamReader sourceStream = new StreamReader(ExportFilePath + localFileNameAndExtension);
-                    byte[] byteArray = Encoding.UTF8.GetBytes(sourceStream.ReadToEnd());
-                    request.ContentLength = byteArray.Length;
-                    Stream stream = request.GetRequestStream();
-                    stream.Write(byteArray, 0, byteArray.Length);
-                    stream.Close();
+                    using (StreamReader sourceStream = new StreamReader(ExportFilePath + localFileNameAndExtension))
+                    {
+                        byte[] byteArray = Encoding.UTF8.GetBytes(sourceStream.ReadToEnd());
+                        request.ContentLength = byteArray.Length;
+                        using (Stream stream = request.GetRequestStream())
+                        {
+                            stream.Write(byteArray, 0, byteArray.Length);
+                            stream.Close();
+                        }
 
-                    FtpWebResponse response = (FtpWebResponse)request.GetResponse();
+                        using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                        {
+                            FtpStatusCode status = response.StatusCode;
 
-                    FtpStatusCode status = response.StatusCode;
-
-                    sourceStream.Close();
-                    response.Close();
+                            sourceStream.Close();
+                            response.Close();
+                        }
+                    }
                 }
                 catch (Exception ex)
                 {
