@@ -102,6 +102,7 @@ namespace SyteFen.BLL
                 catch (Exception ex)
                 {
                     FireEvent(true, "An error occured while DoWork.  Error: " + ex.Message);
+                    return false;
                 }
             }
             else // local file, ALL zip files must be in the zip format
@@ -176,10 +177,10 @@ namespace SyteFen.BLL
                 request.UsePassive = false;
                 request.KeepAlive = true;
 
-                FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-
-                FileStream writeStream = new FileStream(LocalFilePath + FileToDownload, FileMode.Create);
+                using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                using (Stream responseStream = response.GetResponseStream())
+                using (FileStream writeStream = new FileStream(LocalFilePath + FileToDownload, FileMode.Create))
+                {
                 int Length = 2048;
                 Byte[] buffer = new Byte[Length];
                 int bytesRead = responseStream.Read(buffer, 0, Length);
@@ -191,6 +192,7 @@ namespace SyteFen.BLL
 
                 responseStream.Close();
                 writeStream.Close();
+                }
             }
             catch (Exception ex)
             {
@@ -224,6 +226,7 @@ namespace SyteFen.BLL
             }
             catch (Exception ex)
             {
+                FireEvent(false, "An error occured while extracting file " + fileName + ".  Error: " + ex.Message);
                 return false;
             }
         }
