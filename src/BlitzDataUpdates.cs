@@ -212,7 +212,6 @@ namespace SyteFen
                     this.TaskLastRunFileDate = this.CurrentTaskRunDate;
                 }
                 this.TaskLastRunDate = this.CurrentTaskRunDate;
-                this.TaskLastRunFileDate = this.CurrentTaskRunDate;
 
                 _newOrdersToProcess = null;
                 _financeStatusNotifications = null;
