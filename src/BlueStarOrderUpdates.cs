@@ -220,8 +220,9 @@ namespace SyteFen
                 FtpPartialFileNameSOR = StringUtil.GetDictionaryValueByKey(TaskParams, "FtpPartialFileNameSOR");
                 LocalFilePathSOR = StringUtil.GetDictionaryValueByKey(TaskParams, "LocalFileNameSOR");
             }
-            catch (Exception)
+            catch (Exception Ex)
             {
+                AddError("An error occured while reading task settings. Error: " + Ex.Message);
                 returnValue = false;
             }
             return returnValue;
