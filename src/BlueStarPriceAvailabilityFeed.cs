@@ -35,7 +35,7 @@ namespace SyteFen
 
             if (!this.TaskLastRunFileDate.HasValue)
             {
-                this.TaskLastRunFileDate = Convert.ToDateTime("4/1/2016");
+                this.TaskLastRunFileDate = new DateTime(2016, 4, 1);
             }
 
             if (this.FileIsReadyToBeProcessed())
@@ -65,9 +65,9 @@ namespace SyteFen
                         ProcessNewProductStatus = this.NewProcessNewProducts();
                     else
                         ProcessNewProductStatus = this.ProcessNewProducts();
-                }
 
-                this.ArchiveFile();
+                    this.ArchiveFile();
+                }
             }
             catch (Exception ex)
             {
@@ -94,7 +94,7 @@ namespace SyteFen
 
                     if (this.TaskStatus == TaskStatusEnum.Unkown)
                     {
-                        this.TaskStatus = TaskStatusEnum.CompletedWithErrors;
+                        this.TaskStatus = ProcessStatus == TaskStatusEnum.Failed ? TaskStatusEnum.Failed : TaskStatusEnum.CompletedWithErrors;
                     }
                 }
                 else
@@ -280,7 +280,14 @@ namespace SyteFen
                         this.ReportStatus(0, productCount + " Product updates processed");
 
                     List<string> newProductErrors = new List<string>();
-                    productService.CreateNewProduct(newProduct, ref newProductErrors);
+                    try
+                    {
+                        productService.CreateNewProduct(newProduct, ref newProductErrors);
+                    }
+                    catch (Exception ex)
+                    {
+                        newProductErrors.Add("Error creating product " + ex.Message);
+                    }
 
                     if (newProductErrors.Any())
                     {
@@ -452,13 +459,17 @@ namespace SyteFen
                                     productRepository.InsertOrUpdateVendorProductCategory(vendorProductCategory);
                                 }
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
+                                this.AddError("Error saving Product Category " + product.CategoryCode + ": " + ex.Message);
+                                returnStatus = TaskStatusEnum.CompletedWithErrors;
                             }
                         }
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
+                        this.AddError("Error processing Product Category " + product.CategoryCode + ": " + ex.Message);
+                        returnStatus = TaskStatusEnum.CompletedWithErrors;
                     }
                 }
 
