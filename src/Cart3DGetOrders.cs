@@ -24,12 +24,12 @@ namespace SyteFen
         {
             newOrderList = new List<int>();
 
-            DateTime taskStart = TaskLastRunDate ?? Convert.ToDateTime("4/16/2015 1:00:00 PM ");
+            DateTime taskStart = TaskLastRunDate ?? Convert.ToDateTime("4/16/2015 1:00:00 PM ", System.Globalization.CultureInfo.InvariantCulture);
 
             DateTime endDate = DateTime.Now;
             try
             {
-                if (taskStart.Day != endDate.Day)
+                if (taskStart.Date != endDate.Date)
                 {
                     FetchOrdersUpdatedSince(taskStart);
                 }
@@ -304,9 +304,10 @@ namespace SyteFen
                     var ndx = 1;
                     int pageSize = 10;
                     int cnt = 0;
+                    int moved = 0;
                     while(cnt < cart3DOrderCnt)
                     {
-                        ndx = cnt + 1;
+                        ndx = cnt - moved + 1;
                         results = svc.GetOrdersByStatusId(newStatusId, ndx, pageSize, out errorMessage);
                         if (!string.IsNullOrEmpty(errorMessage))
                         {
@@ -357,6 +358,7 @@ namespace SyteFen
                                     {
                                         if (svc.UpdateOrderStatus(order.InvoiceNumber.ToString(), "In Process", out txnErrorMessage))
                                         {
+                                            moved++;
                                             try
                                             {
                                                 string signifydErrorMessage = null;
