@@ -95,7 +95,7 @@ namespace SyteFen
             }
             catch (Exception e)
             {
-                e.Message.ToString();
+                AddError("An error occured attemting to FTP file: " + e.Message);
             }
             File.Delete(newFileName);
         }
@@ -126,7 +126,7 @@ namespace SyteFen
             try
             {
                 if (TaskLastRunDate == null)
-                    TaskLastRunDate = Convert.ToDateTime("4/30/2016");
+                    TaskLastRunDate = new DateTime(2016, 4, 30);
 
                 ReportStatus(0, "Processing " + TaskName);
 
@@ -1461,6 +1461,7 @@ namespace SyteFen
                 try
                 {
                     attempt++;
+                    cat3dList.Clear();
 
                     String[] cats = categories.Split('>').Select(s => s.Trim()).ToArray();
                     int parentId = 0;
@@ -1473,7 +1474,7 @@ namespace SyteFen
                         }
                         else
                         {
-                            throw new Exception(error);
+                            throw new Exception(er);
                         }
                         parentId = (int)catId;
                     }
