@@ -230,7 +230,7 @@ namespace SyteFen
                                 catch (Exception e)
                                 {
                                     hasError = true;
-                                    internalStatusLog = "Log SignifydCaseId for Cart3DOrderSignifydCaseId " + cart3DOrderSignifydCase.Cart3DOrderSignifydCaseId.ToString() + " Error: " + error + Environment.NewLine +
+                                    internalStatusLog = "Log SignifydCaseId for Cart3DOrderSignifydCaseId " + cart3DOrderSignifydCase.Cart3DOrderSignifydCaseId.ToString() + " Error: " + e.Message + Environment.NewLine +
                                                          "SignifydCaseId Returned: " + (responseSignifydCaseId == null ? "" : responseSignifydCaseId.Value.ToString());
                                     AddError(internalStatusLog);
                                 }
@@ -238,7 +238,7 @@ namespace SyteFen
                         }
                         else
                         {
-                            hasError = false;
+                            hasError = true;
                             internalStatusLog = "Build JSON Case for Cart3DOrderSignifydCaseId " + cart3DOrderSignifydCase.Cart3DOrderSignifydCaseId.ToString() + " Error: JSON is empty";
                             AddError(internalStatusLog);
                         }
@@ -434,7 +434,7 @@ namespace SyteFen
                     //Assign the Payment Card
                     signifySubmitCase.Card = new Card();
                     signifySubmitCase.Card.CardHolderName = !string.IsNullOrEmpty(caseInfo.CardName) ? caseInfo.CardName : null;
-                    signifySubmitCase.Card.Last4 = !string.IsNullOrEmpty(caseInfo.CardNumber) ? caseInfo.CardNumber.Remove(0,15) : null;
+                    signifySubmitCase.Card.Last4 = !string.IsNullOrEmpty(caseInfo.CardNumber) ? (caseInfo.CardNumber.Length > 4 ? caseInfo.CardNumber.Substring(caseInfo.CardNumber.Length - 4) : caseInfo.CardNumber) : null;
                     signifySubmitCase.Card.ExpiryMonth = caseInfo.CardExpirationMonth == null ? (double?)null : Convert.ToDouble(caseInfo.CardExpirationMonth.Value);
                     signifySubmitCase.Card.ExpiryYear = caseInfo.CardExpirationYear == null ? (double?)null : Convert.ToDouble(caseInfo.CardExpirationYear.Value);
                     //Add in the Billing Address Info
