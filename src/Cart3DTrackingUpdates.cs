@@ -28,6 +28,7 @@ namespace SyteFen
         FileExport fileExport;
         string exportFilePath;
         int _marketplaceId;
+        string populatePropertiesError;
         
         public Cart3DTrackingUpdates()
         {
@@ -48,9 +49,11 @@ namespace SyteFen
                 ExportFileHasData = false;
                 CurrentTaskRunDate = DateTime.Now;
                 ReportStatus(0, "Processing " + TaskName);
+                if (populatePropertiesError != null)
+                    AddError(populatePropertiesError);
 
                 unShippedCartOrders = FetchUnshippedOrdersWithTrackingInfo();
-                if (unShippedCartOrders.Any())
+                if (unShippedCartOrders != null && unShippedCartOrders.Any())
                 {
                     CreateBuyCalvinoTrackingRecords(unShippedCartOrders);
                 }
@@ -194,6 +197,7 @@ namespace SyteFen
             }
             catch (Exception exp)
             {
+                populatePropertiesError = "An error occured while populating properties.<br />Error: " + exp.Message;
             }
         }        
     }
