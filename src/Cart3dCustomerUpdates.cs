@@ -29,7 +29,7 @@ namespace SyteFen
 
             if (!TaskLastRunFileDate.HasValue)
             {
-                TaskLastRunFileDate = Convert.ToDateTime("12/6/2017");
+                TaskLastRunFileDate = new DateTime(2017, 12, 6);
             }
 
             CurrentTaskRunDate = DateTime.Now;
@@ -50,7 +50,8 @@ namespace SyteFen
 
             try
             {
-                BulkInsertRecords();   
+                if (BulkInsertRecords() == TaskStatusEnum.Failed)
+                    TaskStatus = TaskStatusEnum.Failed;
             }
             catch (Exception ex)
             {
@@ -59,7 +60,8 @@ namespace SyteFen
             }
             finally
             {
-                ArchiveFile();
+                if (TaskStatus != TaskStatusEnum.Failed)
+                    ArchiveFile();
 
                 if (TaskErrors.Any())
                 {
@@ -219,7 +221,8 @@ namespace SyteFen
             }
             finally
             {
-                taskStatus = (count.HasValue && count.Value > 0) ? TaskStatusEnum.Completed : TaskStatusEnum.CompletedWithErrors;
+                if (taskStatus == TaskStatusEnum.Unkown)
+                    taskStatus = (count.HasValue && count.Value > 0) ? TaskStatusEnum.Completed : TaskStatusEnum.CompletedWithErrors;
             }
 
             return taskStatus;
