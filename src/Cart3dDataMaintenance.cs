@@ -29,7 +29,9 @@ namespace SyteFen
             try
             {
                 taskStatus = PerformMfgMaintenance();
-                PerformProductMaintenance();
+                var productStatus = PerformProductMaintenance();
+                if (taskStatus != TaskStatusEnum.Failed && productStatus != TaskStatusEnum.Completed)
+                    taskStatus = productStatus;
             }
             catch (Exception ex)
             {
@@ -49,7 +51,7 @@ namespace SyteFen
                     str.Append("</ul>");
                     Email.SendErrorEmail(General.ProcessorName, TaskName, str.ToString());
                     if (TaskStatus == TaskStatusEnum.Unkown)
-                        TaskStatus = TaskStatusEnum.CompletedWithErrors;
+                        TaskStatus = taskStatus == TaskStatusEnum.Failed ? TaskStatusEnum.Failed : TaskStatusEnum.CompletedWithErrors;
                 }
                 else if (TaskStatus == TaskStatusEnum.Unkown)
                     TaskStatus = taskStatus;
@@ -130,8 +132,10 @@ namespace SyteFen
 
             Cart3dWebServiceClient webServiceClient = new Cart3dWebServiceClient();
             webServiceClient.GetProductsWithNoRedeemRewards(out returnValue);
+            if (!String.IsNullOrEmpty(returnValue))
+                ReportStatus(BLL.General.ALWAYS_REPORT_STATUS, returnValue);
 
-            return (TaskStatusEnum)errorCount;
+            return errorCount > 0 ? TaskStatusEnum.CompletedWithErrors : TaskStatusEnum.Completed;
 
         }
 
