@@ -33,7 +33,7 @@ namespace SyteFen
         {
             DateTime StartTime;
             if (TaskLastRunDate == null)
-                StartTime = Convert.ToDateTime("1/20/2015 1:00:00 PM ");            
+                StartTime = new DateTime(2015, 1, 20, 13, 0, 0);            
             else
                 StartTime = TaskLastRunDate.Value;
 
@@ -148,6 +148,8 @@ namespace SyteFen
             }
             catch (Exception exp)
             {
+                TaskStatus = TaskStatusEnum.Failed;
+                throw;
             }
         }
 
@@ -302,6 +304,9 @@ namespace SyteFen
                             AddError(ErrorDetails.ToString());
                         }
                     }
+
+                    if (TaskStatus == TaskStatusEnum.Cancelled)
+                        break;
 
                     orderCriteria.PageNumberFilter = orderCriteria.PageNumberFilter + 1;
                 }
