@@ -131,7 +131,7 @@ namespace SyteFen
                 {
                     this.TaskStatus = TaskStatusEnum.Completed;
                 }
-                if (this.TaskStatus != TaskStatusEnum.Failed)
+                if (this.TaskStatus != TaskStatusEnum.Failed && fileExport != null)
                 {
                     TaskLastRunFileDate = CurrentTaskRunDate;
                     LastFileName = fileExport.ExportFileNameAndExtension;
@@ -255,7 +255,7 @@ namespace SyteFen
             }
             catch (Exception ex)
             {
-                string of = ex.Message;
+                this.AddError("An error occured while trying to activate eBay sales channel for ProductListingId " + prod.ProductListingId.ToString() + ".<br />Error: " + ex.Message);
             }
         }
 
@@ -277,7 +277,7 @@ namespace SyteFen
             }
             catch (Exception ex)
             {
-                string of = ex.Message;
+                this.AddError("An error occured while trying to activate Target sales channel for ProductListingId " + prod.ProductListingId.ToString() + ".<br />Error: " + ex.Message);
             }
         }
 
@@ -321,7 +321,7 @@ namespace SyteFen
             }
             catch (Exception ex)
             {
-                string of = ex.Message;
+                this.AddError("An error occured while trying to inactivate Target sales channel for ProductListingId " + prod.ProductListingId.ToString() + ".<br />Error: " + ex.Message);
             }
             finally
             {
@@ -363,7 +363,7 @@ namespace SyteFen
             }
             catch (Exception ex)
             {
-                string of = ex.Message;
+                this.AddError("An error occured while trying to inactivate eBay sales channel for ProductListingId " + prod.ProductListingId.ToString() + ".<br />Error: " + ex.Message);
             }
             finally
             {
@@ -492,7 +492,7 @@ namespace SyteFen
                 string delimeter = "\t";
                 StringBuilder data = new StringBuilder();
                 data.Append(listing.ProductListingId.ToString() + delimeter);
-                data.Append(listing.ProductTitle + delimeter);
+                data.Append(listing.ProductTitle.ToStringForTxtFile() + delimeter);
                 data.Append(listing.MfgName + delimeter);
                 data.Append(listing.MfgPartNo + delimeter);
                 data.Append(listing.Brand + delimeter);
@@ -504,8 +504,8 @@ namespace SyteFen
                 data.Append(listing.ShipWeight.ToString() + delimeter);
                 data.Append(listing.PrimaryImageUrl + delimeter);
                 data.Append(listing.Warranty + delimeter);
-                data.Append(listing.ShortDescription + delimeter);
-                data.Append((!string.IsNullOrEmpty(listing.LongDescriptionHtml) ? listing.LongDescriptionHtml : listing.ProductTitle) + delimeter);
+                data.Append(listing.ShortDescription.ToStringForTxtFile() + delimeter);
+                data.Append((!string.IsNullOrEmpty(listing.LongDescriptionHtml) ? listing.LongDescriptionHtml : listing.ProductTitle).ToStringForTxtFile() + delimeter);
                 data.Append(listing.Quantity.ToString() + delimeter);
                 data.Append(listing.Length + delimeter);
                 data.Append(listing.Width + delimeter);
@@ -695,28 +695,35 @@ namespace SyteFen
                 int i = 0;
                 foreach (var q in categoryListings)
                 {
-                    i++;
-                    if (i % 100 == 0)
+                    try
                     {
-                        this.ReportStatus(0, i.ToString() + " records processed");
-                    }
-                    string demStmt = null;
-                    var cat = classSvc.GetEbayMarketplaceClassification(q.ProductListingId, q.SalesChannel.MarketplaceId.Value, q.ProductListing.ProductParentId,
-                                        q.ProductListing.EtilizeProductId, q.ProductListing.EtilizeCategoryId, q.SourceProductId.Value, ref demStmt);
-
-                    if (cat != null)
-                    {
-                        try
+                        i++;
+                        if (i % 100 == 0)
                         {
-                            using (ProductListingSalesChannelRepository rep = new ProductListingSalesChannelRepository())
+                            this.ReportStatus(0, i.ToString() + " records processed");
+                        }
+                        string demStmt = null;
+                        var cat = classSvc.GetEbayMarketplaceClassification(q.ProductListingId, q.SalesChannel.MarketplaceId.Value, q.ProductListing.ProductParentId,
+                                            q.ProductListing.EtilizeProductId, q.ProductListing.EtilizeCategoryId, q.SourceProductId.Value, ref demStmt);
+
+                        if (cat != null)
+                        {
+                            try
                             {
-                                rep.UpdateMarketplaceClassification(q.ProductListingId, q.SalesChannelId, cat.ClassificationCode, cat.MarketplaceProductClassificationId, General.ProcessorUserId);
+                                using (ProductListingSalesChannelRepository rep = new ProductListingSalesChannelRepository())
+                                {
+                                    rep.UpdateMarketplaceClassification(q.ProductListingId, q.SalesChannelId, cat.ClassificationCode, cat.MarketplaceProductClassificationId, General.ProcessorUserId);
+                                }
+                            }
+                            catch (Exception)
+                            {
+                                this.AddError("An error occured attempting to update MarketplaceClassification for ProductListingId " + q.ProductListingId.ToString());
                             }
                         }
-                        catch (Exception)
-                        {
-                            this.AddError("An error occured attempting to update MarketplaceClassification for ProductListingId " + q.ProductListingId.ToString());
-                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        this.AddError("An error occured while traying to AssignEbayCategoryId for ProductListingSalesChannelId " + q.ProductListingSalesChannelId.ToString() + ".  Error: " + ex.Message);
                     }
                 }
             }
@@ -808,7 +815,8 @@ namespace SyteFen
             }
             catch (Exception ex)
             {
-                string of = ex.Message;
+                this.AddError("An error occured while trying to get the listing status reasons.<br />Error: " + ex.Message);
+                this.TaskStatus = TaskStatusEnum.Failed;
             }
         }
         #endregion
