@@ -52,7 +52,7 @@ namespace SyteFen
                 this.ReportStatus(0,"Processing " + this.TaskName);
                 unshippedWithTrackingInfo = FetchUnshippedOrdersWithTrackingInfo();
 
-                if (unshippedWithTrackingInfo.Any())
+                if (unshippedWithTrackingInfo != null && unshippedWithTrackingInfo.Any())
                 {
                     this.fileExport = new FileExport(this.TaskName, this.CurrentTaskRunDate, this.exportFilePath, "TrackingNumbers_ChannelAdvisorTracking" , ".txt");
                     this.fileExport.FtpUrl = System.Configuration.ConfigurationManager.AppSettings["ChannelAdvisorFtpUrl"];
@@ -313,7 +313,7 @@ namespace SyteFen
                                                     {
                                                         fulfillmentUpdate.CarrierCode = "FedEx";
                                                     }
-                                                    else if (package.CarrierDescription.ToUpper().Contains("UPS") || package.CarrierCode.ToUpper() == "UPSG" || package.CarrierCode.ToUpper() == "UPSN" || package.CarrierDescription.ToUpper().Contains("UNITED PARCEL SERVICE") || package.CarrierDescription.ToUpper().Contains("USA EXPRESS"))
+                                                    else if (package.CarrierDescription.ToUpper().Contains("UPS") || (package.CarrierCode ?? "").ToUpper() == "UPSG" || (package.CarrierCode ?? "").ToUpper() == "UPSN" || package.CarrierDescription.ToUpper().Contains("UNITED PARCEL SERVICE") || package.CarrierDescription.ToUpper().Contains("USA EXPRESS"))
                                                     {
                                                         fulfillmentUpdate.CarrierCode = "UPS";
                                                     }
@@ -388,7 +388,7 @@ namespace SyteFen
                                             }
                                             else
                                             {
-                                                if (packages.Sum(p => p.VendorOrderPackageItems.Where(pi => pi.MfgPartNo.ToUpper() != "VPCTHANKYOU").Sum(pi => pi.QtyShipped)) == ofr.FulfillmentList.SingleOrDefault().ItemList.Sum(il => il.Quantity)) // Make sure count matches packages and api fulfillment
+                                                if (packages.Sum(p => p.VendorOrderPackageItems.Where(pi => pi.MfgPartNo.ToUpper() != "VPCTHANKYOU").Sum(pi => pi.QtyShipped)) == ofr.FulfillmentList.SelectMany(f => f.ItemList).Sum(il => il.Quantity)) // Make sure count matches packages and api fulfillment
                                                 {
                                                     foreach (VendorOrderPackage package in packages)
                                                     {
@@ -404,8 +404,8 @@ namespace SyteFen
                                                                 {
                                                                     string sku = null;
                                                                     sku = channelAdvisorOrder.ChannelAdvisorOrderLines
-                                                                        .Where(l => l.MfgPartNo.StripNonAlphaNumericCharacters() == packageItem.MfgPartNo.StripNonAlphaNumericCharacters())
-                                                                        .FirstOrDefault().Sku.ToString();
+                                                                        .Where(l => l.MfgPartNo.StripNonAlphaNumericCharacters().ToUpper() == packageItem.MfgPartNo.StripNonAlphaNumericCharacters().ToUpper())
+                                                                        .FirstOrDefault()?.Sku?.ToString();
 
                                                                     if (!String.IsNullOrEmpty(sku))
                                                                     {
@@ -521,7 +521,7 @@ namespace SyteFen
                 {
                     return "FedEx";
                 }
-                else if (carrierDescription.ToUpper().Contains("UPS") || carrierCode.ToUpper().Contains("UPSG") || carrierCode.ToUpper().Contains("UPSN") || carrierCode.ToUpper().Contains("UNITED PARCEL SERVICE") || carrierDescription.ToUpper().Contains("USA EXPRESS"))
+                else if (carrierDescription.ToUpper().Contains("UPS") || (carrierCode ?? "").ToUpper().Contains("UPSG") || (carrierCode ?? "").ToUpper().Contains("UPSN") || carrierDescription.ToUpper().Contains("UNITED PARCEL SERVICE") || carrierDescription.ToUpper().Contains("USA EXPRESS"))
                 {
                     return "UPS";
                 }
