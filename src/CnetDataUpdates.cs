@@ -17,6 +17,7 @@ namespace SyteFen
     class CnetDataUpdates : BaseWorker
     {
         private SalesChannel salesChannel = null;
+        private string salesChannelError = null;
 
         public CnetDataUpdates()
             : base()
@@ -30,15 +31,17 @@ namespace SyteFen
                     this.salesChannel = repAdmin.GetSalesChannels().Where(sc => sc.Name == "CALVINO B2B").SingleOrDefault();
                 }
             }
-            catch (Exception)
-            { }
+            catch (Exception ex)
+            {
+                salesChannelError = "An error occurred while loading the Sales Channel.<br />Error: " + ex.Message;
+            }
         }
 
         public override void DoWork()
         {
             DateTime startTime;
             if (!this.TaskLastRunDate.HasValue)
-                startTime = Convert.ToDateTime("10/15/2014");
+                startTime = new DateTime(2014, 10, 15);
             else
                 startTime = this.TaskLastRunDate.Value;
             DateTime endTime = System.DateTime.Now.Add(new TimeSpan(0, -2, 0));
@@ -51,6 +54,9 @@ namespace SyteFen
 
             try
             {
+                if (salesChannelError != null)
+                    AddError(salesChannelError);
+
                 // create a new ChannelOnlineWebServiceClient
                 webService = new ChannelOnlineWebServiceClient(General.ProcessorName);
                 orderService = new ChannelOnlineOrderService(salesChannel, General.ProcessorUserId);
@@ -231,7 +237,15 @@ namespace SyteFen
                         {
                             foreach (Calvino.IntegrationLibrary.ChannelOnlineMarketplace.ExportDocumentResponseV6_3.CODocument inputDoc in webDoc.documents)
                             {
-                                orderService.ProcessChannelOnlineDocumentChanges(inputDoc, out errors);
+                                if (!orderService.ProcessChannelOnlineDocumentChanges(inputDoc, out errors).HasValue)
+                                {
+                                    AddError("An error occured while processing Document No " + inputDoc.documentNumber);
+                                }
+
+                                if (errors.Any())
+                                {
+                                    AddError(string.Join("<br />", errors.ToArray()));
+                                }
                             }
                         }
                         else
@@ -290,13 +304,24 @@ namespace SyteFen
                         {
                             foreach (Calvino.IntegrationLibrary.ChannelOnlineMarketplace.ExportDocumentResponseV6_3.CODocument inputDoc in webDoc.documents)
                             {
-                                orderService.ProcessChannelOnlineDocumentChanges(inputDoc, out errors);
+                                if (!orderService.ProcessChannelOnlineDocumentChanges(inputDoc, out errors).HasValue)
+                                {
+                                    AddError("An error occured while processing Document No " + inputDoc.documentNumber);
+                                }
+
+                                if (errors.Any())
+                                {
+                                    AddError(string.Join("<br />", errors.ToArray()));
+                                }
                             }
                         }
                         else
                         {
                             AddError("GetDocument response was NULL for CnetDocId: " + doc.CnetDocumentId + " | DocumentNumber: " + doc.DocumentNumber);
                         }
+
+                        if (!string.IsNullOrEmpty(errMessage))
+                            AddError(errMessage);
                     }
                 }
                 else
