@@ -123,6 +123,12 @@ namespace SyteFen
         public string productName { get; set; }
         public string processingError { get; set; }
 
+        // the bulk import splits each row at every comma and reads one row a line, so a field keeps none
+        private static string CsvField(string value)
+        {
+            return value == null ? null : value.Replace(",", " ").Replace("\r", " ").Replace("\n", " ");
+        }
+
         public StringBuilder ToCsv()
         {
             string HD = ",";
@@ -130,29 +136,29 @@ namespace SyteFen
 
             if(processingError.ToLower() == "false")
             {
-                sbHeader.Append(referenceNumber + HD);
-                sbHeader.Append(oemNumber + HD);
+                sbHeader.Append(CsvField(referenceNumber) + HD);
+                sbHeader.Append(CsvField(oemNumber) + HD);
                 sbHeader.Append(retail + HD);
                 sbHeader.Append(cost + HD);
-                sbHeader.Append(consumerCopy + HD);
-                sbHeader.Append(productName + HD);
-                sbHeader.Append(productLongDescription + HD);
-                sbHeader.Append(manufacturer + HD);
-                sbHeader.Append(mac + HD);
-                sbHeader.Append(uom + HD);
-                sbHeader.Append(dimensions + HD);
+                sbHeader.Append(CsvField(consumerCopy) + HD);
+                sbHeader.Append(CsvField(productName) + HD);
+                sbHeader.Append(CsvField(productLongDescription) + HD);
+                sbHeader.Append(CsvField(manufacturer) + HD);
+                sbHeader.Append(CsvField(mac) + HD);
+                sbHeader.Append(CsvField(uom) + HD);
+                sbHeader.Append(CsvField(dimensions) + HD);
                 sbHeader.Append(length + HD);
                 sbHeader.Append(width + HD);
                 sbHeader.Append(height + HD);
                 sbHeader.Append(sellWeight + HD);
-                sbHeader.Append(productCategory + HD);
-                sbHeader.Append(productType + HD);
+                sbHeader.Append(CsvField(productCategory) + HD);
+                sbHeader.Append(CsvField(productType) + HD);
                 sbHeader.Append(qohStl + HD);
                 sbHeader.Append(qohCar + HD);
                 sbHeader.Append(qohDal + HD);
                 sbHeader.Append(qohFrn + HD);
-                sbHeader.Append(upc + HD);
-                sbHeader.Append(countryOfOrigin);
+                sbHeader.Append(CsvField(upc) + HD);
+                sbHeader.Append(CsvField(countryOfOrigin));
             }
 
             return sbHeader;
