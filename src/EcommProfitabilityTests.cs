@@ -61,7 +61,7 @@ namespace SyteFen
                     if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                 }
-                else
+                else if (TaskStatus != TaskStatusEnum.Cancelled)
                 {
                     TaskStatus = TaskStatusEnum.Completed;
                 }
@@ -70,7 +70,6 @@ namespace SyteFen
                     TaskLastRunFileDate = CurrentTaskRunDate;
 
                 TaskLastRunDate = CurrentTaskRunDate;
-                TaskLastRunFileDate = CurrentTaskRunDate;
             }
         }
 
@@ -218,8 +217,9 @@ namespace SyteFen
                                             }
 
                                             // create a new run result
-                                            if (!pastTestResults.Any(r => r.OrderTestId == result.OrderTestId && r.ResultDescription == result.Note))
+                                            if (!isFound && !pastTestResults.Any(r => r.OrderTestId == result.OrderTestId && r.ResultDescription == result.Note))
                                             {
+                                                isFound = true;
                                                 using (var _repository = new ReportRepository())
                                                     _repository.InsertOrderTestRunResult(reportRunId, result.OrderTestId.Value, _orderStatusOpenId, orderId, result.VendorPurchaseOrderId, result.VendorOrderId, result.Note, result.AssignedUserId, out updateOrderTestResult);
 
