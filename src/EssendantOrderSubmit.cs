@@ -172,7 +172,7 @@ namespace SyteFen
             bool fileTransferted = false;
             try
             {
-                string exportFileName = string.Format("ProcessPO_{0:yyyyMMddHHmmssS}", DateTime.Now) + ".xml";//Out put: ProcessPO_201811040256273.xml
+                string exportFileName = string.Format("ProcessPO_{0:yyyyMMddHHmmssfff}", DateTime.Now) + ".xml";//Out put: ProcessPO_20181104025627312.xml
 
                 if (po.RequestXml != null)
                 {
