@@ -28,7 +28,7 @@ namespace SyteFen
 
             if (!TaskLastRunFileDate.HasValue)
             {
-                TaskLastRunFileDate = Convert.ToDateTime("10/1/2015");
+                TaskLastRunFileDate = new DateTime(2015, 10, 1);
             }
 
             if (FileIsReadyToBeProcessed())
@@ -54,8 +54,12 @@ namespace SyteFen
                         ProcessNewProducts();
                     }
                     PerformPostImportCleanup();
+                    ArchiveFile();
                 }
-                ArchiveFile();
+                else
+                {
+                    TaskStatus = TaskStatusEnum.Failed;
+                }
             }
             catch (Exception ex)
             {
