@@ -53,8 +53,6 @@ namespace SyteFen
         {
             ReportStatus((int)WorkerStatusCode.Processing, "Processing " + TaskName);
 
-            PopulateProperties();
-
             CurrentTaskRunDate = DateTime.Now;
             if (!TaskLastRunDate.HasValue)
             {
@@ -64,6 +62,8 @@ namespace SyteFen
 
             try
             {
+                PopulateProperties();
+
                 if (DownloadFileFromFinale() == TaskStatusEnum.Completed && FileIsReadyToBeProcessed())
                 {
                     ProcessFeedFile();
@@ -169,7 +169,7 @@ namespace SyteFen
 
                     try
                     {
-                        if (prod.Condition.ToLower() == "stock")
+                        if (prod.Condition != null && prod.Condition.ToLower() == "stock")
                         {
                             if (prod.ProductParentId.HasValue)
                             {
@@ -327,11 +327,11 @@ namespace SyteFen
                             {
                                 if (j != row.Count)
                                 {
-                                    outLine.Append(col.Trim() + "\t");
+                                    outLine.Append(col.ToStringForTxtFile() + "\t");
                                 }
                                 else
                                 {
-                                    outLine.Append(col.Trim());
+                                    outLine.Append(col.ToStringForTxtFile());
                                 }
                                 j++;
                             }
@@ -349,6 +349,7 @@ namespace SyteFen
             {
                 AddError("An error ocurred attempting to create the Bulk file: " + ex.GetBaseException().ToString());
                 retStatus = TaskStatusEnum.Failed;
+                return retStatus;
             }
 
             ReportStatus((int)WorkerStatusCode.Processing, "Performing Bulk Upload");
@@ -453,6 +454,8 @@ namespace SyteFen
             }
             catch (Exception)
             {
+                TaskStatus = TaskStatusEnum.Failed;
+                throw;
             }
         }
         
