@@ -29,7 +29,7 @@ namespace SyteFen
             CurrentTaskRunDate = DateTime.Now;
 
             // get any private listings that have not yet had an flxpoint product inserted into the database
-            CreateFlxpointProductListings();
+            bool listingsCreated = CreateFlxpointProductListings();
             CreateProductsForNewListings();
 
             List<spGetFlxpointProductCostFeed_Result> exportData = null;
@@ -54,7 +54,10 @@ namespace SyteFen
                 if (created)
                 {
                     ReportStatus(0, "File Created");
-                    TaskStatus = TaskStatusEnum.Completed;
+                    if (listingsCreated)
+                    {
+                        TaskStatus = TaskStatusEnum.Completed;
+                    }
                 }
                 else
                 {
@@ -445,8 +448,8 @@ namespace SyteFen
                     sb.Append(row.MfgPartNo + sep);
                     sb.Append(row.ParentCategory + sep);
                     sb.Append(row.ChildCategory + sep);
-                    sb.Append(row.Title + sep);
-                    sb.Append(row.Description + sep);
+                    sb.Append(row.Title.ToStringForTxtFile() + sep);
+                    sb.Append(row.Description.ToStringForTxtFile() + sep);
                     sb.Append(row.Upc + sep);
                     sb.Append(row.ShipWeight + sep);
                     sb.Append(row.ImageUrl + sep);
