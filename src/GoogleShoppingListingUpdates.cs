@@ -46,7 +46,7 @@ namespace SyteFen
                 CurrentTaskRunDate = DateTime.Now;
 
                 if (!TaskLastRunDate.HasValue)
-                    TaskLastRunDate = Convert.ToDateTime("11/1/2014");
+                    TaskLastRunDate = new DateTime(2014, 11, 1);
 
                 string fileName = TaskParams.FirstOrDefault(p => p.Key.Equals("ExportFileName")).Value;
                 string filePath = TaskParams.FirstOrDefault(p => p.Key.Equals("ExportFilePath")).Value;
@@ -292,10 +292,15 @@ namespace SyteFen
         {
             try
             {
-                this.shoppingFeedId = Convert.ToInt32(StringUtil.GetDictionaryValueByKey(TaskParams, "ShoppingFeedId"));
+                string feedIdValue = Convert.ToString(StringUtil.GetDictionaryValueByKey(TaskParams, "ShoppingFeedId"));
+                if (String.IsNullOrWhiteSpace(feedIdValue))
+                    AddError("The ShoppingFeedId task parameter is missing.");
+                else
+                    this.shoppingFeedId = Convert.ToInt32(feedIdValue);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AddError("An error occured while reading the ShoppingFeedId task parameter.<br />" + "Error: " + ex.Message);
             }
         }
         #endregion
