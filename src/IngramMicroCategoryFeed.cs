@@ -45,10 +45,12 @@ namespace SyteFen
                 if (BulkInsertRecords() == TaskStatusEnum.Completed)
                 {
                     ProcessProductCategoryUpdates();
-                }
 
-                //Archive File
-                ArchiveFile();
+                    //Archive File
+                    ArchiveFile();
+                }
+                else
+                    TaskStatus = TaskStatusEnum.Failed;
             }
             catch (Exception ex)
             {
@@ -154,8 +156,9 @@ namespace SyteFen
                 //Destination of extraced/moved file
                 Destination = StringUtil.GetDictionaryValueByKey(TaskParams, "LocalFilePath") + FileName;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AddError("Error reading IngramMicro Category task parameters: " + ex.Message);
             }
         }
 
