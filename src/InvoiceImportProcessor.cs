@@ -27,7 +27,7 @@ namespace SyteFen
             TaskStatusEnum ReturnStatus = TaskStatusEnum.Unkown;
             List<VendorInvoice> Invoices = null;
 
-            List<spGetNewVendorXmlInvoices_Result> InvoiceErrored = new List<spGetNewVendorXmlInvoices_Result>();
+            InvoiceErrored = InvoiceErrored ?? new List<spGetNewVendorXmlInvoices_Result>();
 
             using (AdminRepository _Repository = new AdminRepository())
             {
@@ -68,7 +68,7 @@ namespace SyteFen
             }
             if (InvoiceToUpdate.ReferenceNo != Invoice.ReferenceNo)
             {
-                InvoiceToUpdate.ReferenceNo = Invoice.ReferenceNo.Trim();
+                InvoiceToUpdate.ReferenceNo = Invoice.ReferenceNo == null ? null : Invoice.ReferenceNo.Trim();
                 IsDirty = true;
             }
             if (InvoiceToUpdate.InvoiceDate == null || InvoiceToUpdate.InvoiceDate != XmlConvert.ToDateTime(Invoice.InvoiceDate))
