@@ -24,7 +24,7 @@ namespace SyteFen
 
             if (!TaskLastRunFileDate.HasValue)
             {
-                TaskLastRunFileDate = Convert.ToDateTime("10/1/2015");
+                TaskLastRunFileDate = new DateTime(2015, 10, 1);
             }
 
             CurrentTaskRunDate = DateTime.Now;
@@ -57,7 +57,8 @@ namespace SyteFen
                 }
 
                 //Archive File
-                ArchiveFile();
+                if (bulkInsertResult != TaskStatusEnum.Failed)
+                    ArchiveFile();
             }
             catch (Exception ex)
             {
@@ -72,7 +73,7 @@ namespace SyteFen
                     Email.SendErrorEmail(General.ProcessorName, TaskName, ErrorsAsHtml());
 
                     if (TaskStatus == TaskStatusEnum.Unkown)
-                        TaskStatus = TaskStatusEnum.CompletedWithErrors;
+                        TaskStatus = bulkInsertResult == TaskStatusEnum.Failed ? TaskStatusEnum.Failed : TaskStatusEnum.CompletedWithErrors;
                 }
                 else if (TaskStatus == TaskStatusEnum.Unkown)
                 {
