@@ -20,6 +20,7 @@ namespace SyteFen.MarketplaceProcessor.Amazon
 		{
 			try
 			{
+				CurrentTaskRunDate = DateTime.Now;
 				fileExport = new FileExport(TaskName, CurrentTaskRunDate, false, TaskParams, ".txt");
 			}
 			catch (Exception ex)
