@@ -179,7 +179,7 @@ namespace SyteFen.MarketplaceProcessor.Jet
                             catch (Exception ex)
                             {
                                 LogHelper.LogError(ex);
-                                AddError("An error occurred process Merchant Order: " + order.order_acknowledge_date + ": " + ex.Message);
+                                AddError("An error occurred process Merchant Order: " + orderUrl + ": " + ex.Message);
                             }
                         }
                 }
@@ -284,13 +284,10 @@ namespace SyteFen.MarketplaceProcessor.Jet
                         LogHelper.LogInfo(err);
                         AddError(err);
                     }
-                    finally
-                    {
-                        LogHelper.LogExit();
-                    }
 
 
                 }
+                LogHelper.LogExit();
             }
             catch (Exception ex)
             {
