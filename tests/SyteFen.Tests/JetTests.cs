@@ -177,6 +177,21 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void JetGetRefundsKeepsAnEarlierRefundOfTheSameOrder()
+        {
+            db.Scalar("DELETE i FROM JetRefundItem i JOIN JetRefund f ON f.JetRefundId = i.JetRefundId WHERE f.merchant_order_id IN ('JET-20501', 'JET-20503', 'JET-20509'); " +
+                      "DELETE FROM JetRefund WHERE merchant_order_id IN ('JET-20501', 'JET-20503', 'JET-20509'); " +
+                      "INSERT INTO JetRefund (JetRefundId, merchant_order_id, refund_authorization_id, alt_refund_id, refund_status, CreatedDate, ModifiedDate) VALUES (20500, 'JET-20501', 'REF20500', 'ALT20500', 'created', NOW(), NOW()); " +
+                      "INSERT INTO JetRefundItem (JetRefundId, order_item_id, alt_order_item_id, order_return_refund_qty, refund_reason, principal, tax, CreatedDate, ModifiedDate) VALUES " +
+                      "(20500, 'OI-20501-1', '20501', 1, 'other', 7, 0, NOW(), NOW())");
+
+            Run("JetGetRefunds");
+
+            Assert.Equal("REF20500 7|REF20501 5", db.Scalar("SELECT GROUP_CONCAT(CONCAT_WS(' ', f.refund_authorization_id, i.principal) ORDER BY f.refund_authorization_id SEPARATOR '|') " +
+                "FROM JetRefund f JOIN JetRefundItem i ON i.JetRefundId = f.JetRefundId WHERE f.merchant_order_id = 'JET-20501'"));
+        }
+
+        [Fact]
         public void JetGetRefundsReportsARefundJetRefusesAndGoesOnWithTheOthers()
         {
             db.Scalar("DELETE i FROM JetRefundItem i JOIN JetRefund f ON f.JetRefundId = i.JetRefundId WHERE f.merchant_order_id IN ('JET-20501', 'JET-20503', 'JET-20509'); " +

@@ -186,7 +186,8 @@ namespace SyteFen.MarketplaceProcessor.Jet
                 using (VaultDbModel.VaultDbContext vaultContext = new VaultDbModel.VaultDbContext())
                 {
 
-                    VaultDbModel.JetRefund JetRefund = vaultContext.JetRefunds.Where(w => w.merchant_order_id == api_JetRefundResponse.merchant_order_id).FirstOrDefault();
+                    VaultDbModel.JetRefund JetRefund = vaultContext.JetRefunds.Where(w => w.refund_authorization_id == api_JetRefundResponse.refund_authorization_id).FirstOrDefault()
+                        ?? vaultContext.JetRefunds.Where(w => w.merchant_order_id == api_JetRefundResponse.merchant_order_id && w.refund_authorization_id == null && w.alt_refund_id == api_JetRefundResponse.alt_refund_id).FirstOrDefault();
 
                     List<VaultDbModel.JetRefundItem> JetRefundItemListResult = new List<JetRefundItem>();
 
@@ -212,9 +213,10 @@ namespace SyteFen.MarketplaceProcessor.Jet
                     }
 
 
+                    int jetRefundId = JetRefund.JetRefundId;
                     foreach (var item in api_JetRefundResponse.items)
                     {
-                        VaultDbModel.JetRefundItem JetRefundItem = vaultContext.JetRefundItems.Where(w => w.order_item_id == item.order_item_id).FirstOrDefault();
+                        VaultDbModel.JetRefundItem JetRefundItem = vaultContext.JetRefundItems.Where(w => w.order_item_id == item.order_item_id && w.JetRefundId == jetRefundId).FirstOrDefault();
 
 
                         if (JetRefundItem == null)
