@@ -264,8 +264,10 @@ namespace SyteFen.MarketplaceProcessor.Jet
                     orderService.ProcessJetOrderChanges(updatedApiOrder, TaskErrors);
 
                 }
-                catch (Exception)
+                catch (Exception err)
                 {
+                    LogHelper.LogError(err);
+                    AddError("An error occurred while writing tracking for " + shpmant.alt_order_id + ".<br />Error: " + err.Message);
                 }  
 
 
