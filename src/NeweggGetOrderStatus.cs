@@ -255,9 +255,14 @@ namespace SyteFen
                 {
                     method.Invoke();
                 }
-                catch (System.Net.WebException)
+                catch (System.Net.WebException e)
                 {
-                    throw;
+                    var httpResponse = e.Response as System.Net.HttpWebResponse;
+                    if (httpResponse == null || (httpResponse.StatusCode != System.Net.HttpStatusCode.ServiceUnavailable && (int)httpResponse.StatusCode != 429))
+                        throw;
+
+                    System.Threading.Thread.Sleep(throttledWaitTime);
+                    tryAgain = true;
                 }
                 catch (Exception)
                 {
@@ -293,6 +298,7 @@ namespace SyteFen
             {
                 AddError("An error occured while setting up the web service." +
                                  "<br />" + "Error: " + ex.Message);
+                throw;
             }
         }
     }
