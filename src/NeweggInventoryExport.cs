@@ -522,7 +522,7 @@ namespace SyteFen
                         try
                         {
                             l_strbFileRecord.Append(l_datainventoryRecord.SellerSku + l_strDelimiter);
-                            l_strbFileRecord.Append(!String.IsNullOrEmpty(l_datainventoryRecord.MarketplaceSku) ? l_datainventoryRecord.MarketplaceSku + l_strDelimiter : "");
+                            l_strbFileRecord.Append((!String.IsNullOrEmpty(l_datainventoryRecord.MarketplaceSku) ? l_datainventoryRecord.MarketplaceSku : "") + l_strDelimiter);
                             l_strbFileRecord.Append(l_datainventoryRecord.WarehouseLocation + l_strDelimiter);
                             l_strbFileRecord.Append(l_datainventoryRecord.FulfillmentOption + l_strDelimiter);
                             l_strbFileRecord.Append(l_datainventoryRecord.ListQuantity.ToString() + l_strDelimiter);
@@ -628,7 +628,7 @@ namespace SyteFen
                         try
                         {
                             l_strbFileRecord.Append(l_datainventoryRecord.SellerSku + l_strDelimiter);
-                            l_strbFileRecord.Append(String.IsNullOrEmpty(l_datainventoryRecord.MarketplaceSku) ? "" : l_datainventoryRecord.MarketplaceSku + l_strDelimiter);
+                            l_strbFileRecord.Append((String.IsNullOrEmpty(l_datainventoryRecord.MarketplaceSku) ? "" : l_datainventoryRecord.MarketplaceSku) + l_strDelimiter);
                             l_strbFileRecord.Append(l_datainventoryRecord.WarehouseLocation + l_strDelimiter);
                             l_strbFileRecord.Append(l_datainventoryRecord.Currency + l_strDelimiter);
                             l_strbFileRecord.Append((l_datainventoryRecord.Msrp != null ? l_datainventoryRecord.Msrp.ToString() : "") + l_strDelimiter);
@@ -748,8 +748,8 @@ namespace SyteFen
                             l_strbFileRecord.Append(l_datainventoryRecord.SellerSku + l_strDelimiter);
                             l_strbFileRecord.Append(l_datainventoryRecord.MfgName + l_strDelimiter);
                             l_strbFileRecord.Append(l_datainventoryRecord.MfgPartNo + l_strDelimiter);
-                            l_strbFileRecord.Append(String.IsNullOrEmpty(l_datainventoryRecord.Upc) ? "" : l_datainventoryRecord.Upc + l_strDelimiter);
-                            l_strbFileRecord.Append(String.IsNullOrEmpty(l_datainventoryRecord.MarketplaceSku) ? "" : l_datainventoryRecord.MarketplaceSku + l_strDelimiter);
+                            l_strbFileRecord.Append((String.IsNullOrEmpty(l_datainventoryRecord.Upc) ? "" : l_datainventoryRecord.Upc) + l_strDelimiter);
+                            l_strbFileRecord.Append((String.IsNullOrEmpty(l_datainventoryRecord.MarketplaceSku) ? "" : l_datainventoryRecord.MarketplaceSku) + l_strDelimiter);
                             l_strbFileRecord.Append(l_datainventoryRecord.Currency + l_strDelimiter);
                             l_strbFileRecord.Append((l_datainventoryRecord.Msrp != null ? l_datainventoryRecord.Msrp.ToString() : "") + l_strDelimiter);
                             l_strbFileRecord.Append((l_datainventoryRecord.Map != null ? l_datainventoryRecord.Map.ToString() : "") + l_strDelimiter);
@@ -831,13 +831,13 @@ namespace SyteFen
             {
                 if (CreateVolumePricingExportFile(l_objExportFile))
                 {
-                    int l_iCommitCount = l_listExportData.Count() <= 10000 ? 1000 : 2000;
                     string l_strDelimiter = "\t";
 
                     using (var l_repoSalesChannel = new SalesChannelRespository())
                     {
                         l_listExportData = l_repoSalesChannel.GetNeweggVolumePricingExport(TaskId, CurrentTaskRunDate);
                     }
+                    int l_iCommitCount = l_listExportData.Count() <= 10000 ? 1000 : 2000;
 
                     ReportStatus(0, "Creating Batch Volume Pricing Records for " + l_listExportData.Count().ToString() + " records");
 
