@@ -310,9 +310,14 @@ namespace SyteFen
                 {
                     method();
                 }
-                catch (System.Net.WebException)
+                catch (System.Net.WebException e)
                 {
-                    throw;
+                    var httpResponse = e.Response as System.Net.HttpWebResponse;
+                    if (httpResponse == null || (httpResponse.StatusCode != System.Net.HttpStatusCode.ServiceUnavailable && (int)httpResponse.StatusCode != 429))
+                        throw;
+
+                    System.Threading.Thread.Sleep(throttledWaitTime);
+                    retry = true;
                 }
                 catch (Exception e)
                 {
@@ -347,6 +352,7 @@ namespace SyteFen
             catch (Exception e)
             {
                 AddError("An error occured while setting up the web service.<br />Error: " + e.Message);
+                throw;
             }
         }      
 
