@@ -84,7 +84,7 @@ namespace SyteFen
                     }
                 }
 
-                if (TaskStatus == TaskStatusEnum.Completed || TaskStatus == TaskStatusEnum.CompletedWithErrors)
+                if ((TaskStatus == TaskStatusEnum.Completed || TaskStatus == TaskStatusEnum.CompletedWithErrors) && LastFileDate.HasValue)
                 {
                     TaskLastRunFileDate = LastFileDate;
                 }
@@ -118,8 +118,16 @@ namespace SyteFen
                     {
                         ProcessPayPalTransactions();
                     }
+                    else
+                    {
+                        errorFound = true;
+                    }
 
                     DeleteFile(fileExport.ExportFileNameAndExtension);
+                }
+                else
+                {
+                    errorFound = true;
                 }
             }
 
@@ -193,6 +201,11 @@ namespace SyteFen
                         if (errorList.Any())
                         {
                             //log errors to file
+
+                            if (sbRecordsWithError.Length > 0)
+                            {
+                                sbRecordsWithError.Append(Environment.NewLine);
+                            }
 
                             sbRecordsWithError.Append(payPalTransaction.TransactionId + delimiter);
                             sbRecordsWithError.Append(payPalTransaction.InvoiceId + delimiter);
