@@ -169,6 +169,7 @@ namespace SyteFen
                         catch (Exception ex)
                         {
                             string err = ex.Message;
+                            AddError("An error occured getting Dimensional Weight for a package: " + err);
                         }
                     }        //end foreach
                 }
