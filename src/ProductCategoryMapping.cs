@@ -159,7 +159,7 @@ public class ProductCategoryMapping : BaseWorker {
 
                 if (String.IsNullOrEmpty(categoryPath))
                 {
-                    message = "No Category Path defined for usage";
+                    message = message ?? "No Category Path defined for usage";
                 }
                 else
                 {
@@ -172,8 +172,13 @@ public class ProductCategoryMapping : BaseWorker {
                         }
 
                         //Add it to the generator list so it finds it next time
-                        categoryPaths.Add(vcategoryPath);
+                        if (vcategoryPath != null)
+                            categoryPaths.Add(vcategoryPath);
                     }
+
+                    if (vcategoryPath == null)
+                        message = "No Category found for Category Path";
+                    else
 
 
                     //Add the ProductParent - Category Association
