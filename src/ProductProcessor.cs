@@ -242,8 +242,8 @@ namespace SyteFen
 								else
 								{
 									//If there are other matches, go to manual review.
-									if (productsByProductParent.Any(p => p.Vendor.Name.ToUpper() != "KEYSTONEAUTO")
-										&& productsByProductParent.Any(p => p.Vendor.Name.ToUpper() != "TRANSAMERICANWHOLESALE"))
+									if (productsByProductParent.Any(p => p.Vendor.Name.ToUpper() != "KEYSTONEAUTO"
+										&& p.Vendor.Name.ToUpper() != "TRANSAMERICANWHOLESALE"))
 									{
 										autoPtMatches.Add(pp.ProductParentId.ToString());
 									}
@@ -314,7 +314,7 @@ namespace SyteFen
 
 			potentialMatches = GetAllProductsByMpnStrippedAndUom(product);
 
-			var mfgNameToTest = product.MfgName.Split(' ');
+			var mfgNameToTest = product.MfgName.ToUpper().Split(' ');
 
 			if (potentialMatches.Any())
 			{
