@@ -23,7 +23,7 @@ namespace SyteFen
             DateTime fromDate;
             if (TaskLastRunFileDate == null)
             {
-                fromDate = Convert.ToDateTime("10/4/2014");//default start date.
+                fromDate = new DateTime(2014, 10, 4);//default start date.
             }
             else
             {
