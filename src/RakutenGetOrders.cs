@@ -131,7 +131,19 @@ namespace SyteFen
             {
                 foreach (string x in filesToProcess)
                 {
-                    ProcessOrderFile(this.LocalFileImportPath + x);
+                    try
+                    {
+                        ProcessOrderFile(this.LocalFileImportPath + x);
+                    }
+                    catch (Exception)
+                    {
+                        // the error is reported; the file stays and the run dates are kept, so it is fetched again
+                        this.TaskStatus = TaskStatusEnum.Failed;
+                        continue;
+                    }
+
+                    if (this.TaskStatus == TaskStatusEnum.Cancelled)
+                        break;
 
                     if (!this.UseLocalFiles)
                         this.filesToRemove.Add(x);
@@ -396,6 +408,7 @@ namespace SyteFen
             catch (Exception ex)
             {
                 this.AddError("An error occurred Processing Rakuten Order File " + this.FtpFileName + "<br />Error: " + ex.Message + "<br />Base Exception: " + ex.GetBaseException().ToString());
+                throw;
             }
         }
 
