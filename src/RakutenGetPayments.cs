@@ -48,6 +48,9 @@ namespace SyteFen
                     statusProcessFile = ProcessPaymentFile();
                 }
 
+                // keep the file for the next run when a step failed
+                if (OverallTaskStatus(statusImportRecords, statusProcessFile) == TaskStatusEnum.Failed)
+                    return;
 
                 filesToRemove.Add(CurrentFileNameToProcess);
                 FileCleanup(CurrentFileNameToProcess);
@@ -83,7 +86,7 @@ namespace SyteFen
                     Calvino.EnterpriseLibrary.Email.SendErrorEmail(SyteFen.BLL.General.ProcessorName, TaskName, sb.ToString());
 
                     if (TaskStatus == SyteFen.BLL.TaskStatusEnum.Unkown)
-                        TaskStatus = TaskStatusEnum.CompletedWithErrors;
+                        TaskStatus = OverallTaskStatus(statusImportRecords, statusProcessFile) == TaskStatusEnum.Failed ? TaskStatusEnum.Failed : TaskStatusEnum.CompletedWithErrors;
                 }
                 else
                 {
