@@ -231,6 +231,7 @@ namespace SyteFen
                         {
                             AddError("Failed to Write File to Server: " + this.WriteFileToFtpServerError);
                             this.SendWriteToFtpFailedEmail(this.ExportFileNameAndExtension, this.WriteFileToFtpServerError);
+                            TaskStatus = TaskStatusEnum.Failed;
                             return;
                         }
                     }
@@ -348,7 +349,14 @@ namespace SyteFen
             fileExport.FtpPassword = FtpPassword;
             fileExport.FtpFilePath = "/NewSku/";
 
-            CreateProductExportFile();
+            if (!unableToPopulateListingDetailsReasonId.HasValue)
+                return;
+
+            if (!CreateProductExportFile())
+            {
+                TaskStatus = TaskStatusEnum.Failed;
+                return;
+            }
 
             int recordsProcessed = 0;
             int progressUpdate = productListings.Count() <= 1000 ? 100 : 500;
@@ -456,7 +464,8 @@ namespace SyteFen
                 exportData.Append(RakutenNewProductFileDefinition.ProductSetIdHeader + tabDelimiter);
                 exportData.Append(RakutenNewProductFileDefinition.ColorHeader + tabDelimiter);
                 exportData.Append(RakutenNewProductFileDefinition.SizeHeader);
-                this.fileExport.CreateFile(exportData.ToString());
+                if (!this.fileExport.CreateFile(exportData.ToString()))
+                    throw new Exception("Unable to create " + this.fileExport.ExportFilePathAndName);
             }
             catch (Exception exc)
             {
@@ -480,8 +489,8 @@ namespace SyteFen
                 exportData.Append(rakutenListing.ManufacturerPartNumber + tabDelimiter); //MFG Part No
                 exportData.Append(tabDelimiter ?? ""); //ASIN
                 exportData.Append(rakutenListing.SellerSku + tabDelimiter);
-                exportData.Append(rakutenListing.ProductTitle + tabDelimiter);
-                exportData.Append(rakutenListing.Description + tabDelimiter);
+                exportData.Append(rakutenListing.ProductTitle.ToStringForTxtFile() + tabDelimiter);
+                exportData.Append(rakutenListing.Description.ToStringForTxtFile() + tabDelimiter);
                 exportData.Append(rakutenListing.MainImageUrl + tabDelimiter);
                 exportData.Append(tabDelimiter ?? ""); //Additional image urls
                 exportData.Append(rakutenListing.ShippingWeight.ToString() + tabDelimiter);
@@ -516,8 +525,11 @@ namespace SyteFen
                     myMail.To.Add(emailAddress);
 
                 myMail.From = new MailAddress("processor@mailer.example");
-                SmtpClient smtpServer = new SmtpClient();
-                smtpServer.Send(myMail);
+                using (SmtpClient smtpServer = new SmtpClient())
+                {
+                    smtpServer.Send(myMail);
+                }
+                myMail.Dispose();
 
                 myMail = null;
             }
@@ -660,6 +672,8 @@ namespace SyteFen
             }
             catch (Exception exc)
             {
+                AddError("An error occured while trying to get the listing status reason.<br />Error: " + exc.Message);
+                TaskStatus = TaskStatusEnum.Failed;
             }
         }
         #endregion Private Methods
