@@ -795,7 +795,7 @@ namespace SyteFen
                                 if (Array.Exists(sourceString, (d => d.ToLower().Contains("customer comment"))))
                                 {
                                     index = Array.FindIndex(sourceString, (d => d.ToLower().Contains("customer comment")));
-                                    splitString = sourceString[index].Split(new Char[] { ':' });
+                                    splitString = sourceString[index].Split(new Char[] { ':' }, 2);
                                     parsedValue = splitString[1].Trim();
                                 }
                                 break;
@@ -920,7 +920,7 @@ namespace SyteFen
                                 if (Array.Exists(sourceString, (d => d.Contains("Customer comments"))))
                                 {
                                     index = Array.FindIndex(sourceString, (d => d.Contains("Customer comments")));
-                                    splitString = sourceString[index].Split(new Char[] { ':' });
+                                    splitString = sourceString[index].Split(new Char[] { ':' }, 2);
                                     parsedValue = splitString[1].Trim();
                                 }
                                 break;

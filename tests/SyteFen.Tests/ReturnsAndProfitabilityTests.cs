@@ -107,6 +107,18 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void ACustomerCommentKeepsTheColonsItHolds()
+        {
+            int orderId = AddAmazonOrder();
+            AddTicket(2, AMAZON_ORDER, orderId, "Return authorization notification (Order: " + AMAZON_ORDER + ")",
+                AMAZON_TICKET.Replace("Stopped working after a day", "Stopped working: no power"));
+
+            Run("AutomatedReturnsProcessor");
+
+            Assert.Contains("| 1 1 2 1 Stopped working: no power 39.98", (string)Adjustments(orderId));
+        }
+
+        [Fact]
         public void ANeweggTicketGivesAnItemForEachRowOfItsItemTable()
         {
             int orderId = AddOrder(NEWEGG_ORDER, 201, "CALVINO6301");
