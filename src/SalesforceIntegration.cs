@@ -428,7 +428,7 @@ namespace SyteFen
                 if (contactname.Length > 1)
                 {
                     record.Append((contactname[0]).ToStringForCsvFile() + delimiter);
-                    record.Append((order.OrderContactName.Replace(contactname[0], "").Trim()).ToStringForCsvFile() + delimiter);
+                    record.Append((order.OrderContactName.Substring(contactname[0].Length).Trim()).ToStringForCsvFile() + delimiter);
                 }
                 else
                 {
@@ -493,7 +493,7 @@ namespace SyteFen
                             foreach (var azLine in azLines)
                             {
                                 using (var productRepository = new ProductListingRepository())
-                                    sellerSku = productRepository.AllvProductListingsForSalesChannelId((int)orderLead.SalesChannelId).Where(p => p.SellerSku == azLine.SellerSku).FirstOrDefault().MfgPartNo;
+                                    sellerSku = productRepository.AllvProductListingsForSalesChannelId((int)orderLead.SalesChannelId).Where(p => p.SellerSku == azLine.SellerSku).Select(p => p.MfgPartNo).FirstOrDefault();
 
                                 orderDetails.Append(string.Format("<li>Qty: {0}  MfgPartNo: {1}<br />{2}</li>", ((int)azLine.QuantityOrdered).ToString(), sellerSku, azLine.Title));
                             }
@@ -517,7 +517,7 @@ namespace SyteFen
                             foreach (var neLine in neLines)
                             {
                                 using (var productRepository = new ProductListingRepository())
-                                    sellerSku = productRepository.AllvProductListingsForSalesChannelId((int)orderLead.SalesChannelId).Where(p => p.SellerSku == neLine.SellerPartNo).FirstOrDefault().MfgPartNo;
+                                    sellerSku = productRepository.AllvProductListingsForSalesChannelId((int)orderLead.SalesChannelId).Where(p => p.SellerSku == neLine.SellerPartNo).Select(p => p.MfgPartNo).FirstOrDefault();
 
                                 orderDetails.Append(string.Format("<li>Qty: {0}  MfgPartNo: {1}<br />{2}</li>", ((int)neLine.OrderedQty).ToString(), sellerSku, neLine.Description));
                             }

@@ -236,6 +236,17 @@ namespace SyteFen.Tests
                 "SELECT GROUP_CONCAT(CONCAT_WS(' ', OrderLeadId, IF(ExportError IS NULL, AssignedUserId, ExportError)) ORDER BY OrderLeadId) FROM OrderLead"));
         }
 
+        [Fact]
+        public void LeadExportKeepsALastNameThatHoldsTheFirstName()
+        {
+            ClearLeads();
+            AddLead(16011, "Ann Annabel", 3);
+
+            ExportLeads();
+
+            Assert.Contains(",Ann,Annabel,", LeadFile("Queue")[1]);
+        }
+
         #endregion
 
         #region ProductCategoryMapping
