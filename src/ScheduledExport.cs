@@ -46,6 +46,7 @@ namespace SyteFen
                     foreach (var scheduledExport in scheduledExports)
                     {
                         ReportStatus(0, "Processing " + scheduledExport.Task.Name + " (" + scheduledExport.ScheduledExportId.ToString() + ") Scheduled Export");
+                        worker = null;
                         try
                         {
                             try
@@ -193,7 +194,10 @@ namespace SyteFen
                         }
                         finally
                         {
-                            LogTaskRun(worker);
+                            if (worker != null)
+                            {
+                                LogTaskRun(worker);
+                            }
                         }
 
                         ReportStatus(0, scheduledExport.Task.Name + " (" + scheduledExport.ScheduledExportId.ToString() + ") Completed");
