@@ -51,7 +51,7 @@ namespace SyteFen
             {
                 SetProperties();
                 if (!TaskLastRunDate.HasValue)
-                    TaskLastRunDate = Convert.ToDateTime("3/23/2016");
+                    TaskLastRunDate = new DateTime(2016, 3, 23);
 
                 ReportStatus(0, "Processing " + TaskName);
                 //Archive any existing files
@@ -98,6 +98,7 @@ namespace SyteFen
             catch (Exception ex)
             {
                 AddError("An error occured while DoWork.<br />Error: " + ex.Message);
+                TaskStatus = TaskStatusEnum.Failed;
             }
             finally
             {
@@ -127,7 +128,6 @@ namespace SyteFen
                     TaskLastRunFileDate = CurrentTaskRunDate;
                     TaskLastRunDate = CurrentTaskRunDate;
                 }
-                TaskLastRunDate = CurrentTaskRunDate;
                 ListingList = null;
             }
         }
@@ -143,6 +143,10 @@ namespace SyteFen
                 {
                     AddError("An error occured attempting to save local XML file " + xmlFile.ExportFilePathAndName);
                     TaskStatus = TaskStatusEnum.CompletedWithErrors;
+                }
+                else
+                {
+                    response = true;
                 }
             }
             catch (Exception ex)
