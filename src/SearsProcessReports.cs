@@ -147,7 +147,7 @@ namespace SyteFen
         private TaskStatusEnum ProcessSearsProcessingReport()
         {
             TaskStatusEnum taskStatus = TaskStatusEnum.Unkown;
-            DateTime feedDate = Convert.ToDateTime("5/8/2016");
+            DateTime feedDate = new DateTime(2016, 5, 8);
             ThirdPartyMarketplaceProductService svc = new ThirdPartyMarketplaceProductService(SyteFen.BLL.General.ProcessorUserId);
             string response = null;
 
@@ -213,7 +213,7 @@ namespace SyteFen
                                                 rep.InsertFeedError(searsFeed.SearsFeedId, e.recordid, prodListingId, "Error", string.Join(". ", e.errorinfo), SyteFen.BLL.General.ProcessorUserId);
                                             }
 
-                                            if (this.TaskName == "SearsFeedProcessingReport" || e.errorinfo.Contains("because it doesn't exist."))
+                                            if (this.TaskName == "SearsFeedProcessingReport" && string.Join(". ", e.errorinfo).Contains("because it doesn't exist."))
                                             {
                                                 if (prodListingId.HasValue)
                                                 {
@@ -282,8 +282,12 @@ namespace SyteFen
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                this.AddError("An error occured attempting to get Processing Reports: " + ex.Message
+                    + "  --- BaseException: " + ex.GetBaseException().ToString());
+
+                taskStatus = TaskStatusEnum.Failed;
             }
 
             return taskStatus;
@@ -358,6 +362,13 @@ namespace SyteFen
                                                 (productListingSalesChannel.ProductListingStatusReasonId == this.ProductListingStatusReasonNoMatchId ||
                                                 productListingSalesChannel.ProductListingStatusReasonId == this.ProductListingStatusReasonUndefinedMarketplaceClassification);
                                         }
+                                    }
+
+                                    if (!productListingSalesChannelId.HasValue)
+                                    {
+                                        this.AddError("No Sears sales channel record found for ProductListingId " + contentItem.itemid);
+                                        hasErrors = true;
+                                        continue;
                                     }
 
                                     errorMsg = null;
