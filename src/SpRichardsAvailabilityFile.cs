@@ -46,9 +46,9 @@ namespace SyteFen
                 if (importResult == TaskStatusEnum.Completed)
                 {
                     processResult = ProcessProductInventoryUpdates();
-                }
 
-                ArchiveFile();
+                    ArchiveFile();
+                }
             }
             catch (System.Exception ex)
             {
@@ -74,7 +74,7 @@ namespace SyteFen
                     }
                 }
 
-                if (TaskStatus != TaskStatusEnum.Failed)
+                if (TaskStatus != TaskStatusEnum.Failed && importResult == TaskStatusEnum.Completed)
                 {
                     TaskLastRunFileDate = CurrentTaskRunDate;
                     TaskLastRunDate = CurrentTaskRunDate;
