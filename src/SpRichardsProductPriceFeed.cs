@@ -63,7 +63,10 @@ namespace SyteFen
                         productCategoryInsertTask = InsertProductCategories();
                     }
 
-                    ArchiveFile(localFilePath);
+                    if (insertPriceTask == TaskStatusEnum.Failed)
+                        TaskStatus = TaskStatusEnum.Failed;
+                    else
+                        ArchiveFile(localFilePath);
                 }
 
                 CleanUpProcessedFiles();
@@ -108,8 +111,9 @@ namespace SyteFen
                 }
                 fileLineCount = File.ReadLines(localFilePath).Count();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                AddError("Error preparing SpRichards Price file " + localFilePath + ": " + ex.Message);
             }
             return fileLineCount;
         }
