@@ -34,9 +34,13 @@ namespace SyteFen
                 if (bulkInserTask == TaskStatusEnum.Completed)
                 {
                     productUpdateTask = ProcessProductUpdates();
-                }
 
-                ArchiveFile();
+                    ArchiveFile();
+                }
+                else
+                {
+                    TaskStatus = TaskStatusEnum.Failed;
+                }
 
             }
             catch (Exception ex)
