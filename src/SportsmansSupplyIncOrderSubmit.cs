@@ -72,6 +72,7 @@ namespace SyteFen
         public void ProcessFiles()
         {
             string currentOrderId = "";
+            string failedOrderIds = "";
             try
             {
                 List<VendorPurchaseOrder> purchaseOrders = null;
@@ -104,12 +105,20 @@ namespace SyteFen
 
                                 TaskLastRunFileDate = _fileExport.ExportDate;
                             }
+                            else
+                            {
+                                failedOrderIds += (failedOrderIds.Length > 0 ? ", " : "") + currentOrderId;
+                            }
                         }
                     }
                 }
             }
             catch (Exception ex)
             {
+                if (currentOrderId != "")
+                {
+                    failedOrderIds += (failedOrderIds.Length > 0 ? ", " : "") + currentOrderId;
+                }
                 AddError(VENDOR_NAME + ": An error occured while ProcessFile. Error: " + ex.Message + ". InnerException: " + (ex.InnerException != null ? ex.InnerException.ToString() : ""));
                 TaskStatus = TaskStatusEnum.CompletedWithErrors;
             }
@@ -120,7 +129,7 @@ namespace SyteFen
                     Email.SendErrorEmail(General.ProcessorName, TaskName, ErrorsAsHtml());
                     using (EmailRepository emailRepo = new EmailRepository())
                     {
-                        emailRepo.SendEmail("VendorError", General.ProcessorEmailAddress, "vendor.errors@company.example", null, "SSI Order Submit Error", "Error for OrderId " + currentOrderId + ": " + ErrorsAsHtml(), General.ProcessorUserId);
+                        emailRepo.SendEmail("VendorError", General.ProcessorEmailAddress, "vendor.errors@company.example", null, "SSI Order Submit Error", "Error for OrderId " + failedOrderIds + ": " + ErrorsAsHtml(), General.ProcessorUserId);
                     }
                     if (TaskStatus == TaskStatusEnum.Unkown)
                     {
