@@ -63,7 +63,10 @@ namespace SyteFen
                     }
                 }
 
-                ArchiveFile();
+                if (statusBulkFileCreation == TaskStatusEnum.Failed || statusImportRecords == TaskStatusEnum.Failed)
+                    TaskStatus = TaskStatusEnum.Failed;
+                else
+                    ArchiveFile();
                 ArchiveFile(bulkFileName);
 
             }
@@ -431,6 +434,7 @@ namespace SyteFen
         private TaskStatusEnum CreateBulkFile(out string localFilePath, out string bulkFileName)
         {
             ReportStatus(0, "Beginning Synne Price Availability Bulk File Creation");
+            TaskStatusEnum result = TaskStatusEnum.Completed;
             localFilePath = null;
             bulkFileName = null;
             try
@@ -534,15 +538,21 @@ namespace SyteFen
                         catch (Exception ex)
                         {
                             AddError("An error occurred writing row " + rowctr.ToString() + " to bulk file.  Error: " + ex.Message);
+                            result = TaskStatusEnum.CompletedWithErrors;
                         }
                     }
+                }
+                else
+                {
+                    result = TaskStatusEnum.Failed;
                 }
             }
             catch (Exception ex)
             {
                 AddError("Error creating Synnex Bulk File: " + ex.Message);
+                result = TaskStatusEnum.Failed;
             }
-            return TaskStatusEnum.Completed;
+            return result;
         }
     }
 }
