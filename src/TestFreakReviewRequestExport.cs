@@ -62,6 +62,7 @@ namespace SyteFen
                             {
                                 AddError("Failed to Write File to Server: " + fileExport.WriteFileToFtpServerError);
                                 SendWriteToFtpFailedEmail(fileExport.ExportFileNameAndExtension, fileExport.WriteFileToFtpServerError);
+                                return;
                             }
                         }
                         else
@@ -179,10 +180,22 @@ namespace SyteFen
                 {
                     if (CreateExportFile())
                     {
+                        bool allWritten = true;
                         foreach (spGetCart3dOrdersNeedingReviews_Result order in orders)
                         {
-                            WriteRecordToExportFile(order);
+                            if (!WriteRecordToExportFile(order))
+                            {
+                                allWritten = false;
+                            }
                         }
+                        if (!allWritten)
+                        {
+                            return false;
+                        }
+                    }
+                    else
+                    {
+                        return false;
                     }
                 }
                 else
@@ -255,7 +268,8 @@ namespace SyteFen
                 rowBuilder.Append(TestFreaksReviewFileHeader.ProductNameHeader + separator);
                 rowBuilder.Append(TestFreaksReviewFileHeader.EstimatedDeliveryDateHeader);
 
-                fileExport.CreateFile(rowBuilder.ToString());
+                if (!fileExport.CreateFile(rowBuilder.ToString()))
+                    throw new Exception("Unable to create " + fileExport.ExportFilePathAndName);
             }
             catch (Exception ex)
             {
