@@ -53,7 +53,8 @@ namespace SyteFen
                     }
                 }
 
-                ArchiveFile();
+                if (TaskStatus != TaskStatusEnum.Failed)
+                    ArchiveFile();
                 DeleteFile(bulkFileName);
             }
             catch (Exception ex)
@@ -157,6 +158,11 @@ namespace SyteFen
         {
             TaskStatusEnum taskStatus = TaskStatusEnum.Unkown;
 
+            if (TaskStatus == TaskStatusEnum.Failed)
+            {
+                return TaskStatusEnum.CompletedWithErrors;
+            }
+
             ReportStatus(0, "Populating Product Listing Ids");
             List<ProductTestFreaksRating> productTestFreaksRatingCollection = new List<ProductTestFreaksRating>();
             Cart3dWebServiceClient _cart3dWebServiceClient = new Cart3dWebServiceClient();
@@ -208,7 +214,13 @@ namespace SyteFen
                     }
                     else
                     {
-                        int productId = Convert.ToInt32(skuInfo.SKU);
+                        int productId;
+                        if (!int.TryParse(skuInfo.SKU, out productId))
+                        {
+                            AddError("Invalid SKU for ProductTestFreaksRatingId " + productTestFreaksRating.ProductTestFreaksRatingId.ToString() + ".  SKU: " + skuInfo.SKU);
+                            taskStatus = TaskStatusEnum.CompletedWithErrors;
+                            continue;
+                        }
 
                         bool productListingUpdateResult = true;
                         error = null;
@@ -285,6 +297,8 @@ namespace SyteFen
             catch (Exception ex)
             {
                 AddError("Error performing Bulk TestFreaks record import: " + ex.Message);
+                TaskStatus = TaskStatusEnum.Failed;
+                return TaskStatusEnum.Failed;
             }
 
             return TaskStatusEnum.Completed;
@@ -294,11 +308,13 @@ namespace SyteFen
         {
             try
             {
-                salesChannelId = Convert.ToInt32(StringUtil.GetDictionaryValueByKey(TaskParams, "SalesChannelId"));
+                salesChannelId = int.Parse(StringUtil.GetDictionaryValueByKey(TaskParams, "SalesChannelId"));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 //could not convert
+                AddError("Invalid SalesChannelId task parameter: " + ex.Message);
+                TaskStatus = TaskStatusEnum.Failed;
             }
         }
     }

@@ -202,6 +202,23 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void TestFreaksRatingFeedKeepsAFileWhoseLastRowIsCutShort()
+        {
+            AddStoreListings();
+            string local = Folder("shortratings");
+            File.WriteAllText(local + RATINGS, "CatalogId,ProductName,ProductUrl,Rating,ReviewCount,ExpertRating,ExpertReviewCount,UserRating,UserReviewCount\n17001,Logitech M185 Wireless Mouse,https://store.example/p/17001,4.50\n");
+            var worker = db.CreateWorker("TestFreaksRatingFeed", 0, false, "LocalFilePath", local, "LocalFileName", RATINGS, "SalesChannelId", "17001");
+            DateTime lastFileDate = DateTime.Now.AddDays(-1);
+            worker.TaskLastRunFileDate = lastFileDate;
+
+            worker.Process();
+
+            Assert.Equal(TaskStatusEnum.Failed, worker.TaskStatus);
+            Assert.Equal(lastFileDate, worker.TaskLastRunFileDate);
+            Assert.False(Directory.Exists(local + "Archive/") && Directory.GetFiles(local + "Archive/").Length > 0);
+        }
+
+        [Fact]
         public void TestFreaksReviewExportSendsTheDeliveredOrdersOnce()
         {
             db.Scalar("DELETE FROM Cart3DOrder; DELETE FROM Cart3DOrderItem; " +
