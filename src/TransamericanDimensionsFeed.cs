@@ -34,8 +34,15 @@ namespace SyteFen
             {
                 bulkInsertStatus = BulkInsertRecords(FileImportPathAndName);
 
-                //Archive feed
-                ArchiveFile();
+                if (bulkInsertStatus == TaskStatusEnum.Failed)
+                {
+                    TaskStatus = TaskStatusEnum.Failed;
+                }
+                else
+                {
+                    //Archive feed
+                    ArchiveFile();
+                }
             }
             catch (Exception ex)
             {
