@@ -100,6 +100,7 @@ namespace SyteFen
                         catch(Exception exc){
                             ReportStatus(0, "An error occured while trying to process tracking response for Vendor Order Id " + vendorOrder.VendorOrderId.ToString() + " | Internal Order Id " + vendorOrder.InternalOrderId + "  Error: " + exc.ToString());
                             Email.SendErrorEmail(exc, "VendorProcessor", TaskDescription + " - ProcessVendorOrderTrackingUpdate", "An error occurred while trying to process tracking response for Vendor Order Id " + vendorOrder.VendorOrderId.ToString() + " | Internal Order Id " + vendorOrder.InternalOrderId);
+                            bErrorOccurred = true;
                         }
                     }
                 }
@@ -120,10 +121,10 @@ namespace SyteFen
             {
                 if (bErrorOccurred == true)
                 {
-                    if (TaskStatus != TaskStatusEnum.Failed)
+                    if (TaskStatus != TaskStatusEnum.Failed && TaskStatus != TaskStatusEnum.Cancelled)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     else
-                        TaskStatus = TaskStatusEnum.CompletedWithErrors;
+                        TaskStatus = TaskStatus == TaskStatusEnum.Cancelled ? TaskStatusEnum.Cancelled : TaskStatusEnum.Failed;
                 }
                 else
                 {
