@@ -351,7 +351,7 @@ namespace SyteFen
                         }
                     }
                 }
-                while (!String.IsNullOrEmpty(nextCursorString)); // Continue until we reach the end
+                while (!String.IsNullOrEmpty(nextCursorString) && !Worker.CancellationPending); // Continue until we reach the end
             }
             catch (Exception e)
             {
