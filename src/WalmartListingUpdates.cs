@@ -90,7 +90,7 @@ namespace SyteFen
 
                 if (!TaskLastRunDate.HasValue)
                 {
-                    TaskLastRunDate = Convert.ToDateTime("3/23/2016");
+                    TaskLastRunDate = new DateTime(2016, 3, 23);
                 }
 
                 ReportStatus(Constants.TaskProcessingStatusCode.Info, "Processing " + TaskName);
@@ -1136,7 +1136,19 @@ namespace SyteFen
                     }
 
                     string errorMessage = null;
-                    MarketplaceProductClassification marketplaceProductClassification = thirdPartyMarketplaceProductService.GetWalmartMarketplaceClassification(psc.ProductListingId, psc.SalesChannel.MarketplaceId.Value, psc.ProductListing.ProductParentId, psc.ProductListing.EtilizeProductId, psc.ProductListing.EtilizeCategoryId, psc.SourceProductId.Value, out errorMessage);
+                    MarketplaceProductClassification marketplaceProductClassification = null;
+                    try
+                    {
+                        marketplaceProductClassification = thirdPartyMarketplaceProductService.GetWalmartMarketplaceClassification(psc.ProductListingId, psc.SalesChannel.MarketplaceId.Value, psc.ProductListing.ProductParentId, psc.ProductListing.EtilizeProductId, psc.ProductListing.EtilizeCategoryId, psc.SourceProductId.Value, out errorMessage);
+                    }
+                    catch (Exception ex)
+                    {
+                        AddError("An error occured attempting to get MarketplaceClassification for ProductListingId " + psc.ProductListingId.ToString() + ": " + ex.Message);
+                    }
+                    if (!string.IsNullOrEmpty(errorMessage))
+                    {
+                        ReportStatus(Constants.TaskProcessingStatusCode.Info, "MarketplaceClassification issue for ProductListingId " + psc.ProductListingId.ToString() + ": " + errorMessage);
+                    }
 
                     if (marketplaceProductClassification != null)
                     {
@@ -1193,6 +1205,9 @@ namespace SyteFen
             catch(Exception ex)
             {
                 string msg = ex.Message;
+                AddError("An error occured while trying to get the 'Unable to populate Listing details' status reason. Error: " + msg);
+                TaskStatus = BLL.TaskStatusEnum.Failed;
+                throw;
             }
             #endregion
         }
