@@ -63,7 +63,7 @@ namespace SyteFen
                 ProcessSpecificTracking();
 
                 walmartOrders = FetchUnshippedOrdersWithTrackingInfo();
-                if (walmartOrders.Any())
+                if (walmartOrders != null && walmartOrders.Any())
                 {
                     if (_WalmartWebServiceClient == null) _WalmartWebServiceClient = new WalmartWebServiceClient(WalmartApiHost, WalmartConsumerId, WalmartPrivateKey, WalmartConsumerChannelType);
                     if (_WalmartOrderService == null) _WalmartOrderService = new WalmartOrderService(BLL.General.ProcessorUserId);
