@@ -124,8 +124,15 @@ namespace SyteFen
                             string comments = "IT Product Review (" + activity.RequestId.ToString() + ")";
                             int? parentId = null;
 
-                            if (reqDataItms.Any(i => i.DataItemTypeName == "ProductParentId"))
-                                parentId = Convert.ToInt32(reqDataItms.Where(i => i.DataItemTypeName == "ProductParentId").SingleOrDefault().Value);
+                            try
+                            {
+                                if (reqDataItms.Any(i => i.DataItemTypeName == "ProductParentId"))
+                                    parentId = Convert.ToInt32(reqDataItms.Where(i => i.DataItemTypeName == "ProductParentId").SingleOrDefault().Value);
+                            }
+                            catch (Exception parseExc)
+                            {
+                                sErrorMsg = parseExc.Message;
+                            }
 
                             if(parentId != null)
                                 activityComplete = CalvinoWorkflowService.CreateAllMarketplaceOverrides(activity.RequestId, (int)parentId, comments, General.ProcessorUserId, ref sErrorMsg);
@@ -134,7 +141,10 @@ namespace SyteFen
                     }
 
                     if (!string.IsNullOrEmpty(sErrorMsg))
+                    {
                         AddError("An error occured processing Activity " + activity.RequestActivityId.ToString() + ": " + sErrorMsg);
+                        sErrorMsg = null;
+                    }
 
                     if (activityComplete)
                     {
