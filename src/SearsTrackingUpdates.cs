@@ -48,7 +48,7 @@ namespace SyteFen
                 
                 UnshippedSearsOrdersWithTracking = this.FetchUnshippedOrdersWithTrackingInfo();
                 
-                if (UnshippedSearsOrdersWithTracking.Any())
+                if (UnshippedSearsOrdersWithTracking != null && UnshippedSearsOrdersWithTracking.Any())
                 {
                     CreateSearsTrackingRecords(UnshippedSearsOrdersWithTracking);
                 }
