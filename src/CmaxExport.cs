@@ -194,7 +194,7 @@ namespace SyteFen
         private List<spGetCmaxExportData_Result> FetchCmaxExportData()
         {
             this.ReportStatus(0, "Getting Cmax Export Data for " + this.TaskName);
-            List<spGetCmaxExportData_Result> records = null;
+            List<spGetCmaxExportData_Result> records = new List<spGetCmaxExportData_Result>();
             try
             {
                 using (IntegrationRepository repo = new IntegrationRepository())
