@@ -236,7 +236,7 @@ namespace SyteFen
         private List<spGetAmazonFeedvisorExportData_Result> FetchFeedvisorExportData()
         {
             this.ReportStatus(0, "Getting Feedvisor Export Data");
-            List<spGetAmazonFeedvisorExportData_Result> records = null;
+            List<spGetAmazonFeedvisorExportData_Result> records = new List<spGetAmazonFeedvisorExportData_Result>();
             try
             {
                 using (MarketplaceRepository repo = new MarketplaceRepository())
