@@ -61,7 +61,8 @@ namespace SyteFen
                     }
                 }
 
-                ArchiveFile();
+                if (TaskStatus != TaskStatusEnum.Cancelled)
+                    ArchiveFile();
             }
             catch (Exception ex)
             {
@@ -94,7 +95,7 @@ namespace SyteFen
                         TaskStatus = TaskStatusEnum.Completed;
                 }
 
-                if (TaskStatus != TaskStatusEnum.Failed)
+                if (TaskStatus != TaskStatusEnum.Failed && TaskStatus != TaskStatusEnum.Cancelled)
                 {
                     TaskLastRunFileDate = FeedFileDate;
                     TaskLastRunDate = CurrentTaskRunDate;
