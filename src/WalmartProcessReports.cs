@@ -436,7 +436,7 @@ namespace SyteFen
                     }
                 }
 
-                if (TaskStatus != TaskStatusEnum.Failed)
+                if (TaskStatus != TaskStatusEnum.Failed && TaskStatus != TaskStatusEnum.Cancelled)
                 {
                     TaskLastRunFileDate = CurrentTaskRunDate;
                     TaskLastRunDate = CurrentTaskRunDate;
