@@ -32,7 +32,7 @@ namespace SyteFen
 
         public override void DoWork()
         {
-            DateTime startDateTime = TaskLastRunDate == null ? Convert.ToDateTime("3/25/2016 1:00:00 PM ") : TaskLastRunDate.Value;
+            DateTime startDateTime = TaskLastRunDate == null ? new DateTime(2016, 3, 25, 13, 0, 0) : TaskLastRunDate.Value;
             DateTime endDateTime = DateTime.Now;
 
             if (_SearsWebServiceClient == null)
@@ -42,7 +42,7 @@ namespace SyteFen
 
             try
             {
-                if (startDateTime.Day != endDateTime.Day)
+                if (startDateTime.Date != endDateTime.Date)
                 {
                     //get orders for yesterday of updated since date to date
                     FetchOrdersUpdatedSince(startDateTime, endDateTime);
