@@ -28,7 +28,7 @@ namespace SyteFen {
 
         public override void DoWork() {
             CurrentTaskRunDate = DateTime.Now;
-            var lastModifyDate = TaskLastRunDate.HasValue ? TaskLastRunDate.Value : Convert.ToDateTime("3/27/2019 16:30");
+            var lastModifyDate = TaskLastRunDate.HasValue ? TaskLastRunDate.Value : new DateTime(2019, 3, 27, 16, 30, 0);
             var end = DateTime.Now;
             try {
                 SetupTaskAndWebService();
