@@ -254,6 +254,7 @@ namespace SyteFen
             {
                 AddError("An error occured while setting up the web service." +
                     "<br />Error: " + ex.Message);
+                throw;
             }
         }
 
@@ -270,7 +271,12 @@ namespace SyteFen
                 }
                 catch (WebException webEx)
                 {
-                    throw;
+                    var httpResponse = webEx.Response as HttpWebResponse;
+                    if (httpResponse == null || (httpResponse.StatusCode != HttpStatusCode.ServiceUnavailable && (int)httpResponse.StatusCode != 429))
+                        throw;
+
+                    System.Threading.Thread.Sleep(throttledWaitTime);
+                    didWait = true;
                 }
                 catch (Exception ex)
                 {
