@@ -527,6 +527,7 @@ namespace SyteFen.MarketplaceProcessor.Jet
                 buffer = new byte[originalFileStream.Length];
                 originalFileStream.Read(buffer, 0, (int)originalFileStream.Length);
             }
+            File.Delete(tempFile);
 
             using (var zipFileStream = new FileStream(fileName, FileMode.Create))
             {
