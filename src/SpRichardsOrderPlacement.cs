@@ -68,6 +68,7 @@ namespace SyteFen
         public void ProcessFiles()
         {
             string orderId = "";
+            string failedOrderIds = "";
             try
             {
                 List<VendorPurchaseOrder> vendorPurchaseOrders = null;
@@ -105,10 +106,15 @@ namespace SyteFen
                                     _manualOrder.UpdateVendorOrderLineStatus(vendor.VendorPurchaseOrderId, _targetStatus.OrderStatusId);
                                     TaskLastRunFileDate = _fileExport.ExportDate;
                                 }
+                                else
+                                {
+                                    failedOrderIds += (failedOrderIds.Length > 0 ? ", " : "") + orderId;
+                                }
                             }
                         }
                         catch (System.Exception ex)
                         {
+                            failedOrderIds += (failedOrderIds.Length > 0 ? ", " : "") + vendor.OrderId.ToString();
                             AddError("SPRICHARDS: An error occured while ProcessFile for PO "+vendor.PurchaseOrderNo+". Error: " + ex.Message + " InnerException: " + ex.InnerException);
                             TaskStatus = TaskStatusEnum.CompletedWithErrors;
                         }
@@ -129,7 +135,7 @@ namespace SyteFen
 
                     using( VaultDataLayer.Repositories.EmailRepository r = new VaultDataLayer.Repositories.EmailRepository())
                     {
-                        r.SendEmail("VendorError", General.ProcessorEmailAddress, "vendor.alerts@company.example", null, "SPRichards Order Submit Error", "Error for OrderId " + orderId + ": " + ErrorsAsHtml(), General.ProcessorUserId);
+                        r.SendEmail("VendorError", General.ProcessorEmailAddress, "vendor.alerts@company.example", null, "SPRichards Order Submit Error", "Error for OrderId " + failedOrderIds + ": " + ErrorsAsHtml(), General.ProcessorUserId);
                     }
 
                     if (TaskStatus == TaskStatusEnum.Unkown)
