@@ -113,10 +113,10 @@ namespace SyteFen
             {
                 if (bErrorOccurred == true)
                 {
-                    if (TaskStatus != TaskStatusEnum.Failed)
+                    if (TaskStatus != TaskStatusEnum.Failed && TaskStatus != TaskStatusEnum.Cancelled)
                         TaskStatus = TaskStatusEnum.CompletedWithErrors;
                     else
-                        TaskStatus = TaskStatusEnum.CompletedWithErrors;
+                        TaskStatus = TaskStatus == TaskStatusEnum.Cancelled ? TaskStatusEnum.Cancelled : TaskStatusEnum.Failed;
                 }
                 else
                 {
