@@ -19,7 +19,7 @@ namespace SyteFen
             CurrentTaskRunDate = System.DateTime.Now;
 
             if (!TaskLastRunFileDate.HasValue)
-                TaskLastRunFileDate = Convert.ToDateTime("10/1/2015"); // Set the last run date to the date this feed layout was created
+                TaskLastRunFileDate = new DateTime(2015, 10, 1); // Set the last run date to the date this feed layout was created
 
             if (FileIsReadyToBeProcessed())
                 ProcessFeedFile();
@@ -32,9 +32,11 @@ namespace SyteFen
                 if (BulkInsertRecords() == TaskStatusEnum.Completed)
                 {
                     ProcessProductCategoryUpdates();
-                }
 
-                ArchiveFile();
+                    ArchiveFile();
+                }
+                else
+                    TaskStatus = TaskStatusEnum.Failed;
             }
             catch (Exception ex)
             {
