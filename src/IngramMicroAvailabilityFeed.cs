@@ -41,10 +41,12 @@ namespace SyteFen
                 if (BulkInsertRecords() == TaskStatusEnum.Completed)
                 {
                      ProcessAvailabilityUpdates();  
+
+                    //Archive File
+                    ArchiveFile();
                 }
-                
-                //Archive File
-                ArchiveFile();
+                else
+                    TaskStatus = TaskStatusEnum.Failed;
             }
             catch (Exception ex)
             {
