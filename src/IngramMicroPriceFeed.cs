@@ -44,9 +44,14 @@ namespace SyteFen
                     }
 
                     ProcessProductPriceUpdates();
+
+                    ArchiveFile();
+                    DeleteFile(LocalFileImportPath + LocalFileNameZip);
                 }
-                ArchiveFile();
-                DeleteFile(LocalFileImportPath + LocalFileNameZip);
+                else
+                {
+                    TaskStatus = TaskStatusEnum.Failed;
+                }
 
             }
             catch (Exception ex)
@@ -205,7 +210,14 @@ namespace SyteFen
 
                     List<string> errors = new List<string>();
 
-                    productService.CreateNewProduct(newProduct, ref errors);
+                    try
+                    {
+                        productService.CreateNewProduct(newProduct, ref errors);
+                    }
+                    catch (Exception prdcEx)
+                    {
+                        errors.Add("Error creating product " + prdcEx.Message);
+                    }
 
                     if (errors.Any())
                     {
