@@ -28,7 +28,6 @@ namespace SyteFen
 
         public override void ProcessFeedFile()
         {
-            //  Wrap this in a try catch so that the import file will ALWAYS be archived
             try
             {
                 //  Simple! Let's import the flat file...
@@ -37,9 +36,13 @@ namespace SyteFen
                 {
                     //  Process Product Inventory Updates
                     ProcessProductUpdates();
-                }
 
-                ArchiveFile();
+                    ArchiveFile();
+                }
+                else
+                {
+                    TaskStatus = TaskStatusEnum.Failed;
+                }
             }
             catch (Exception exMain)
             {
