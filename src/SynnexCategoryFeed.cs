@@ -22,7 +22,7 @@ namespace SyteFen
 
             if (TaskLastRunFileDate == null)
             {
-                TaskLastRunFileDate = Convert.ToDateTime("10/1/2015");
+                TaskLastRunFileDate = new DateTime(2015, 10, 1);
             }
 
             //  Check File
@@ -53,10 +53,17 @@ namespace SyteFen
                     {
                         ProcessProductCategoryUpdates();
                     }
+                    else
+                    {
+                        TaskStatus = TaskStatusEnum.Failed;
+                    }
                 }
 
                 //  Archive local file
-                ArchiveFile();
+                if (TaskStatus != TaskStatusEnum.Failed)
+                {
+                    ArchiveFile();
+                }
 
                 //  Delete the bulk upload file if it was created.
                 DeleteFile(bulkFileName);
