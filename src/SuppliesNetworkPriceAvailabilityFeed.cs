@@ -28,7 +28,7 @@ namespace SyteFen
 
             if (TaskLastRunFileDate == null)
             {
-                TaskLastRunFileDate = Convert.ToDateTime("4/29/2016");
+                TaskLastRunFileDate = new DateTime(2016, 4, 29);
             }
 
             //  Check File
@@ -74,10 +74,17 @@ namespace SyteFen
                             ProcessNewProducts();
                         }
                     }
+                    else
+                    {
+                        TaskStatus = TaskStatusEnum.Failed;
+                    }
                 }
 
                 //  Archive local file
-                ArchiveFile();
+                if (TaskStatus != TaskStatusEnum.Failed)
+                {
+                    ArchiveFile();
+                }
 
                 //  Delete the bulk upload file if it was created.
                 DeleteFile(bulkFileName);
