@@ -74,12 +74,15 @@ namespace SyteFen
                     {
                         ProcessProductPriceUpdateTaskStatus = ProcessProductPrices();
                     }
+                    else
+                        TaskStatus = TaskStatusEnum.Failed;
 
                 }
                 #endregion
                 #endregion // do work
 
-                ArchiveFile();
+                if (TaskStatus != TaskStatusEnum.Failed)
+                    ArchiveFile();
             }
             catch (Exception ex)
             {
