@@ -49,9 +49,11 @@ namespace SyteFen
                         rcNewProducts = ProcessNewProducts();
                     }
                     rcCategoryInserts = InsertProductCategories();
-                }
 
-                ArchiveFile();
+                    ArchiveFile();
+                }
+                else
+                    TaskStatus = TaskStatusEnum.Failed;
 
             }
 
@@ -213,7 +215,16 @@ namespace SyteFen
                             ReportStatus(0, CurrentCt.ToString() + " Product updates processed");
                         }
                         List<string> calvinoErrors = new List<string>();
-                        if (vps.CreateNewProduct(newProd, ref calvinoErrors) == (int)CalvinoProductService.Status.Error)
+                        int createStatus = (int)CalvinoProductService.Status.Error;
+                        try
+                        {
+                            createStatus = vps.CreateNewProduct(newProd, ref calvinoErrors);
+                        }
+                        catch (Exception exc)
+                        {
+                            calvinoErrors.Add("Error creating product " + exc.Message);
+                        }
+                        if (createStatus == (int)CalvinoProductService.Status.Error)
                         {
                             AddError("Error creating Product for VendorSku " + newProd.VendorSku + ": " + string.Join("<br />", calvinoErrors));
                             rc = TaskStatusEnum.CompletedWithErrors;
