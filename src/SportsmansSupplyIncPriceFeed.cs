@@ -39,9 +39,13 @@ using Email = Calvino.EnterpriseLibrary.Email;
                 if (fileImportStatus == TaskStatusEnum.Completed)
                 {
                     productUpdatesStatus = ProcessProductUpdates();
-                }
 
-                ArchiveFile();
+                    ArchiveFile();
+                }
+                else
+                {
+                    TaskStatus = TaskStatusEnum.Failed;
+                }
             }
             catch (Exception ex)
             {
