@@ -44,9 +44,13 @@ using Email = Calvino.EnterpriseLibrary.Email;
                     productPriceUpdatesStatus = ProcessProductUpdates();
                     newProductStatus = ProcessNewProducts();
                     ProcessMfgMapPriceUpdates();
-                }
 
-                ArchiveFile();
+                    ArchiveFile();
+                }
+                else
+                {
+                    TaskStatus = TaskStatusEnum.Failed;
+                }
             }
             catch (Exception ex)
             {
