@@ -38,9 +38,14 @@ namespace SyteFen
                 {
                     //Process Updates and Inserts from Temp Table
                     processInventoryStatus = ProcessProductUpdates();
+
+                    //Archive feed
+                    ArchiveFile();
                 }
-                //Archive feed
-                ArchiveFile();
+                else
+                {
+                    TaskStatus = TaskStatusEnum.Failed;
+                }
             }
             catch (Exception ex)
             {
