@@ -45,9 +45,14 @@ namespace SyteFen
                     processCategoryStatus = ProcessProductCategoryUpdates();
                     processInventoryStatus = ProcessProductUpdates();
                     processPriceStatus = ProcessNewProducts();
+
+                    //Archive feed
+                    ArchiveFile();
                 }
-                //Archive feed
-                ArchiveFile();
+                else
+                {
+                    TaskStatus = TaskStatusEnum.Failed;
+                }
             }
             catch (Exception ex)
             {
