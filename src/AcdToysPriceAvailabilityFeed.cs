@@ -24,7 +24,7 @@ namespace SyteFen
 
             if (TaskLastRunFileDate == null)
             {
-                TaskLastRunFileDate = System.Convert.ToDateTime("10/1/2015");
+                TaskLastRunFileDate = new System.DateTime(2015, 10, 1);
             }
 
             if (FileIsReadyToBeProcessed())
@@ -45,9 +45,10 @@ namespace SyteFen
                     else
                         ProcessNewProducts();
 
+                    ArchiveFile();
                 }
-
-                ArchiveFile();
+                else
+                    TaskStatus = TaskStatusEnum.Failed;
 
             }
             catch (Exception ex)
