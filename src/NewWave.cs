@@ -292,7 +292,14 @@ namespace SyteFen
                         ReportStatus(0, counter.ToString() + " Product updates processed");
                     }
                     List<String> errors = new List<string>();
-                    ps.CreateNewProduct(rec, ref errors);
+                    try
+                    {
+                        ps.CreateNewProduct(rec, ref errors);
+                    }
+                    catch (Exception ex)
+                    {
+                        errors.Add("Error creating product " + ex.Message);
+                    }
                     if (errors.Any())
                     {
                         StringBuilder strErrors = new StringBuilder();
