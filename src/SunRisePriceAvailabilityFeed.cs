@@ -492,7 +492,14 @@ namespace SyteFen
                     }
 
                     List<string> errors = new List<string>();
-                    pService.CreateNewProduct(newProduct, out errors);
+                    try
+                    {
+                        pService.CreateNewProduct(newProduct, out errors);
+                    }
+                    catch (Exception ex)
+                    {
+                        errors.Add("Error creating product " + ex.Message);
+                    }
                     if (errors.Any())
                     {
                         StringBuilder sb = new StringBuilder();
