@@ -331,7 +331,14 @@ namespace SyteFen
                         this.ReportStatus(0, RecordCount.ToString() + " Product updates processed");
 
                     List<string> errors = new List<string>();
-                    productService.CreateNewProduct(newProduct, out errors);
+                    try
+                    {
+                        productService.CreateNewProduct(newProduct, out errors);
+                    }
+                    catch(Exception ex)
+                    {
+                        errors.Add("Error creating product " + ex.Message);
+                    }
                     if (errors.Any())
                     {
                         StringBuilder sbErrors = new StringBuilder();
