@@ -32,7 +32,7 @@ namespace SyteFen
 
             if (TaskLastRunFileDate == null)
             {
-                TaskLastRunFileDate = Convert.ToDateTime("4/20/1999");
+                TaskLastRunFileDate = new DateTime(1999, 4, 20);
             }
 
             if (FileIsReadyToBeProcessed())
