@@ -293,7 +293,7 @@ INSERT INTO FileUploadWalmartPayment (FileUploadId, PurchaseOrderId, PaymentDate
   (20105, '1796277083023', '2026-12-17', 24.99), (20105, '1796277083023', '2026-12-17', -3.24), (20105, 'DEMO-WM-404', '2026-12-17', 10.00);
 
 
--- issue 22: Rakuten (sales channel 6, which RakutenListingsUpdates names) on this machine's FTP server under /rakuten/
+-- Rakuten (sales channel 6, which RakutenListingsUpdates names) on this machine's FTP server under /rakuten/
 -- (start.sh puts the files of tests/SyteFen.Tests/RakutenFiles there), new products to /NewSku/. Loading this again
 -- takes away what the last run made.
 INSERT IGNORE INTO Marketplace (MarketplaceId, Name) VALUES (22000, 'Rakuten');
@@ -390,7 +390,7 @@ DELETE FROM EtilizeProductImage WHERE productid = 22011;
 INSERT INTO EtilizeProductImage VALUES (22011, 75, 'http://images.example/22011-75.jpg'), (22011, 110, 'http://images.example/22011-110.jpg');
 
 
--- issue 12: the vendor feeds of part 2 (VendorProcessor). The FTP feeds fetch their file from /vendors/ on the FTP server
+-- the vendor feeds of part 2 (VendorProcessor). The FTP feeds fetch their file from /vendors/ on the FTP server
 -- (start.sh puts the sample files of tests/SyteFen.Tests/VendorFiles there); the Notions Marketing feeds fetch theirs by
 -- SFTP from /home/sftpuser/vendors/ (start.sh links it to the FTP server's /home/sftpuser/vendors/) and delete it by FTP.
 -- SpRichardsProductPriceFeed processes its file on days 1 to 14 of the month only.
@@ -435,7 +435,7 @@ WHERE v.Name IN ('NotionsMarketing', 'SpRichards')
 ON DUPLICATE KEY UPDATE QtyAvailable = 9, InventoryDate = '2026-01-01';
 
 
--- issue 19: the Newegg jobs on the consumer (201, RenroTix) and business (19002) sales channels, their API the stand-in's
+-- the Newegg jobs on the consumer (201, RenroTix) and business (19002) sales channels, their API the stand-in's
 -- /newegg (tests/SyteFen.Tests/StandInFiles/*/newegg; the business orders under /newegg/b2b). Orders 19000002 (voided
 -- on Newegg) and 19000003/19000004 (shipped by the vendor, Newegg refuses 19000004's package); listings N19-1001..N19-1003
 -- (N19-1001's price and stock changed, N19-1003 not on Newegg yet); a price and an item feed awaiting their results. The
@@ -523,7 +523,7 @@ INSERT IGNORE INTO VendorOrderPackageItem (VendorOrderPackageItemId, VendorOrder
 INSERT IGNORE INTO MarketplaceVendorCarrierXref VALUES ('Newegg', 19, 'UPSG', 'UPS Ground', 'UPS');
 
 
--- issue 13: the vendor feeds of part 3 (VendorProcessor). The FTP feeds fetch their file from /vendors/ on the FTP server
+-- the vendor feeds of part 3 (VendorProcessor). The FTP feeds fetch their file from /vendors/ on the FTP server
 -- (start.sh puts the sample files of tests/SyteFen.Tests/VendorFiles there); SunrisePriceAvailability downloads its CSV from
 -- the stand-in, and TechDataProductFeed, finding no file in its folder, downloads its zip from the stand-in.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate, LastFileDate)
@@ -573,7 +573,7 @@ WHERE v.Name IN ('Synnex', 'TechData', 'Transamerican')
 ON DUPLICATE KEY UPDATE QtyAvailable = 9, InventoryDate = '2026-01-01';
 
 
--- issue 16: the processor 'SyteFen' mails the queued mails that are due (16001; 16002 is due tomorrow), moves
+-- the processor 'SyteFen' mails the queued mails that are due (16001; 16002 is due tomorrow), moves
 -- workflow request 16001 (product parent 16001) from its initial state to its review, doing IT's activity, scores the
 -- Amazon business order 16001 as a Warm lead (score 5) and exports it for a sales rep to /tmp/sytefen-svc/salesforce/outbound/,
 -- puts the notebook case of product parent 16002 (Etilize product 16002) in its category, and takes the Zendesk tickets of
@@ -658,7 +658,7 @@ VALUES (16011, 'Logitech', 'M185-W16', 1, 7, 1, '097855016001', 2, 1, 1, '2026-1
 REPLACE INTO ProductDescription (ProductId, UnitOfMeasure) VALUES (16011, 'BX'), (16012, 'EA');
 
 
--- issue 17: CnetLeadUpdates (processor MarketplaceProcessor): lead 17001 becomes a CNET customer through ChannelOnline
+-- CnetLeadUpdates (processor MarketplaceProcessor): lead 17001 becomes a CNET customer through ChannelOnline
 -- (the stand-in's /channelonline).
 -- CnetGetDataUpdates: ChannelOnline's salesperson, quote, sales order, its purchase order and customer since the last
 -- run, and QuickBooks' new credit limit of customer C-17001, sent back to ChannelOnline. The sales channel CALVINO B2B.
@@ -767,7 +767,7 @@ DELETE FROM Cart3DOrderItem WHERE Cart3DOrderId = 17001;
 INSERT INTO Cart3DOrderItem (Cart3DOrderId, CatalogId, ItemName) VALUES (17001, 17001, 'Logitech M185 Wireless Mouse'), (17001, 17002, 'USB-C Hub 7-in-1');
 
 
--- issue 14: vendor order submission. VendorProcessor's order jobs, one purchase order (orders 14001-14007) awaiting
+-- vendor order submission. VendorProcessor's order jobs, one purchase order (orders 14001-14007) awaiting
 -- submission for each vendor, its request uploaded to /orders/ on the FTP server (Essendant's by SFTP to sftpuser's home),
 -- and an ACD purchase order (14008) unconfirmed for five hours, which goes to Vendor Issue with a note.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate)
@@ -817,7 +817,7 @@ INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, MfgPar
 SELECT VendorOrderId, '1', CONCAT('SKU-', VendorOrderId), CONCAT('MPN-', VendorOrderId), 2, 18.50, IF(VendorOrderId = 14008, 5, 1)
 FROM VendorOrder WHERE OrderId BETWEEN 14001 AND 14008;
 
--- issue 15: vendor order updates. VendorProcessor's jobs reading the vendors' answers to purchase orders 14011-14017
+-- vendor order updates. VendorProcessor's jobs reading the vendors' answers to purchase orders 14011-14017
 -- (awaiting confirmation): the files of tests/SyteFen.Tests/VendorOrderFiles, which start.sh puts in /orderupdates/ on
 -- the FTP server, in sftpuser's essendant/ (Essendant) and in $SVC/bluestar/asn/ and sor/ (BlueStar's, dropped there).
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate)
@@ -870,7 +870,7 @@ SELECT VendorPurchaseOrderId, OrderId, VendorId, VendorPurchaseOrderId, 'Submitt
 INSERT INTO VendorOrderLine (VendorOrderId, VendorOrderLineNo, VendorSku, MfgPartNo, QtyOrdered, UnitPrice, InternalStatusId)
 SELECT VendorOrderId, '1', CONCAT('SKU-', VendorOrderId), CONCAT('MPN-', VendorOrderId), 2, 18.50, 5 FROM VendorOrder WHERE OrderId BETWEEN 14011 AND 14017;
 
--- issue 12: NewWavePriceAvailability (NewWave.cs) fetches /vendors/newwave.csv, the vendor's CSV, which it rewrites to a bulk file.
+-- NewWavePriceAvailability (NewWave.cs) fetches /vendors/newwave.csv, the vendor's CSV, which it rewrites to a bulk file.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, EntityName, IsFtp, VendorId, LastRunDate, LastFileDate)
 SELECT 12009, 'NewWavePriceAvailability', 'New Wave Price Availability', 'VendorProcessor', 'Local', 'Interval', 60, 1, 1, 'NewWave', 1, VendorId, '2026-01-01', '2026-01-01'
 FROM Vendor WHERE Name = 'NewWave'
@@ -885,7 +885,7 @@ SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
 
 
--- issue 18: the repricer exports (AppEagle, CMAX, Feedvisor) write their files under /tmp/sytefen-svc/repricer/<task>/;
+-- the repricer exports (AppEagle, CMAX, Feedvisor) write their files under /tmp/sytefen-svc/repricer/<task>/;
 -- Feedvisor's goes to /feedvisor/ on this machine's FTP server. The repricers' settings of the Amazon listings 7001,
 -- 6101 and 6104, and of listing 18001 (a keyboard) on eBay (sales channel 10) and Rakuten.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate) VALUES
@@ -926,7 +926,7 @@ INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
 SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
 
--- issue 18: ChannelAdvisorGetOrders and ChannelAdvisorTrackingUpdates call the stand-in's /channeladvisor (the files of
+-- ChannelAdvisorGetOrders and ChannelAdvisorTrackingUpdates call the stand-in's /channeladvisor (the files of
 -- StandInFiles/POST/channeladvisor: order 18301, sold on eBay). For the tracking updates: CA order 18302, whose vendor
 -- shipped its keyboard in one UPS package, and CA order 18303, shipped in two FedEx packages (its rows go to
 -- ChannelAdvisor's order FTP folder, /Orders/ on this machine). PayPalTransactionUpdates: PayPal's settlement report
@@ -972,7 +972,7 @@ UPDATE ChannelAdvisorOrder SET ModifyDate = NOW() WHERE ChannelAdvisorOrderId = 
 INSERT INTO ChannelAdvisorOrderLine (ChannelAdvisorOrderId, LineItemId, Sku, MfgPartNo, Title, Quantity, UnitPrice) VALUES
   (18302, 1830201, '18001', 'K120', 'Logitech Keyboard K120', 1, 14.99), (18303, 1830301, '18001', 'K120', 'Logitech Keyboard K120', 2, 14.99);
 
--- issue 18: WalmartTransactionUpdates and WalmartProductTypeUpdates download ChannelAdvisor's Walmart reports from /vendors/
+-- WalmartTransactionUpdates and WalmartProductTypeUpdates download ChannelAdvisor's Walmart reports from /vendors/
 -- on this machine's FTP server (start.sh puts VendorFiles/CA_Walmart_* there): the sale and commission of Walmart order
 -- 1796277083023, and Walmart's product types of listings 6001 and 5004 on the Walmart sales channel.
 INSERT INTO Task (TaskId, Name, Description, Processor, ServerLocation, Frequency, Minutes, Active, LogTaskRun, IsFtp, LastRunDate, LastFileDate) VALUES
@@ -993,7 +993,7 @@ INSERT INTO TaskParameter (TaskId, ParameterId, ParamValue)
 SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter p ON p.ParamName = d.ParamName
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
 
--- issue 18: ChannelAdvisorListingAllUpdates writes the eBay listings (sales channel 10, listed through ChannelAdvisor)
+-- ChannelAdvisorListingAllUpdates writes the eBay listings (sales channel 10, listed through ChannelAdvisor)
 -- changed since its last file date into its listing file and sends it to /Inventory/ on this machine's FTP server: the
 -- keyboard 18001, whose eBay category comes from its Etilize category, with its price on Walmart (sales channel 1).
 INSERT INTO Marketplace (MarketplaceId, Name) SELECT 18001, 'eBay' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Marketplace WHERE Name = 'eBay');
@@ -1019,7 +1019,7 @@ SELECT d.TaskId, p.ParameterId, d.ParamValue FROM DemoParameter d JOIN Parameter
 ON DUPLICATE KEY UPDATE ParamValue = VALUES(ParamValue);
 
 
--- issue 20: the Jet jobs (MarketplaceProcessor). Jet's API is the stand-in's /jet (src/3P.Config; its answers in
+-- the Jet jobs (MarketplaceProcessor). Jet's API is the stand-in's /jet (src/3P.Config; its answers in
 -- tests/SyteFen.Tests/StandInFiles/*/jet). The Jet sales channel; a mouse (listing 20505, with vendor stock and a UPC)
 -- that JetListingAllUpdates lists on Jet, and a listing 20506 on Jet that Jet's status report says is archived;
 -- Jet order JET-20504 (internal order 20504) whose vendor shipped it by UPS; return RET20502 and the refund of order
@@ -1073,7 +1073,7 @@ INSERT INTO JetRefund (JetRefundId, merchant_order_id, alt_refund_id, refund_sta
 INSERT INTO JetRefundItem (JetRefundId, order_item_id, alt_order_item_id, order_return_refund_qty, refund_reason, refund_feedback, principal, tax, shipping_cost, shipping_tax, CreatedDate, ModifiedDate)
   VALUES (20503, 'OI-20503-1', '20503', 1, 'damaged', 'item damaged', 12.5, 1, 0, 0, NOW(), NOW());
 
--- issue 21: the Sears jobs (MarketplaceProcessor). Sears' seller API is the stand-in's /sears (src/3P.Config; its
+-- the Sears jobs (MarketplaceProcessor). Sears' seller API is the stand-in's /sears (src/3P.Config; its
 -- answers in tests/SyteFen.Tests/StandInFiles/*/sears). The marketplace Sears and its sales channel, where the mouse of
 -- listing 20505 is new and the keyboard of listing 20506 has a price and stock to update; PO 20512 (internal order 20512)
 -- of the mouse, whose vendor shipped it by UPS; a pricing feed PRC-20531 that Sears' processing report says refused
@@ -1117,7 +1117,7 @@ INSERT INTO SearsFeed (FeedType, DocumentId, Status, SubmissionDate, RecordAccep
   ('Pricing', 'PRC-20531', 'Submitted', NOW(), NULL, NOW(), 1), ('ContentMatching', 'CM-20533', 'Processed', NOW(), 2, NOW(), 1);
 
 
--- issue 23: the web store (3dCart, the stand-in's /3dcart) and Signifyd (/signifyd): 3dCartGetOrders, 3dCartTrackingUpdates,
+-- the web store (3dCart, the stand-in's /3dcart) and Signifyd (/signifyd): 3dCartGetOrders, 3dCartTrackingUpdates,
 -- 3dCartDataMaintenance, SignifydPerformCaseUpdates. The store has new order 23101 (listing 23301, keyboard K-23) for customer
 -- 23201, whose sales rep is user 23001; order 23111 is in process and its vendor shipped it; its Signifyd case awaits
 -- submission, and case 23502 of order 23112 is under review (Signifyd has declined it); listing 23301's SearchSpring product

@@ -1231,7 +1231,7 @@ CREATE TABLE IF NOT EXISTS VendorInvoice (
   ModifyUser INT NOT NULL
 );
 
--- issue 22: Rakuten and Flxpoint
+-- Rakuten and Flxpoint
 -- The Rakuten orders of the order files and their lines; the payments report's rows, staged as the file has them.
 CREATE TABLE IF NOT EXISTS RakutenOrder (
   RakutenOrderId INT AUTO_INCREMENT PRIMARY KEY,
@@ -1338,7 +1338,7 @@ CREATE TABLE IF NOT EXISTS EtilizeProductImage (
   url VARCHAR(500) NOT NULL
 );
 
--- issue 12
+-- vendor feeds, part 2
 INSERT IGNORE INTO Vendor (VendorId, Name) VALUES
   (12001, 'NotionsMarketing'), (12002, 'ScanSource'), (12003, 'SpRichards'), (12004, 'SportsmansSupplyInc');
 
@@ -1362,7 +1362,7 @@ SELECT VendorPartNo AS VendorSku, MfgName, MfgPartNo, Description, CAST(NULL AS 
        CAST(NULL AS CHAR(255)) AS Category, Cost, Qty AS QtyAvailable
 FROM ScanSourcePriceAvailabilityImport;
 
--- issue 19
+-- Newegg
 -- Newegg's orders (OrderStatus: 0 Unshipped, 1 Partially Shipped, 2 Shipped, 3 Invoiced, 4 Voided).
 CREATE TABLE IF NOT EXISTS NeweggOrder (
   NeweggOrderId VARCHAR(50) PRIMARY KEY,
@@ -1441,7 +1441,7 @@ CREATE TABLE IF NOT EXISTS NeweggInventoryReport (
 -- A flag the data provider reads as a boolean (TINYINT(1)).
 CREATE FUNCTION IF NOT EXISTS AsBool(b INT) RETURNS TINYINT(1) DETERMINISTIC RETURN b <> 0;
 
--- issue 13
+-- vendor feeds, part 3
 INSERT IGNORE INTO Vendor (VendorId, Name) VALUES
   (13001, 'SunRise'), (13002, 'SuppliesNetwork'), (13003, 'Synnex'), (13004, 'TechData'), (13005, 'Transamerican'), (13006, 'Wynit');
 
@@ -1499,7 +1499,7 @@ CREATE OR REPLACE VIEW SynnexPriceAvailability AS
 SELECT VendorSku, MfgName, MfgPartNo, Description, UpcCode AS Upc, CategoryCode, CategoryCode AS Category, UnitCost AS Cost, QtyAvail AS QtyAvailable
 FROM SynnexPriceAvailabilityImport;
 
--- issue 16
+-- the SyteFen processor's jobs: workflow, mails, leads, tickets and the catalog
 -- Workflow: a request leaves its initial state for the next one, where an action waits for the state's activities
 -- (those of an activity type marked SyteFen are done by the processor).
 CREATE TABLE IF NOT EXISTS WorkflowStatus (
@@ -1754,7 +1754,7 @@ CREATE TABLE IF NOT EXISTS VendorUnitOfMeasureRule (
   PRIMARY KEY (VendorId, VendorUnitOfMeasure, ProductUnitOfMeasureId)
 );
 
--- issue 17
+-- TestFreaks, CNET leads and scheduled exports
 -- The web store's order items: the store's catalog id of the product sold.
 CREATE TABLE IF NOT EXISTS Cart3DOrderItem (
   Cart3DOrderItemId INT AUTO_INCREMENT PRIMARY KEY,
@@ -1933,7 +1933,7 @@ CREATE TABLE IF NOT EXISTS CnetConfigurationIssue (
   ReportDate DATETIME NOT NULL
 );
 
--- issue 14
+-- vendor orders
 INSERT IGNORE INTO Vendor (VendorId, Name) VALUES (14005, 'NewWave');
 
 -- The lines of a vendor order, each in an OrderStatus of its own
@@ -1969,7 +1969,7 @@ SELECT VendorSku, VendorName AS MfgName, Item AS MfgPartNo, Description1 AS Desc
        SellPrice AS Cost, Quantity AS QtyAvailable
 FROM NewWavePriceAvailabilityImport;
 
--- issue 18
+-- repricers, shopping feeds and ChannelAdvisor
 -- The repricers' settings of a sales channel's listing (AppEagle, CMAX, Feedvisor): its floor and ceiling prices, the
 -- price set by hand, the repricer's strategy (CMAX: repricing model) and whether the repricer manages it.
 CREATE TABLE IF NOT EXISTS ProductListingRepricer (
@@ -2068,7 +2068,7 @@ INSERT INTO ProductListingStatusReason (Description) SELECT 'Excluded – Market
 WHERE NOT EXISTS (SELECT 1 FROM ProductListingStatusReason WHERE Description = 'Excluded – Marketplace Removed Listing');
 
 
--- issue 20
+-- Jet
 -- Jet: the orders and their items as Jet's API gives them (merchant_sku: the product listing's id), with the company's
 -- order and order lines; the returns (the items asked back, and the merchant's answer), the refunds; and the reasons a
 -- sales channel gave for refusing a listing.
@@ -2194,7 +2194,7 @@ CREATE TABLE IF NOT EXISTS ProductListingSalesChannelReject (
   ModifyUser INT NOT NULL
 );
 
--- issue 21
+-- Sears
 -- Sears: the purchase orders and their lines as Sears gives them (a line's ItemId: the product listing), with the
 -- company's order; the feeds sent to Sears and what its processing reports said of them.
 CREATE TABLE IF NOT EXISTS SearsOrder (
@@ -2248,7 +2248,7 @@ CREATE TABLE IF NOT EXISTS SearsFeedError (
   FOREIGN KEY (SearsFeedId) REFERENCES SearsFeed (SearsFeedId)
 );
 
--- issue 23
+-- 3dCart and Signifyd
 -- The web store's order lines, its orders' Signifyd fraud cases, and its listings as the site search shows them.
 CREATE TABLE IF NOT EXISTS Cart3DOrderLine (
   Cart3DOrderLineId INT AUTO_INCREMENT PRIMARY KEY,

@@ -80,7 +80,7 @@ namespace VaultDataLayer.Models
 
         #endregion
 
-        #region Vendor purchase orders (issue 14)
+        #region Vendor purchase orders
 
         /// <summary>
         /// The purchase orders in the status (its description), with their vendor.

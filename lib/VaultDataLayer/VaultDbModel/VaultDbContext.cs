@@ -89,15 +89,15 @@ namespace VaultDbModel
         public DbSet<AmazonSettlementTransactionNew> AmazonSettlementTransactions { get; set; }
         public DbSet<OrderAddress> OrderAddresses { get; set; }
         public DbSet<OrderAdjustmentShipment> OrderAdjustmentShipments { get; set; }
-        // issue 22
+        // Rakuten and Flxpoint
         public DbSet<RakutenOrder> RakutenOrders { get; set; }
         public DbSet<RakutenOrderLine> RakutenOrderLines { get; set; }
         public DbSet<FlxpointFeedSetting> FlxpointFeedSettings { get; set; }
         public DbSet<FlxpointProduct> FlxpointProducts { get; set; }
-        // issue 19
+        // Newegg
         public DbSet<NeweggOrder> NeweggOrders { get; set; }
         public DbSet<NeweggFeed> NeweggFeeds { get; set; }
-        // issue 16
+        // the SyteFen processor's jobs
         public DbSet<OrderLead> OrderLeads { get; set; }
         public DbSet<vwOrderLineItem> vwOrderLineItems { get; set; }
         public DbSet<VendorOrderLine> VendorOrderLines { get; set; }
@@ -106,19 +106,19 @@ namespace VaultDbModel
         public DbSet<Product> Products { get; set; }
         public DbSet<ProductParent> ProductParents { get; set; }
         public DbSet<ProductStatus> ProductStatuses { get; set; }
-        // issue 17
+        // TestFreaks, CNET and scheduled exports
         public DbSet<ProductTestFreaksRating> ProductTestFreaksRatings { get; set; }
         public DbSet<ScheduledExport> ScheduledExports { get; set; }
         public DbSet<ProductParentAttribute> ProductParentAttributes { get; set; }
         public DbSet<CnetDocument> CnetDocuments { get; set; }
-        // issue 14
+        // vendor orders
         public DbSet<VendorAccount> VendorAccounts { get; set; }
         public DbSet<OrderStatus> OrderStatuses { get; set; }
-        // issue 18
+        // shopping feeds and ChannelAdvisor
         public DbSet<ProductListingShoppingFeed> ProductListingShoppingFeeds { get; set; }
         public DbSet<ChannelAdvisorOrder> ChannelAdvisorOrders { get; set; }
         public DbSet<EbayTransaction> EbayTransactions { get; set; }
-        // issue 20
+        // Jet
         public DbSet<JetOrder> JetOrders { get; set; }
         public DbSet<JetOrderItem> JetOrderItems { get; set; }
         public DbSet<JetReturn> JetReturns { get; set; }
@@ -127,12 +127,12 @@ namespace VaultDbModel
         public DbSet<JetRefund> JetRefunds { get; set; }
         public DbSet<JetRefundItem> JetRefundItems { get; set; }
         public DbSet<ProductListingSalesChannelReject> ProductListingSalesChannelRejects { get; set; }
-        // issue 21
+        // Sears
         public DbSet<SearsOrder> SearsOrders { get; set; }
         public DbSet<SearsFeed> SearsFeeds { get; set; }
         // the Jet jobs' name of ProductListingStatuses
         public IQueryable<ProductListingStatus> ProductListingStatus { get { return ProductListingStatuses; } }
-        // issue 23
+        // 3dCart and Signifyd
         public DbSet<Cart3DOrderLine> Cart3DOrderLines { get; set; }
         public DbSet<Cart3DOrderSignifydCase> Cart3DOrderSignifydCases { get; set; }
         public DbSet<SearchSpringProduct> SearchSpringProducts { get; set; }
@@ -149,7 +149,7 @@ namespace VaultDbModel
                 new MySqlParameter("@vendorId", vendorId));
         }
 
-        #region Jet (issue 20)
+        #region Jet
 
         /// <summary>
         /// Lists on the Jet sales channel, as New, the active product listings with a UPC that it lacks, then brings its
