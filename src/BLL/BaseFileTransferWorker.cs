@@ -359,7 +359,7 @@ namespace SyteFen.BLL
                     UserName = FtpUserId,
                     Password = FtpPassword,
                     PortNumber = int.Parse(FtpPort),
-                    GiveUpSecurityAndAcceptAnySshHostKey = true
+                    SshHostKeyPolicy = SshHostKeyPolicy.AcceptNew
                 };
                 using (Session session = new Session())
                 {
@@ -650,7 +650,7 @@ namespace SyteFen.BLL
                 UserName = FtpUserId,
                 Password = FtpPassword,
                 PortNumber = int.Parse(FtpPort),
-                GiveUpSecurityAndAcceptAnySshHostKey = true
+                SshHostKeyPolicy = SshHostKeyPolicy.AcceptNew
             };
 
 

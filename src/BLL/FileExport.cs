@@ -533,7 +533,7 @@ namespace SyteFen.BLL
                     UserName = FtpUserId,
                     Password = FtpPassword,
                     PortNumber = int.Parse(FtpPort),
-                    GiveUpSecurityAndAcceptAnySshHostKey = true,
+                    SshHostKeyPolicy = SshHostKeyPolicy.AcceptNew,
                 };
                 String localFilePath = ExportFilePath;
                 String vendorServerRemoteFilePath = FtpFilePath;

@@ -1,6 +1,6 @@
 // Stand-in for the WinSCP .NET assembly (it drives winscp.exe, which does not run here): the members the program
 // calls, for the SFTP protocol, handed on to SSH.NET, and uploads over FTP, handed on to FtpWebRequest (plain FTP: the
-// FTPS options are taken and not applied, as this machine's FTP server has no TLS).
+// FTPS options are taken and not applied, as this machine's FTP server has no TLS). SSH host keys are kept per user.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -30,6 +30,12 @@ namespace WinSCP
         Automatic
     }
 
+    public enum SshHostKeyPolicy
+    {
+        Check,
+        AcceptNew
+    }
+
     public enum TransferResumeSupportState
     {
         Default,
@@ -43,7 +49,7 @@ namespace WinSCP
         public int PortNumber { get; set; }
         public string UserName { get; set; }
         public string Password { get; set; }
-        public bool GiveUpSecurityAndAcceptAnySshHostKey { get; set; }
+        public SshHostKeyPolicy SshHostKeyPolicy { get; set; }
         public FtpSecure FtpSecure { get; set; }
         public string TlsHostCertificateFingerprint { get; set; }
     }
@@ -107,6 +113,7 @@ namespace WinSCP
                 return;
             }
             client = new SftpClient(sessionOptions.HostName, sessionOptions.PortNumber, sessionOptions.UserName, sessionOptions.Password);
+            client.HostKeyReceived += (sender, e) => e.CanTrust = TrustHostKey(sessionOptions, e.HostKeyName + " " + e.FingerPrintSHA256);
             client.Connect();
         }
 
@@ -201,6 +208,22 @@ namespace WinSCP
         {
             Close();
             if (client != null) client.Dispose();
+        }
+
+        /// <summary>
+        /// A host's key is trusted when it is the one kept for that host and port; a host with no kept key has its key
+        /// kept and trusted under AcceptNew only.
+        /// </summary>
+        private static bool TrustHostKey(SessionOptions options, string hostKey)
+        {
+            string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "WinSCP", "HostKeys.txt");
+            string host = options.HostName + ":" + options.PortNumber + " ";
+            string kept = File.Exists(file) ? File.ReadLines(file).FirstOrDefault(l => l.StartsWith(host)) : null;
+            if (kept != null) return kept == host + hostKey;
+            if (options.SshHostKeyPolicy != SshHostKeyPolicy.AcceptNew) return false;
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.AppendAllText(file, host + hostKey + Environment.NewLine);
+            return true;
         }
 
         private static bool IsFolder(string path)
