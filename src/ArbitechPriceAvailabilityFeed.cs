@@ -56,8 +56,11 @@ namespace SyteFen
           // If we were able to create the bulk file on the database server, then attempt performing the bulk insert
           if (bulkInsertTask == TaskStatusEnum.Completed || bulkInsertTask == TaskStatusEnum.CompletedWithErrors)
           {
-            BulkInsertRecords(localFilePath);
-          
+            bulkInsertTask = BulkInsertRecords(localFilePath);
+          }
+
+          if (bulkInsertTask == TaskStatusEnum.Completed || bulkInsertTask == TaskStatusEnum.CompletedWithErrors)
+          {
             processCategoryUpdatesTasks = ProcessProductCategoryUpdates();
             processItemUpdatesTasks = ProcessProductUpdates();
             
@@ -66,9 +69,13 @@ namespace SyteFen
             else
               processNewItemsTasks = ProcessNewProducts();
 
+            ArchiveFile();
+          }
+          else
+          {
+            TaskStatus = TaskStatusEnum.Failed;
           }
           
-          ArchiveFile();
           DeleteFile(bulkFileName);
         }
         catch (Exception ex)
@@ -366,11 +373,16 @@ namespace SyteFen
           }// end using
 
         }
+        else
+        {
+          return TaskStatusEnum.Failed;
+        }
 
       }
       catch (Exception ex)
       {
           AddError("Error creating Sun Rise Bulk File: " + ex.Message);
+          return TaskStatusEnum.Failed;
       }
 
       return TaskStatusEnum.Completed;
@@ -406,7 +418,8 @@ namespace SyteFen
             sb.Append("InventoryBackorder" + delimiter);
             sb.Append("InventoryBackorderDate");
 
-            fileExport.CreateFile(sb.ToString());
+            if (!fileExport.CreateFile(sb.ToString()))
+              throw new Exception("Unable to create " + fileExport.ExportFilePathAndName);
 
         }
         catch (Exception ex)

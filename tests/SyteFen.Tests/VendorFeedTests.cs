@@ -91,6 +91,27 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void ArbitechPriceAvailabilityFeedFailsAndKeepsItsFileWhenItsBulkFileCannotBeCreated()
+        {
+            string ftpFolder = "/feedtests/ArbitechPriceAvailabilityFeed/";
+            Directory.CreateDirectory(FtpRoot + ftpFolder);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VendorFiles", "arbitech.csv"), FtpRoot + ftpFolder + "arbitech.csv", true);
+            string localFolder = Path.Combine(Path.GetTempPath(), "sytefen-feedtests", "ArbitechPriceAvailabilityFeed") + "/";
+            if (Directory.Exists(localFolder))
+                Directory.Delete(localFolder, true);
+            // folders hold the bulk file's name for this minute and the next two
+            for (int minute = 0; minute < 3; minute++)
+                Directory.CreateDirectory(localFolder + "Bulk_Arbitech_Pricing_" + DateTime.Now.AddMinutes(minute).ToString("yyyyMMdd_HHmm") + ".txt");
+            var worker = db.CreateWorker("ArbitechPriceAvailabilityFeed", 2, true, "FtpUrl", "127.0.0.1:2121", "FtpUserId", "ftpuser", "FtpPassword", "ftppass",
+                "FtpFilePath", ftpFolder, "FtpFileName", "arbitech.csv", "LocalFilePath", localFolder, "LocalFileName", "arbitech.csv");
+            worker.Process();
+
+            Assert.Equal(TaskStatusEnum.Failed, worker.TaskStatus);
+            Assert.Null(worker.TaskLastRunFileDate);
+            Assert.True(File.Exists(localFolder + "arbitech.csv"));
+        }
+
+        [Fact]
         public void AsiPriceAvailabilityFeedZeroesStockItsFileNoLongerLists()
         {
             db.Scalar("DELETE FROM VendorProduct WHERE VendorId = 3");
