@@ -61,6 +61,11 @@ namespace SyteFen
                         ProcessNewProducts();
                     }
                 }
+
+                if (createBulkFile == TaskStatusEnum.Failed || bulkInsertAvailibilityRecords == TaskStatusEnum.Failed)
+                {
+                    TaskStatus = TaskStatusEnum.Failed;
+                }
             }
             catch (System.Exception ex)
             {
@@ -125,7 +130,8 @@ namespace SyteFen
                 sb.Append("Cost" + delimeter); 
                 sb.Append("Qty");
 
-                fileExport.CreateFile(sb.ToString());
+                if (!fileExport.CreateFile(sb.ToString()))
+                    throw new System.Exception("Unable to create " + fileExport.ExportFilePathAndName);
             }
             catch (System.Exception ex)
             {
@@ -223,10 +229,15 @@ namespace SyteFen
 
                     }
                 }
+                else
+                {
+                    return TaskStatusEnum.Failed;
+                }
             }
             catch (Exception ex)
             {
                 AddError("Error creating Scan Source Bulk File: " + ex.Message);
+                return TaskStatusEnum.Failed;
             }
 
             return TaskStatusEnum.Completed;

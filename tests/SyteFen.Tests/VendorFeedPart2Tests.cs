@@ -166,6 +166,20 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void ScanSourcePriceAvailabilityFailsAndKeepsItsFileDateWhenItsBulkFileCannotBeCreated()
+        {
+            var worker = Feed("ScanSourcePriceAvailability", "ScanSource", "scansource.csv");
+            DateTime? lastFileDate = worker.TaskLastRunFileDate;
+            // folders hold the bulk file's name for this minute and the next two
+            for (int minute = 0; minute < 3; minute++)
+                Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sytefen-feedtests", "ScanSourcePriceAvailability") + "/Bulk_ScanSource_Pricing_" + DateTime.Now.AddMinutes(minute).ToString("yyyyMMdd_HHmm") + ".txt");
+            worker.Process();
+
+            Assert.Equal(TaskStatusEnum.Failed, worker.TaskStatus);
+            Assert.Equal(lastFileDate, worker.TaskLastRunFileDate);
+        }
+
+        [Fact]
         public void NotionsMarketingPriceAvailabilityFeedZeroesTheStockThatAFullFileDoesNotListButNotADelta()
         {
             foreach (string file in new[] { "price_qty.txt", "price_qty_delta.txt" })
