@@ -91,8 +91,15 @@ namespace SyteFen
                     }
                 }
 
-                // move the file to Archive            
-                ArchiveFile();
+                if (statusBulkFileCreation == TaskStatusEnum.Failed || statusBulkInsert == TaskStatusEnum.Failed)
+                {
+                    TaskStatus = TaskStatusEnum.Failed;
+                }
+                else
+                {
+                    // move the file to Archive            
+                    ArchiveFile();
+                }
 
                 // Delete the local file in the CVS directory.
                 DeleteFile(sourceFileName);
@@ -125,7 +132,7 @@ namespace SyteFen
 
                 if (TaskStatus != TaskStatusEnum.Failed)
                 {
-                    TaskLastRunDate = CurrentTaskRunDate;
+                    TaskLastRunFileDate = CurrentTaskRunDate;
                 }
 
                 TaskLastRunDate = CurrentTaskRunDate;
@@ -190,7 +197,10 @@ namespace SyteFen
                 sbColumnNames.Append("DOTColor" + delimiter);
                 sbColumnNames.Append("HiResImg");
 
-                fileExport.CreateFile(sbColumnNames.ToString());
+                if (!fileExport.CreateFile(sbColumnNames.ToString()))
+                {
+                    throw new Exception("Unable to create " + fileExport.ExportFilePathAndName);
+                }
             }
             catch (Exception ex)
             {
@@ -282,10 +292,15 @@ namespace SyteFen
                         }
                     }
                 }
+                else
+                {
+                    return TaskStatusEnum.Failed;
+                }
             }
             catch (Exception ex)
             {
                 this.AddError("Error creating Sun Rise Bulk File: " + ex.Message);
+                return TaskStatusEnum.Failed;
             }
 
             return TaskStatusEnum.Completed;

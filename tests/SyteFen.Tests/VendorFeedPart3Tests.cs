@@ -68,6 +68,28 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void SunrisePriceAvailabilityFailsWhenItsBulkFileCannotBeCreatedAndRecordsTheFileDateOnceItCompletes()
+        {
+            string folder = LocalFolder("SunrisePriceAvailability");
+            // folders hold the bulk file's name for this minute and the next two
+            for (int minute = 0; minute < 3; minute++)
+                Directory.CreateDirectory(folder + "Bulk_SunRise_Pricing__" + DateTime.Now.AddMinutes(minute).ToString("yyyyMMdd_HHmm") + ".txt");
+            var worker = db.CreateWorker("SunrisePriceAvailability", SUNRISE, false, "HttpFileUrl", "http://127.0.0.1:8091/sunrise/sunrise.csv",
+                "LocalFileImportPath", folder, "LocalFileName", "sunrise.csv");
+            worker.Process();
+
+            Assert.Equal(TaskStatusEnum.Failed, worker.TaskStatus);
+            Assert.Null(worker.TaskLastRunFileDate);
+
+            foreach (string taken in Directory.GetDirectories(folder, "Bulk_SunRise_Pricing_*"))
+                Directory.Delete(taken);
+            worker.Process();
+
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.NotNull(worker.TaskLastRunFileDate);
+        }
+
+        [Fact]
         public void SuppliesNetworkPriceAvailabilityFeedLoadsTheRowsThatParseWithTheirDimensionsCapped()
         {
             feeds.RunFeed("SuppliesNetworkPriceAvailabilityFeed", SUPPLIES_NETWORK, "suppliesnetwork.csv");
