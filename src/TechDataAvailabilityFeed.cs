@@ -49,9 +49,16 @@ namespace SyteFen
 
                         ClearPreviousVendorInventory(statusProcessProductInventoryUpdates);
                     }
+                    else
+                    {
+                        TaskStatus = TaskStatusEnum.Failed;
+                    }
                 }
 
-                ArchiveFile();
+                if (TaskStatus != TaskStatusEnum.Failed && TaskStatus != TaskStatusEnum.Cancelled)
+                {
+                    ArchiveFile();
+                }
 
             }
             catch (Exception Ex)
@@ -79,14 +86,17 @@ namespace SyteFen
                 }
                 else
                 {
-                    TaskStatus = OverallTaskStatus(statusImportAvailability, statusProcessProductInventoryUpdates);
+                    if (TaskStatus == TaskStatusEnum.Unkown)
+                    {
+                        TaskStatus = OverallTaskStatus(statusImportAvailability, statusProcessProductInventoryUpdates);
+                    }
                     if (TaskStatus == TaskStatusEnum.Unkown)
                     {
                         TaskStatus = TaskStatusEnum.Completed;
                     }
                 }
 
-                if (TaskStatus != TaskStatusEnum.Failed)
+                if (TaskStatus != TaskStatusEnum.Failed && TaskStatus != TaskStatusEnum.Cancelled)
                 {
                     TaskLastRunFileDate = FeedFileDate;
                     TaskLastRunDate = CurrentTaskRunDate;
