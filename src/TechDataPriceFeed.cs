@@ -81,7 +81,7 @@ namespace SyteFen
                 #endregion
                 #endregion // do work
 
-                if (TaskStatus != TaskStatusEnum.Failed)
+                if (TaskStatus != TaskStatusEnum.Failed && TaskStatus != TaskStatusEnum.Cancelled)
                     ArchiveFile();
             }
             catch (Exception ex)
@@ -111,7 +111,8 @@ namespace SyteFen
                 }
                 else
                 {
-                    TaskStatus = OverallTaskStatus(BulkInsertTaskStatus, ProcessProductPriceUpdateTaskStatus);
+                    if (TaskStatus == TaskStatusEnum.Unkown)
+                        TaskStatus = OverallTaskStatus(BulkInsertTaskStatus, ProcessProductPriceUpdateTaskStatus);
 
                     if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
@@ -120,7 +121,7 @@ namespace SyteFen
                 #endregion
 
                 #region update task run times if the task actually did something
-                if (TaskStatus != TaskStatusEnum.Failed)
+                if (TaskStatus != TaskStatusEnum.Failed && TaskStatus != TaskStatusEnum.Cancelled)
                 {
                     TaskLastRunFileDate = this.FeedFileDate;
                     TaskLastRunDate = this.CurrentTaskRunDate;
