@@ -133,12 +133,15 @@ namespace SyteFen
                             ProcessNewProductsTaskStatus = ProcessNewProducts();
                         }
                     }
+                    else
+                        TaskStatus = TaskStatusEnum.Failed;
 
                 }
                 #endregion
                 #endregion // do work
 
-                ArchiveFile();
+                if (TaskStatus != TaskStatusEnum.Failed && TaskStatus != TaskStatusEnum.Cancelled)
+                    ArchiveFile();
             }
             catch (Exception ex)
             {
@@ -167,7 +170,8 @@ namespace SyteFen
                 }
                 else
                 {
-                    TaskStatus = OverallTaskStatus(BulkInsertTaskStatus, ProcessCategoryTaskStatus, ProcessProductUpdatesTaskStatus, ProcessNewProductsTaskStatus);
+                    if (TaskStatus == TaskStatusEnum.Unkown)
+                        TaskStatus = OverallTaskStatus(BulkInsertTaskStatus, ProcessCategoryTaskStatus, ProcessProductUpdatesTaskStatus, ProcessNewProductsTaskStatus);
 
                     if (TaskStatus == TaskStatusEnum.Unkown)
                         TaskStatus = TaskStatusEnum.Completed;
@@ -176,7 +180,7 @@ namespace SyteFen
                 #endregion
 
                 #region update task run times if the task actually did something
-                if (TaskStatus != TaskStatusEnum.Failed)
+                if (TaskStatus != TaskStatusEnum.Failed && TaskStatus != TaskStatusEnum.Cancelled)
                 {
                     TaskLastRunFileDate = this.FeedFileDate;
                     TaskLastRunDate = this.CurrentTaskRunDate;
