@@ -48,6 +48,22 @@ namespace SyteFen.Tests
             return feeds.Scalar("SELECT " + column + " FROM VendorProduct WHERE VendorId = @vendorId AND VendorSku = '" + vendorSku + "'", vendorId);
         }
 
+        private static readonly DateTime LastFileDate = new DateTime(2000, 1, 1);
+
+        /// <summary>
+        /// The task's worker on a local folder that holds the sample as fileName (nothing when sampleFile is null), its last
+        /// file date LastFileDate.
+        /// </summary>
+        private BaseWorker LocalFeed(string taskName, string sampleFile, string fileName)
+        {
+            string folder = LocalFolder(taskName);
+            if (sampleFile != null)
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VendorFiles", sampleFile), folder + fileName);
+            var worker = db.CreateWorker(taskName, TECHDATA, false, "LocalFileImportPath", folder, "LocalFileName", fileName);
+            worker.TaskLastRunFileDate = LastFileDate;
+            return worker;
+        }
+
         [Fact]
         public void SunrisePriceAvailabilityDownloadsTheCsvAndLoadsItsDecodedRows()
         {
@@ -132,12 +148,40 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void TechDataAvailabilityFeedLeavesTheFileAndItsDateToTheNextRunWhenCancelledOrItsImportFails()
+        {
+            var cancelled = LocalFeed("TechDataAvailabilityFeed", "availability.txt", "availability.txt");
+            cancelled.bgWorker.CancelAsync();
+            cancelled.Process();
+            Assert.Equal(TaskStatusEnum.Cancelled, cancelled.TaskStatus);
+            Assert.Equal(LastFileDate, cancelled.TaskLastRunFileDate);
+            Assert.True(File.Exists(cancelled.TaskParams["LocalFileImportPath"] + "availability.txt"));
+
+            var failed = LocalFeed("TechDataAvailabilityFeed", null, "availability.txt");
+            failed.ForceRun = true;
+            failed.Process();
+            Assert.Equal(TaskStatusEnum.Failed, failed.TaskStatus);
+            Assert.Equal(LastFileDate, failed.TaskLastRunFileDate);
+        }
+
+        [Fact]
         public void TechDataPriceFeedPricesKnownProducts()
         {
             AddKnownProducts(TECHDATA);
             feeds.RunFeed("TechDataPriceFeed", TECHDATA, "price.txt", true);
             Assert.Equal(17.25m, Known(TECHDATA, "Cost", "VS-1001"));
             Assert.Null(Known(TECHDATA, "VendorSku", "VS-9999"));
+        }
+
+        [Fact]
+        public void TechDataPriceFeedLeavesTheFileAndItsDateToTheNextRunWhenCancelled()
+        {
+            var cancelled = LocalFeed("TechDataPriceFeed", "price.txt", "price.txt");
+            cancelled.bgWorker.CancelAsync();
+            cancelled.Process();
+            Assert.Equal(TaskStatusEnum.Cancelled, cancelled.TaskStatus);
+            Assert.Equal(LastFileDate, cancelled.TaskLastRunFileDate);
+            Assert.True(File.Exists(cancelled.TaskParams["LocalFileImportPath"] + "price.txt"));
         }
 
         [Fact]
@@ -154,6 +198,23 @@ namespace SyteFen.Tests
             Assert.Equal("No new file to process", Assert.Single(worker.TaskErrors));
             Assert.Equal("0 Toys.Games.Board Hasbro C1009", feeds.Product(TECHDATA, "VS-1001"));
             Assert.Single(Directory.GetFiles(folder + "Archive/", "TECHDATA_*"));
+        }
+
+        [Fact]
+        public void TechDataProductFeedLeavesTheFileAndItsDateToTheNextRunWhenCancelledOrItsImportFails()
+        {
+            var cancelled = LocalFeed("TechDataProductFeed", "price_availability.txt", "TECHDATA.TXT");
+            cancelled.bgWorker.CancelAsync();
+            cancelled.Process();
+            Assert.Equal(TaskStatusEnum.Cancelled, cancelled.TaskStatus);
+            Assert.Equal(LastFileDate, cancelled.TaskLastRunFileDate);
+            Assert.True(File.Exists(cancelled.TaskParams["LocalFileImportPath"] + "TECHDATA.TXT"));
+
+            var failed = LocalFeed("TechDataProductFeed", null, "TECHDATA.TXT");
+            failed.ForceRun = true;
+            failed.Process();
+            Assert.Equal(TaskStatusEnum.Failed, failed.TaskStatus);
+            Assert.Equal(LastFileDate, failed.TaskLastRunFileDate);
         }
 
         [Fact]
