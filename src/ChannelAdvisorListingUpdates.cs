@@ -82,6 +82,7 @@ namespace SyteFen
                                             {
                                                 this.AddError("Failed to Write File to Server: " + fileExport.WriteFileToFtpServerError);
                                                 SendWriteToFtpFailedEmail(fileExport.ExportFileNameAndExtension, fileExport.WriteFileToFtpServerError);
+                                                this.TaskStatus = TaskStatusEnum.Failed;
                                             }
                                         }
                                         else
@@ -92,11 +93,13 @@ namespace SyteFen
                                     else
                                     {
                                         this.SendExportFailedEmail("An error occured while trying to add listings to export file.  Please contact your system administrator.");
+                                        this.TaskStatus = TaskStatusEnum.Failed;
                                     }
                                 }
                                 else
                                 {
                                     this.SendExportFailedEmail("An error occured while trying to create export file.  Please contact your system administrator.");
+                                    this.TaskStatus = TaskStatusEnum.Failed;
                                 }
                             }
                         }
@@ -109,6 +112,7 @@ namespace SyteFen
             catch (Exception ex)
             {
                 this.AddError("An error occured while DoWork.<br />Error: " + ex.Message);
+                this.TaskStatus = TaskStatusEnum.Failed;
                 Calvino.EnterpriseLibrary.Email.SendEmail("export.alerts@company.example", null, General.ProcessorEmailAddress, "ChannelAdvisor Export Error", "ChannelAdvisor Export failed");
             }
             finally
@@ -475,7 +479,8 @@ namespace SyteFen
                 data.Append(ChannelAdvisorListingExportFileHeader.TargetMainImageUrl + delimeter);
                 data.Append(ChannelAdvisorListingExportFileHeader.TargetQuantity + delimeter);
                 data.Append(ChannelAdvisorListingExportFileHeader.TargetItemSubType);
-                this.fileExport.CreateFile(data.ToString());
+                if (!this.fileExport.CreateFile(data.ToString()))
+                    throw new Exception("Unable to create " + this.fileExport.ExportFilePathAndName);
             }
             catch (Exception ex)
             {

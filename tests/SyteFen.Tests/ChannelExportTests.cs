@@ -328,6 +328,27 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void ChannelAdvisorListingAllUpdatesFailsAndKeepsItsFileDateWhenTheFtpServerRefusesTheFile()
+        {
+            string path = RepricerListings("ca-listings-refused");
+            db.Scalar("INSERT INTO Marketplace (MarketplaceId, Name) SELECT 18001, 'eBay' FROM DUAL WHERE NOT EXISTS (SELECT 1 FROM Marketplace WHERE Name = 'eBay'); " +
+                      "INSERT IGNORE INTO SalesChannel (SalesChannelId, Name) VALUES (10, 'eBay'); " +
+                      "UPDATE SalesChannel SET ChannelAdvisor = 1, MarketplaceId = (SELECT MarketplaceId FROM Marketplace WHERE Name = 'eBay') WHERE SalesChannelId = 10; " +
+                      "REPLACE INTO ProductListingSalesChannel (ProductListingSalesChannelId, ProductListingId, SalesChannelId, SourceProductId, ListPrice, Quantity, Active, CreateDate, ModifyDate) VALUES " +
+                      "(18111, 18101, 10, 18101, 14.99, 0, 1, NOW(), NOW())");
+            var worker = db.CreateWorker("ChannelAdvisorListingAllUpdates", 0, true, "EbaySalesChannelId", "10", "ExportFilePath", path, "ExportFileName", "CaListings",
+                "FtpUrl", "127.0.0.1:2121", "FtpUserId", "ftpuser", "FtpPassword", "not-the-password", "FtpFilePath", "/tests-ca-listings/");
+            DateTime fileDate = DateTime.Now.AddMinutes(-5);
+            worker.TaskLastRunFileDate = fileDate;
+
+            worker.Process();
+
+            Assert.Contains(worker.TaskErrors, e => e.StartsWith("Failed to Write File to Server"));
+            Assert.Equal(TaskStatusEnum.Failed, worker.TaskStatus);
+            Assert.Equal(fileDate, worker.TaskLastRunFileDate);
+        }
+
+        [Fact]
         public void AmazonReportPickupLogsMwsErrorAnswerWithItsStatusTypeRequestIdAndXml()
         {
             const string ERROR = "<ErrorResponse><Error><Type>Sender</Type><Code>AccessDenied</Code><Message>Access denied</Message></Error><RequestId>7a9f-mws</RequestId></ErrorResponse>";
