@@ -110,6 +110,39 @@ namespace SyteFen.Tests
         }
 
         [Fact]
+        public void JetListingAllUpdatesFailsWhenJetRefusesTheFileAndSendsTheListingsAgainNextRun()
+        {
+            AddListingsAndShippedOrder();
+            string fileAnswer = Path.Combine(standIn.Data, "GET/jet/files/FILE20501");
+            string processed = File.ReadAllText(fileAnswer);
+            var worker = db.CreateWorker("JetListingAllUpdates", 0, false);
+            worker.TaskLastRunDate = worker.TaskLastRunFileDate = DateTime.Now.AddHours(-1);
+            DateTime? fileDate = worker.TaskLastRunFileDate;
+            File.WriteAllText(fileAnswer, "{\"status\":\"Processed with errors\",\"error_count\":1,\"error_excerpt\":[\"20505: invalid UPC\"]}");
+            try
+            {
+                worker.Process();
+            }
+            finally
+            {
+                File.WriteAllText(fileAnswer, processed);
+            }
+
+            Assert.Equal(TaskStatusEnum.Failed, worker.TaskStatus);
+            Assert.Equal(fileDate, worker.TaskLastRunFileDate);
+            Func<string, object> listings = status => db.Scalar("SELECT COUNT(*) FROM ProductListingSalesChannel c JOIN ProductListingStatus s ON s.ProductListingStatusId = c.ProductListingStatusId " +
+                "WHERE c.SalesChannelId = 20501 AND c.ProductListingId IN (20505, 20507) AND s.Description = @status", new MySqlParameter("@status", status));
+            Assert.Equal(2L, listings("New"));
+            int inventoryFiles = standIn.Received("POST /jet/files/uploaded").Count(r => r.Contains("\"file_type\":\"Inventory\""));
+
+            worker.Process();
+
+            Assert.Equal(TaskStatusEnum.Completed, worker.TaskStatus);
+            Assert.Equal(2L, listings("Pending"));
+            Assert.Equal(inventoryFiles + 1, standIn.Received("POST /jet/files/uploaded").Count(r => r.Contains("\"file_type\":\"Inventory\"")));
+        }
+
+        [Fact]
         public void JetProductSyncTakesTheListingsStatusesFromJetsReport()
         {
             db.Scalar("DELETE FROM ProductListingSalesChannelReject WHERE ProductListingSalesChannelId = 20506; DELETE FROM ProductListingSalesChannel WHERE ProductListingId = 20506; " +

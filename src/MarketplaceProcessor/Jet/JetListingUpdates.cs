@@ -108,7 +108,7 @@ namespace SyteFen.MarketplaceProcessor.Jet
                 List<ProductListingSalesChannel> UpdatedProductListings = new List<ProductListingSalesChannel>();
                 using (ProductListingSalesChannelRepository plscRepo = new ProductListingSalesChannelRepository())
                 {
-                    UpdatedProductListings = plscRepo.AllProductListingPriceAndQtyUpdatesForSalesChannel(TaskLastRunDate.Value, SalesChannelId).ToList();
+                    UpdatedProductListings = plscRepo.AllProductListingPriceAndQtyUpdatesForSalesChannel(LastRunDate, SalesChannelId).ToList();
                 }
                 if (UpdatedProductListings != null && UpdatedProductListings.Any())
                 {
@@ -468,6 +468,7 @@ namespace SyteFen.MarketplaceProcessor.Jet
             catch (Exception ex)
             {
                 LogHelper.LogError(ex);
+                throw;
             }
         }
         public void UpdateProductListingSalesChannelStatus(List<spGetNewJetProductListings_Result> NewProductList, string srcStatus, string targetStatus)
