@@ -3067,6 +3067,7 @@ namespace SyteFen
                                         {
                                             retryMessage = null;
                                             pass++;
+                                            continue;
                                         }
                                         else
                                         {
@@ -3080,12 +3081,13 @@ namespace SyteFen
                                         _WalmartWebServiceClient.RemoveItemPromoPrice(retryPlsc.ProductListingId.ToString(), out retryMessage);
                                         if(string.IsNullOrEmpty(retryMessage))
                                         {
-                                            break;
+                                            // the promo price is gone: the price is updated below
                                         }
-                                        if ((retryMessage.ToLower() == "bad request" || retryMessage.ToLower() == "internal server error") && pass < 3)
+                                        else if ((retryMessage.ToLower() == "bad request" || retryMessage.ToLower() == "internal server error") && pass < 3)
                                         {
                                             retryMessage = null;
                                             pass++;
+                                            continue;
                                         }
                                         else
                                         {

@@ -109,6 +109,48 @@ namespace SyteFen.Tests
         }
 
         /// <summary>
+        /// Gives the item a reduced (promo) price on the stand-in's Walmart; returns the answer's file, for the test to delete.
+        /// </summary>
+        private string PromoPriceOnWalmart(string sku)
+        {
+            string answer = Path.Combine(standIn.Data, "GET/walmart/v3/promo/sku", sku);
+            Directory.CreateDirectory(Path.GetDirectoryName(answer));
+            File.WriteAllText(answer, "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<ns2:ServiceResponse xmlns:ns2=\"http://walmart.com/\"><ns2:payload><ns2:itemIdentifier><ns2:sku>" + sku +
+                "</ns2:sku></ns2:itemIdentifier><ns2:pricingList><ns2:pricing><ns2:currentPrice><ns2:value currency=\"USD\" amount=\"21.99\"/></ns2:currentPrice>" +
+                "<ns2:currentPriceType>REDUCED</ns2:currentPriceType></ns2:pricing></ns2:pricingList></ns2:payload></ns2:ServiceResponse>");
+            return answer;
+        }
+
+        [Fact]
+        public void WalmartFeedAndItemStatusTakesOffThePromoPriceOfAFailedPriceAndSendsThePrice()
+        {
+            // the feed of the test above, but item 5001 has a promo price on Walmart
+            db.Scalar("DELETE e FROM WalmartFeedError e JOIN WalmartFeed f ON f.WalmartFeedId = e.WalmartFeedId WHERE f.DocumentId = @feedId; DELETE FROM WalmartFeed WHERE DocumentId = @feedId; " +
+                      "INSERT INTO WalmartFeed (FeedType, DocumentId, Status, SubmissionDate, CreateDate) VALUES ('Price', @feedId, 'SUBMITTED', NOW() - INTERVAL 1 HOUR, NOW() - INTERVAL 1 HOUR); " +
+                      "INSERT IGNORE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, ListPrice, Quantity) VALUES (5001, 1, 23.49, 4)",
+                new MySqlParameter("@feedId", FEED));
+            string promoAnswer = PromoPriceOnWalmart("5001");
+            try
+            {
+                var worker = db.CreateWorker("WalmartFeedAndItemStatus", 0, false, "WalmartSalesChannelId", "1");
+
+                worker.Process();
+
+                Assert.Equal("5001 SYSTEM_ERROR - FIXED WITH RETRY", db.Scalar(
+                    "SELECT CONCAT_WS(' ', e.Sku, e.ErrorType) FROM WalmartFeedError e JOIN WalmartFeed f ON f.WalmartFeedId = e.WalmartFeedId WHERE f.DocumentId = @feedId AND e.Sku = '5001'",
+                    new MySqlParameter("@feedId", FEED)));
+                string[] prices = standIn.Received("PUT /walmart/v3/price");
+                Assert.Contains("<currentPriceType>BASE</currentPriceType>", prices.Last());
+                Assert.Contains("amount=\"23.49\"", prices.Last());
+                Assert.Contains("<processMode>DELETE</processMode>", prices[prices.Length - 2]);
+            }
+            finally
+            {
+                File.Delete(promoAnswer);
+            }
+        }
+
+        /// <summary>
         /// Runs WalmartProcessReports on the item report of StandInFiles/GET/walmart/v3/getReport: on Walmart, listing
         /// 5001 costs 25.99 (the listing: 23.49) and 5004 has no stock (the listing: 6).
         /// </summary>
