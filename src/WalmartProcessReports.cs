@@ -223,12 +223,6 @@ namespace SyteFen
                                                     break;
                                                 }
                                             }
-
-
-                                            else
-                                            {
-                                                break;
-                                            }
                                         }
                                     }
 
@@ -531,7 +525,7 @@ namespace SyteFen
             catch (Exception ex)
             {
                 AddError("Error performing Walmart Item Report Processing: " + ex.Message);
-                AddError("Inner Exception: " + ex.InnerException.Message);
+                AddError("Inner Exception: " + ex.InnerException?.Message);
                 
                 taskStatus = TaskStatusEnum.Failed;
             }

@@ -121,6 +121,15 @@ namespace SyteFen.Tests
             return answer;
         }
 
+        /// <summary>
+        /// Drops the stand-in's records of the requests received since the records given, for the tests that count requests.
+        /// </summary>
+        private void ForgetRequestsSince(string[] received)
+        {
+            foreach (string request in Directory.GetFiles(Path.Combine(standIn.Data, "received")).Except(received))
+                File.Delete(request);
+        }
+
         [Fact]
         public void WalmartFeedAndItemStatusTakesOffThePromoPriceOfAFailedPriceAndSendsThePrice()
         {
@@ -181,6 +190,28 @@ namespace SyteFen.Tests
                 "SELECT GROUP_CONCAT(CONCAT_WS(' ', UpdateType, ProductListingId, ListPrice, Quantity) ORDER BY WalmartItemReportUpdateId SEPARATOR '|') FROM WalmartItemReportUpdate"));
             Assert.Contains(standIn.Received("PUT /walmart/v3/price"), r => r.Contains("<sku>5001</sku>") && r.Contains("amount=\"23.49\""));
             Assert.Contains("<amount>6</amount>", Assert.Single(standIn.Received("PUT /walmart/v3/inventory?sku=5004")));
+        }
+
+        [Fact]
+        public void WalmartProcessReportsTakesOffAPromoPriceAndSendsThePrice()
+        {
+            string promoAnswer = PromoPriceOnWalmart("5001");
+            string[] received = Directory.GetFiles(Path.Combine(standIn.Data, "received"));
+            try
+            {
+                var worker = RunItemReport("/nonexistent/");
+
+                Assert.True(worker.TaskErrors.Count == 0, string.Join("\n", worker.TaskErrors));
+                string[] prices = standIn.Received("PUT /walmart/v3/price");
+                Assert.Contains("<currentPriceType>BASE</currentPriceType>", prices.Last());
+                Assert.Contains("amount=\"23.49\"", prices.Last());
+                Assert.Contains("<processMode>DELETE</processMode>", prices[prices.Length - 2]);
+            }
+            finally
+            {
+                File.Delete(promoAnswer);
+                ForgetRequestsSince(received);
+            }
         }
 
         [Fact]
