@@ -408,6 +408,18 @@ namespace SyteFen
                         AddError("Failed to create Promo Price feed due to Validation failure. Iteration " + x.ToString() + ".  ValidationMessage: " + message);
                     }
                 }
+
+                // the promo prices past the feeds allowed per hour go with the next run: their listings' price changes are dated after this run (the date holds whole seconds)
+                using (ProductListingSalesChannelRepository rep = new ProductListingSalesChannelRepository())
+                {
+                    foreach (itemPriceType pending in this.PromoPriceFeedItems.Skip(i * maxItems))
+                    {
+                        ProductListingSalesChannel listing = rep.FindByProductListingIdAndSalesChannelId(Convert.ToInt32(pending.itemIdentifier.Item), WalmartSalesChannelId);
+                        listing.ListPriceModifyDate = CurrentTaskRunDate.AddSeconds(1);
+                        listing.ObjectState = ObjectState.Modified;
+                        rep.InsertOrUpdate(listing);
+                    }
+                }
             }
             catch (Exception ex)
             {

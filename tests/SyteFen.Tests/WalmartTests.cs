@@ -270,6 +270,44 @@ namespace SyteFen.Tests
             Assert.Equal(4L, db.Scalar("SELECT COUNT(*) FROM WalmartFeed WHERE Status = 'Submitted' AND SubmissionDate >= NOW() - INTERVAL 1 MINUTE"));
         }
 
+        [Fact]
+        public void WalmartListingUpdatesLeavesThePromoPricesPastTheFeedsPerHourToTheNextRun()
+        {
+            // 5001 listings of their own sales channel whose prices fell under their MAP; one promo feed (5000 prices) an hour
+            string exports = Path.Combine(Path.GetTempPath(), "sytefen-walmart-promos") + "/";
+            if (Directory.Exists(exports))
+                Directory.Delete(exports, true);
+            Directory.CreateDirectory(exports);
+            db.Scalar("INSERT IGNORE INTO SalesChannel (SalesChannelId, Name, MarketplaceId) VALUES (32001, 'Walmart 32001', 3); " +
+                      "REPLACE INTO ProductListing (ProductListingId, ListPrice, Map, ModifyDate) SELECT seq, 19.99, 24.99, NOW() - INTERVAL 2 DAY FROM seq_320001_to_325001; " +
+                      "REPLACE INTO ProductListingSalesChannel (ProductListingId, SalesChannelId, MarketplaceSku, MarketplaceClassificationCode, ListPrice, Map, Quantity, ProductModifyDate) " +
+                      "SELECT seq, 32001, seq, 'Computer Mice', 21.00, 24.99, 0, NOW() - INTERVAL 1 DAY FROM seq_320001_to_325001");
+            string[] received = Directory.GetFiles(Path.Combine(standIn.Data, "received"));
+            int promosBefore = standIn.Received("POST /walmart/v3/feeds?feedType=promo").Length;
+            object lastFeed = db.Scalar("SELECT COALESCE(MAX(WalmartFeedId), 0) FROM WalmartFeed");
+            try
+            {
+                var worker = db.CreateWorker("WalmartListingUpdates", 0, false, "WalmartSalesChannelId", "32001", "MaxFeedsPerHour", "1", "ExportFilePath", exports, "ExportFileExtension", ".xml");
+                worker.TaskLastRunFileDate = DateTime.Now.AddHours(-1);
+                worker.Process();
+                var nextRun = db.CreateWorker("WalmartListingUpdates", 0, false, "WalmartSalesChannelId", "32001", "MaxFeedsPerHour", "1", "ExportFilePath", exports, "ExportFileExtension", ".xml");
+                nextRun.TaskLastRunFileDate = worker.TaskLastRunFileDate;
+
+                nextRun.Process();
+
+                Assert.True(nextRun.TaskErrors.Count == 0, string.Join("\n", nextRun.TaskErrors));
+                string[] promos = standIn.Received("POST /walmart/v3/feeds?feedType=promo").Skip(promosBefore).ToArray();
+                Assert.Equal(2, promos.Length);
+                Assert.Contains("<sku>325001</sku>", promos[1]);
+            }
+            finally
+            {
+                ForgetRequestsSince(received);
+                db.Scalar("DELETE FROM WalmartFeed WHERE WalmartFeedId > @lastFeed; DELETE FROM ProductListingSalesChannel WHERE SalesChannelId = 32001; DELETE FROM ProductListing WHERE ProductListingId BETWEEN 320001 AND 325001",
+                    new MySqlParameter("@lastFeed", lastFeed));
+            }
+        }
+
         // the feed of StandInFiles/GET/walmart/v3/feeds
         private const string FEED = "184A1C3F-FEED-4C1D-9D55-3E0B0F4B2C7A";
 
