@@ -148,40 +148,12 @@ namespace SyteFen.Tests
         }
 
         [Fact]
-        public void TechDataAvailabilityFeedLeavesTheFileAndItsDateToTheNextRunWhenCancelledOrItsImportFails()
-        {
-            var cancelled = LocalFeed("TechDataAvailabilityFeed", "availability.txt", "availability.txt");
-            cancelled.bgWorker.CancelAsync();
-            cancelled.Process();
-            Assert.Equal(TaskStatusEnum.Cancelled, cancelled.TaskStatus);
-            Assert.Equal(LastFileDate, cancelled.TaskLastRunFileDate);
-            Assert.True(File.Exists(cancelled.TaskParams["LocalFileImportPath"] + "availability.txt"));
-
-            var failed = LocalFeed("TechDataAvailabilityFeed", null, "availability.txt");
-            failed.ForceRun = true;
-            failed.Process();
-            Assert.Equal(TaskStatusEnum.Failed, failed.TaskStatus);
-            Assert.Equal(LastFileDate, failed.TaskLastRunFileDate);
-        }
-
-        [Fact]
         public void TechDataPriceFeedPricesKnownProducts()
         {
             AddKnownProducts(TECHDATA);
             feeds.RunFeed("TechDataPriceFeed", TECHDATA, "price.txt", true);
             Assert.Equal(17.25m, Known(TECHDATA, "Cost", "VS-1001"));
             Assert.Null(Known(TECHDATA, "VendorSku", "VS-9999"));
-        }
-
-        [Fact]
-        public void TechDataPriceFeedLeavesTheFileAndItsDateToTheNextRunWhenCancelled()
-        {
-            var cancelled = LocalFeed("TechDataPriceFeed", "price.txt", "price.txt");
-            cancelled.bgWorker.CancelAsync();
-            cancelled.Process();
-            Assert.Equal(TaskStatusEnum.Cancelled, cancelled.TaskStatus);
-            Assert.Equal(LastFileDate, cancelled.TaskLastRunFileDate);
-            Assert.True(File.Exists(cancelled.TaskParams["LocalFileImportPath"] + "price.txt"));
         }
 
         [Fact]
@@ -200,17 +172,26 @@ namespace SyteFen.Tests
             Assert.Single(Directory.GetFiles(folder + "Archive/", "TECHDATA_*"));
         }
 
-        [Fact]
-        public void TechDataProductFeedLeavesTheFileAndItsDateToTheNextRunWhenCancelledOrItsImportFails()
+        [Theory]
+        [InlineData("TechDataAvailabilityFeed", "availability.txt", "availability.txt")]
+        [InlineData("TechDataPriceFeed", "price.txt", "price.txt")]
+        [InlineData("TechDataProductFeed", "price_availability.txt", "TECHDATA.TXT")]
+        public void TechDataFeedsLeaveTheFileAndItsDateToTheNextRunWhenCancelled(string taskName, string sampleFile, string fileName)
         {
-            var cancelled = LocalFeed("TechDataProductFeed", "price_availability.txt", "TECHDATA.TXT");
+            var cancelled = LocalFeed(taskName, sampleFile, fileName);
             cancelled.bgWorker.CancelAsync();
             cancelled.Process();
             Assert.Equal(TaskStatusEnum.Cancelled, cancelled.TaskStatus);
             Assert.Equal(LastFileDate, cancelled.TaskLastRunFileDate);
-            Assert.True(File.Exists(cancelled.TaskParams["LocalFileImportPath"] + "TECHDATA.TXT"));
+            Assert.True(File.Exists(cancelled.TaskParams["LocalFileImportPath"] + fileName));
+        }
 
-            var failed = LocalFeed("TechDataProductFeed", null, "TECHDATA.TXT");
+        [Theory]
+        [InlineData("TechDataAvailabilityFeed", "availability.txt")]
+        [InlineData("TechDataProductFeed", "TECHDATA.TXT")]
+        public void TechDataFeedsKeepTheirFileDateWhenTheirImportFails(string taskName, string fileName)
+        {
+            var failed = LocalFeed(taskName, null, fileName);
             failed.ForceRun = true;
             failed.Process();
             Assert.Equal(TaskStatusEnum.Failed, failed.TaskStatus);
